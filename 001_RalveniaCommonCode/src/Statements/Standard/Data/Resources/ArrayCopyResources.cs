@@ -1,0 +1,32 @@
+using Ralvenia.Common.Code.Statements.Resources;
+using Ralvenia.Common.Core.Language;
+using Ralvenia.Common.Core.Logging;
+using System;
+
+namespace Ralvenia.Common.Code.Statements.Standard.Data.Resources
+{
+    /// <summary>
+    /// The ArrayCopyResources class is used to expose the embedded resource for array copy.
+    /// </summary>
+    /// <seealso cref="T:Ralvenia.Common.Code.Statements.Resources.EmbeddedStatementResource">the embedded statement resource class</seealso>
+    public class ArrayCopyResources : EmbeddedStatementResource
+    {
+        /// <summary>
+        /// The resource identifier of the record.
+        /// </summary>
+        public static Guid ResourceIdentifier = new Guid("3d3c3015-2f01-4250-8197-b1b6871d42d1");
+
+        /// <summary>
+        /// Creates a new instance of the <see cref="ArrayCopyResources" /> class.
+        /// </summary>
+        /// <param name="languageService">The language service used to convert language keys to actual values.</param>
+        /// <param name="logService">The log service used to register and send logs to the system.</param>
+        public ArrayCopyResources(ILanguageService languageService, ILogService logService)
+            : base(languageService, logService, "Code_ArrayCopyResources_ResourceName", ResourceIdentifier, ResourceMode.ModuleInclude)
+        {
+            // The category is translated once when the object is built, so it follows the language
+            // active at that moment.
+            Category = Translate("Code_StatementCategory_Data");
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using Ralvenia.Common.Code.Statements.Definition;
+using Ralvenia.Common.Code.Statements.Instances;
+using Ralvenia.Common.Core.Language;
+using Ralvenia.Common.Core.Logging;
+using Ralvenia.Common.Core.Services.Cameras;
+using Ralvenia.Common.Core.Settings;
+
+namespace Ralvenia.Common.Code.Statements.Standard.Vision.Initializers
+{
+	/// <summary>
+	///     Argument initializer to set defaults on the read barcode statement.
+	/// </summary>
+	public class ReadBarcodeArgumentInitializer : StatementArgumentInitializerBase
+	{
+		/// <summary>
+		///     Constructor that passes all required arguments to the base class.
+		/// </summary>
+		/// <param name="languageService">
+		///     An <see cref="ILanguageService" /> to use to fetch strings
+		/// </param>
+		/// <param name="logService">
+		///     An <see cref="ILogService" /> to use for logging
+		/// </param>
+		public ReadBarcodeArgumentInitializer(ILanguageService languageService, ILogService logService) : base(
+			languageService, logService)
+		{
+		}
+
+		/// <summary>
+		///     Initialize argument values
+		/// </summary>
+		/// <param
+		///     name="instance">
+		///     The <see cref="StatementInstance" /> whose argument is being initialized.
+		/// </param>
+		/// <param
+		///     name="argumentName">
+		///     The argument to initialize
+		/// </param>
+		protected override void OnInitialize(StatementInstance instance, string argumentName)
+		{
+			// Only SettlingTime gets a default, and every other argument name passes through
+			// unchanged. The value 1000 matches the locate, classify check and template
+			// initializers, while the stereo initializer uses 250.
+			if (argumentName == "SettlingTime")
+				instance.SetInputArgument("SettlingTime", 1000);
+		}
+	}
+}

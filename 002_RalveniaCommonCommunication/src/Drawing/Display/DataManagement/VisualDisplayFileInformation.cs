@@ -1,0 +1,16 @@
+using Ralvenia.Common.Communication.Managers.Projects;
+using Ralvenia.Common.Communication.Managers.Projects.DataManagement;
+using Ralvenia.Common.Paths;
+
+namespace Ralvenia.Common.Communication.Drawing.Display.DataManagement;
+
+public class VisualDisplayFileInformation : FileInformation
+{
+    /// <summary>
+    /// Not set by the constructor; callers assign it after loading the display.
+    /// </summary>
+    public VisualDisplay VisualDisplay { get; set; }
+    public VisualDisplayFileInformation(GplProject project, GplFile file) : base(project, file)
+    {
+    }
+}

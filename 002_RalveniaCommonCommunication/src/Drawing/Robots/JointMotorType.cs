@@ -1,0 +1,12 @@
+namespace Ralvenia.Common.Communication.Drawing.Robots
+{
+    /// <summary>
+    /// Unknown is 0, so an unset motor type reads as Unknown.
+    /// </summary>
+    public enum JointMotorType
+    {
+        Unknown = 0,
+        Linear = 1,
+        Rotary = 2
+    }
+}

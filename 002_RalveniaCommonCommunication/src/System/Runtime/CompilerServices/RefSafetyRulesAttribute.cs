@@ -1,0 +1,22 @@
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>
+    /// A compiler trick to support using Ref Structs and Spans on
+    /// non-portable platforms
+    /// </summary>
+    [AttributeUsageAttribute(AttributeTargets.Module, AllowMultiple = false, Inherited = false)]
+    sealed partial class RefSafetyRulesAttribute : Attribute
+    {
+        /// <summary>
+        /// A Compiler trick that lets the compiler know what the current
+        /// ref safety rule is.
+        /// </summary>
+        /// <param name="a">The version number.</param>
+        public RefSafetyRulesAttribute(int a)
+        {
+            // Keeps the ref safety rule version passed in, so code reading this attribute from the
+            // module sees the same number the compiler recorded.
+            Version = a;
+        }
+    }
+}

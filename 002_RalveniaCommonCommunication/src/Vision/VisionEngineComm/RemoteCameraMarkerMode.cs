@@ -1,0 +1,18 @@
+namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
+{
+    /// <summary>
+    /// Modes in which markers are shown on a remote camera.
+    /// </summary>
+    public enum RemoteCameraMarkerMode
+    {
+        /// <summary>
+        /// Markers are shown for editing a tool.
+        /// </summary>
+        ToolEdit,
+
+        /// <summary>
+        /// Markers are shown for configuration.
+        /// </summary>
+        Configuration
+    }
+}

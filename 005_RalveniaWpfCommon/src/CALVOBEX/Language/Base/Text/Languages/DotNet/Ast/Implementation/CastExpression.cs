@@ -1,0 +1,72 @@
+namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation
+{
+    using System;
+    using System.Collections.Generic;
+    using System.CodeDom.Compiler;
+    using ActiproSoftware.Text;
+    using ActiproSoftware.Text.Lexing;
+    using ActiproSoftware.Text.Parsing;
+    using ActiproSoftware.Text.Scope;
+    using ActiproSoftware.Text.Utility;
+    
+    [GeneratedCode("LanguageDesigner", "12.2.572.0")]
+    public partial class CastExpression : Expression
+    {
+        
+        private Expression childExpressionValue;
+        
+        private QualifiedName typeValue;
+        
+        public override int Id
+        {
+            get
+            {
+                return (int)(DotNetAstNodeType.CastExpression);
+            }
+        }
+        
+        public Expression ChildExpression
+        {
+            get
+            {
+                return this.childExpressionValue;
+            }
+            set
+            {
+                this.childExpressionValue = value;
+            }
+        }
+        
+        public QualifiedName Type
+        {
+            get
+            {
+                return this.typeValue;
+            }
+            set
+            {
+                this.typeValue = value;
+            }
+        }
+        
+        protected override System.Collections.Generic.IEnumerator<IAstNode> GetChildrenEnumerator()
+        {
+            System.Collections.Generic.IEnumerator<IAstNode> baseEnumerator = base.GetChildrenEnumerator();
+            if ((baseEnumerator != null))
+            {
+                while (baseEnumerator.MoveNext())
+                {
+                    yield return baseEnumerator.Current;
+                }
+            }
+            if ((this.childExpressionValue != null))
+            {
+                yield return this.childExpressionValue;
+            }
+            if ((this.typeValue != null))
+            {
+                yield return this.typeValue;
+            }
+        }
+    }
+}

@@ -1,0 +1,700 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ActiproSoftware.Text;
+using ActiproSoftware.Text.Parsing;
+using ActiproSoftware.Text.Parsing.LLParser;
+using ActiproSoftware.Text.Parsing.LLParser.Implementation;
+using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast;
+using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Implementation;
+using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resources;
+using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation;
+
+namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implementation
+{
+
+	public partial class VBGrammar: DotNetGrammarBase
+	{
+    /// <summary>
+    /// Reports an error for every modifier that is not allowed on the matched declaration kind. The
+    /// first "modifiers" match and the last "decl" match are used. Modifiers without both offsets
+    /// cannot be placed in the text, so they are checked but not reported.
+    /// </summary>
+    private void ValidateTypeOrMemberDeclarationModifiers(IParserState state)
+    {
+      IAstNodeMatch modifiersMatch = ((IEnumerable<IAstNodeMatch>) state.AstNodeBuilder.Matches).FirstOrDefault<IAstNodeMatch>((Func<IAstNodeMatch, bool>) (m => m.Label == "modifiers"));
+      if (modifiersMatch != null && modifiersMatch.Node != null && modifiersMatch.Node.HasChildren)
+      {
+        IAstNodeMatch declMatch = ((IEnumerable<IAstNodeMatch>) state.AstNodeBuilder.Matches).LastOrDefault<IAstNodeMatch>((Func<IAstNodeMatch, bool>) (m => m.Label == "decl"));
+        if (declMatch != null && declMatch.Node != null)
+        {
+          foreach (IAstNode child in modifiersMatch.Node.Children)
+          {
+            // In each inner switch, "continue" moves on to the next modifier and accepts the
+            // current one. "break" falls through to the error report below. A declaration id that
+            // is not listed reports every located modifier.
+            switch (declMatch.Node.Id)
+            {
+              case 10022:
+                switch (child.Value)
+                {
+                  case "Assembly":
+                  case "Abstract":
+                  case "Final":
+                  case "Partial":
+                  case "Private":
+                  case "Family":
+                  case "Public":
+                  case "New":
+                    continue;
+                  default:
+                    break;
+                }
+                break;
+              case 10032:
+              case 10042:
+                switch (child.Value)
+                {
+                  case "Assembly":
+                  case "Private":
+                  case "Family":
+                  case "Public":
+                  case "New":
+                    continue;
+                  default:
+                    break;
+                }
+                break;
+              case 10064:
+                switch (child.Value)
+                {
+                  case "Assembly":
+                  case "Partial":
+                  case "Private":
+                  case "Family":
+                  case "Public":
+                  case "New":
+                    continue;
+                  default:
+                    break;
+                }
+                break;
+              case 10116:
+                switch (child.Value)
+                {
+                  case "Assembly":
+                  case "Partial":
+                  case "Private":
+                  case "Family":
+                  case "Public":
+                  case "New":
+                    continue;
+                  default:
+                    break;
+                }
+                break;
+              case 10028:
+                switch (child.Value)
+                {
+                  case "Assembly":
+                  case "Private":
+                  case "Family":
+                  case "Public":
+                  case "Static":
+                    continue;
+                  default:
+                    break;
+                }
+                break;
+              case 10045:
+                switch (child.Value)
+                {
+                  case "Assembly":
+                  case "Private":
+                  case "Family":
+                  case "Public":
+                  case "New":
+                  case "Static":
+                    continue;
+                  default:
+                    break;
+                }
+                break;
+              case 10051:
+                switch (child.Value)
+                {
+                  case "Assembly":
+                  case "ReadOnly":
+                  case "Private":
+                  case "Family":
+                  case "Public":
+                  case "Static":
+                  case "New":
+                  case "WithEvents":
+                    continue;
+                  default:
+                    break;
+                }
+                break;
+              case 10079:
+                switch (child.Value)
+                {
+                  case "Assembly":
+                  case "Overloads":
+                  case "Private":
+                  case "Family":
+                  case "Public":
+                  case "New":
+                    continue;
+                  case "Iterator":
+                  case "Override":
+                  case "Virtual":
+                  case "Partial":
+                  case "Static":
+                  case "Async":
+                  case "Final":
+                    // These modifiers are allowed on a method unless it is also marked External.
+                    if (!(declMatch.Node is MethodDeclaration methodDeclaration) || (methodDeclaration.Modifiers & Modifiers.External) != Modifiers.External)
+                      continue;
+                    break;
+                  case "Abstract":
+                    // Abstract is allowed when the node is not a MethodDeclaration. On a method it
+                    // needs both no External flag and no body.
+                    if (!(declMatch.Node is MethodDeclaration abstractMethodDeclaration) || (abstractMethodDeclaration.Modifiers & Modifiers.External) != Modifiers.External && abstractMethodDeclaration.Body == null)
+                      continue;
+                    break;
+                  default:
+                    break;
+                }
+                break;
+              case 10085:
+                switch (child.Value)
+                {
+                  case "Narrowing":
+                  case "Overloads":
+                  case "Public":
+                  case "New":
+                  case "Static":
+                  case "Widening":
+                    continue;
+                  default:
+                    break;
+                }
+                break;
+              case 10094:
+                switch (child.Value)
+                {
+                  case "Assembly":
+                  case "Override":
+                  case "Iterator":
+                  case "ReadOnly":
+                  case "Final":
+                  case "Overloads":
+                  case "WriteOnly":
+                  case "Virtual":
+                  case "Private":
+                  case "Default":
+                  case "Family":
+                  case "Public":
+                  case "Static":
+                  case "New":
+                    continue;
+                  case "Abstract":
+                    // Abstract is allowed on a property only when it has no accessor bodies.
+                    if (!(declMatch.Node is PropertyDeclaration propertyDeclaration) || propertyDeclaration.Body == null || !propertyDeclaration.Body.HasAccessors)
+                      continue;
+                    break;
+                  default:
+                    break;
+                }
+                break;
+            }
+            if (child.StartOffset.HasValue && child.EndOffset.HasValue)
+            {
+              // The keyword text depends on whether a type or a member is being declared, so the
+              // message uses the VB spelling that fits the context.
+              string keywordForModifier = VBHelper.GetKeywordForModifier(child.Value, declMatch.Node is TypeDeclaration);
+              DotNetGrammarBase.ReportError(state, ParseErrorLevel.Error, ResourceAdapter.GetString(ResourceAdapterKey.VBParseErrorModifierInvalid, (object) keywordForModifier), child);
+            }
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Skips tokens after a syntax error until one of the named non-terminals can match or the
+    /// matching end block is found. It returns true in either case and false if input runs out
+    /// first. Nested blocks are tracked so that their end keywords are not taken for the outer one.
+    /// </summary>
+    private static bool AdvanceToNonTerminals(
+      IParserState state,
+      int? endBlockTokenId1,
+      int? endBlockTokenId2,
+      bool requiresStatementTerminator,
+      params string[] keys)
+		{
+			// Used to store nested end block tokens that must match up so that we can skip them when looking ahead for the target non-terminal
+			List<int[]> endBlockStack = null;
+			// With no end token there is no stack, and only the non-terminal lookups can stop the
+			// scan.
+			if (endBlockTokenId1.HasValue)
+			{
+				// Define the initial stack
+				endBlockStack = new List<int[]>();
+				if (endBlockTokenId2.HasValue)
+					endBlockStack.Insert(0, new int[] { endBlockTokenId1.Value, endBlockTokenId2.Value });
+				else
+					endBlockStack.Insert(0, new int[] { endBlockTokenId1.Value });
+			}
+
+			// Convert the keys to an array of non-terminal symbols
+			NonTerminal[] nonTerminals = DotNetGrammarBase.GetNonTerminals(state, keys);
+
+			// Advance until a match is found
+			while (!(state.TokenReader.IsAtEnd))
+			{
+				#region Validate Tokens
+
+				if ((endBlockStack != null))
+				{
+					// Check for end block matches
+					if (state.TokenReader.LookAheadToken.Id == endBlockStack[0][0])
+					{
+						// A pair entry matches only when the second token also lines up; a
+						// single-token entry matches on the first token alone. Popping the last
+						// entry means the outer block has closed, so the scan stops there.
+						if (
+							((endBlockStack[0].Length == 1) ||
+							(state.TokenReader.GetLookAheadToken(2).Id == endBlockStack[0][1])))
+						{
+							endBlockStack.RemoveAt(0);
+              if (endBlockStack.Count == 0) {
+								return true;
+							}
+						}
+						else if (state.TokenReader.LookAheadToken.Id == 11109)
+						{
+							// The first entry is not matched here, but an end keyword with a
+							// different follower still closes some other construct. Skipping both
+							// tokens keeps that follower from being read as a block opener and
+							// pushing an entry that would never be popped.
+							state.TokenReader.Advance();
+							state.TokenReader.Advance();
+						}
+          }
+          else {
+            int tokenId = state.TokenReader.LookAheadToken.Id;
+            switch (tokenId)
+            {
+              // A bare end keyword ends the search only when the caller is waiting for exactly
+              // that keyword with no stack in use.
+              case 11109:
+                if (!endBlockTokenId1.HasValue || endBlockTokenId1.Value != 11109)
+                  break;
+                return true;
+              // These tokens end the current statement, so from here on non-terminals may be
+              // tested even if a terminator was required.
+              case 11001:
+              case 11011:
+                requiresStatementTerminator = false;
+                break;
+              case 11084:
+              case 11120:
+              case 11121:
+              case 11128:
+              case 11144:
+              case 11172:
+              case 11183:
+              case 11184:
+              case 11194:
+              case 11200:
+              case 11211:
+              case 11213:
+                // Each opener pushes an end keyword paired with its own id, so a nested block has
+                // to close before the outer end can match. The stack is null when no end token was
+                // passed, so these openers must only be reached with an end token supplied.
+                endBlockStack.Insert(0, new int[2]
+                {
+                  11109,
+                  state.TokenReader.LookAheadToken.Id
+                });
+                break;
+            }
+					}
+        }
+
+				#endregion
+
+				#region Check for Matching Non Terminals
+
+				// Until a terminator is seen, the rest of the faulty statement is skipped without
+				// trying to match, so a non-terminal is not matched partway through it.
+				if (!(requiresStatementTerminator))
+				{
+					// Iterate the non-terminal collection
+					foreach (NonTerminal nonTerminal in nonTerminals)
+					{
+						// If the non-terminal can match, return true
+						if (nonTerminal.CanMatch(state))
+							return true;
+					}
+				}
+
+				#endregion
+
+				// Advance to the next token
+				state.TokenReader.Advance();
+			}
+
+			// No match found
+			return false;
+		}
+
+    private bool CanMatchNamedArgument(IParserState state)
+    {
+      // A named argument is an identifier or keyword followed by a token with id 11012. The second
+      // lookahead token is checked without consuming anything.
+      if (this.identifierOrKeyword.CanMatch(state))
+        return state.TokenReader.GetLookAheadToken(2).Id == 11012;
+      return false;
+    }
+
+    /// <summary>
+    /// These predicates let a list of statements or members continue only while the next token is
+    /// not one of the listed terminators. The bool selects statement or member matching.
+    /// </summary>
+    private bool CanMatchStatementBeforeEnd(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, 11109);
+
+    private bool CanMatchStatementBeforeEndOrElse(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, 11109, 11108, 11107);
+
+    private bool CanMatchStatementBeforeEndOrCase(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, 11109, 11074);
+
+    private bool CanMatchMemberBeforeEnd(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, false, 11109);
+
+    private bool CanMatchStatementBeforeBlockClose(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, 11141);
+
+    private bool CanMatchTypeMemberBeforeEnd(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, false, 11109);
+
+    private bool CanMatchStatementBeforeLoop(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, 11153);
+
+    private bool CanMatchIdentifierOrContextualKeyword(IParserState state) => this.identifierOrContextualKeyword.CanMatch(state);
+
+    private bool CanMatchNamespaceMemberBeforeEnd(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, false, 11109);
+
+    private bool CanMatchStatementBeforeEndCatchOrFinally(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, 11109, 11075, 11117);
+
+    private bool CanMatchNamedFieldInitializer(IParserState state)
+    {
+      if (this.identifierOrKeyword.CanMatch(state))
+        return state.TokenReader.GetLookAheadToken(2).Id == 11012;
+      return false;
+    }
+
+    /// <summary>
+    /// Combines an event header with either a delegate type name or an inline parameter list.
+    /// </summary>
+    private class EventDeclarationTreeConstructionNode : ParentTreeConstructionNodeBase
+		{
+			private ITreeConstructionNode declarationNode;
+			private ITreeConstructionNode parametersOrTypeNode;
+
+      public EventDeclarationTreeConstructionNode(
+        ITreeConstructionNode declarationNode,
+        ITreeConstructionNode parametersOrTypeNode)
+        : base(new ITreeConstructionNode[2]
+        {
+          declarationNode,
+          parametersOrTypeNode
+        })
+      {
+        this.declarationNode = declarationNode != null ? declarationNode : throw new ArgumentNullException(nameof (declarationNode));
+        this.parametersOrTypeNode = parametersOrTypeNode != null ? parametersOrTypeNode : throw new ArgumentNullException(nameof (parametersOrTypeNode));
+      }
+
+      public override IAstNode CreateNode(IAstNodeMatchCollection matches)
+      {
+        EventDeclaration eventDeclaration = this.declarationNode.CreateNode(matches) as EventDeclaration;
+        if (eventDeclaration != null)
+        {
+          IAstNode parametersOrType = this.parametersOrTypeNode.CreateNode(matches);
+          if (parametersOrType != null)
+          {
+            // A qualified name means the event is declared "As" a delegate type. Any other node is
+            // treated as a parameter list and becomes a synthesized delegate declaration that
+            // spans it.
+            eventDeclaration.DelegateType = parametersOrType as QualifiedName;
+            if (eventDeclaration.DelegateType == null)
+            {
+              eventDeclaration.DelegateDeclaration = new DelegateDeclaration()
+              {
+                StartOffset = parametersOrType.StartOffset,
+                EndOffset = parametersOrType.EndOffset
+              };
+              if (parametersOrType.HasChildren)
+              {
+                foreach (IAstNode child in parametersOrType.Children)
+                {
+                  ParameterDeclaration parameter = child as ParameterDeclaration;
+                  if (parameter != null)
+                    eventDeclaration.DelegateDeclaration.Parameters.Add(parameter);
+                }
+              }
+            }
+          }
+          else
+            eventDeclaration.DelegateDeclaration = new DelegateDeclaration();
+        }
+        return (IAstNode) eventDeclaration;
+      }
+		}
+
+		private class ExpressionStatementTreeConstructionNode : ParentTreeConstructionNodeBase
+		{
+			ITreeConstructionNode expressionNode;
+			ITreeConstructionNode statementNode;
+
+      public ExpressionStatementTreeConstructionNode(
+        ITreeConstructionNode expressionNode,
+        ITreeConstructionNode statementNode)
+        : base(new ITreeConstructionNode[2]
+        {
+          expressionNode,
+          statementNode
+        })
+      {
+        this.expressionNode = expressionNode != null ? expressionNode : throw new ArgumentNullException(nameof (expressionNode));
+        this.statementNode = statementNode != null ? statementNode : throw new ArgumentNullException(nameof (statementNode));
+      }
+
+      /// <summary>
+      /// A parsed ExpressionStatement has the separately parsed expression placed as the assignment
+      /// target. When no statement was produced, only an invocation is allowed to stand alone as a
+      /// statement. Anything else gives null.
+      /// </summary>
+      public override IAstNode CreateNode(IAstNodeMatchCollection matches)
+      {
+        if (this.statementNode.CreateNode(matches) is ExpressionStatement expressionStatement)
+        {
+          if (expressionStatement.Expression is AssignmentExpression assignment)
+            assignment.LeftExpression = this.expressionNode.CreateNode(matches) as Expression;
+          return (IAstNode) expressionStatement;
+        }
+        if (!(this.expressionNode.CreateNode(matches) is InvocationExpression invocation) || matches == null)
+          return (IAstNode) null;
+        // The statement takes the span of the whole match rather than the invocation's own span.
+        int? startOffset = new int?(matches.StartOffset);
+        int? endOffset = new int?(matches.EndOffset);
+        return (IAstNode) new ExpressionStatement()
+        {
+          StartOffset = startOffset,
+          EndOffset = endOffset,
+          Expression = ((Expression) invocation)
+        };
+      }
+		}
+
+		private class ExternalMethodDeclarationTreeConstructionNode : ParentTreeConstructionNodeBase
+		{
+			ITreeConstructionNode declarationNode;
+			ITreeConstructionNode charSetNode;
+
+      public ExternalMethodDeclarationTreeConstructionNode(
+        ITreeConstructionNode declarationNode,
+        ITreeConstructionNode charSetNode)
+        : base(new ITreeConstructionNode[2]
+        {
+          declarationNode,
+          charSetNode
+        })
+      {
+        this.declarationNode = declarationNode != null ? declarationNode : throw new ArgumentNullException(nameof (declarationNode));
+        this.charSetNode = charSetNode != null ? charSetNode : throw new ArgumentNullException(nameof (charSetNode));
+      }
+
+      public override IAstNode CreateNode(IAstNodeMatchCollection matches)
+      {
+        MethodDeclaration methodDeclaration = this.declarationNode.CreateNode(matches) as MethodDeclaration;
+        if (methodDeclaration != null)
+        {
+          // The CharSet argument is attached to the first attribute of the first attribute
+          // section. It is dropped when the method has no attribute.
+          AttributeArgument charSetArgument = this.charSetNode.CreateNode(matches) as AttributeArgument;
+          if (charSetArgument != null)
+          {
+            AttributeSection attributeSection = ((IEnumerable<AttributeSection>) methodDeclaration.AttributeSections).FirstOrDefault<AttributeSection>();
+            if (attributeSection != null)
+            {
+              var attribute = attributeSection.Attributes.FirstOrDefault();
+              if (attribute != null)
+                attribute.Arguments.Add(charSetArgument);
+            }
+          }
+        }
+        return (IAstNode) methodDeclaration;
+      }
+		}
+
+		private class IdentifierTreeConstructionNode : TreeConstructionNodeBase
+		{
+      /// <summary>
+      /// The node is reused only when exactly one match exists. Surrounding square brackets used to
+      /// escape keywords are trimmed, so "[Class]" becomes "Class".
+      /// </summary>
+      public override IAstNode CreateNode(IAstNodeMatchCollection matches)
+      {
+        if (matches != null && matches.Count == 1)
+        {
+          // This is used to merge the produced identifier node with the parent node
+          IAstNode node = matches[0].Node;
+          if (node != null)
+          {
+            if (!String.IsNullOrEmpty(node.Value))
+            {
+              if (node.Value.StartsWith("[", StringComparison.OrdinalIgnoreCase))
+                node.Value = node.Value.Substring(1);
+              if (node.Value.EndsWith("]", StringComparison.OrdinalIgnoreCase))
+                node.Value = node.Value.Substring(0, node.Value.Length - 1);
+            }
+
+            return node;
+          }
+        }
+
+        return null;
+      }
+		}
+
+		private class IfStatementTreeConstructionNode : ParentTreeConstructionNodeBase
+		{
+      public IfStatementTreeConstructionNode(ITreeConstructionNode ifStatementNode)
+        : base(new ITreeConstructionNode[1]{ ifStatementNode })
+      {
+        if (ifStatementNode == null)
+          throw new ArgumentNullException("ifStatementNode");
+        this.ifStatementNode = ifStatementNode;
+      }
+
+      public override IAstNode CreateNode(IAstNodeMatchCollection matches)
+      {
+        IfStatement node = this.ifStatementNode.CreateNode(matches) as IfStatement;
+        // Widens the start to the whole match so the If statement includes its leading tokens.
+        if (node != null && matches != null)
+          node.StartOffset = new int?(matches.StartOffset);
+        return (IAstNode) node;
+      }
+
+			ITreeConstructionNode ifStatementNode;
+		}
+
+		private class JoinQueryOperatorTreeConstructionNode : ParentTreeConstructionNodeBase
+		{
+      public JoinQueryOperatorTreeConstructionNode(ITreeConstructionNode node)
+        : base(new ITreeConstructionNode[1]{ node })
+      {
+        if (node == null)
+          throw new ArgumentNullException(nameof (node));
+      }
+
+      /// <summary>
+      /// Each join condition child must have exactly two expression children, one for the left key
+      /// and one for the right key. Keys are collected into anonymous-object initializers. With
+      /// exactly one pair, the bare expressions are used instead. Two pairs keep both initializers,
+      /// each with two entries.
+      /// </summary>
+      public override IAstNode CreateNode(IAstNodeMatchCollection matches)
+      {
+        JoinQueryOperator joinNode = (JoinQueryOperator) null;
+        if (matches != null && this.Children.First<ITreeConstructionNode>().CreateNode(matches) is JoinQueryOperator joinQueryOperator)
+        {
+          joinNode = joinQueryOperator;
+          IAstNodeMatch astNodeMatch = ((IEnumerable<IAstNodeMatch>) matches).LastOrDefault<IAstNodeMatch>((Func<IAstNodeMatch, bool>) (m => m.Label == "conditions"));
+          if (astNodeMatch != null)
+          {
+            InitializerExpression leftInitializer = new InitializerExpression();
+            InitializerExpression rightInitializer = new InitializerExpression();
+            joinNode.LeftKeyExpression = (Expression) new ObjectCreationExpression()
+            {
+              Initializer = leftInitializer
+            };
+            joinNode.RightKeyExpression = (Expression) new ObjectCreationExpression()
+            {
+              Initializer = rightInitializer
+            };
+            IAstNode node = astNodeMatch.Node;
+            if (node != null && node.HasChildren)
+            {
+              foreach (IAstNode child in node.Children)
+              {
+                if (child != null && child.HasChildren && child.Children.Count == 2 && child.Children[0] is Expression leftKey && child.Children[1] is Expression rightKey)
+                {
+                  leftInitializer.Initializers.Add(leftKey);
+                  rightInitializer.Initializers.Add(rightKey);
+                }
+              }
+            }
+            if (leftInitializer.HasInitializers && leftInitializer.Initializers.Count == 1 && rightInitializer.HasInitializers && rightInitializer.Initializers.Count == 1)
+            {
+              joinNode.LeftKeyExpression = leftInitializer.Initializers[0];
+              joinNode.RightKeyExpression = rightInitializer.Initializers[0];
+            }
+          }
+        }
+        return joinNode;
+      }
+		}
+
+		private class LoopControlVariableTreeConstructionNode : ParentTreeConstructionNodeBase
+		{
+			ITreeConstructionNode declaratorNode;
+			ITreeConstructionNode modifierNode;
+
+      public LoopControlVariableTreeConstructionNode(
+        ITreeConstructionNode declaratorNode,
+        ITreeConstructionNode modifierNode)
+        : base(new ITreeConstructionNode[2]
+        {
+          declaratorNode,
+          modifierNode
+        })
+      {
+        this.declaratorNode = declaratorNode != null ? declaratorNode : throw new ArgumentNullException(nameof (declaratorNode));
+        this.modifierNode = modifierNode != null ? modifierNode : throw new ArgumentNullException(nameof (modifierNode));
+      }
+
+      public override IAstNode CreateNode(IAstNodeMatchCollection matches)
+      {
+        VariableDeclarator node = this.declaratorNode.CreateNode(matches) as VariableDeclarator;
+        // The loop variable's modifier expression is merged into the declarator through the shared
+        // declarator merge logic.
+        if (node != null)
+          VBGrammar.VariableDeclaratorTreeConstructionNode.Merge(node, null, this.modifierNode.CreateNode(matches) as ObjectCreationExpression);
+        return (IAstNode) node;
+      }
+		}
+
+		private partial class MethodDeclarationTreeConstructionNode : ParentTreeConstructionNodeBase
+		{
+			ITreeConstructionNode clauseNode;
+			ITreeConstructionNode methodDeclNode;
+
+      public MethodDeclarationTreeConstructionNode(ITreeConstructionNode methodDeclNode)
+        : base(new ITreeConstructionNode[1]{ methodDeclNode })
+      {
+        this.methodDeclNode = methodDeclNode != null ? methodDeclNode : throw new ArgumentNullException(nameof (methodDeclNode));
+      }
+
+      public MethodDeclarationTreeConstructionNode(
+        ITreeConstructionNode methodDeclNode,
+        ITreeConstructionNode clauseNode)
+        : base(new ITreeConstructionNode[2]
+        {
+          methodDeclNode,
+          clauseNode
+        })
+      {
+        this.methodDeclNode = methodDeclNode != null ? methodDeclNode : throw new ArgumentNullException(nameof (methodDeclNode));
+        this.clauseNode = clauseNode != null ? clauseNode : throw new ArgumentNullException(nameof (clauseNode));
+      }
+		}
+	}
+}

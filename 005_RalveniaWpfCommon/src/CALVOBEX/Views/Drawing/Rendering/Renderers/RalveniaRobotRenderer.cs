@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Windows.Media.Media3D;
+using Ralvenia.Common.Communication.Drawing.Robots;
+using Ralvenia.Common.Core.Drawing.Primitives.Visuals;
+using Ralvenia.Common.Core.Util;
+using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Rendering;
+
+namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering.Renderers
+{
+    /// <summary>
+    /// Draws a robot as one cached model per joint, each placed at its joint location, with
+    /// optional image logos attached to the joint it names.
+    /// </summary>
+    internal class RalveniaRobotRenderer : VisualObjectRendererBase
+    {
+        private readonly IWavefrontFileManager wavefrontFileManager;
+
+        private readonly List<PositionBindingHelper> jointPositionBinders;
+
+        public RalveniaRobotRenderer(IWavefrontFileManager wavefrontFileManager, RalveniaRobotBase visualObject)
+            : base(visualObject)
+        {
+            // The robot as a whole is never selectable.
+            base.IsSelectable = false;
+            this.wavefrontFileManager = wavefrontFileManager;
+            jointPositionBinders = new List<PositionBindingHelper>();
+        }
+
+        public override string[] GetWavefrontFileNames()
+        {
+            // Every joint model file is reported, in joint order, duplicates included.
+            return (from j in ((RalveniaRobotBase)base.VisualObject).Joints
+                    select j.Data).ToArray();
+        }
+
+        protected override void OnInitialize()
+        {
+            RalveniaRobotBase ralveniaRobotBase = (RalveniaRobotBase)base.VisualObject;
+            ModelVisual3D modelVisual3D = new ModelVisual3D();
+            for (int i = 0; i < ralveniaRobotBase.Joints.Length; i++)
+            {
+                WavefrontVisualObject wavefrontVisualObject = ralveniaRobotBase.Joints[i];
+                // The model comes from the shared cache and is not cloned, so joints using the
+                // same file share one frozen model.
+                Model3DGroup model = wavefrontFileManager.GetModel(wavefrontVisualObject.Data);
+                ModelVisual3D modelVisual3D2 = new ModelVisual3D
+                {
+                    Content = model,
+                    Transform = VisualizerUtils.CreateTransformGroup(wavefrontVisualObject.Location)
+                };
+                modelVisual3D.Children.Add(modelVisual3D2);
+                // Kept so each joint visual follows its joint's location, and disposed with the
+                // renderer.
+                PositionBindingHelper item = new PositionBindingHelper(wavefrontVisualObject, modelVisual3D2);
+                jointPositionBinders.Add(item);
+                InitializeJointLogos(ralveniaRobotBase, modelVisual3D2, i);
+            }
+            IndexGeometryModelForSelection(modelVisual3D);
+            base.Visual = modelVisual3D;
+        }
+
+        private void InitializeJointLogos(RalveniaRobotBase ralveniaRobotVisualObject, ModelVisual3D jointVisual, int jointIndex)
+        {
+            // Logos match a joint by its zero-based index in Joints.
+            LogoDetails[] array = (from l in ralveniaRobotVisualObject.Logos
+                                   where l.JointNUmber == jointIndex
+                                   select l).ToArray();
+            if (!array.Any())
+            {
+                return;
+            }
+            LogoDetails[] array2 = array;
+            foreach (LogoDetails logoDetails in array2)
+            {
+                // Curved logos wrap around a cylinder of the logo's radius; others are flat
+                // rectangles centered on their position.
+                MeshGeometry3D geometry = (logoDetails.IsCurve ? GetCurvedMeshForLogo(logoDetails) : GetRectangularMeshForLogo(logoDetails));
+                ImageBrush imageBrush = new ImageBrush(new BitmapImage(new Uri(logoDetails.LogoFile, UriKind.RelativeOrAbsolute)));
+                DiffuseMaterial diffuseMaterial = new DiffuseMaterial(imageBrush);
+                // The same image is used for back and front so the logo shows from both sides.
+                DiffuseMaterial diffuseMaterial2 = new DiffuseMaterial(imageBrush);
+                MaterialGroup materialGroup = new MaterialGroup();
+                materialGroup.Children.Add(diffuseMaterial);
+                materialGroup.Children.Add(diffuseMaterial2);
+                GeometryModel3D geometryModel3D = new GeometryModel3D
+                {
+                    Geometry = geometry,
+                    BackMaterial = diffuseMaterial2,
+                    Material = diffuseMaterial
+                };
+                ModelVisual3D modelVisual3D = new ModelVisual3D
+                {
+                    Content = geometryModel3D
+                };
+                modelVisual3D.Transform = VisualizerUtils.CreateTransformGroup(logoDetails.Position);
+                jointVisual.Children.Add(modelVisual3D);
+            }
+        }
+
+        /// <summary>
+        /// Builds a strip of 20 segments along an arc whose angle is width over radius, centered on
+        /// the logo's roll. For example width 100 and radius 50 span 2 radians, each segment 0.1
+        /// radian. The arc is shifted down by the radius so the center angle of zero sits at z 0.
+        /// </summary>
+        private MeshGeometry3D GetCurvedMeshForLogo(LogoDetails logo)
+        {
+            double height = logo.Height;
+            double width = logo.Width;
+            int num = 20;
+            double radius = logo.Radius;
+            // A zero radius yields an infinite angle and an unusable mesh.
+            double num2 = width / radius;
+            double num3 = (0.0 - num2) / 2.0 + GplVector.ToRadians(logo.Position.Roll);
+            double num4 = num2 / num;
+            MeshGeometry3D meshGeometry3D = new MeshGeometry3D();
+            for (int i = 0; i <= num; i++)
+            {
+                double num5 = num3 + (double)i * num4;
+                double num6 = radius * Math.Cos(num5);
+                double num7 = radius * Math.Sin(num5) - radius;
+                meshGeometry3D.Positions.Add(new Point3D(num6, 0.0, num7));
+                meshGeometry3D.Positions.Add(new Point3D(num6, height, num7));
+                // U runs from 1 down to 0 along the arc so the image is not mirrored; V is 1 at
+                // the bottom edge and 0 at the top.
+                double num8 = 1.0 - (double)i / (double)num;
+                meshGeometry3D.TextureCoordinates.Add(new System.Windows.Point(num8, 1.0));
+                meshGeometry3D.TextureCoordinates.Add(new System.Windows.Point(num8, 0.0));
+            }
+            // Each segment joins vertices 2j to 2j+3 into two triangles; with 20 segments there
+            // are 42 vertices and 40 triangles.
+            for (int j = 0; j < num; j++)
+            {
+                int item = j * 2;
+                int item2 = item + 1;
+                int item3 = item + 2;
+                int item4 = item + 3;
+                meshGeometry3D.TriangleIndices.Add(item2);
+                meshGeometry3D.TriangleIndices.Add(item);
+                meshGeometry3D.TriangleIndices.Add(item4);
+                meshGeometry3D.TriangleIndices.Add(item);
+                meshGeometry3D.TriangleIndices.Add(item3);
+                meshGeometry3D.TriangleIndices.Add(item4);
+            }
+            return meshGeometry3D;
+        }
+
+        private MeshGeometry3D GetRectangularMeshForLogo(LogoDetails logo)
+        {
+            double num = logo.Width / 2.0;
+            double num2 = logo.Height / 2.0;
+            return new MeshGeometry3D
+            {
+                Positions = new Point3DCollection
+                {
+                    new Point3D(0.0 - num, 0.0 - num2, 0.0),
+                    new Point3D(num, 0.0 - num2, 0.0),
+                    new Point3D(num, num2, 0.0),
+                    new Point3D(0.0 - num, num2, 0.0)
+                },
+                TriangleIndices = new System.Windows.Media.Int32Collection
+                {
+                    0,
+                    1,
+                    2,
+                    0,
+                    2,
+                    3
+                },
+                TextureCoordinates = new System.Windows.Media.PointCollection
+                {
+                    new System.Windows.Point(0.0, 1.0),
+                    new System.Windows.Point(1.0, 1.0),
+                    new System.Windows.Point(1.0, 0.0),
+                    new System.Windows.Point(0.0, 0.0)
+                }
+            };
+        }
+
+        /// <summary>
+        /// Bindings are released after the base disposes so joint visuals stop tracking their
+        /// locations.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            foreach (PositionBindingHelper jointPositionBinder in jointPositionBinders)
+            {
+                jointPositionBinder.Dispose();
+            }
+            jointPositionBinders.Clear();
+        }
+    }
+}

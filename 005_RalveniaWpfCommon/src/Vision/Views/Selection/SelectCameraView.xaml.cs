@@ -1,0 +1,30 @@
+using Ralvenia.Wpf.Common.Vision.ViewModels.Selection;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace Ralvenia.Wpf.Common.Vision.Views.Selection
+{
+    /// <summary>
+    /// Interaction logic for SelectCameraView.xaml
+    /// </summary>
+    public partial class SelectCameraView : Page
+    {
+        /// <summary>
+        /// Null when the DataContext is not a SelectCameraViewModel; the handler then does nothing.
+        /// </summary>
+        private SelectCameraViewModel ViewModel => this.DataContext as SelectCameraViewModel;
+
+        public SelectCameraView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Double-clicking the list accepts the current selection just like the accept command.
+        /// </summary>
+        private void ListBox_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            this.ViewModel?.AcceptCommand.Execute();
+        }
+    }
+}
