@@ -576,7 +576,7 @@ namespace Ralvenia.Common.Core.License.Encoding
         }
         private void Log(string text, bool isError = false)
         {
-            LogLevel logLevel = isError ? LogLevel.Error : LogLevel.Notification;
+            LogLevel logLevel = isError ? LogLevel.Error : LogLevel.Information;
             this.logSource.Log(logLevel, text, string.Empty);
         }
     }
