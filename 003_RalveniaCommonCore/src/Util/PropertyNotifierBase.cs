@@ -1,4 +1,4 @@
-namespace Ralvenia.Common.Communication.Util;
+namespace Ralvenia.Common.Core.Util;
 
 using System;
 using Core.Language;

@@ -1,0 +1,200 @@
+// Stand-in for the ActiproSoftware SyntaxEditor for WPF library: written from this project's callers only; draws and parses nothing.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Markup;
+using System.Windows.Media;
+using ActiproSoftware.Text;
+using ActiproSoftware.Text.Implementation;
+using ActiproSoftware.Text.Tagging.Implementation;
+using ActiproSoftware.Windows.Input;
+
+[assembly: XmlnsDefinition("http://schemas.actiprosoftware.com/winfx/xaml/syntaxeditor", "ActiproSoftware.Windows.Controls.SyntaxEditor")]
+
+namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
+	public enum HitTestResultType { None, ViewMarginItem }
+	public enum PasteDragDropAction { Paste, DragDrop }
+	public enum TextViewVerticalAnchorPlacement { Center }
+
+	public interface ITextViewLine { TextPositionRange PositionRange { get; } TextPosition StartPosition { get; } }
+	public interface IEditorViewMargin { string Key { get; } }
+	public interface IHitTestResult { HitTestResultType Type { get; } IEditorViewMargin ViewMargin { get; } ITextViewLine ViewLine { get; } int Offset { get; } }
+	public interface IDelimiterAutoCompleter { }
+
+	public class TextViewScrollState {
+		public TextViewScrollState(TextPosition position, TextViewVerticalAnchorPlacement placement, double verticalAnchorOffset, double horizontalAmount) { }
+	}
+
+	public class TextViewScroller {
+		public void ScrollLineToVisibleMiddle() { }
+		public void ScrollTo(TextViewScrollState scrollState) { }
+		public void ScrollToCaret() { }
+	}
+
+	public class EditorSelection {
+		internal EditorSelection(IEditorView view) { this.view = view; }
+		private readonly IEditorView view;
+		public int StartOffset { get; set; }
+		public int EndOffset { get; set; }
+		public int CaretOffset { get => EndOffset; set => StartOffset = EndOffset = value; }
+		public TextPosition StartPosition { get => view.CurrentSnapshot.OffsetToPosition(StartOffset); set => StartOffset = EndOffset = view.CurrentSnapshot.PositionToOffset(value); }
+		public TextSnapshotOffset EndSnapshotOffset => new TextSnapshotOffset(view.CurrentSnapshot, EndOffset);
+		internal TextSnapshotRange SnapshotRange => new TextSnapshotRange(view.CurrentSnapshot, Math.Min(StartOffset, EndOffset), Math.Max(StartOffset, EndOffset));
+	}
+
+	public interface IEditorView {
+		SyntaxEditor SyntaxEditor { get; }
+		FrameworkElement VisualElement { get; }
+		ITextSnapshot CurrentSnapshot { get; }
+		EditorSelection Selection { get; }
+		string SelectedText { get; }
+		TextViewScroller Scroller { get; }
+		IList<ITextViewLine> VisibleViewLines { get; }
+		event EventHandler<TextViewTextAreaLayoutEventArgs> TextAreaLayout;
+		event EventHandler<EditorViewSelectionEventArgs> SelectionChanged;
+		void InsertSurroundingText(string preText, string postText);
+		void ReplaceSelectedText(ITextChangeType type, string text);
+	}
+
+	internal class EditorView : IEditorView {
+		public EditorView(SyntaxEditor editor) { SyntaxEditor = editor; Selection = new EditorSelection(this); }
+		public SyntaxEditor SyntaxEditor { get; }
+		public FrameworkElement VisualElement => SyntaxEditor;
+		public ITextSnapshot CurrentSnapshot => SyntaxEditor.Document.CurrentSnapshot;
+		public EditorSelection Selection { get; }
+		public string SelectedText => Selection.SnapshotRange.Text;
+		public TextViewScroller Scroller { get; } = new TextViewScroller();
+		public IList<ITextViewLine> VisibleViewLines { get; } = new List<ITextViewLine>();
+		public event EventHandler<TextViewTextAreaLayoutEventArgs> TextAreaLayout;
+		public event EventHandler<EditorViewSelectionEventArgs> SelectionChanged;
+		public void InsertSurroundingText(string preText, string postText) => SyntaxEditor.Document.InsertText(TextChangeTypes.Paste, Selection.StartOffset, preText + postText);
+		public void ReplaceSelectedText(ITextChangeType type, string text) {
+			var range = Selection.SnapshotRange;
+			SyntaxEditor.Document.SetText(CurrentSnapshot.Text.Remove(range.StartOffset, range.EndOffset - range.StartOffset).Insert(range.StartOffset, text ?? string.Empty));
+		}
+	}
+
+	public interface IEditorViewPointerInputEventSink {
+		void NotifyPointerEntered(IEditorView view, InputPointerEventArgs e);
+		void NotifyPointerExited(IEditorView view, InputPointerEventArgs e);
+		void NotifyPointerHovered(IEditorView view, InputPointerEventArgs e);
+		void NotifyPointerMoved(IEditorView view, InputPointerEventArgs e);
+		void NotifyPointerPressed(IEditorView view, InputPointerButtonEventArgs e);
+		void NotifyPointerReleased(IEditorView view, InputPointerButtonEventArgs e);
+		void NotifyPointerWheel(IEditorView view, InputPointerWheelEventArgs e);
+	}
+
+	public class IndicatorClass<T> {
+		private readonly List<(TextSnapshotRange Range, T Tag)> instances = new List<(TextSnapshotRange, T)>();
+		public int Count => instances.Count;
+		public IEnumerable<(TextSnapshotRange VersionRange, T Tag)> GetInstances() => instances;
+		public void Clear() => instances.Clear();
+		public void SetInstance(TextSnapshotRange range) { instances.Clear(); instances.Add((range, default)); }
+		public void Toggle(TextSnapshotRange range, T tag) { if (instances.RemoveAll(i => i.Range.StartOffset == range.StartOffset) == 0) instances.Add((range, tag)); }
+	}
+
+	public class IndicatorManager {
+		public IndicatorClass<BreakpointIndicatorTag> Breakpoints { get; } = new IndicatorClass<BreakpointIndicatorTag>();
+		public IndicatorClass<object> CurrentStatement { get; } = new IndicatorClass<object>();
+	}
+
+	public class OutliningManager { public void ApplyDefaultOutliningExpansion() { } }
+
+	public interface IEditorDocument : ICodeDocument {
+		IndicatorManager IndicatorManager { get; }
+		OutliningManager OutliningManager { get; }
+		void InsertText(ITextChangeType type, int offset, string text);
+		void LoadFile(string path);
+		void SaveFile(string path, LineTerminator lineTerminator);
+		void QueueParseRequest();
+		void SetHeaderAndFooterText(string headerText, string footerText);
+	}
+
+	internal class SyntaxEditorDocument : EditorDocument, IEditorDocument {
+		public IndicatorManager IndicatorManager { get; } = new IndicatorManager();
+		public OutliningManager OutliningManager { get; } = new OutliningManager();
+		public void SetHeaderAndFooterText(string headerText, string footerText) { }
+	}
+
+	public class HitTestResult : IHitTestResult {
+		public HitTestResultType Type { get; set; }
+		public IEditorViewMargin ViewMargin { get; set; }
+		public ITextViewLine ViewLine { get; set; }
+		public int Offset { get; set; }
+	}
+
+	public class EditorSnapshotChangedEventArgs : EventArgs {
+		public EditorSnapshotChangedEventArgs(ITextSnapshot newSnapshot) { NewSnapshot = newSnapshot; }
+		public ITextSnapshot NewSnapshot { get; }
+	}
+
+	public class EditorViewSelectionEventArgs : EventArgs { }
+
+	public class TextViewTextAreaLayoutEventArgs : EventArgs { }
+
+	public class PasteDragDropEventArgs : EventArgs {
+		public PasteDragDropEventArgs(PasteDragDropAction action, DragEventArgs dragEventArgs) { Action = action; DragEventArgs = dragEventArgs; }
+		public PasteDragDropAction Action { get; }
+		public DragEventArgs DragEventArgs { get; }
+	}
+
+	public class KeyChordGesture : KeyGesture {
+		public KeyChordGesture(ModifierKeys modifiers, Key firstKey, Key secondKey) : base(firstKey, modifiers) { }
+	}
+
+	public static class EditorCommands {
+		public static readonly RoutedUICommand CommentLines = new RoutedUICommand("Comment Lines", nameof(CommentLines), typeof(EditorCommands));
+		public static readonly RoutedUICommand UncommentLines = new RoutedUICommand("Uncomment Lines", nameof(UncommentLines), typeof(EditorCommands));
+		public static readonly RoutedUICommand FormatDocument = new RoutedUICommand("Format Document", nameof(FormatDocument), typeof(EditorCommands));
+		public static readonly RoutedUICommand FormatSelection = new RoutedUICommand("Format Selection", nameof(FormatSelection), typeof(EditorCommands));
+	}
+
+	public class SyntaxEditor : Control {
+		public static readonly DependencyProperty IsLineNumberMarginVisibleProperty = DependencyProperty.Register(nameof(IsLineNumberMarginVisible), typeof(bool), typeof(SyntaxEditor));
+		public static readonly DependencyProperty LineNumberMarginBackgroundProperty = DependencyProperty.Register(nameof(LineNumberMarginBackground), typeof(Brush), typeof(SyntaxEditor));
+		public static readonly DependencyProperty OutliningMarginBackgroundProperty = DependencyProperty.Register(nameof(OutliningMarginBackground), typeof(Brush), typeof(SyntaxEditor));
+		public static readonly DependencyProperty SelectionMarginBackgroundProperty = DependencyProperty.Register(nameof(SelectionMarginBackground), typeof(Brush), typeof(SyntaxEditor));
+		public static readonly DependencyProperty ZoomLevelProperty = DependencyProperty.Register(nameof(ZoomLevel), typeof(double), typeof(SyntaxEditor), new PropertyMetadata(1.0));
+		public static readonly DependencyProperty ZoomLevelIncrementProperty = DependencyProperty.Register(nameof(ZoomLevelIncrement), typeof(double), typeof(SyntaxEditor), new PropertyMetadata(0.1));
+		public SyntaxEditor() { ActiveView = new EditorView(this); }
+		public IEditorDocument Document { get; set; } = new SyntaxEditorDocument();
+		public IEditorView ActiveView { get; }
+		public bool IsLineNumberMarginVisible { get => (bool)GetValue(IsLineNumberMarginVisibleProperty); set => SetValue(IsLineNumberMarginVisibleProperty, value); }
+		public Brush LineNumberMarginBackground { get => (Brush)GetValue(LineNumberMarginBackgroundProperty); set => SetValue(LineNumberMarginBackgroundProperty, value); }
+		public Brush OutliningMarginBackground { get => (Brush)GetValue(OutliningMarginBackgroundProperty); set => SetValue(OutliningMarginBackgroundProperty, value); }
+		public Brush SelectionMarginBackground { get => (Brush)GetValue(SelectionMarginBackgroundProperty); set => SetValue(SelectionMarginBackgroundProperty, value); }
+		public double ZoomLevel { get => (double)GetValue(ZoomLevelProperty); set => SetValue(ZoomLevelProperty, value); }
+		public double ZoomLevelIncrement { get => (double)GetValue(ZoomLevelIncrementProperty); set => SetValue(ZoomLevelIncrementProperty, value); }
+		public event EventHandler<EditorSnapshotChangedEventArgs> DocumentTextChanged;
+		public event RoutedEventHandler DocumentIsModifiedChanged;
+		public event RoutedEventHandler DocumentParseDataChanged;
+		public event RoutedEventHandler UserInterfaceUpdate;
+		public event EventHandler<EditorViewSelectionEventArgs> ViewSelectionChanged;
+		public event EventHandler<PasteDragDropEventArgs> PasteDragDrop;
+		public IHitTestResult HitTest(Point point) => new HitTestResult();
+	}
+
+	public class NavigableSymbolSelector : Control {
+		public static readonly DependencyProperty SyntaxEditorProperty = DependencyProperty.Register(nameof(SyntaxEditor), typeof(SyntaxEditor), typeof(NavigableSymbolSelector));
+		public SyntaxEditor SyntaxEditor { get => (SyntaxEditor)GetValue(SyntaxEditorProperty); set => SetValue(SyntaxEditorProperty, value); }
+		public bool AreMemberSymbolsSupported { get; set; }
+	}
+
+	public class TextViewTaggerProvider<T> {
+		public TextViewTaggerProvider(Type taggerType) { }
+	}
+
+	public class DelimiterHighlightTagger { }
+	public class WordHighlightTagger { }
+
+	public static class SyntaxLanguageEditorExtensions {
+		public static void RegisterDelimiterAutoCompleter(this ISyntaxLanguage language, IDelimiterAutoCompleter autoCompleter) => language.RegisterService(autoCompleter);
+	}
+}
+
+namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Highlighting {
+	public interface IHighlightingStyleRegistry { }
+}

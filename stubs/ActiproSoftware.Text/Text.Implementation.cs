@@ -1,0 +1,120 @@
+// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Implementation): written from this project's callers only; holds no logic.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ActiproSoftware.Text.Analysis;
+using ActiproSoftware.Text.Lexing;
+using ActiproSoftware.Text.Parsing;
+using ActiproSoftware.Text.Utility;
+
+namespace ActiproSoftware.Text {
+	public static class SyntaxLanguageExtensions {
+		public static void RegisterLexer(this ISyntaxLanguage language, ILexer lexer) => language.RegisterService(lexer);
+		public static void RegisterParser(this ISyntaxLanguage language, IParser parser) => language.RegisterService(parser);
+		public static void RegisterTextFormatter(this ISyntaxLanguage language, ITextFormatter formatter) => language.RegisterService(formatter);
+		public static void RegisterStructureMatcher(this ISyntaxLanguage language, IStructureMatcher matcher) => language.RegisterService(matcher);
+		public static void RegisterAutoCorrector(this ISyntaxLanguage language, IAutoCorrector corrector) => language.RegisterService(corrector);
+		public static void RegisterCodeBlockFinder(this ISyntaxLanguage language, ICodeBlockFinder finder) => language.RegisterService(finder);
+		public static void RegisterIndentProvider(this ISyntaxLanguage language, IIndentProvider provider) => language.RegisterService(provider);
+	}
+}
+
+namespace ActiproSoftware.Text.Analysis {
+	public interface ICodeBlockFinder { }
+	public interface IIndentProvider { }
+}
+
+namespace ActiproSoftware.Text.Implementation {
+	public class SyntaxLanguage : ISyntaxLanguage {
+		private readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
+		public SyntaxLanguage(string key) { }
+		public T GetService<T>() where T : class => services.TryGetValue(typeof(T), out object service) ? (T)service : null;
+		public void RegisterService<T>(T service) where T : class => services[typeof(T)] = service;
+		public void UnregisterService<T>() where T : class => services.Remove(typeof(T));
+	}
+
+	public class TextSnapshot : ITextSnapshot {
+		public TextSnapshot(ITextDocument document, string text) { Document = document; Text = text ?? string.Empty; }
+		public ITextDocument Document { get; }
+		public string Text { get; }
+		public int Length => Text.Length;
+		public IList<ITextSnapshotLine> Lines {
+			get {
+				var lines = new List<ITextSnapshotLine>();
+				int start = 0;
+				foreach (string line in Text.Split('\n')) { lines.Add(new TextSnapshotLine(this, lines.Count, start, line)); start += line.Length + 1; }
+				return lines;
+			}
+		}
+		public TextSnapshotRange SnapshotRange => new TextSnapshotRange(this, 0, Length);
+		public string GetSubstring(TextRange textRange) => Text.Substring(textRange.StartOffset, textRange.Length);
+		public ITextSnapshotReader GetReader(int offset) => new TextSnapshotReader(this) { Offset = offset };
+		public TextPosition OffsetToPosition(int offset) { var line = Lines.Last(l => l.StartOffset <= offset); return new TextPosition(line.Index, offset - line.StartOffset); }
+		public int PositionToOffset(TextPosition position) => Lines[position.Line].StartOffset + position.Character;
+		public TextRange PositionRangeToTextRange(TextPositionRange positionRange) => new TextRange(PositionToOffset(positionRange.StartPosition), PositionToOffset(positionRange.EndPosition));
+		public TextPositionRange TextRangeToPositionRange(TextRange textRange) => new TextPositionRange(OffsetToPosition(textRange.StartOffset), OffsetToPosition(textRange.EndOffset));
+	}
+
+	internal class TextSnapshotLine : ITextSnapshotLine {
+		public TextSnapshotLine(ITextSnapshot snapshot, int index, int startOffset, string text) { Snapshot = snapshot; Index = index; StartOffset = startOffset; Text = text.TrimEnd('\r'); }
+		public ITextSnapshot Snapshot { get; }
+		public int Index { get; }
+		public int StartOffset { get; }
+		public int EndOffset => StartOffset + Text.Length;
+		public string Text { get; }
+		public int FirstNonWhitespaceCharacterOffset => StartOffset + Text.Length - Text.TrimStart().Length;
+	}
+
+	internal class TextSnapshotReader : ITextSnapshotReader {
+		public TextSnapshotReader(ITextSnapshot snapshot) { Snapshot = snapshot; }
+		public ITextSnapshot Snapshot { get; }
+		public int Offset { get; set; }
+		public IToken Token => null;
+		public string TokenText => null;
+		public bool IsAtSnapshotStart => Offset <= 0;
+		public bool IsAtSnapshotEnd => Offset >= Snapshot.Length;
+		public bool IsAtSnapshotLineStart => Offset == 0 || Snapshot.Text[Offset - 1] == '\n';
+		public bool IsAtTokenStart => false;
+		public bool GoToNextToken() => false;
+		public bool GoToNextToken(Predicate<IToken> predicate) => false;
+		public bool GoToPreviousToken() => false;
+		public bool GoToPreviousToken(Predicate<IToken> predicate) => false;
+		public bool GoToPreviousMatchingTokenById(int startTokenId, int endTokenId) => false;
+		public IToken PeekTokenReverse() => null;
+		public IToken ReadToken() => null;
+		public IToken ReadTokenReverse() => null;
+		public char ReadCharacterReverse() => IsAtSnapshotStart ? '\0' : Snapshot.Text[--Offset];
+	}
+
+	internal class TextChange : ITextChange {
+		private readonly EditorDocument document;
+		private readonly List<(TextRange Range, string Text)> edits = new List<(TextRange, string)>();
+		public TextChange(EditorDocument document) { this.document = document; }
+		public void DeleteText(TextRange textRange) => edits.Add((textRange, string.Empty));
+		public void ReplaceText(TextRange textRange, string text) => edits.Add((textRange, text));
+		public bool Apply() {
+			string text = document.CurrentSnapshot.Text;
+			foreach (var edit in edits.OrderByDescending(e => e.Range.StartOffset)) text = text.Remove(edit.Range.StartOffset, edit.Range.Length).Insert(edit.Range.StartOffset, edit.Text);
+			document.SetText(text);
+			return edits.Count > 0;
+		}
+	}
+
+	public class EditorDocument : ICodeDocument {
+		public EditorDocument() { CurrentSnapshot = new TextSnapshot(this, string.Empty); }
+		public ISyntaxLanguage Language { get; set; }
+		public IParseData ParseData { get; set; }
+		public Guid UniqueId { get; } = Guid.NewGuid();
+		public PropertyDictionary Properties { get; } = new PropertyDictionary();
+		public string FileName { get; set; }
+		public bool IsModified { get; set; }
+		public ITextSnapshot CurrentSnapshot { get; private set; }
+		public ITextChange CreateTextChange(ITextChangeType type, TextChangeOptions options) => new TextChange(this);
+		public void SetText(string text) => CurrentSnapshot = new TextSnapshot(this, text);
+		public void InsertText(ITextChangeType type, int offset, string text) { SetText(CurrentSnapshot.Text.Insert(offset, text)); IsModified = true; }
+		public void LoadFile(string path) { SetText(File.ReadAllText(path)); FileName = path; IsModified = false; }
+		public void SaveFile(string path, LineTerminator lineTerminator) { File.WriteAllText(path, CurrentSnapshot.Text.Replace("\r\n", "\n")); IsModified = false; }
+		public void QueueParseRequest() { }
+	}
+}
