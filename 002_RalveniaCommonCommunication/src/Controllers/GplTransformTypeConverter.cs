@@ -4,6 +4,7 @@ using System;
 using System.Globalization;
 using System.ComponentModel;
 using System.Linq;
+using Core.Util;
 
 public class GplTransformTypeConverter : TypeConverter {
     public static string ToString(GplTransform transform, string delimiter) {

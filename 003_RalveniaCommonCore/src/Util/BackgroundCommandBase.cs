@@ -29,6 +29,9 @@ namespace Ralvenia.Common.Core.Util
 
         public event EventHandler<Exception> ErrorDetected;
 
+        /// <summary>The parameter of the latest CanExecute or Execute call.</summary>
+        protected object CommandParameter { get; private set; }
+
         public bool IsRunning
         {
             get { return isRunning; }
@@ -43,6 +46,7 @@ namespace Ralvenia.Common.Core.Util
 
         public bool CanExecute(object parameter = null)
         {
+            CommandParameter = parameter;
             return !IsRunning && OnCanExecute();
         }
 
@@ -95,24 +99,10 @@ namespace Ralvenia.Common.Core.Util
             ErrorDetected?.Invoke(this, ex);
         }
 
-        /// <summary>
-        /// Polls the condition every 50 ms until it holds or timeout ms have passed. Returns
-        /// whether it held.
-        /// </summary>
-        protected bool Wait(Func<bool> condition, int timeout)
+        /// <summary>The same as Wait.</summary>
+        protected bool WaitCondition(Func<bool> condition, int timeout)
         {
-            Stopwatch stopwatch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (stopwatch.ElapsedMilliseconds >= timeout)
-                {
-                    return false;
-                }
-
-                Thread.Sleep(50);
-            }
-
-            return true;
+            return Wait(condition, timeout);
         }
     }
 }

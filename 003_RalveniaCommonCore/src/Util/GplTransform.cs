@@ -7,19 +7,22 @@ namespace Ralvenia.Common.Core.Util
     /// degrees, Euler ZYZ (a rotation of Yaw about Z, then Pitch about the new Y, then Roll about
     /// the new Z). Matrices from ToMatrix and for FromMatrix are 3x4: row i holds the direction of
     /// axis i (x, y, z) in its first three columns and the i-th position component in column 3.
-    /// The text form comes from GplTransformTypeConverter in the Communication part.
+    /// The text form comes from GplTransformTypeConverter in the Communication part. Changing a
+    /// value raises PropertyChanged with its name.
     /// </summary>
     [System.ComponentModel.TypeConverter("Ralvenia.Common.Communication.Controllers.GplTransformTypeConverter, Ralvenia.Common.Communication")]
-    public class GplTransform
+    public class GplTransform : NotifierBase
     {
         private const double Epsilon = 1e-9;
 
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Z { get; set; }
-        public double Yaw { get; set; }
-        public double Pitch { get; set; }
-        public double Roll { get; set; }
+        private double x, y, z, yaw, pitch, roll;
+
+        public double X { get => x; set => UpdateValue(value, ref x); }
+        public double Y { get => y; set => UpdateValue(value, ref y); }
+        public double Z { get => z; set => UpdateValue(value, ref z); }
+        public double Yaw { get => yaw; set => UpdateValue(value, ref yaw); }
+        public double Pitch { get => pitch; set => UpdateValue(value, ref pitch); }
+        public double Roll { get => roll; set => UpdateValue(value, ref roll); }
 
         /// <summary>
         /// A new identity transform on every call, so callers may change it freely.
@@ -59,6 +62,12 @@ namespace Ralvenia.Common.Core.Util
             Yaw = v[3];
             Pitch = v[4];
             Roll = v[5];
+        }
+
+        /// <summary>Takes the values as the double[] form does.</summary>
+        public GplTransform(float[] values)
+            : this(Array.ConvertAll(values, v => (double)v))
+        {
         }
 
         public GplTransform(GplTransform transform)

@@ -1,6 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading;
 
 namespace Ralvenia.Common.Core.Util
 {
@@ -32,6 +36,47 @@ namespace Ralvenia.Common.Core.Util
 
             field = value;
             OnPropertyChanged(propertyName);
+            return true;
+        }
+
+        /// <summary>
+        /// Replaces the list's items with the values (none for null) and raises PropertyChanged
+        /// when they differ in count, order or value. Returns whether the list changed.
+        /// </summary>
+        protected bool UpdateList<T>(IEnumerable<T> values, IList<T> list, [CallerMemberName] string propertyName = null)
+        {
+            List<T> newItems = new List<T>(values ?? new T[0]);
+            if (newItems.SequenceEqual(list))
+            {
+                return false;
+            }
+
+            list.Clear();
+            foreach (T item in newItems)
+            {
+                list.Add(item);
+            }
+            OnPropertyChanged(propertyName);
+            return true;
+        }
+
+        /// <summary>
+        /// Polls the condition every 50 ms until it holds or timeout ms have passed. Returns
+        /// whether it held.
+        /// </summary>
+        protected bool Wait(Func<bool> condition, int timeout)
+        {
+            Stopwatch stopwatch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (stopwatch.ElapsedMilliseconds >= timeout)
+                {
+                    return false;
+                }
+
+                Thread.Sleep(50);
+            }
+
             return true;
         }
     }

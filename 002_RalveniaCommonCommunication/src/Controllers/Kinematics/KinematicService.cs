@@ -3,8 +3,6 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
     using System.Collections.Generic;
     using System.Linq;
 
-    using Ralvenia.Common.Communication.Interfaces;
-    using Ralvenia.Common.Core.Conversions;
     using Ralvenia.Common.Core.Util;
 
     /// <summary>

@@ -1,9 +1,6 @@
 namespace Ralvenia.Common.Communication.Controllers.Kinematics
 {
     using Ralvenia.Common.Communication.Controllers.Trajectory;
-    using Ralvenia.Common.Communication.Interfaces;
-    using Ralvenia.Common.Core.Conversions;
-    using Ralvenia.Common.Core.Trace;
     using Ralvenia.Common.Core.Util;
 
     /// <summary>

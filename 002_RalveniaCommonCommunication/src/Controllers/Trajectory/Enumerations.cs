@@ -6,7 +6,8 @@ namespace Ralvenia.Common.Communication.Controllers.Trajectory
     public enum TrajectoryMotionType 
     { 
         JointInterpolated, 
-        CartesianInterpolated 
+        CartesianInterpolated,
+        Joint = JointInterpolated
     }
 
     /// <summary>
@@ -25,7 +26,9 @@ namespace Ralvenia.Common.Communication.Controllers.Trajectory
         Deceleration_DN,
         Deceleration_SQ,
         NonStandard,
-        Done
+        Done,
+        Acceleration_Linear = Acceleration_Square,
+        Deceleration_Linear = Deceleration_SQ
     };
 
     /// <summary>

@@ -1,5 +1,4 @@
 using Ralvenia.Common.Communication.Controllers.Kinematics;
-using Ralvenia.Common.Core.Geometry;
 using Ralvenia.Common.Core.Util;
 using System;
 using System.Linq;

@@ -4,7 +4,6 @@ namespace Ralvenia.Common.Communication.Controllers.Trajectory
 
     using Ralvenia.Common.Communication.Controllers;
     using Ralvenia.Common.Communication.Controllers.Kinematics;
-    using Ralvenia.Common.Communication.Interfaces;
     using Ralvenia.Common.Communication.Managers.Projects.Variables;
     using Ralvenia.Common.Core.Util;
 

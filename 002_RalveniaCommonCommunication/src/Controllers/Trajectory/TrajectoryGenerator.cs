@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Ralvenia.Common.Communication.Controllers.Kinematics;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Common.MotionControllers;
 
 namespace Ralvenia.Common.Communication.Controllers.Trajectory
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Controllers.Context;
 using Ralvenia.Common.Communication.Controllers.Kinematics;
-using Ralvenia.Common.Communication.Localization;
 using Ralvenia.Common.Core.Serialization;
 using Ralvenia.Common.Core.Util;
 

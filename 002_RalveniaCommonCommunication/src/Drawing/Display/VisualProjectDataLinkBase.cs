@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Ralvenia.Common.Communication.Localization;
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Managers.Projects.Variables;
 using Ralvenia.Common.Communication.Managers.VisualResources;

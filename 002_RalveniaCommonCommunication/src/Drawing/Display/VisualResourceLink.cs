@@ -1,4 +1,3 @@
-using Ralvenia.Common.Communication.Localization;
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Managers.VisualResources;
 using Ralvenia.Common.Core.Serialization;

@@ -238,7 +238,7 @@ namespace Ralvenia.Common.Communication.Drawing.Robots
 				// right-hand mount turns both rail parts 90° about Z.
 				var basePositon = jointPositions[0] * new GplTransform(mountOffset, 0, 0);
 				
-				if (transverseMount == C5TransverseMount.RightHand)
+				if (transverseMount == C5TransverseMount.Rotated)
 				{
 					mountTransform *= GplTransform.RZ(90);
 					basePositon *= GplTransform.RZ(90);
@@ -276,7 +276,7 @@ namespace Ralvenia.Common.Communication.Drawing.Robots
 			else if (HasTransverseAxis && jointNumber == Joints.Length - 1)
 			{
 				jointAxisType = JointMotorType.Linear;
-				if (transverseMount == C5TransverseMount.RightHand)
+				if (transverseMount == C5TransverseMount.Rotated)
 					orientation = GplTransform.RY(90) * new GplTransform(0, 0, 50);
 				else
 					orientation = GplTransform.RY(-90) * new GplTransform(0, 0, 50);

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Ralvenia.Common.Core.Language;
-using Ralvenia.Common.Core.Strings;
 using Ralvenia.Common.Core.Util;
 
 

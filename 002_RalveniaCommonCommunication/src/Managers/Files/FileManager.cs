@@ -96,8 +96,8 @@ namespace Ralvenia.Common.Communication.Managers.Files
 			: base(
 				languageService,
 				logService,
-				objectName: "FileManager",
-				exposeExceptions: false)
+				managerName: "FileManager",
+				enableQueue: false)
 		{
 			lockObject = new object();
 			fileConnections = new List<IFileManagerConnection>();

@@ -267,6 +267,16 @@ namespace Ralvenia.Common.Communication.Managers.Files
         public abstract void PerformBackup(string destinationPath);
 
         /// <summary>
+        /// Restores a folder backup made by <see cref="BackupDirectory(string, string, string, bool)"/>
+        /// into this connection's folder. Only called where <see cref="CanRestore"/> is true.
+        /// </summary>
+        /// <param name="archivePath">The local path holding the backup.</param>
+        public virtual void PerformRestore(string archivePath)
+        {
+            RestoreDirectory(archivePath, DirectoryTag);
+        }
+
+        /// <summary>
         /// Transfers a specified directory from the remote server to the specified destination path.
         /// </summary>
         /// <param name="destinationPath">The local destination path where files should be saved.</param>

@@ -172,7 +172,7 @@ namespace Ralvenia.Common.Communication.Managers.JogControl
             builder.Append(StringUtils.ToString(straightLineMotion ? 1 : 0));
             builder.Append("|");
             
-            if (destination.Type == LocationDataType.Cartesian)
+            if (destination.Type == LocationType.Cartesian)
             {
                 foreach (var value in resolvedCartesianPosition.ToArray())
                 {

@@ -60,7 +60,7 @@ namespace Ralvenia.Common.Communication.Managers.JogControl
             var start = new TrajectoryLocation(currentPosition);
             TrajectoryLocation stop;
 
-            if (destination.Type == LocationDataType.Cartesian)
+            if (destination.Type == LocationType.Cartesian)
             {
                 stop = new TrajectoryLocation(resolvedCartesianPosition, configuration);
             }

@@ -5,11 +5,12 @@ namespace Ralvenia.Common.Communication.Managers.Projects
         /// <summary>
         /// Unknown is 0, so an unset file type reads as Unknown.
         /// </summary>
-        Unknown, ProjectManifest, CompileLog, Code, Object, Protected, Sequence, Scene, SaveWarning, ProjectReferences
+        Unknown, ProjectManifest, CompileLog, Code, Object, Protected, Sequence, Scene, SaveWarning, ProjectReferences,
+        Gpo = Object, GPOF = Object, Variables = Object, Visual = Scene, VisualDisplay = Scene, VisualDisplayScene = Scene
     }
 
     public enum ProjectSource
     {
-        PClocal, RemoteFlash, RemoteMemory
+        Local, RemoteFlash, RemoteMemory
     }
 }

@@ -349,14 +349,14 @@ namespace Ralvenia.Common.Communication.Processes.Vision
 
             // Monitoring is paused so that setting project and process here does not trigger
             // SettingChanged, which would reload tools a second time.
-            this.ChangeSettingsMonitoring(monitor: false);
+            this.ChangeSettingsMonitoring(enable: false);
 
             // The selected project follows the engine's active project, and the first matching
             // process is picked, or null when there is none.
             this.Settings.VisionProject = this.communicationService.ActiveProjectName;
             this.Settings.VisionProcess = this.AvailableVisionProcesses.FirstOrDefault();
 
-            this.ChangeSettingsMonitoring(monitor: true);
+            this.ChangeSettingsMonitoring(enable: true);
 
             // Called outside the monitoring pause because SettingChanged would not run for the
             // process set above.

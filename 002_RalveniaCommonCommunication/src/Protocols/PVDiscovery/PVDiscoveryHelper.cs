@@ -75,7 +75,7 @@ namespace Ralvenia.Common.Communication.Protocols.PVDiscovery
                 {
                     // 1000 is the receive timeout in milliseconds.
                     this.multicastSender = new UdpMultiCastHelper(this.port, 1000);
-                    this.logSource.Log(LogLevel.Normal, "Initializing MultiCast Sender");
+                    this.logSource.Log(LogLevel.Information, "Initializing MultiCast Sender");
                 }
 
                 this.LogInformation($"Sending: {text}");
@@ -88,7 +88,7 @@ namespace Ralvenia.Common.Communication.Protocols.PVDiscovery
                     var sendingClient = new UdpClient();
                     var sendingEndPoint = new IPEndPoint(IPAddress.Broadcast, this.port);
                     this.sender = new UdpHelper(this.logService, sendingClient, sendingEndPoint);
-                    this.logSource.Log(LogLevel.Normal, "Initializing UDP Sender");
+                    this.logSource.Log(LogLevel.Information, "Initializing UDP Sender");
                 }
 
                 this.LogInformation($"Sending: {text}");
@@ -156,7 +156,7 @@ namespace Ralvenia.Common.Communication.Protocols.PVDiscovery
 
         private void LogInformation(string text)
         {
-            this.logSource.Log(LogLevel.Normal, text);
+            this.logSource.Log(LogLevel.Information, text);
         }
     }
 }

@@ -1,6 +1,5 @@
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Managers.Projects.DataManagement;
-using Ralvenia.Common.Paths;
 
 namespace Ralvenia.Common.Communication.Drawing.Display.DataManagement;
 

@@ -1,6 +1,4 @@
-using Ralvenia.Common.Core.Collision;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Common.SharpUtilities.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

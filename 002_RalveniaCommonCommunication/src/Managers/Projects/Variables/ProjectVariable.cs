@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
-using Ralvenia.Common.Core.Data;
 using Ralvenia.Common.Core.Util;
 
 namespace Ralvenia.Common.Communication.Managers.Projects.Variables

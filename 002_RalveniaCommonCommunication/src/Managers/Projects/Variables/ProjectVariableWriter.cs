@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Ralvenia.Common.Core.CoordinateSystem;
 using Ralvenia.Common.Core.Util;
 
 namespace Ralvenia.Common.Communication.Managers.Projects.Variables {

@@ -28,7 +28,7 @@ namespace Ralvenia.Common.Communication.Processes.Robot.SafetyZones
         /// </summary>
         public bool Parameter1Enabled
         {
-            get { return Configuration.ZoneType != SafetyZoneType.NoFunction; }
+            get { return Configuration.ZoneType != SafetyZoneType.Undefined; }
         }
 
         public bool Parameter2Enabled

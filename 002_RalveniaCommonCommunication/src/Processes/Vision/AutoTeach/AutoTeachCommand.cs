@@ -110,7 +110,7 @@ namespace Ralvenia.Common.Communication.Processes.Vision.AutoTeach
             for (int slot = 0; slot < frame.PalletMaxRows * frame.PalletMaxColumns * frame.PalletMaxLayers; ++slot)
             {
                 LocationTeachStatus relativeResult = locationTeachUtils.ResolvePosition(frame, slot, out GplTransform relative);
-                if (relativeResult != LocationTeachStatus.Ok)
+                if (relativeResult != LocationTeachStatus.Success)
                 {
                     throw new InvalidOperationException(languageService.GetLanguageText(relativeResult));
                 }

@@ -178,7 +178,7 @@ namespace Ralvenia.Common.Communication.Processes.Vision.AutoTeach
             {
                 LocationData target = targetPoints[index];
                 GplLocation location = updatedLocations[index];
-                if (locationTeachUtils.GetRelativeLocation(target, location, out GplTransform relative) != LocationTeachStatus.Ok)
+                if (locationTeachUtils.GetRelativeLocation(target, location, out GplTransform relative) != LocationTeachStatus.Success)
                 {
                     // An entry whose relative location cannot be worked out keeps its old value
                     // while the remaining entries are still updated.

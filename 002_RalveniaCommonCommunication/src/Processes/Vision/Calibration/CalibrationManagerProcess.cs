@@ -2,7 +2,6 @@ using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Common.Core.SharedResources;
 using Ralvenia.Common.Core.Util;
 using System.Collections.Generic;
 using System.ComponentModel;

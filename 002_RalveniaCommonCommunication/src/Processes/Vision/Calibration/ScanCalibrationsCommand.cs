@@ -93,8 +93,6 @@ namespace Ralvenia.Common.Communication.Processes.Vision.Calibration
             // The handler is always called twice, even with empty arrays, so listeners can clear
             // results for a source that is no longer connected.
             calibrationFileDetectedHandler(false, visionCalibrationFiles.ToArray());
-
-            base.OnExecute();
         }
 
         private void TransferDirectory(IFtpClient ftpClient, string sourceDirectory, string targetDirectory)

@@ -2,7 +2,6 @@ using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Protocols.Ftp;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Common.Core.SharedResources;
 using Ralvenia.Common.Core.Util;
 using System;
 
@@ -90,8 +89,6 @@ namespace Ralvenia.Common.Communication.Processes.Vision.Calibration
                     helper.Disconnect();
                 }
             }
-
-            base.OnExecute();
         }
 
         #endregion

@@ -2,7 +2,6 @@
 
 using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
-using Ralvenia.Common.Core.IoC;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Util;
 

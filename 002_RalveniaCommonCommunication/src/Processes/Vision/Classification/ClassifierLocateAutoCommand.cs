@@ -2,7 +2,6 @@ using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Communication.Vision.RobotComm;
 using System.Threading;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Common.Core.IoC;
 
 namespace Ralvenia.Common.Communication.Processes.Vision.Classification
 {

@@ -5,7 +5,6 @@ using System.Threading;
 using Ralvenia.Common.Communication.Managers.Files;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Communication.Vision.RobotComm;
-using Ralvenia.Common.Core.IoC;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 

@@ -1,6 +1,5 @@
 using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
-using Ralvenia.Common.Communication.Vision.VisionTools;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Util;

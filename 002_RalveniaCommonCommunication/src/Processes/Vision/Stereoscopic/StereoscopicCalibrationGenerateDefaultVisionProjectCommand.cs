@@ -74,6 +74,11 @@ namespace Ralvenia.Common.Communication.Processes.Vision.Stereoscopic
             this.visionProjectClientHelper = new VisionProjectClientHelper(communicationService);
         }
 
+        protected override bool OnCanExecute()
+        {
+            return this.visionEngineClientService.IsConnected;
+        }
+
         protected override void OnExecute()
         {
             // IsConfiguring is reset in the finally block, so a failed step cannot leave the flag
@@ -102,8 +107,6 @@ namespace Ralvenia.Common.Communication.Processes.Vision.Stereoscopic
             {
                 this.IsConfiguring = false;
             }
-
-            base.OnExecute();
         }
 
         #endregion

@@ -29,6 +29,11 @@ namespace Ralvenia.Common.Communication.Processes.Vision.Stereoscopic
             this.defaultProjectHelper = defaultProjectHelper;
         }
 
+        protected override bool OnCanExecute()
+        {
+            return this.communicationService.IsConnected;
+        }
+
         protected override void OnExecute()
         {
             string defaultProjectName = this.defaultProjectHelper();
@@ -55,8 +60,6 @@ namespace Ralvenia.Common.Communication.Processes.Vision.Stereoscopic
             }
 
             this.visionProjectClientHelper.LoadProject(defaultProjectName);
-
-            base.OnExecute();
         }
     }
 }

@@ -12,6 +12,8 @@ namespace System.Runtime.CompilerServices
         /// ref safety rule is.
         /// </summary>
         /// <param name="a">The version number.</param>
+        public int Version { get; }
+
         public RefSafetyRulesAttribute(int a)
         {
             // Keeps the ref safety rule version passed in, so code reading this attribute from the

@@ -114,13 +114,13 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm.Markers
 			float y;
 			float a;
 			GetVisionPosition(
-				property: relativeToProperty,
-				x0: xProperty.CurrentValueAsSingle,
-				y0: yProperty.CurrentValueAsSingle,
-				angle0: angleProperty?.CurrentValueAsSingle ?? 0.0f,
-				x: out x,
-				y: out y,
-				angle: out a);
+				relativeToProperty: relativeToProperty,
+				xTool: xProperty.CurrentValueAsSingle,
+				yTool: yProperty.CurrentValueAsSingle,
+				angleTool: angleProperty?.CurrentValueAsSingle ?? 0.0f,
+				xVision: out x,
+				yVision: out y,
+				angleVision: out a);
 
 			// Must run before Origin is used for pixel conversion, since ConvertFromVisionToPixel
 			// reads CoordinateOrigin.
@@ -257,13 +257,13 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm.Markers
 			float wy;
 			float a;
 			GetToolPosition(
-				property: relativeToProperty,
-				x0: (float)x,
-				y0: (float)y,
-				angle0: (float)Angle,
-				x: out wx,
-				y: out wy,
-				angle: out a);
+				relativeToProperty: relativeToProperty,
+				xVision: (float)x,
+				yVision: (float)y,
+				angleVision: (float)Angle,
+				xTool: out wx,
+				yTool: out wy,
+				angleTool: out a);
 
 			if (sender == xProperty)
 				wx = xProperty.CurrentValueAsSingle;
@@ -282,13 +282,13 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm.Markers
 			float newY;
 			float newA;
 			GetVisionPosition(
-				property: relativeToProperty,
-				x0: wx,
-				y0: wy,
-				angle0: a,
-				x: out newX,
-				y: out newY,
-				angle: out newA);
+				relativeToProperty: relativeToProperty,
+				xTool: wx,
+				yTool: wy,
+				angleTool: a,
+				xVision: out newX,
+				yVision: out newY,
+				angleVision: out newA);
 
 			// Mutated in place rather than replaced, so bindings holding these point objects see
 			// the change.
@@ -361,13 +361,13 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm.Markers
 			float ny;
 			float a;
 			GetToolPosition(
-				property: relativeToProperty,
-				x0: (float)x,
-				y0: (float)y,
-				angle0: (float)Angle,
-				x: out nx,
-				y: out ny,
-				angle: out a);
+				relativeToProperty: relativeToProperty,
+				xVision: (float)x,
+				yVision: (float)y,
+				angleVision: (float)Angle,
+				xTool: out nx,
+				yTool: out ny,
+				angleTool: out a);
 
 			// Written as tool coordinates, i.e. relative to relativeToProperty's tool when one is
 			// set.

@@ -693,7 +693,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm.Markers
             // The image angle is negated because image angles are kept with the opposite sign to
             // world angles. Each dragged handle is projected onto this line, so the handles can
             // only slide along the radius, whatever way the pointer moves.
-            CalculateEndPoint(ImageOrigin, -ImageAngle, radius: 10000, out MarkerPoint radialLineEnd);
+            CalculateEndPoint(ImageOrigin, -ImageAngle, length: 10000, out MarkerPoint radialLineEnd);
             double x = ImageSearchCenterPosition.X + dx;
             double y = ImageSearchCenterPosition.Y + dy;
 
@@ -728,7 +728,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm.Markers
         /// <param name="dy"></param>
         private void UpdateOuterRadiusViaDrag(double dx, double dy)
         {
-            CalculateEndPoint(ImageOrigin, -ImageAngle, radius: 10000, out MarkerPoint radialLineEnd);
+            CalculateEndPoint(ImageOrigin, -ImageAngle, length: 10000, out MarkerPoint radialLineEnd);
             double x = ImageSearchMaxPosition.X + dx;
             double y = ImageSearchMaxPosition.Y + dy;
             CalculateClosestPointOnLine(ImageOrigin.X, ImageOrigin.Y, radialLineEnd.X, radialLineEnd.Y, x, y, out double x1, out double y1);

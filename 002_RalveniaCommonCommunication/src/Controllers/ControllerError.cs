@@ -1,0 +1,17 @@
+namespace Ralvenia.Common.Communication.Controllers
+{
+    /// <summary>
+    /// Error codes reported by the controller (negative status codes) and by the kinematics
+    /// that mirror it. Each name has a language key for its message.
+    /// </summary>
+    public enum ControllerError
+    {
+        NoError = 0,
+        InvalidKinematics = -1000,
+        JointOutOfRange = -1012,
+        NOT_IN_RANGE = -1013,
+        INV_DISP_LOC = -1014,
+        GplTransformInitializationFailed = -1020,
+        CannotWriteValueWhenPowerOn = -1030,
+    }
+}

@@ -1,0 +1,70 @@
+using System.Linq;
+using Ralvenia.Common.Core.Util;
+using Ralvenia.Common.Core.Language;
+using Ralvenia.Common.Core.Logging;
+
+namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
+{
+    /// <summary>
+    /// A vision tool of the loaded vision project: its type, camera, properties and last results.
+    /// </summary>
+    public class VisionToolInstance : PropertyNotifierBase
+    {
+        private VisionExecutionResult[] results = new VisionExecutionResult[0];
+        private int resultsCounter;
+        private int cameraNumber;
+
+        public string InstanceName { get; private set; }
+
+        public string TypeName { get; private set; }
+
+        public int CameraNumber
+        {
+            get { return this.cameraNumber; }
+            set { this.UpdateValue(value, ref this.cameraNumber, "CameraNumber"); }
+        }
+
+        public ExtendedObservableCollection<VisionToolInstanceProperty> Properties { get; private set; }
+
+        /// <summary>The results of the tool's last run.</summary>
+        public VisionExecutionResult[] Results
+        {
+            get { return this.results; }
+            set
+            {
+                this.results = value ?? new VisionExecutionResult[0];
+                this.OnPropertyChanged("Results");
+                // The counter moves on every update, so a repeated identical result is still seen as new.
+                this.ResultsCounter = this.resultsCounter + 1;
+            }
+        }
+
+        /// <summary>Counts result updates.</summary>
+        public int ResultsCounter
+        {
+            get { return this.resultsCounter; }
+            private set { this.UpdateValue(value, ref this.resultsCounter, "ResultsCounter"); }
+        }
+
+        public VisionToolInstance(ILanguageService languageService, ILogService logService, string instanceName, string typeName, int cameraNumber, VisionToolInstanceProperty[] properties)
+            : base(languageService, logService)
+        {
+            this.InstanceName = instanceName;
+            this.TypeName = typeName;
+            this.cameraNumber = cameraNumber;
+            this.Properties = new ExtendedObservableCollection<VisionToolInstanceProperty>();
+            this.Properties.AddRange(properties ?? new VisionToolInstanceProperty[0]);
+        }
+
+        /// <summary>The property of that name (case-insensitive), or null.</summary>
+        public VisionToolInstanceProperty GetProperty(string propertyName)
+        {
+            return this.Properties.FirstOrDefault(p => string.Compare(p.PropertyName, propertyName, true) == 0);
+        }
+
+        public override string ToString()
+        {
+            return this.InstanceName;
+        }
+    }
+}
