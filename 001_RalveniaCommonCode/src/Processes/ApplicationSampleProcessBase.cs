@@ -6,6 +6,7 @@ using Ralvenia.Common.Communication.Processes.Robot;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Util;
+using System.ComponentModel;
 
 namespace Ralvenia.Common.Code.Processes
 {
@@ -119,6 +120,23 @@ namespace Ralvenia.Common.Code.Processes
             }
 
             base.SettingChanged(propertyName);
+        }
+
+        /// <summary>
+        /// Jogging changes whether the servo and joint commands can run; commands exist only after
+        /// InitializeCommands.
+        /// </summary>
+        private void JogToManager_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (GenerateCommand != null)
+            {
+                UpdateCommandStates();
+            }
+        }
+
+        private void JogControlManager_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            JogToManager_PropertyChanged(sender, e);
         }
 
         protected override void Dispose(bool disposing)

@@ -1,4 +1,3 @@
-using Ralvenia.Common.Code.Statements.Standard.Sequences;
 
 namespace Ralvenia.Common.Code.DataTypes.Sequence
 {

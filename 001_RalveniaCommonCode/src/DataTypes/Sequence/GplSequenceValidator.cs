@@ -4,13 +4,13 @@ using System.Linq;
 using Ralvenia.Common.Code.DataTypes.Conditions;
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
 using Ralvenia.Common.Code.DataTypes.Sequence.Transitions;
+using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Definition.Inputs;
 using Ralvenia.Common.Code.Statements.Definition.Outputs;
 using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Code.Statements.Registry;
 using Ralvenia.Common.Code.Statements.Resources;
 using Ralvenia.Common.Code.Statements.Standard.Conditionals;
-using Ralvenia.Common.Code.Statements.Standard.Sequences;
 using Ralvenia.Common.Core.Language;
 
 namespace Ralvenia.Common.Code.DataTypes.Sequence

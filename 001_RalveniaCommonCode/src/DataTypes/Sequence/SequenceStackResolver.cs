@@ -79,9 +79,9 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence
             foreach (var threadName in state.ThreadNames)
             {
                 var threadState = state.GetThreadState(threadName);
-                // Threads that have not started or are soft-stopped are skipped, so their last
-                // stack is not shown as running.
-                if (threadState == GplThreadState.NotStarted || threadState == GplThreadState.SoftStop)
+                // Idle threads (not started or stopped) are skipped, so their last stack is not
+                // shown as running.
+                if (threadState == GplThreadState.Idle)
                 {
                     continue;
                 }

@@ -4,6 +4,7 @@ using System.Linq;
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
 using Ralvenia.Common.Code.Statements.Registry;
 using Ralvenia.Common.Code.Statements.Resources;
+using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Core.Naming;
 
 namespace Ralvenia.Common.Code.DataTypes.Sequence
@@ -42,6 +43,20 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence
                 .Distinct()
                 .Select(ri => statementRegistry.GetResource(ri))
                 .Where(r => r != null)
+                .ToArray();
+        }
+
+        /// <summary>
+        /// The sequence's project-include resources that have no file in the project; an installed
+        /// file resource counts as present under any of its expected names. Names match ignoring
+        /// case.
+        /// </summary>
+        public static StatementResource[] GetMissingProjectResources(IStatementRegistry statementRegistry, GplSequence sequence, GplProject project)
+        {
+            return GetStatementResources(statementRegistry, sequence)
+                .Where(r => r.Mode == ResourceMode.ProjectInclude)
+                .Where(r => !((r as InstalledFileResource)?.ExpectedResourceNames ?? new[] { r.FileName })
+                    .Any(name => project.Files.Any(f => string.Compare(f.Name, name, true) == 0)))
                 .ToArray();
         }
 

@@ -45,9 +45,9 @@ namespace Ralvenia.Common.Code.Processes.Common
             // Locking requires the controller to hold control, and freeing requires the computer
             // to hold control, so each command is enabled only in the state it changes.
             if (!isFree)
-                return jogControlManager.PowerStatus == PowerAutoExecStates.ControllerControlled;
+                return jogControlManager.PowerStatus == PowerAutoExecStates.GPLReady;
             
-            return jogControlManager.PowerStatus == PowerAutoExecStates.ComputerControlled;
+            return jogControlManager.PowerStatus == PowerAutoExecStates.VirtualMCPJogMode;
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace Ralvenia.Common.Code.Processes.Common
             // A background move already running would conflict with a new jog destination, so
             // execution is refused while one is active.
             return controllerHelper.IsActive && !jogToManager.IsBackgroundExecuting &&
-                   jogControlManager.PowerStatus == PowerAutoExecStates.ComputerControlled;
+                   jogControlManager.PowerStatus == PowerAutoExecStates.VirtualMCPJogMode;
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace Ralvenia.Common.Code.Processes.Common
             // Any other gripper configuration makes this command do nothing.
             switch (gripperProperties.Configuration)
             {
-                case GripperType.DIO:
+                case GripperType.DigitalIO:
                     ExecuteDIO();
                     break;
                 case GripperType.Servo:
@@ -102,7 +102,7 @@ namespace Ralvenia.Common.Code.Processes.Common
 
                 // Joint location used as jog destination
                 var locationData = new LocationData("temp");
-                locationData.Type = LocationType.Joint;
+                locationData.Type = LocationType.Angles;
                 locationData.JointPosition = jlp;
 
                 jogToManager.Destination = locationData;

@@ -1,9 +1,6 @@
 using Ralvenia.Common.Code.DataTypes.Sequence.DataManagement;
 using Ralvenia.Common.Code.Processes.Common;
-using Ralvenia.Common.Code.Resources.Language;
 using Ralvenia.Common.Code.Statements;
-using Ralvenia.Common.Code.Statements.Kinematics;
-using Ralvenia.Common.Code.Statements.Programming;
 using Ralvenia.Common.Code.Statements.Registry;
 using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Managers.JogControl;
@@ -15,24 +12,12 @@ using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Naming;
-using Ralvenia.Common.Core.ToolGroups.Fiducial;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Common.Core.Vision;
-using Ralvenia.Common.Communication.Controllers.Table;
-using Ralvenia.Common.Communication.Controllers.Axis;
-using Ralvenia.Common.Communication.Managers.Projects.GplFiles;
-using Ralvenia.Common.Communication.Managers.Projects.ToolGroups;
 using Microsoft.Win32;
-using Ralvenia.Common.Code.Resources.Images;
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
 using Ralvenia.Common.Code.DataTypes.Sequence;
-using Ralvenia.Common.Communication.Extensions;
-using Ralvenia.Common.Communication.Controllers.Profile;
 using Ralvenia.Common.Communication.Drawing.Display.DataManagement;
-using Ralvenia.Common.Core.Constants;
-using Ralvenia.Common.Core.Files;
-using Ralvenia.Common.Core.Util.Kinematics;
 using Ralvenia.Common.Code;
 
 namespace Ralvenia.Common.Code.Processes.DualStereo
@@ -94,10 +79,10 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
         /// </summary>
         protected override void InitializeCommands()
         {
-            // The cast assumes the generate command derives from CommandBase. Errors it reports
+            // The cast assumes the generate command derives from BackgroundCommandBase. Errors it reports
             // are passed on to this process's error event.
             GenerateCommand = new DualStereoGenerateCommand(languageService, logService, statementRegistry, visionEngineClientService, applicationSampleProjectFileGenerator, this, jogControlManager, projectManager, gpoDataManager, sequenceDataManager, visualDisplayDataManager, Settings);
-            ((CommandBase)GenerateCommand).ErrorDetected += (sender, ex) => { OnErrorDetected(ex); };
+            ((BackgroundCommandBase)GenerateCommand).ErrorDetected += (sender, ex) => { OnErrorDetected(ex); };
             // Called last so the base works with the command assigned above.
             base.InitializeCommands();
         }

@@ -2,10 +2,7 @@ using Ralvenia.Common.Code.Processes.Common;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Naming;
-using Ralvenia.Common.Core.ToolGroups.ObjectFinder;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Common.Core.ToolGroups.Fiducial;
-using Ralvenia.Common.Communication.Extensions;
 
 namespace Ralvenia.Common.Code.Processes.DualStereo
 {

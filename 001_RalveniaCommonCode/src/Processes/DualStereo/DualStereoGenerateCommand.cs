@@ -143,7 +143,7 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                 FrameData frameData = new FrameData(gpoFileName)
                 {
                     Name = properties.FrameName,
-                    FrameType = FrameType.Base,
+                    FrameType = FrameType.RefFrame,
                     Offset = properties.FramePosition,
                 };
 
@@ -244,7 +244,7 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                     {
                         Name = palletName,
                         Offset = origin,
-                        FrameType = FrameType.Pallet,
+                        FrameType = FrameType.PalletFrame,
                         RefFrame = frameRefFrame,
                     };
 

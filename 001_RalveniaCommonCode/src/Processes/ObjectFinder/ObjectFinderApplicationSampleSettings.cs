@@ -1,17 +1,10 @@
 using Ralvenia.Common.Code.Processes.Common;
-using Ralvenia.Common.Code.Processes.DataTypes;
-using Ralvenia.Common.Code.Processes.Picking;
-using Ralvenia.Common.Code.Resources.Language;
 using Ralvenia.Common.Code.Statements;
-using Ralvenia.Common.Communication.Extensions;
 using Ralvenia.Common.Communication.Vision;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Naming;
-using Ralvenia.Common.Core.ToolGroups.Fiducial;
-using Ralvenia.Common.Core.ToolGroups.ObjectFinder;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Common.Core.Vision;
 
 namespace Ralvenia.Common.Code.Processes.ObjectFinder
 {

@@ -192,7 +192,7 @@ namespace Ralvenia.Common.Code.Processes.ObjectFinder
                     {
                         Name = palletName,
                         Offset = frameTransform,
-                        FrameType = FrameType.Cartesian
+                        FrameType = FrameType.PalletFrame
                     };
 
                     list.Add(frameData);

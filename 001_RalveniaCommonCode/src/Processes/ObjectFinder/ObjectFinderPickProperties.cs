@@ -1,10 +1,6 @@
 using Ralvenia.Common.Code.Processes.Common;
-using Ralvenia.Common.Core.ToolGroups.Fiducial;
-using Ralvenia.Common.Core.ToolGroups.ObjectFinder;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Common.Communication.Extensions;
 using Ralvenia.Common.Core.Naming;
-using Ralvenia.Common.Code.Resources.Images;
 
 namespace Ralvenia.Common.Code.Processes.ObjectFinder
 {

@@ -1,6 +1,5 @@
 using Ralvenia.Common.Code.Processes.Common;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Common.Communication.Extensions;
 using Ralvenia.Common.Core.Naming;
 
 namespace Ralvenia.Common.Code.Processes.ObjectFinder

@@ -1,6 +1,5 @@
 using Ralvenia.Common.Code.DataTypes.Sequence.DataManagement;
 using Ralvenia.Common.Code.Processes.Common;
-using Ralvenia.Common.Communication.Extensions;
 using Ralvenia.Common.Core.Naming;
 using Ralvenia.Common.Core.Util;
 

@@ -1,18 +1,11 @@
 using System.Collections.Generic;
-using Ralvenia.Common.Code.DataTypes.CommandSet.DataManagement;
 using Ralvenia.Common.Code.DataTypes.Gpl;
-using Ralvenia.Common.Code.DataTypes.Layout.DataManagement;
-using Ralvenia.Common.Code.DataTypes.Layout.Layouts;
 using Ralvenia.Common.Code.DataTypes.Sequence;
 using Ralvenia.Common.Code.DataTypes.Sequence.DataManagement;
-using Ralvenia.Common.Code.DataTypes.Sequence.References;
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
-using Ralvenia.Common.Code.DataTypes.Sequence.Tree;
-using Ralvenia.Common.Code.Processes.Assistance;
 using Ralvenia.Common.Code.Processes.Common;
 using Ralvenia.Common.Code.Statements.Registry;
 using Ralvenia.Common.Code.Statements.Standard.Motion;
-using Ralvenia.Common.Code.Utilities.Executor;
 using Ralvenia.Common.Communication.Drawing.Display.DataManagement;
 using Ralvenia.Common.Communication.Managers.JogControl;
 using Ralvenia.Common.Communication.Managers.Projects;
@@ -20,7 +13,6 @@ using Ralvenia.Common.Communication.Managers.Projects.DataManagement;
 using Ralvenia.Common.Communication.Processes.Robot.PalletTeach;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Common.Core.Threading;
 using Ralvenia.Common.Core.Util;
 using Projects = Ralvenia.Common.Communication.Managers.Projects;
 
@@ -140,7 +132,7 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					{
 						Name = palletName,
 						Offset = transform,
-						FrameType = Projects.Variables.FrameType.Pallet,
+						FrameType = Projects.Variables.FrameType.PalletFrame,
 					};
 
 					list.Add(frameData);

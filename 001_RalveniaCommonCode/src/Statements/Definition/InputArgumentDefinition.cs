@@ -1,6 +1,6 @@
 using System;
 
-namespace Ralvenia.Common.Code.Statements.Definition
+namespace Ralvenia.Common.Code.Statements.Definition.Inputs
 {
     /// <summary>
     /// Describes one input argument: its key, texts, type, whether it is required and an optional
@@ -15,6 +15,13 @@ namespace Ralvenia.Common.Code.Statements.Definition
         public Type DataType { get; private set; }
         public InputArgumentSelectionListBase SelectionHelper { get; private set; }
         public bool IsRequired { get; private set; }
+        public string Category { get; private set; }
+        /// <summary>
+        /// Names the editor template for the value (e.g. "InputSignal"); null uses the one for
+        /// the data type.
+        /// </summary>
+        public string EditContext { get; set; }
+        public IInputArgumentConstraint Constraint { get; set; }
         #endregion
 
         #region Constructors
@@ -43,6 +50,17 @@ namespace Ralvenia.Common.Code.Statements.Definition
             bool isRequired): this(identifier, displayName, description, dataType, isRequired)
         {
             this.SelectionHelper = selectionHelper;
+        }
+        public InputArgumentDefinition(
+            string identifier,
+            string displayName,
+            string description,
+            string category,
+            Type dataType,
+            InputArgumentSelectionListBase selectionHelper,
+            bool isRequired): this(identifier, displayName, description, dataType, selectionHelper, isRequired)
+        {
+            this.Category = category;
         }
         #endregion
     }

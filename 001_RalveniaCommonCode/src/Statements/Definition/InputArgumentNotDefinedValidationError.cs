@@ -3,7 +3,7 @@ using Ralvenia.Common.Code.DataTypes.Sequence.States;
 using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Core.Language;
 
-namespace Ralvenia.Common.Code.Statements.Definition
+namespace Ralvenia.Common.Code.Statements.Definition.Inputs
 {
     /// <summary>
     /// Reports an input argument that has not been defined.

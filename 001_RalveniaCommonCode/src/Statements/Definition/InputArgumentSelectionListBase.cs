@@ -1,4 +1,4 @@
-namespace Ralvenia.Common.Code.Statements.Definition
+namespace Ralvenia.Common.Code.Statements.Definition.Inputs
 {
     /// <summary>
     /// Lets an argument offer a fixed list of choices by converting between stored values and

@@ -1,3 +1,4 @@
+using Ralvenia.Common.Code.Statements.Definition.Inputs;
 using Ralvenia.Common.Core.Language;
 using System;
 using System.Collections.Generic;

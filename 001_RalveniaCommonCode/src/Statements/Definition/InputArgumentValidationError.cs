@@ -1,6 +1,7 @@
 using Ralvenia.Common.Code.DataTypes.Sequence;
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
 using Ralvenia.Common.Code.Statements.Instances;
+using Ralvenia.Common.Code.Statements.Definition.Inputs;
 using Ralvenia.Common.Core.Language;
 
 namespace Ralvenia.Common.Code.Statements.Definition

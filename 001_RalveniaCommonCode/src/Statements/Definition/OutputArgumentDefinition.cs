@@ -1,6 +1,6 @@
 using System;
 
-namespace Ralvenia.Common.Code.Statements.Definition
+namespace Ralvenia.Common.Code.Statements.Definition.Outputs
 {
     public class OutputArgumentDefinition
     {

@@ -1,6 +1,5 @@
 namespace Ralvenia.Common.Code.Statements.Registry
 {
-    using Core.Extensions;
     using Core.Language;
     using DataTypes.Sequence;
     using DataTypes.Sequence.States;
@@ -12,7 +11,7 @@ namespace Ralvenia.Common.Code.Statements.Registry
         public StatementVersionMismatchValidationError(ILanguageService languageService, GplSequence sequence, ISequenceState state, StatementInstance instance) : base(languageService, sequence, state, instance)
         {
             // The placeholders, in order, are sequence name, step index and statement identifier.
-            Description = Translate("Code_StatementVersionMismatchValidationError").Format(sequence.Name, Index, instance.StatementIdentifier);
+            Description = string.Format(Translate("Code_StatementVersionMismatchValidationError"), sequence.Name, Index, instance.StatementIdentifier);
         }
     }
 }

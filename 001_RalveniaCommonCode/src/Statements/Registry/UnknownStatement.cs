@@ -10,7 +10,7 @@ namespace Ralvenia.Common.Code.Statements.Registry
     /// </summary>
     public class UnknownStatement : ConditionalStatementBase
     {
-        public UnknownStatement(ILanguageService languageService, StatementInstance statementInstance) : base(languageService, statementInstance.StatementIdentifier, "Code_UnknownStatement_DisplayName")
+        public UnknownStatement(ILanguageService languageService, StatementInstance statementInstance) : base(languageService, statementInstance.StatementIdentifier, "Code_UnknownStatement_DisplayName", "Code_UnknownStatement_Description")
         {
 
         }

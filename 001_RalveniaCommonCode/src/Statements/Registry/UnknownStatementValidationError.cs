@@ -1,6 +1,5 @@
 namespace Ralvenia.Common.Code.Statements.Registry
 {
-    using Core.Extensions;
     using Core.Language;
     using DataTypes.Sequence;
     using DataTypes.Sequence.States;
@@ -14,7 +13,7 @@ namespace Ralvenia.Common.Code.Statements.Registry
             // Shows "Name [Identifier]" when a display name is stored, otherwise the bare
             // identifier.
             var statementName = string.IsNullOrEmpty(instance.StatementDisplayName) ? instance.StatementIdentifier : $"{instance.StatementDisplayName} [{instance.StatementIdentifier}]";
-            Description = Translate("Code_UnknownStatementValidationError").Format(sequence.Name, Index, statementName);
+            Description = string.Format(Translate("Code_UnknownStatementValidationError"), sequence.Name, Index, statementName);
         }
     }
 }

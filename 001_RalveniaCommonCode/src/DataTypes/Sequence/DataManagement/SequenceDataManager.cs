@@ -12,8 +12,6 @@ using Ralvenia.Common.Communication.Managers.Projects.DataManagement;
 using Ralvenia.Common.Code.Statements.Resources;
 using Ralvenia.Common.Code.Statements.Registry;
 using Ralvenia.Common.Code.DataTypes.Sequence.Versioning;
-using Ralvenia.Common.Core.Model;
-using Ralvenia.Common.Code.Statements.Abstract;
 using Ralvenia.Common.Code.Generation;
 
 namespace Ralvenia.Common.Code.DataTypes.Sequence.DataManagement

@@ -174,7 +174,7 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.Defaults
                     }
 
                     // Filter only frames that are pallets
-                    this.AssignGplVariable<FrameData, GplPalletLink>(project, inputInstance, frame => !frame.IsArray && frame.FrameType == FrameType.Pallet);
+                    this.AssignGplVariable<FrameData, GplPalletLink>(project, inputInstance, frame => !frame.IsArray && frame.FrameType == FrameType.PalletFrame);
                 }
                 else if (this.IsOfType<GplFrameLink>(type))
                 {
@@ -186,7 +186,7 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.Defaults
                     }
 
                     // Filter only plain frames
-                    this.AssignGplVariable<FrameData, GplFrameLink>(project, inputInstance, frame => !frame.IsArray && frame.FrameType == FrameType.Frame);
+                    this.AssignGplVariable<FrameData, GplFrameLink>(project, inputInstance, frame => !frame.IsArray && frame.FrameType == FrameType.RefFrame);
                 }
                 else if (this.IsOfType<GplNumericVariableLink>(type))
                 {

@@ -5,7 +5,7 @@ namespace Ralvenia.Common.Code.Statements.Standard.Data
 	/// </summary>
 	public enum ArrayCopyMode
 	{
-		ToVariable,
+		ArrayToVariable,
 		ToArray
 	}
 }

@@ -10,7 +10,6 @@ using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
 using Ralvenia.Common.Code.DataTypes.Gpl;
 using Ralvenia.Common.Code.DataTypes;
-using Ralvenia.Common.Code.Expressions;
 
 namespace Ralvenia.Common.Code.Statements.Standard.Data
 {

@@ -1,6 +1,5 @@
 using Ralvenia.Common.Code.DataTypes.Sequence;
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
-using Ralvenia.Common.Code.DataTypes.Standard;
 using Ralvenia.Common.Code.Generation;
 using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Definition.Inputs;

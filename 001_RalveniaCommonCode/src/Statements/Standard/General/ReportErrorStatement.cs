@@ -1,7 +1,5 @@
-using Ralvenia.Common.Code.DataTypes.Ancillary.Semiconductor;
 using Ralvenia.Common.Code.DataTypes.Gpl;
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
-using Ralvenia.Common.Code.DataTypes.Standard;
 using Ralvenia.Common.Code.Generation;
 using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Definition.Inputs;

@@ -4,7 +4,6 @@ using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Code.Statements.Registry;
 using Ralvenia.Common.Code.Statements.Standard.MessageServer.Resources;
-using Ralvenia.Common.Communication.MessageServer;
 using Ralvenia.Common.Core.Language;
 using System;
 using System.Collections.Generic;

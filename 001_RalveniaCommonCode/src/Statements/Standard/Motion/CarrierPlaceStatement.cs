@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Ralvenia.Common.Code.DataTypes.Gpl;
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
-using Ralvenia.Common.Code.Properties;
 using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Code.Statements.Registry;
@@ -10,7 +9,6 @@ using Ralvenia.Common.Code.Statements.Standard.Gripper;
 using Ralvenia.Common.Code.Statements.Standard.Gripper.Resources;
 using Ralvenia.Common.Code.Statements.Standard.IO.Resources;
 using Ralvenia.Common.Code.Statements.Standard.Motion.Resources;
-using Ralvenia.Common.Code.Statements.Validation;
 using Ralvenia.Common.Core.Language;
 
 namespace Ralvenia.Common.Code.Statements.Standard.Motion

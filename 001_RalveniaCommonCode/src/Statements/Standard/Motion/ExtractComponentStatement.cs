@@ -1,13 +1,10 @@
 using System;
 using Ralvenia.Common.Code.DataTypes.Gpl;
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
-using Ralvenia.Common.Code.Properties;
 using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Instances;
-using Ralvenia.Common.Code.Statements.Outputs;
 using Ralvenia.Common.Code.Statements.Registry;
 using Ralvenia.Common.Code.Statements.Standard.Motion.Resources;
-using Ralvenia.Common.Code.Statements.Validation;
 using Ralvenia.Common.Core.Language;
 
 namespace Ralvenia.Common.Code.Statements.Standard.Motion

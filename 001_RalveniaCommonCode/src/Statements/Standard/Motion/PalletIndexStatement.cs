@@ -3,9 +3,6 @@ using Ralvenia.Common.Code.DataTypes.Sequence.States;
 using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Code.Statements.Registry;
-using Ralvenia.Common.Code.Statements.Standard._Common.UiEnumerables;
-using Ralvenia.Common.Code.Statements.Standard.Location.Constraints;
-using Ralvenia.Common.Code.Statements.Standard.Location.UiEnumerables;
 using Ralvenia.Common.Core.Language;
 
 namespace Ralvenia.Common.Code.Statements.Standard.Motion

@@ -1,5 +1,4 @@
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
-using Ralvenia.Common.Code.Properties;
 using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Code.Statements.Registry;

@@ -1,5 +1,4 @@
 using System;
-using Ralvenia.Common.Code.CodeTranslator;
 using Ralvenia.Common.Code.DataTypes.Gpl;
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
 using Ralvenia.Common.Code.Statements.Definition;

@@ -1,6 +1,5 @@
 using Ralvenia.Common.Code.Generation;
 using Ralvenia.Common.Code.DataTypes.Conditions;
-using Ralvenia.Common.Code.DataTypes.Gpl.Generation;
 using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Code.Statements.Registry;
@@ -35,13 +34,13 @@ namespace Ralvenia.Common.Code.Statements.Standard.Data.Generators
             var statement = segment.StatementInstance;
 
             var lengthVariableToken = "@LENGTH@";
-            var arrayLengthArgument = statement.FindOutputArgument(ArraySizeStatement.Argument_Length);
+            var arrayLengthArgument = statement.FindOutputArgument(ArraySizeStatement.Output_Length);
             // The "^{id}^" value refers to the output argument's identifier, which ties the
             // generated variable to the statement's Length output.
             segment.AddVariable(lengthVariableToken, "arrayLength", "^{" + arrayLengthArgument.Identifier + "}^");
 
             var lastIndexVariableToken = "@LASTINDEX@";
-            var lastIndexArgument = statement.FindOutputArgument(ArraySizeStatement.Argument_LastIndex);
+            var lastIndexArgument = statement.FindOutputArgument(ArraySizeStatement.Output_LastIndex);
             segment.AddVariable(lastIndexVariableToken, "arrayLastIndex", "^{" + lastIndexArgument.Identifier + "}^");
 
             var arrayType = statement.GetInputArgument<ArrayType>(ArraySizeStatement.Argument_ArrayType);

@@ -2,7 +2,6 @@
 
 using Ralvenia.Common.Code.Generation;
 using Ralvenia.Common.Code.DataTypes.Conditions;
-using Ralvenia.Common.Code.DataTypes.Gpl.Generation;
 using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Code.Statements.Registry;

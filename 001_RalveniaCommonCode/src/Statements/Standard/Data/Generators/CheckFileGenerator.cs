@@ -1,6 +1,5 @@
 using Ralvenia.Common.Code.Generation;
 using Ralvenia.Common.Code.DataTypes.Conditions;
-using Ralvenia.Common.Code.DataTypes.Gpl.Generation;
 using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Code.Statements.Registry;
@@ -34,7 +33,7 @@ namespace Ralvenia.Common.Code.Statements.Standard.Data.Generators
             var statement = segment.StatementInstance;
 
             var fileStateVariableToken = "@FILE_STATE@";
-            var fileStateArgument = statement.FindOutputArgument(CheckFileStatement.Argument_FileState);
+            var fileStateArgument = statement.FindOutputArgument(CheckFileStatement.Output_FileState);
             // The token is linked to the FileState output, so later statements read the result
             // through that output.
             segment.AddVariable(fileStateVariableToken, "fileState", "^{" + fileStateArgument.Identifier + "}^");

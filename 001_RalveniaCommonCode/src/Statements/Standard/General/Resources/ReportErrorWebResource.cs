@@ -1,5 +1,4 @@
 using Ralvenia.Common.Code.Statements.Resources;
-using Ralvenia.Common.Code.Statements.Resources.Interface;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using System;

@@ -5,7 +5,6 @@ namespace Ralvenia.Common.Code.Statements.Standard.Gripper.Validators
     using Ralvenia.Common.Code.DataTypes.Sequence.States;
     using Ralvenia.Common.Code.Statements.Definition;
     using Ralvenia.Common.Code.Statements.Instances;
-    using Ralvenia.Common.Code.Validation;
     using Ralvenia.Common.Core.Language;
     using System.Collections.Generic;
 

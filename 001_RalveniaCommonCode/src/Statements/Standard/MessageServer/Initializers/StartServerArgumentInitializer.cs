@@ -1,4 +1,3 @@
-using Ralvenia.Common.Code.DataTypes.Definition;
 using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Core.Language;

@@ -2,9 +2,7 @@ using System;
 using Ralvenia.Common.Code.Generation;
 using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Instances;
-using Ralvenia.Common.Code.Tags;
 using Ralvenia.Common.Core.Language;
-using Ralvenia.Common.Devices;
 
 namespace Ralvenia.Common.Code.Statements.Standard.Modbus.Generators
 {

@@ -2,10 +2,8 @@ using System;
 using Ralvenia.Common.Code.Generation;
 using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Instances;
-using Ralvenia.Common.Code.Tags;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Common.Devices;
 
 namespace Ralvenia.Common.Code.Statements.Standard.Modbus.Generators
 {

@@ -1,6 +1,5 @@
 using Ralvenia.Common.Code.DataTypes.Gpl;
 using Ralvenia.Common.Code.Generation;
-using Ralvenia.Common.Code.Statements.Generators;
 using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Core.Language;
 

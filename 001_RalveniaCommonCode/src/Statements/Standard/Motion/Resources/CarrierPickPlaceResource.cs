@@ -1,5 +1,4 @@
 using System;
-using Ralvenia.Common.Code.Statements.Enumerations;
 using Ralvenia.Common.Code.Statements.Resources;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;

@@ -1,4 +1,3 @@
-using Ralvenia.Common.Code.Statements.Enumerations;
 using Ralvenia.Common.Code.Statements.Resources;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;

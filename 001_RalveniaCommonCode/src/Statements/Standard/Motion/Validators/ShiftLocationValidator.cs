@@ -2,10 +2,7 @@ using Ralvenia.Common.Code.DataTypes.Gpl;
 using Ralvenia.Common.Code.DataTypes.Sequence;
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
 using Ralvenia.Common.Code.Statements.Definition;
-using Ralvenia.Common.Code.Statements.Enumerations;
 using Ralvenia.Common.Code.Statements.Instances;
-using Ralvenia.Common.Code.Statements.Standard._Common.Validators;
-using Ralvenia.Common.Code.Statements.Standard._Common.UiEnumerables;
 using Ralvenia.Common.Core.Language;
 using System.Collections.Generic;
 

@@ -30,20 +30,20 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Generators
       {
          StatementInstance statementInstance = segment.StatementInstance;
 
-         VisionProcessLink process = statementInstance.GetInputArgument<VisionProcessLink>(ClassifyCheckStatement.Argument_Process);
-         VisionToolLink tool = statementInstance.GetInputArgument<VisionToolLink>(ClassifyCheckStatement.Argument_Tool);
-         GplLocationLink pictureLocation = statementInstance.GetInputArgument<GplLocationLink>(ClassifyCheckStatement.Argument_PictureLocation);
+         VisionProcessLink process = statementInstance.GetInputArgument<VisionProcessLink>(ClassifyCheckStatement.Argument_VisionProcess);
+         VisionToolLink tool = statementInstance.GetInputArgument<VisionToolLink>(ClassifyCheckStatement.Argument_VisionTool);
+         GplLocationLink pictureLocation = statementInstance.GetInputArgument<GplLocationLink>(ClassifyCheckStatement.Argument_Location);
          GplProfileLink profile = statementInstance.GetInputArgument<GplProfileLink>(ClassifyCheckStatement.Argument_Profile);
          string settlingTime = GetArgumentValueType(statementInstance, ClassifyCheckStatement.Argument_SettlingTime);
 
          string classifyResultName = "@CLASSIFY_RESULT@";
-         OutputArgumentInstance classifyResult = statementInstance.FindOutputArgument(ClassifyCheckStatement.Argument_ClassifyResult);
+         OutputArgumentInstance classifyResult = statementInstance.FindOutputArgument(ClassifyCheckStatement.Output_ClassifyResult);
          // Each output gets its own placeholder, so the two locals never collide within the
          // segment.
          segment.AddVariable(classifyResultName, "classifyResult", "^{" + classifyResult.Identifier + "}^");
 
          string confidenceResultName = "@CLASSIFY_CONFIDENCE@";
-         OutputArgumentInstance confidenceResult = statementInstance.FindOutputArgument(ClassifyCheckStatement.Argument_ClassifyConfidence);
+         OutputArgumentInstance confidenceResult = statementInstance.FindOutputArgument(ClassifyCheckStatement.Output_ClassifyConfidence);
          segment.AddVariable(confidenceResultName, "classifyConfidence", "^{" + confidenceResult.Identifier + "}^");
 
          segment.Lines.Add("Dim " + classifyResultName + " As Integer");

@@ -32,8 +32,8 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Generators
          StatementInstance statementInstance = segment.StatementInstance;
 
          string cameraNumber = GetArgumentValueType(statementInstance, GetStereoLocationStatement.Argument_CameraNumber);
-         VisionProcessLink process = statementInstance.GetInputArgument<VisionProcessLink>(GetStereoLocationStatement.Argument_Process);
-         VisionToolLink tool = statementInstance.GetInputArgument<VisionToolLink>(GetStereoLocationStatement.Argument_Tool);
+         VisionProcessLink process = statementInstance.GetInputArgument<VisionProcessLink>(GetStereoLocationStatement.Argument_VisionProcess);
+         VisionToolLink tool = statementInstance.GetInputArgument<VisionToolLink>(GetStereoLocationStatement.Argument_VisionTool);
          string aruco1 = GetArgumentValueType(statementInstance, GetStereoLocationStatement.Argument_Aruco1);
          string aruco2 = GetArgumentValueType(statementInstance, GetStereoLocationStatement.Argument_Aruco2);
          DualStereoOrientation dualOrientation = statementInstance.GetInputArgument<DualStereoOrientation>(GetStereoLocationStatement.Argument_DualStereoOrientation);
@@ -57,11 +57,11 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Generators
 
          VisionLocationMode locationMode = statementInstance.GetInputArgument<VisionLocationMode>(GetStereoLocationStatement.Argument_LocationMode);
 
-         // The offset is only read in Offset and Frame modes. Every other mode emits the script
+         // The offset is only read in Location and Frame modes. Every other mode emits the script
          // keyword Nothing.
          string offset;
          // offset is optional.
-         if (locationMode == VisionLocationMode.Offset || locationMode == VisionLocationMode.Frame)
+         if (locationMode == VisionLocationMode.Location || locationMode == VisionLocationMode.Frame)
          {
             offset = statementInstance.GetInputArgument<GplLocationLink>(GetStereoLocationStatement.Argument_Offset).Name;
          }
@@ -120,12 +120,12 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Generators
             break;
          }
 
-         // FrameLocation writes into the frame's Loc, just as Frame does, but it passes Nothing as
+         // FrameNoOffset writes into the frame's Loc, just as Frame does, but it passes Nothing as
          // the offset. Any mode without a case here leaves the located pose unused.
          switch (locationMode)
          {
+            case VisionLocationMode.LocationNoOffset:
             case VisionLocationMode.Location:
-            case VisionLocationMode.Offset:
                GplLocationLink location = statementInstance.GetInputArgument<GplLocationLink>(GetStereoLocationStatement.Argument_Location);
                // The pose is copied component by component with XYZ, in the order X, Y, Z, Yaw,
                // Pitch, Roll.
@@ -134,7 +134,7 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Generators
                break;
 
             case VisionLocationMode.Frame:
-            case VisionLocationMode.FrameLocation:
+            case VisionLocationMode.FrameNoOffset:
                GplFrameLink frame = statementInstance.GetInputArgument<GplFrameLink>(GetStereoLocationStatement.Argument_Frame);
                segment.Lines.Add(frame.Name + ".Loc.XYZ(" + targetLocationVariable + ".X, " + targetLocationVariable + ".Y, " + targetLocationVariable + ".Z, " +
                   targetLocationVariable + ".Yaw, " + targetLocationVariable + ".Pitch, " + targetLocationVariable + ".Roll)");

@@ -40,13 +40,13 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Generators
          // constants, so renaming those arguments on the statement would break this lookup.
          VisionProcessLink process = statementInstance.GetInputArgument<VisionProcessLink>("Process");
          VisionToolLink tool = statementInstance.GetInputArgument<VisionToolLink>("Tool");
-         VisionProcessLink refineProcess = statementInstance.GetInputArgument<VisionProcessLink>(GetTemplateLocationStatement.Argument_RefinementProcess);
-         VisionToolLink refineTool = statementInstance.GetInputArgument<VisionToolLink>(GetTemplateLocationStatement.Argument_RefinementTool);
+         VisionProcessLink refineProcess = statementInstance.GetInputArgument<VisionProcessLink>(GetTemplateLocationStatement.Argument_RefinementVisionProcess);
+         VisionToolLink refineTool = statementInstance.GetInputArgument<VisionToolLink>(GetTemplateLocationStatement.Argument_RefinementVisionTool);
 
          string scaleRange = GetArgumentValueType(statementInstance, GetTemplateLocationStatement.Argument_ScaleRange);
-         string minimumAspectScore = GetArgumentValueType(statementInstance, GetTemplateLocationStatement.Argument_MinimumAspectScore);
+         string minimumAspectScore = GetArgumentValueType(statementInstance, GetTemplateLocationStatement.Argument_MinAspectScore);
          string minimumHogScore = GetArgumentValueType(statementInstance, "MinimumHogScore");
-         string minimumColorScore = GetArgumentValueType(statementInstance, GetTemplateLocationStatement.Argument_MinimumColorScore);
+         string minimumColorScore = GetArgumentValueType(statementInstance, GetTemplateLocationStatement.Argument_MinColorScore);
          bool refineIfOccluded = statementInstance.GetInputArgument<bool>(GetTemplateLocationStatement.Argument_RefineIfOccluded);
          GplProfileLink profile = statementInstance.GetInputArgument<GplProfileLink>(GetTemplateLocationStatement.Argument_Profile);
          string settlingTime = GetArgumentValueType(statementInstance, GetTemplateLocationStatement.Argument_SettlingTime);
@@ -56,11 +56,11 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Generators
          // argument's identifier, which lets the generated locals be bound to the statement's
          // outputs.
          string wasTemplateFoundName = "@Was_Found@";
-         OutputArgumentInstance wasFound = statementInstance.FindOutputArgument(GetTemplateLocationStatement.Argument_WasFound);
+         OutputArgumentInstance wasFound = statementInstance.FindOutputArgument(GetTemplateLocationStatement.Output_WasFound);
          segment.AddVariable(wasTemplateFoundName, "wasTemplateFound", "^{" + wasFound.Identifier + "}^");
 
          string templateIdentifierName = "@WTemplateIdentifier@";
-         OutputArgumentInstance templateIdentifier = statementInstance.FindOutputArgument(GetTemplateLocationStatement.Argument_TemplateIdentifier);
+         OutputArgumentInstance templateIdentifier = statementInstance.FindOutputArgument(GetTemplateLocationStatement.Output_TemplateIdentifier);
          segment.AddVariable(templateIdentifierName, "templateIdentifier", "^{" + templateIdentifier.Identifier + "}^");
 
          segment.Lines.Add("Dim " + wasTemplateFoundName + " As Boolean");

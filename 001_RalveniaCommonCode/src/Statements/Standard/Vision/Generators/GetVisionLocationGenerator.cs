@@ -31,16 +31,16 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Generators
 
          VisionLocationMode mode = statementInstance.GetInputArgument<VisionLocationMode>(GetVisionLocationStatement.Argument_LocationMode);
          string cameraNumber = GetArgumentValueType(statementInstance, GetVisionLocationStatement.Argument_CameraNumber);
-         VisionProcessLink process = statementInstance.GetInputArgument<VisionProcessLink>(GetVisionLocationStatement.Argument_Process);
-         VisionToolLink tool = statementInstance.GetInputArgument<VisionToolLink>(GetVisionLocationStatement.Argument_Tool);
+         VisionProcessLink process = statementInstance.GetInputArgument<VisionProcessLink>(GetVisionLocationStatement.Argument_VisionProcess);
+         VisionToolLink tool = statementInstance.GetInputArgument<VisionToolLink>(GetVisionLocationStatement.Argument_VisionTool);
          string resultIndex = GetArgumentValueType(statementInstance, GetVisionLocationStatement.Argument_ResultIndex);
          GplLocationLink pickingSurfaceLocation = statementInstance.GetInputArgument<GplLocationLink>(GetVisionLocationStatement.Argument_PickingSurfaceLocation);
 
-         // As in the stereo generator, only Offset and Frame read the offset argument. Other modes
+         // As in the stereo generator, only Location and Frame read the offset argument. Other modes
          // pass Nothing.
          string offset;
          // offset is optional.
-         if (mode == VisionLocationMode.Offset || mode == VisionLocationMode.Frame)
+         if (mode == VisionLocationMode.Location || mode == VisionLocationMode.Frame)
          {
             offset = statementInstance.GetInputArgument<GplLocationLink>(GetVisionLocationStatement.Argument_Offset).Name;
          }
@@ -57,12 +57,12 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Generators
          segment.Lines.Add(locationName + " = Vision_LoadResult(" + cameraNumber + ", \"" + process.Name +
             "\", \"" + tool.Name + "\", " + resultIndex + ", " + offset + ", " + pickingSurfaceLocation.Name + ")");
 
-         // Unlike the stereo generator, FrameLocation has no case here, so in that mode the result
+         // Unlike the stereo generator, FrameNoOffset has no case here, so in that mode the result
          // stays in the local and is never copied anywhere.
          switch (mode)
          {
+            case VisionLocationMode.LocationNoOffset:
             case VisionLocationMode.Location:
-            case VisionLocationMode.Offset:
                GplLocationLink location = statementInstance.GetInputArgument<GplLocationLink>(GetVisionLocationStatement.Argument_Location);
                // The six pose components are copied in the order X, Y, Z, Yaw, Pitch, Roll.
                segment.Lines.Add(location.Name + ".XYZ(" + locationName + ".X, " + locationName + ".Y, " + locationName + ".Z, " +

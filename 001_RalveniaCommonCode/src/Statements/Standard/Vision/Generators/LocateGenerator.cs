@@ -28,12 +28,12 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Generators
       {
          StatementInstance statementInstance = segment.StatementInstance;
 
-         VisionProcessLink process = statementInstance.GetInputArgument<VisionProcessLink>(LocateStatement.Argument_Process);
+         VisionProcessLink process = statementInstance.GetInputArgument<VisionProcessLink>(LocateStatement.Argument_VisionProcess);
          string settlingTime = GetArgumentValueType(statementInstance, LocateStatement.Argument_SettlingTime);
 
          // Generating code
          string outputArgumentName = "@RESULT_COUNT@";
-         OutputArgumentInstance resultCount = statementInstance.FindOutputArgument(LocateStatement.Argument_ResultCount);
+         OutputArgumentInstance resultCount = statementInstance.FindOutputArgument(LocateStatement.Output_ResultCount);
          // The placeholder is tied to the output argument, so later statements can read the count.
          segment.AddVariable(outputArgumentName, "resultCount", "^{" + resultCount.Identifier + "}^");
 

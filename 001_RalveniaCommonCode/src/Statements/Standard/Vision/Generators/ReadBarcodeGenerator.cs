@@ -29,16 +29,16 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Generators
       {
          StatementInstance statementInstance = segment.StatementInstance;
 
-         VisionProcessLink process = statementInstance.GetInputArgument<VisionProcessLink>(ReadBarcodeStatement.Argument_Process);
-         VisionToolLink tool = statementInstance.GetInputArgument<VisionToolLink>(ReadBarcodeStatement.Argument_Tool);
-         GplLocationLink pictureLocation = statementInstance.GetInputArgument<GplLocationLink>(ReadBarcodeStatement.Argument_PictureLocation);
+         VisionProcessLink process = statementInstance.GetInputArgument<VisionProcessLink>(ReadBarcodeStatement.Argument_VisionProcess);
+         VisionToolLink tool = statementInstance.GetInputArgument<VisionToolLink>(ReadBarcodeStatement.Argument_VisionTool);
+         GplLocationLink pictureLocation = statementInstance.GetInputArgument<GplLocationLink>(ReadBarcodeStatement.Argument_Location);
          GplProfileLink profile = statementInstance.GetInputArgument<GplProfileLink>(ReadBarcodeStatement.Argument_Profile);
          string settlingTime = GetArgumentValueType(statementInstance, ReadBarcodeStatement.Argument_SettlingTime);
          GplStringVariableArrayLink data = statementInstance.GetInputArgument<GplStringVariableArrayLink>(ReadBarcodeStatement.Argument_Variable);
 
          string barcodeCountName = "@BARCODE_COUNT@";
 
-         OutputArgumentInstance barcodeCount = statementInstance.FindOutputArgument(ReadBarcodeStatement.Argument_BarcodeCount);
+         OutputArgumentInstance barcodeCount = statementInstance.FindOutputArgument(ReadBarcodeStatement.Output_BarcodeCount);
          // The placeholder is linked to the output argument's identifier so the count is exposed
          // as that output.
          segment.AddVariable(barcodeCountName, "barcodeCount", "^{" + barcodeCount.Identifier + "}^");

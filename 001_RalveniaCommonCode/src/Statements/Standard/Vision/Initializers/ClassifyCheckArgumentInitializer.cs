@@ -2,7 +2,6 @@ using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Common.Core.Services.Cameras;
 using Ralvenia.Common.Core.Settings;
 
 namespace Ralvenia.Common.Code.Statements.Standard.Vision.Initializers

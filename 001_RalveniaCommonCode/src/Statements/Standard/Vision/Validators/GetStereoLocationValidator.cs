@@ -31,21 +31,21 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Validators
             // GetVisionLocationValidator; keep the two in step.
             switch(locationMode)
             {
-                case VisionLocationMode.RelToArm:
-                case VisionLocationMode.RelToBase:
+                case VisionLocationMode.Location:
+                case VisionLocationMode.LocationNoOffset:
                     var locationValidationResult = this.ValidateReference<GplLocationLink>(statement, sequence, state, statementInstance, nameof(GetStereoLocation.Location));
                     result.AddRange(locationValidationResult);
                     break;
 
                 case VisionLocationMode.Frame:
-                case VisionLocationMode.Variable:
+                case VisionLocationMode.FrameNoOffset:
                     var frameValidationResult = this.ValidateReference<GplFrameLink>(statement, sequence, state, statementInstance, nameof(GetStereoLocation.Frame));
                     result.AddRange(frameValidationResult);
                     break;
             }
 
-            // The offset is required only for RelToArm and Frame.
-            if(locationMode == VisionLocationMode.RelToArm || locationMode == VisionLocationMode.Frame)
+            // The offset is required only for Location and Frame.
+            if(locationMode == VisionLocationMode.Location || locationMode == VisionLocationMode.Frame)
             {
                 var offsetValidationResult = this.ValidateReference<GplLocationLink>(statement, sequence, state, statementInstance, nameof(GetStereoLocation.Offset));
                 result.AddRange(offsetValidationResult);

@@ -29,25 +29,25 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Validators
 
             switch(locationMode)
             {
-                // Both relative modes write into a location, so both require the Location
+                // Both location modes write into a location, so both require the Location
                 // reference.
-                case VisionLocationMode.RelToArm:
-                case VisionLocationMode.RelToBase:
+                case VisionLocationMode.Location:
+                case VisionLocationMode.LocationNoOffset:
                     var locationValidationResult = this.ValidateReference<GplLocationLink>(statement, sequence, state, statementInstance, nameof(GetVisionLocation.Location));
                     result.AddRange(locationValidationResult);
                     break;
 
                 case VisionLocationMode.Frame:
-                // Variable mode checks the Frame argument, the same as Frame mode.
-                case VisionLocationMode.Variable:
+                // FrameNoOffset mode checks the Frame argument, the same as Frame mode.
+                case VisionLocationMode.FrameNoOffset:
                     var frameValidationResult = this.ValidateReference<GplFrameLink>(statement, sequence, state, statementInstance, nameof(GetVisionLocation.Frame));
                     result.AddRange(frameValidationResult);
                     break;
             }
             
-            // Only RelToArm and Frame need an offset. RelToBase and Variable skip this check even
+            // Only Location and Frame need an offset. LocationNoOffset and FrameNoOffset skip this check even
             // if an Offset is set.
-            if(locationMode == VisionLocationMode.RelToArm || locationMode == VisionLocationMode.Frame)
+            if(locationMode == VisionLocationMode.Location || locationMode == VisionLocationMode.Frame)
             {
                 var offsetValidationResult = this.ValidateReference<GplLocationLink>(statement, sequence, state, statementInstance, nameof(GetVisionLocation.Offset));
                 result.AddRange(offsetValidationResult);

@@ -1,0 +1,59 @@
+using System.IO;
+using System.Linq;
+using Ralvenia.Common.Code.Statements.Custom;
+using Ralvenia.Common.Code.Statements.Custom.Definition;
+using Ralvenia.Common.Code.Statements.Registry;
+using Xunit;
+
+namespace Ralvenia.Tests.Code
+{
+    public class CustomStatementTests
+    {
+        [Fact]
+        public void SavedDefinition_IsReadBackRegisteredAndGenerated()
+        {
+            var context = new CodeTestContext();
+            var folder = Path.Combine(CodeTestContext.TempFolder(), "Statements");
+            var manager = new CustomStatementDefinitionManager(context.Language, context.Log, context.Registry, folder);
+            var definition = new CustomStatementDefinition(context.Language, context.Log) { Name = "Glue", Author = "Test", Description = "Dispenses glue" };
+            definition.AddInput("Time", "Dispense time", CustomInputArgumentType.Double, "@TIME@");
+            definition.SegmentCode = new[] { "Glue_Dispense(@TIME@)" };
+
+            manager.AddCustomStatementDefinition(definition);
+
+            Assert.True(File.Exists(Path.Combine(folder, definition.Identifier + ".custom")));
+
+            // A new session reads the folder back and registers the statement again.
+            var registry = new StatementRegistry(context.Language, context.Log);
+            var reloaded = new CustomStatementDefinitionManager(context.Language, context.Log, registry, folder);
+            var loaded = Assert.Single(reloaded.Definitions);
+            Assert.Equal(("Glue", "Test", "Dispenses glue"), (loaded.Name, loaded.Author, loaded.Description));
+            Assert.Equal(new[] { "Glue_Dispense(@TIME@)" }, loaded.SegmentCode);
+
+            var instance = registry.CreateStatement(definition.Identifier);
+            instance.SetInputArgument("Time", 1.5);
+            var segment = registry.GetGenerator(instance).Generate(context.Run, registry.GetStatement(instance), instance);
+            Assert.Equal(new[] { "Glue_Dispense(1.5)" }, segment.Lines.Lines);
+
+            reloaded.RemoveCustomStatementDefinition(loaded);
+            Assert.Empty(registry.Statements);
+            Assert.Empty(Directory.GetFiles(folder));
+        }
+
+        [Fact]
+        public void UnreadableFile_IsSkippedAndTheOthersLoad()
+        {
+            var context = new CodeTestContext();
+            var folder = CodeTestContext.TempFolder();
+            File.WriteAllText(Path.Combine(folder, "broken.custom"), "not a definition");
+            var definition = new CustomStatementDefinition(context.Language, context.Log) { Name = "Ok", Author = "A", Description = "D" };
+            new CustomStatementDefinitionManager(context.Language, context.Log, context.Registry, folder).SaveCustomStatementDefinition(definition);
+
+            var registry = new StatementRegistry(context.Language, context.Log);
+            var manager = new CustomStatementDefinitionManager(context.Language, context.Log, registry, folder);
+
+            Assert.Equal(definition.Identifier, Assert.Single(manager.Definitions).Identifier);
+            Assert.Single(registry.Statements);
+        }
+    }
+}

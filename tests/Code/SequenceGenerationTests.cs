@@ -1,0 +1,108 @@
+using System;
+using System.Linq;
+using Ralvenia.Common.Code.DataTypes.Conditions;
+using Ralvenia.Common.Code.DataTypes.Sequence;
+using Ralvenia.Common.Code.Generation;
+using Ralvenia.Common.Code.Statements.Standard.Conditionals;
+using Ralvenia.Common.Code.Statements.Standard.Motion;
+using Ralvenia.Common.Core.Naming;
+using Xunit;
+
+namespace Ralvenia.Tests.Code
+{
+    public class SequenceGenerationTests
+    {
+        private static string[] Generate(CodeTestContext context, out GplSegmentMap map)
+        {
+            new GplSequenceGenerator(new GplNameService(), context.Registry).Generate(context.Sequence, out var text, out map);
+            return text.Split(Environment.NewLine);
+        }
+
+        private static int IndexOf(string[] lines, string code) => Array.FindIndex(lines, l => l.Trim() == code);
+
+        [Fact]
+        public void IfMoveEnd_GeneratesEachStatementsCodeInOrderInTheStateSub()
+        {
+            var context = new CodeTestContext();
+            var ifInstance = context.Add(IfStatement.Statement_Identifier);
+            ifInstance.SetInputArgument(ConditionalStatementBase.Argument_Condition, context.Condition("count", 3));
+            var move = context.Add(MoveStatement.Statement_Identifier);
+            move.SetInputArgument(MoveStatement.Argument_Location, context.Location("P1"));
+            move.SetInputArgument(MoveStatement.Argument_Profile, context.Profile("Fast"));
+            var end = context.Add(EndStatement.Statement_Identifier);
+
+            var lines = Generate(context, out var map);
+
+            var sub = IndexOf(lines, "Private Sub State_Run()");
+            var ifLine = IndexOf(lines, "If (count > 3) Then");
+            var moveLine = IndexOf(lines, "Motion_DoMove(0, 0, P1, Fast, True)");
+            var endLine = IndexOf(lines, "End If");
+            Assert.True(sub >= 0 && sub < ifLine && ifLine < moveLine && moveLine < endLine, string.Join("\n", lines));
+            Assert.Equal("Module Module_Pick", lines[1]);
+            Assert.Equal("End Module", lines.Last());
+            // The move is indented inside the If, and the map points at each statement's line.
+            Assert.True(lines[moveLine].IndexOf('M') > lines[ifLine].IndexOf('I'));
+            Assert.True(map.GetSegmentLines(move.Identifier, out var start, out var last));
+            Assert.Equal(moveLine + 1, start);
+            Assert.Equal(start, last);
+            Assert.Contains(map.SegmentStates, s => s.Name == context.Run.Name && s.StartLineNumber <= ifLine && s.EndLineNumber > endLine);
+        }
+
+        [Fact]
+        public void StateMachine_RunsStatesByIndexAndFollowsTheirTransitions()
+        {
+            var context = new CodeTestContext();
+
+            var lines = Generate(context, out _);
+
+            // Initialize goes to Run on success and to Error on error; Run loops on itself.
+            Assert.Contains("Public Sub Pick()", lines.Select(l => l.Trim()));
+            Assert.True(IndexOf(lines, "Case 1") + 1 == IndexOf(lines, "State_Run()"));
+            var run = IndexOf(lines, "Private Sub State_Run()");
+            var runLines = lines.Skip(run).TakeWhile(l => l.Trim() != "End Sub").Select(l => l.Trim()).ToList();
+            Assert.Equal("CurrentState = 1", runLines[runLines.IndexOf("Try") + 1]);
+            Assert.Contains("CurrentState = 2", runLines.SkipWhile(l => !l.StartsWith("Catch")));
+        }
+
+        [Fact]
+        public void DisabledStatement_IsKeptAsCommentAndDisabledIfStaysBalanced()
+        {
+            var context = new CodeTestContext();
+            var ifInstance = context.Add(IfStatement.Statement_Identifier);
+            ifInstance.Disabled = true;
+            var move = context.Add(MoveStatement.Statement_Identifier);
+            move.SetInputArgument(MoveStatement.Argument_Location, context.Location("P1"));
+            move.SetInputArgument(MoveStatement.Argument_Profile, context.Profile("Fast"));
+            move.Disabled = true;
+            context.Add(EndStatement.Statement_Identifier);
+
+            var lines = Generate(context, out _).Select(l => l.Trim()).ToArray();
+
+            Assert.Contains("If False Then", lines);
+            Assert.Contains("' Motion_DoMove(0, 0, P1, Fast, True)", lines);
+            Assert.DoesNotContain("Motion_DoMove(0, 0, P1, Fast, True)", lines);
+            Assert.Contains("End If", lines);
+        }
+
+        [Fact]
+        public void Variables_GetUniqueNamesAndOutputReferencesUseThem()
+        {
+            var context = new CodeTestContext();
+            var outer = context.Add(ForStatement.Statement_Identifier);
+            context.Add(ForStatement.Statement_Identifier);
+            var ifInstance = context.Add(IfStatement.Statement_Identifier);
+            var iterator = new ConditionalItemOutputArgument(context.Language, context.Log) { Reference = outer.CreateOutputArgumentReference(ForStatement.Output_Iterator) };
+            ifInstance.SetInputArgument(ConditionalStatementBase.Argument_Condition, context.Condition(iterator, ConditionalComparison.Equal, 2));
+            context.Add(EndStatement.Statement_Identifier);
+            context.Add(EndStatement.Statement_Identifier);
+            context.Add(EndStatement.Statement_Identifier);
+
+            var lines = Generate(context, out _).Select(l => l.Trim()).ToArray();
+
+            Assert.Contains("Dim loopCount As Integer", lines);
+            Assert.Contains("Dim loopCount2 As Integer", lines);
+            Assert.Contains("If (loopCount = 2) Then", lines);
+            Assert.Equal(new[] { "End If", "Next", "Next" }, lines.Where(l => l == "End If" || l == "Next"));
+        }
+    }
+}
