@@ -13,24 +13,15 @@ namespace Ralvenia.Common.Core.Util
     /// and the command cannot run again. Exceptions from the work are logged and reported through
     /// OnErrorDetected and ErrorDetected.
     /// </summary>
-    public abstract class BackgroundCommandBase : NotifierBase, ICommand
+    public abstract class BackgroundCommandBase : CommandBase
     {
         private readonly ILogSource logSource;
-        private readonly SynchronizationContext context;
         private bool isRunning;
 
         protected BackgroundCommandBase(ILogService logService)
         {
             logSource = logService.GetLogSource(GetType().Name);
-            context = SynchronizationContext.Current;
         }
-
-        public event EventHandler CanExecuteChanged;
-
-        public event EventHandler<Exception> ErrorDetected;
-
-        /// <summary>The parameter of the latest CanExecute or Execute call.</summary>
-        protected object CommandParameter { get; private set; }
 
         public bool IsRunning
         {
@@ -44,16 +35,15 @@ namespace Ralvenia.Common.Core.Util
             }
         }
 
-        public bool CanExecute(object parameter = null)
+        public override bool CanExecute(object parameter = null)
         {
-            CommandParameter = parameter;
-            return !IsRunning && OnCanExecute();
+            return !IsRunning && base.CanExecute(parameter);
         }
 
         /// <summary>
         /// Starts the work when the command can run and OnBeforeExecution agrees; returns at once.
         /// </summary>
-        public void Execute(object parameter = null)
+        public override void Execute(object parameter = null)
         {
             if (!CanExecute(parameter) || !OnBeforeExecution())
             {
@@ -79,24 +69,14 @@ namespace Ralvenia.Common.Core.Util
             });
         }
 
-        public void RaiseCanExecuteChanged()
-        {
-            CommandUtils.Raise(context, () => CanExecuteChanged?.Invoke(this, EventArgs.Empty));
-        }
+        protected abstract override bool OnCanExecute();
 
-        protected abstract bool OnCanExecute();
-
-        protected abstract void OnExecute();
+        protected abstract override void OnExecute();
 
         /// <summary>Runs on the caller's thread before the work; false cancels it.</summary>
         protected virtual bool OnBeforeExecution()
         {
             return true;
-        }
-
-        protected virtual void OnErrorDetected(Exception ex)
-        {
-            ErrorDetected?.Invoke(this, ex);
         }
 
         /// <summary>The same as Wait.</summary>

@@ -9,7 +9,7 @@ namespace Ralvenia.Common.Core.Util
     /// exception from OnExecute goes to OnErrorDetected (and so to ErrorDetected) instead of
     /// escaping into the command binding.
     /// </summary>
-    public abstract class CommandBase : ICommand
+    public abstract class CommandBase : NotifierBase, ICommand
     {
         private readonly SynchronizationContext context;
 
@@ -25,7 +25,7 @@ namespace Ralvenia.Common.Core.Util
         /// <summary>The parameter of the latest CanExecute or Execute call.</summary>
         protected object CommandParameter { get; private set; }
 
-        public bool CanExecute(object parameter = null)
+        public virtual bool CanExecute(object parameter = null)
         {
             CommandParameter = parameter;
             return OnCanExecute();
