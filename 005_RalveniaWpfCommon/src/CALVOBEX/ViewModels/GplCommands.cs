@@ -20,7 +20,6 @@ using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Naming;
 using Ralvenia.Common.Core.Protection;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Common.Core.Validation;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Compilation;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Execution;
@@ -588,13 +587,13 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
             // The three step commands share one type. They differ only in the StepFlags value,
             // here Into, then Over and Out below. Adding a step kind means adding one more
             // instance with its flag.
-            this.ThreadStepIntoCommand = new ThreadStepCommand(Ralvenia.Common.Communication.Protocols.GplComm.StepFlags.Into, this.gplContext.ExecutionState, this.workingSource, () => gplContext.ExecutionState.SelectedThread);
+            this.ThreadStepIntoCommand = new ThreadStepCommand(Ralvenia.Common.Communication.Protocols.GplComm.StepFlags.StepInto, this.gplContext.ExecutionState, this.workingSource, () => gplContext.ExecutionState.SelectedThread);
             this.ThreadStepIntoCommand.ErrorDetected += (object sender, Exception ex) => { base.OnErrorDetected(ex); };
 
-            this.ThreadStepOverCommand = new ThreadStepCommand(Ralvenia.Common.Communication.Protocols.GplComm.StepFlags.Over, this.gplContext.ExecutionState, this.workingSource, () => gplContext.ExecutionState.SelectedThread);
+            this.ThreadStepOverCommand = new ThreadStepCommand(Ralvenia.Common.Communication.Protocols.GplComm.StepFlags.StepOver, this.gplContext.ExecutionState, this.workingSource, () => gplContext.ExecutionState.SelectedThread);
             this.ThreadStepOverCommand.ErrorDetected += (object sender, Exception ex) => { base.OnErrorDetected(ex); };
 
-            this.ThreadStepOutCommand = new ThreadStepCommand(Ralvenia.Common.Communication.Protocols.GplComm.StepFlags.Out, this.gplContext.ExecutionState, this.workingSource, () => gplContext.ExecutionState.SelectedThread);
+            this.ThreadStepOutCommand = new ThreadStepCommand(Ralvenia.Common.Communication.Protocols.GplComm.StepFlags.StepOut, this.gplContext.ExecutionState, this.workingSource, () => gplContext.ExecutionState.SelectedThread);
             this.ThreadStepOutCommand.ErrorDetected += (object sender, Exception ex) => { base.OnErrorDetected(ex); };
 
             this.ThreadGotoLineCommand = new ThreadGotoLineCommand(this.gplContext.ExecutionState, this.workingSource, () => gplContext.ExecutionState.SelectedThread);

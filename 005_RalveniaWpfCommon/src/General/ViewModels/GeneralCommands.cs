@@ -18,7 +18,6 @@ using Ralvenia.Common.Communication.Managers.Files;
 using Ralvenia.Wpf.Common.General.ViewModels.Editors;
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Managers.VisualResources;
-using Ralvenia.Common.Core.Exceptions;
 
 namespace Ralvenia.Wpf.Common.General.ViewModels
 {

@@ -26,6 +26,7 @@ using Ralvenia.Wpf.Common.Resources.Services.Notification;
 using System;
 using System.Linq;
 using System.Windows;
+using Ralvenia.Wpf.Common.Resources.Visualization;
 
 namespace Ralvenia.Wpf.Common.Resources.Applications
 {

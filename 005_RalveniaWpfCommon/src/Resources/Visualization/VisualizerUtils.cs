@@ -51,7 +51,7 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization
         /// </summary>
         /// <param name="visualColor">Color of the visual.</param>
         /// <returns>Color.</returns>
-        public static Color ToColor(VisualColor visualColor)
+        public static Color ToColor(this VisualColor visualColor)
         {
             return Color.FromArgb(visualColor.Opacity, visualColor.Red, visualColor.Green, visualColor.Blue);
         }
@@ -124,7 +124,7 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization
         /// </summary>
         /// <param name="visual">The visual.</param>
         /// <returns>List&lt;GeometryModel3D&gt;.</returns>
-        public static List<GeometryModel3D> GetAllGeometryModels(Visual3D visual)
+        public static List<GeometryModel3D> GetAllGeometryModels(this Visual3D visual)
         {
             var geometryModels = new List<GeometryModel3D>();
 

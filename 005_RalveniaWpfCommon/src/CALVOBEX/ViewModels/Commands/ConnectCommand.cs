@@ -1,5 +1,4 @@
 using Ralvenia.Common.Communication.Managers.Connection;
-using Ralvenia.Common.Core.Resources.Helpers;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.Resources.Services.Licensing;
 using Ralvenia.Wpf.Common.Resources.Services.Working;

@@ -5,7 +5,6 @@ using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Naming;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Wpf.Common.CALVOBEX.Model.Dialogs;
 using Ralvenia.Wpf.Common.Resources.Services.DefaultProject;
 using Ralvenia.Wpf.Common.Resources.Services.Prompt;
 using Ralvenia.Wpf.Common.Resources.Services.Working;

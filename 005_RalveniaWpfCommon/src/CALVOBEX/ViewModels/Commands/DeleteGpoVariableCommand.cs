@@ -3,7 +3,6 @@ using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Managers.Projects.DataManagement;
 using Ralvenia.Common.Communication.Managers.Projects.Variables;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Projects;
 using Ralvenia.Wpf.Common.Resources.Services.Prompt;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using Ralvenia.Common.Communication.Managers.Execution;
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Common.Core.Resources.Helpers;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.Resources.Helpers;
 using Ralvenia.Wpf.Common.Resources.Services.Compilation;

@@ -8,7 +8,6 @@ using Ralvenia.Common.Communication.Drawing.Display;
 using Ralvenia.Common.Communication.Drawing.Display.DataManagement;
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Managers.Projects.DataManagement;
-using Ralvenia.Common.Communication.Managers.Projects.DataManagement.States;
 using Ralvenia.Common.Communication.Managers.VisualResources;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;

@@ -1,6 +1,5 @@
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Common.Core.Resources.Helpers;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Gpl;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Sequence;

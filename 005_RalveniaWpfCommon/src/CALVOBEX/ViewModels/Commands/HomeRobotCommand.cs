@@ -1,3 +1,5 @@
+using Ralvenia.Common.Core.Util;
+using Communication = Ralvenia.Common.Communication;
 using Ralvenia.Wpf.Common.Resources.Services.Working;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands

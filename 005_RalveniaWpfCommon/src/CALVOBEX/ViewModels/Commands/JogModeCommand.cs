@@ -1,3 +1,4 @@
+using Ralvenia.Common.Core.Util;
 using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Managers.JogControl;
 using Ralvenia.Wpf.Common.Resources.Services.Working;
@@ -27,11 +28,11 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
 
             switch (mode)
             {
-                case JogMode.IDLE: canJog = jogControlManager.CanIdleMode; break;
-                case JogMode.FREE: canJog = jogControlManager.CanFreeMode; break;
-                case JogMode.WORLD: canJog = jogControlManager.CanWorldMode; break;
-                case JogMode.TOOL: canJog = jogControlManager.CanToolMode; break;
-                case JogMode.JOINT: canJog = jogControlManager.CanJointMode; break;
+                case JogMode.Idle: canJog = jogControlManager.CanIdleMode; break;
+                case JogMode.Free: canJog = jogControlManager.CanFreeMode; break;
+                case JogMode.World: canJog = jogControlManager.CanWorldMode; break;
+                case JogMode.Tool: canJog = jogControlManager.CanToolMode; break;
+                case JogMode.Joint: canJog = jogControlManager.CanJointMode; break;
             }
 
             // Every mode is blocked while work is running, even when the manager allows it.
@@ -44,19 +45,19 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             {
                 // Choosing IDLE hands control to the computer rather than calling a separate idle
                 // setter.
-                case JogMode.IDLE:
+                case JogMode.Idle:
                     jogControlManager.SetComputerControl();
                     break;
-                case JogMode.FREE:
+                case JogMode.Free:
                     jogControlManager.SetFreeMode();
                     break;
-                case JogMode.WORLD:
+                case JogMode.World:
                     jogControlManager.SetWorldMode();
                     break;
-                case JogMode.TOOL:
+                case JogMode.Tool:
                     jogControlManager.SetToolMode();
                     break;
-                case JogMode.JOINT:
+                case JogMode.Joint:
                     jogControlManager.SetJointMode();
                     break;
                 // Unlisted modes do nothing, even though OnCanExecute may have enabled the command

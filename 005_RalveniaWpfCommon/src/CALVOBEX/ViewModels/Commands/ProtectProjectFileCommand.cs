@@ -1,6 +1,5 @@
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Core.Language;
-using Ralvenia.Common.Core.Resources.Helpers;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.Resources.Services.Prompt;
 using Ralvenia.Wpf.Common.Resources.Services.Working;

@@ -7,7 +7,6 @@ using Ralvenia.Common.Communication.Managers.Projects.DataManagement;
 using Ralvenia.Common.Communication.Managers.Projects.Variables;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Common.Core.Resources.Helpers;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Gpl;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Sequence;

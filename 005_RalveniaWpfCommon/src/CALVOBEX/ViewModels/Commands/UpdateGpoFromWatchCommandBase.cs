@@ -1,3 +1,4 @@
+using Communication = Ralvenia.Common.Communication;
 using Ralvenia.Common.Communication.Managers.Monitoring.ProjectData;
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Managers.Projects.DataManagement;

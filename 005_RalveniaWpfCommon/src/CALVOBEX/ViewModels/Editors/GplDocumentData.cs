@@ -2,7 +2,7 @@ using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.General.ViewModels.Find;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Execution;
-using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Solution;
+using ThreadState = Ralvenia.Common.Communication.Protocols.GplComm.GplThreadState;
 using Ralvenia.Wpf.Common.Resources.Helpers;
 
 using System;

@@ -1,5 +1,4 @@
 using Ralvenia.Common.Communication.Managers.Projects;
-using Ralvenia.Common.Core.Exceptions;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Util;

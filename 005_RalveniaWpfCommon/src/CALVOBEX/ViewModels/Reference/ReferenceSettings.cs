@@ -23,7 +23,6 @@ using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resolutio
 using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implementation;
 using Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find;
-using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editor.Compilation;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Gpl;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Sequence;
 using Ralvenia.Wpf.Common.Resources.Services.Compilation;

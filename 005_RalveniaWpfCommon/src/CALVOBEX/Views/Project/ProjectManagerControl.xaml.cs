@@ -1,6 +1,5 @@
 namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Project
 {
-    using ActiproSoftware.Windows.Controls.Docking.Events;
     using Ralvenia.Common.Communication.Managers.Projects;
     using Ralvenia.Wpf.Common.CALVOBEX.ViewModels;
     using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Ralvenia.Common.Communication.Managers.Projects;
-using Ralvenia.Wpf.Common.CALVOBEX.Helpers;
 using Ralvenia.Wpf.Common.Resources.Helpers;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Project {

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Threading;
 using Ralvenia.Common.Communication.Managers.Projects;
-using Ralvenia.Wpf.Common.Resources.Services.Projects;
 
 namespace Ralvenia.Wpf.Common.Resources.Services.Compilation
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Ralvenia.Common.Code.DataTypes.Sequence.DataManagement;
 using Ralvenia.Common.Core.Language;
 
-using Ralvenia.Wpf.Common.Resources.Services.AppDialog;
 using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.Gpl.Implementation;
 
 namespace Ralvenia.Wpf.Common.Resources.Services.Gpl

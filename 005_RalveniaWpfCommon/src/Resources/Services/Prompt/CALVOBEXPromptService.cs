@@ -80,6 +80,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using Ralvenia.Wpf.Common.Resources.Visualization;
 
 namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
 {

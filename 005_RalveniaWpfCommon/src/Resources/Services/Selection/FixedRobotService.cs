@@ -1,4 +1,3 @@
-using Ralvenia.Common.Lite.Reporting;
 
 namespace Ralvenia.Wpf.Common.Resources.Services.Selection
 {

@@ -1,5 +1,4 @@
 using Ralvenia.Common.Communication.Managers.JogControl;
-using Ralvenia.Common.Lite.Reporting;
 
 namespace Ralvenia.Wpf.Common.Resources.Services.Selection
 {

@@ -1,7 +1,6 @@
 using Ralvenia.Common.Code.DataTypes.Sequence.Defaults;
 using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Communication.Managers.Projects;
-using Ralvenia.Common.Lite.Reporting;
 
 namespace Ralvenia.Wpf.Common.Resources.Services.StatementDefaults
 {

@@ -9,7 +9,6 @@ using Ralvenia.Common.Communication.Processes.Vision.Stereoscopic;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Common.Lite.Reporting;
 
 namespace Ralvenia.Wpf.Common.Resources.Services.StereoRobotInfo
 {

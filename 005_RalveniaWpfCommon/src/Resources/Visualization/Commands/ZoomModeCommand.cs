@@ -3,6 +3,7 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.Commands
     using System.Windows.Input;
     using Ralvenia.Common.Core.Language;
     using Ralvenia.Common.Core.Logging;
+    using Ralvenia.Wpf.Common.Resources.Visualization.Commands.Base;
 
     /// <summary>
     /// Toolbar mode command for zoom interaction, bound to Shift+4.

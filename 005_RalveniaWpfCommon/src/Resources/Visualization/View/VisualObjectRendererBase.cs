@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
 using HelixToolkit.Wpf;
-using Ralvenia.Code;
 using Ralvenia.Common.Core.Drawing;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.General.ViewModels.Drawing;

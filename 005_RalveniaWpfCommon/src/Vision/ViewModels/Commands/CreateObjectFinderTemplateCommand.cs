@@ -2,7 +2,6 @@ using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Wpf.Common.Resources.Services.Prompt;
-using Ralvenia.Wpf.Common.Vision.ViewModels.Screens.Dialogs;
 using System;
 using System.Linq;
 using System.Windows;

@@ -7,7 +7,6 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl
 
     using Ralvenia.Common.Core.Language;
 
-    using Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Snippets;
 
     /// <summary>
     /// Compares two GPL sources after formatting both, so differences the formatter removes do not

@@ -5,7 +5,6 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl
 
     using Ralvenia.Common.Core.Language;
 
-    using Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Snippets;
 
     /// <summary>
     /// Formats GPL source with the same formatter the editor uses, applied to the whole document.

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using Ralvenia.Common.Code.DataTypes.Conditions;
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
 using Ralvenia.Common.Code.Statements.Registry;
-using Ralvenia.Common.Code.Statements.References;
+using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Core;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;

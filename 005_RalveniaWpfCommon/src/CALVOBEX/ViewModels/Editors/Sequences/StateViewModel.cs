@@ -4,20 +4,16 @@ using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Registry;
 using Ralvenia.Wpf.Common.Resources.Services.Prompt;
 using System;
-using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Synoptics.StatementDefinitions;
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
-using Ralvenia.Common.Code.Messages;
 using Microsoft.Msagl.Drawing;
 using System.Windows;
 using Ralvenia.Common.Code.DataTypes.Sequence;
 using Ralvenia.Common.Code.Statements.Instances;
-using Ralvenia.Common.Code.Templates.Sequence;
 using Point = System.Windows.Point;
 using Ralvenia.Common.Core.Util;
 using System.Runtime;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Language;
-using Ralvenia.Common.Code.DataTypes.Conditions.Containers;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Sequences
 {

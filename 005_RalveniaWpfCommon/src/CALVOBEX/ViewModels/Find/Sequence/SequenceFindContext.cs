@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Ralvenia.Common.Code.DataTypes;
-using Ralvenia.Common.Code.DataTypes.IO;
 using Ralvenia.Common.Code.DataTypes.Sequence.DataManagement;
 using Ralvenia.Common.Code.Statements.Registry;
 using Ralvenia.Common.Communication.Managers.Projects;

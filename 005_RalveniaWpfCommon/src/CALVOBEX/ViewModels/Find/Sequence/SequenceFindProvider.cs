@@ -6,7 +6,6 @@ using Ralvenia.Common.Code.Statements.Registry;
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Core.Language;
 using System.Text.RegularExpressions;
-using Ralvenia.Common.Code.DataTypes.IO;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Sequence
 {

@@ -14,21 +14,17 @@ using ActiproSoftware.Windows.Controls.Docking;
 
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels;
 using Ralvenia.Common.Communication.Managers.Projects;
-using Ralvenia.Common.Communication.Managers.Servers.Sockets;
 using Ralvenia.Common.Communication.Managers.Projects.Variables;
 
 using Ralvenia.Wpf.Common.Resources.Helpers;
 using Ralvenia.Wpf.Common.Resources.Services;
 using Ralvenia.Wpf.Common.Resources.Services.Compilation;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Objects;
-using Ralvenia.Wpf.Common.Resources.Services.Logging;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Sequences;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Compilation;
-using Ralvenia.Common.Communication.Managers.Clients.Servers;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Gpl;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Reference;
-using Ralvenia.Common.Communication.Managers.Projects.GplProcess;
 using Ralvenia.Wpf.Common.CALVOBEX.Views.Editors.Sequences;
 using Ralvenia.Common;
 

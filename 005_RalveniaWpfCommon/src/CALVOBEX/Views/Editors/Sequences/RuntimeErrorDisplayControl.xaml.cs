@@ -5,7 +5,6 @@ using System.Windows.Controls;
 
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Sequences;
-using Ralvenia.Common.Communication.Managers.Projects.Errors;
 
 #endregion
 

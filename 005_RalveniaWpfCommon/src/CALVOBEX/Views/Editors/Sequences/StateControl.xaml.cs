@@ -1,5 +1,5 @@
 using Ralvenia.Common.Code.Statements.Definition;
-using Ralvenia.Common.Code.Statements.Instance;
+using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Sequences;
 using Ralvenia.Wpf.Common.Resources.Helpers;
 using System.ComponentModel;

@@ -102,7 +102,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Editors.Sequences
         private readonly GplSequenceDocumentData sequenceData;
         private readonly Control parent;
         private readonly GraphViewer graphViewer;
-        private Graph graph;
+        private Microsoft.Msagl.Drawing.Graph graph;
         private readonly List<FlowchartNode> displayedNodes;
         private readonly List<ConnectionHandles> displayedConnections;
 
@@ -216,7 +216,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Editors.Sequences
         
         private void InitializeDefaultGraph()
         {
-            this.graph = new Graph();
+            this.graph = new Microsoft.Msagl.Drawing.Graph();
             this.graph.LayoutAlgorithmSettings.LiftCrossEdges = true;
             this.graph.LayoutAlgorithmSettings.EdgeRoutingSettings.EdgeRoutingMode = Microsoft.Msagl.Core.Routing.EdgeRoutingMode.Rectilinear;
             this.graph.Attr.BackgroundColor = Color.Transparent;
@@ -689,7 +689,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Editors.Sequences
             {
                 using (var ms = new System.IO.MemoryStream(Convert.FromBase64String(layout)))
                 {
-                    this.graph = Graph.ReadGraphFromStream(ms);
+                    this.graph = Microsoft.Msagl.Drawing.Graph.ReadGraphFromStream(ms);
                 }
 
                 // These settings are applied again after loading so that cached and default graphs

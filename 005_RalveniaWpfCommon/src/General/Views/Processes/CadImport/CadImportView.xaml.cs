@@ -1,19 +1,10 @@
 using Ralvenia.Wpf.Common.General.ViewModels.Processes.CadImport;
 using Ralvenia.Wpf.Common.General.ViewModels.Processes.CadImport.Steps;
 using Microsoft.Win32;
-using Ralvenia.Common.Core.Validation;
-using Ralvenia.Wpf.Common.Resources.Services.Dispatcher;
-using Ralvenia.Wpf.Common.Resources.Services.FileExplorer;
 using Ralvenia.Wpf.Common.Resources.Services.Notification;
-using Ralvenia.Wpf.Common.Resources.Services.ThumbnailProvider;
-using Ralvenia.Wpf.Common.Resources.ViewModels;
-using Ralvenia.Wpf.Common.Resources.Views.Dialogs.Loaders;
-using Ralvenia.Wpf.Common.Resources.Services.Loaders;
-using Ralvenia.Wpf.Common.Resources.Visualization.Services.CadImport;
 using System;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Ralvenia.Wpf.Common.Resources.Services.Graph;
 using System.Windows;
 
 namespace Ralvenia.Wpf.Common.General.Views.Processes.CadImport

@@ -2,10 +2,10 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using HelixToolkit.Wpf;
 using Ralvenia.Common.Core.Drawing.Primitives.Visuals;
-using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Rendering;
-using Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering.Resources;
+using Ralvenia.Wpf.Common.Resources.Visualization;
+using Ralvenia.Wpf.Common.Resources.Visualization.View.Resources;
 
-namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering.Renderers
+namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers
 {
     /// <summary>
     /// Renders a plane as a small origin sphere, an optional flat box spanning DX by DY, a sphere

@@ -7,9 +7,9 @@ using System.Windows.Media.Media3D;
 using Ralvenia.Common.Communication.Drawing.Robots;
 using Ralvenia.Common.Core.Drawing.Primitives.Visuals;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Rendering;
+using Ralvenia.Wpf.Common.Resources.Visualization;
 
-namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering.Renderers
+namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers
 {
     /// <summary>
     /// Draws a robot as one cached model per joint, each placed at its joint location, with

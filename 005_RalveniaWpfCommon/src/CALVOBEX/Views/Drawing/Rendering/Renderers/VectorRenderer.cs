@@ -2,9 +2,9 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using HelixToolkit.Wpf;
 using Ralvenia.Common.Core.Drawing.Primitives.Visuals;
-using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Rendering;
+using Ralvenia.Wpf.Common.Resources.Visualization;
 
-namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering.Renderers
+namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers
 {
     internal class VectorRenderer : VisualObjectRendererBase
     {
@@ -33,7 +33,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering.Renderers
             visual.Point1 = new System.Windows.Media.Media3D.Point3D(visualObject.StartPoint.X, visualObject.StartPoint.Y, visualObject.StartPoint.Z);
             visual.Point2 = new System.Windows.Media.Media3D.Point3D(visualObject.EndPoint.X, visualObject.EndPoint.Y, visualObject.EndPoint.Z);
 
-            visual.Fill = new SolidColorBrush(visualObject.Color.ToColor());
+            visual.Fill = new SolidColorBrush(VisualizerUtils.ToColor(visualObject.Color));
 
             // Indexed so picking the arrow's geometry can be traced back to this renderer.
             this.IndexGeometryModelForSelection(visual);

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
-using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Processes.SafetyZones.Steps;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.IO;
 using OxyPlot;
 using OxyPlot.Series;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Ralvenia.Common.Communication.Controllers.Context;
 using Ralvenia.Common.Communication.Controllers;
-using Ralvenia.Common.Communication.Drawing.Display.References;
+using Ralvenia.Common.Communication.Drawing.References;
 using Ralvenia.Common.Communication.Managers.Connection;
 using Ralvenia.Common.Communication.Managers.Projects.DataManagement;
 using Ralvenia.Common.Communication.Managers.Projects.Variables;

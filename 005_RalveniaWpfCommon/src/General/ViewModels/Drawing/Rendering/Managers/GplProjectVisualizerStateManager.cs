@@ -11,10 +11,8 @@ using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Managers.VisualResources;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Common.Core.Rendering;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Common.Core.Drawing;
-using Ralvenia.Wpf.Common.Editors.Events;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Objects;
 using Ralvenia.Wpf.Common.Resources.Visualization;
 

@@ -1,9 +1,7 @@
 using System.ComponentModel;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Language;
-using Ralvenia.Common.Core.Settings.UserSettings;
 using Ralvenia.Wpf.Common.Resources.Process;
-using Ralvenia.Wpf.Common.Resources.Models;
 using Ralvenia.Common.Communication.Processes.Vision;
 
 namespace Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.Steps

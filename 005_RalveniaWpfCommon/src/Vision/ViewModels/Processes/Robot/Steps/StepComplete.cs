@@ -1,6 +1,5 @@
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Language;
-using Ralvenia.Common.Core.Settings.UserSettings;
 using Ralvenia.Wpf.Common.Resources.Process;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 

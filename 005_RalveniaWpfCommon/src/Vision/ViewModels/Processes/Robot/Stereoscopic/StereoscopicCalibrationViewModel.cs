@@ -5,7 +5,6 @@ using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Settings;
-using Ralvenia.Common.Core.Settings.UserSettings;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Communication.Processes.Vision;

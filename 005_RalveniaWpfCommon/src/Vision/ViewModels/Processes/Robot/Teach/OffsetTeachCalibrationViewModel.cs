@@ -5,19 +5,11 @@ using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Wpf.Common.Resources.Language;
 using Ralvenia.Common.Core.Settings;
-using Ralvenia.Wpf.Common.Resources.LogView;
 using Ralvenia.Wpf.Common.Resources.Process;
-using Ralvenia.Wpf.Common.Resources.Services.FileSystemAutomation;
-using Ralvenia.Wpf.Common.Resources.Services.FileSystemDialogs;
-using Ralvenia.Wpf.Common.Resources.Services.GraphicsDialogs;
 using Ralvenia.Wpf.Common.Resources.Services.Notification;
-using Ralvenia.Wpf.Common.Resources.Services.PdfViewer;
-using Ralvenia.Wpf.Common.Resources.Services.ProgressNotification;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.Teach.Steps;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.Steps;
-using Ralvenia.Common.Communication.Robots;
 using Ralvenia.Common.Communication.Processes;
 using Ralvenia.Common.Communication.Processes.Vision;
 using Ralvenia.Common.Communication.Processes.Vision.TeachOffset;
@@ -28,8 +20,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Common.Communication.Managers.Authorization;
-using Ralvenia.Common.Core.Messages;
 
 namespace Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.Teach
 {

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Common.Core.Settings.UserSettings;
 using Ralvenia.Wpf.Common.Resources.Process;
 using Ralvenia.Common.Communication.Vision;
 using Ralvenia.Common.Communication.Vision.RobotComm;

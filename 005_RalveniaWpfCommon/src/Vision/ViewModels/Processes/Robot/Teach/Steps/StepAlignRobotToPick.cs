@@ -1,6 +1,5 @@
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Wpf.Common.Resources.Language;
 using Ralvenia.Common.Communication.Processes.Vision.TeachOffset;
 
 using System.ComponentModel;

@@ -1,7 +1,6 @@
 using Ralvenia.Common.Communication.Processes.Vision.TeachOffset;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Wpf.Common.Resources.Language;
 
 using System.ComponentModel;
 using Ralvenia.Wpf.Common.Resources.Process;

@@ -55,10 +55,10 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Imple
             IAstNode node = parseData.Ast.FindDescendantNode(parseDataSnapshotOffset) ?? parseData.Ast;
             while (node != null) {
                 switch(node.Id) {
-                    case LanguageConstants.AstNodeTypeIds.CompilationUnit:
+                    case DotNetAstNodeId.CompilationUnit:
                         result = new AutoCompleteData(node, null, null, null);
                         break;
-                    case LanguageConstants.AstNodeTypeIds.ClassDeclaration:
+                    case DotNetAstNodeId.ClassDeclaration:
                         ClassDeclaration classDeclaration = node as ClassDeclaration;
                         if (classDeclaration != null) {
                             // An offset inside the body belongs to a member of the class, not to
@@ -69,7 +69,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Imple
                             }
                         }
                         break;
-                    case LanguageConstants.AstNodeTypeIds.ConstructorDeclaration:
+                    case DotNetAstNodeId.ConstructorDeclaration:
                         ConstructorDeclaration constructorDeclaration = node as ConstructorDeclaration;
                         if (constructorDeclaration != null) {
                             if ((constructorDeclaration.Body == null) || (!constructorDeclaration.Body.Contains(parseDataSnapshotOffset))) {
@@ -77,7 +77,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Imple
                             }
                         }
                         break;
-                    case LanguageConstants.AstNodeTypeIds.DelegateDeclaration:
+                    case DotNetAstNodeId.DelegateDeclaration:
                         DelegateDeclaration delegateDeclaration = node as DelegateDeclaration;
                         if (delegateDeclaration != null) {
                             // Delegates have no body, so any offset within the declaration targets
@@ -85,7 +85,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Imple
                             result = new AutoCompleteData(node, (delegateDeclaration.HasTypeParameters ? delegateDeclaration.TypeParameters : null), delegateDeclaration.ReturnType, (delegateDeclaration.HasParameters ? delegateDeclaration.Parameters : null));
                         }
                         break;
-                    case LanguageConstants.AstNodeTypeIds.EnumerationDeclaration:
+                    case DotNetAstNodeId.EnumerationDeclaration:
                         EnumerationDeclaration enumerationDeclaration = node as EnumerationDeclaration;
                         if (enumerationDeclaration != null) {
                             if ((enumerationDeclaration.Body == null) || (!enumerationDeclaration.Body.Contains(parseDataSnapshotOffset))) {
@@ -93,7 +93,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Imple
                             }
                         }
                         break;
-                    case LanguageConstants.AstNodeTypeIds.EventDeclaration:
+                    case DotNetAstNodeId.EventDeclaration:
                         EventDeclaration eventDeclaration = node as EventDeclaration;
                         if (eventDeclaration != null) {
                             if ((eventDeclaration.Body == null) || (!eventDeclaration.Body.Contains(parseDataSnapshotOffset))) {
@@ -101,7 +101,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Imple
                             }
                         }
                         break;
-                    case LanguageConstants.AstNodeTypeIds.FieldDeclaration:
+                    case DotNetAstNodeId.FieldDeclaration:
                         FieldDeclaration fieldDeclaration = node as FieldDeclaration;
                         if (fieldDeclaration != null) {
                             // Only the first declarator is used, so a field such as "int a, b;" is
@@ -114,7 +114,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Imple
                             }
                         }
                         break;
-                    case LanguageConstants.AstNodeTypeIds.InterfaceDeclaration:
+                    case DotNetAstNodeId.InterfaceDeclaration:
                         InterfaceDeclaration interfaceDeclaration = node as InterfaceDeclaration;
                         if (interfaceDeclaration != null) {
                             if ((interfaceDeclaration.Body == null) || (!interfaceDeclaration.Body.Contains(parseDataSnapshotOffset))) {
@@ -122,7 +122,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Imple
                             }
                         }
                         break;
-                    case LanguageConstants.AstNodeTypeIds.MethodDeclaration:
+                    case DotNetAstNodeId.MethodDeclaration:
                         MethodDeclaration methodDeclaration = node as MethodDeclaration;
                         if (methodDeclaration != null) {
                             if ((methodDeclaration.Body == null) || (!methodDeclaration.Body.Contains(parseDataSnapshotOffset))) {
@@ -130,7 +130,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Imple
                             }
                         }
                         break;
-                    case LanguageConstants.AstNodeTypeIds.OperatorDeclaration:
+                    case DotNetAstNodeId.OperatorDeclaration:
                         OperatorDeclaration operatorDeclaration = node as OperatorDeclaration;
                         if (operatorDeclaration != null) {
                             if ((operatorDeclaration.Body == null) || (!operatorDeclaration.Body.Contains(parseDataSnapshotOffset))) {
@@ -138,7 +138,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Imple
                             }
                         }
                         break;
-                    case LanguageConstants.AstNodeTypeIds.PropertyDeclaration:
+                    case DotNetAstNodeId.PropertyDeclaration:
                         PropertyDeclaration propertyDeclaration = node as PropertyDeclaration;
                         if (propertyDeclaration != null) {
                             if ((propertyDeclaration.Body == null) || (!propertyDeclaration.Body.Contains(parseDataSnapshotOffset))) {
@@ -146,7 +146,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Imple
                             }
                         }
                         break;
-                    case LanguageConstants.AstNodeTypeIds.StructureDeclaration:
+                    case DotNetAstNodeId.StructureDeclaration:
                         StructureDeclaration structureDeclaration = node as StructureDeclaration;
                         if (structureDeclaration != null) {
                             if ((structureDeclaration.Body == null) || (!structureDeclaration.Body.Contains(parseDataSnapshotOffset))) {
@@ -279,9 +279,9 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Imple
             // delegates, methods and operators do.
             if ((data.HasReturnType) && (data.TargetAstNode != null)) {
                 switch(data.TargetAstNode.Id) {
-                    case LanguageConstants.AstNodeTypeIds.DelegateDeclaration:
-                    case LanguageConstants.AstNodeTypeIds.MethodDeclaration:
-                    case LanguageConstants.AstNodeTypeIds.OperatorDeclaration:
+                    case DotNetAstNodeId.DelegateDeclaration:
+                    case DotNetAstNodeId.MethodDeclaration:
+                    case DotNetAstNodeId.OperatorDeclaration:
                         postCommentBuilder.Append("\n");
                         postCommentBuilder.Append(baseIndent);
                         postCommentBuilder.Append(delimiter);

@@ -5,7 +5,6 @@ using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt;
 using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation;
 using ActiproSoftware.Text;
 using ActiproSoftware.Text.Analysis;
-using ActiproSoftware.Text.Documentation;
 using ActiproSoftware.Text.Implementation;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Implementation

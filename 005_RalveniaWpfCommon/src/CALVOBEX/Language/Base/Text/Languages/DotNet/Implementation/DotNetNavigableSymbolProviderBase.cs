@@ -12,7 +12,6 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Imple
 
     using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast;
     using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation;
-    using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Utility;
 
     /// <summary>
     /// Represents a base class to use when implementing an <see cref="ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.INavigableSymbolProvider"/> for the <see cref="DotNetLanguage"/>.

@@ -38,6 +38,10 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 		/// <summary>
 		/// Other.
 		/// </summary>
-		Other = 6
+		Other = 6,
+
+		Constant = 7,
+
+		EnumerationMember = 8
 	}
 }

@@ -117,88 +117,88 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 		{
 			// Skips ahead to the next Statement and continues parsing instead of failing the whole
 			// rule.
-			this.AdvanceToNonTerminals(state, null, null, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, null, null, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockDo(IParserState state)
 		{
-			this.AdvanceToNonTerminals(state, 11141, null, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, 11141, null, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockClass(IParserState state)
 		{
 			// Class, Module and Property recovery pass false, unlike the statement blocks that
 			// pass true.
-			this.AdvanceToNonTerminals(state, 11109, 11084, false, new string[] { "ClassMemberDeclaration" });
+			AdvanceToNonTerminals(state, 11109, 11084, false, new string[] { "ClassMemberDeclaration" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockFor(IParserState state)
 		{
-			this.AdvanceToNonTerminals(state, 11153, null, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, 11153, null, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockFunction(IParserState state)
 		{
-			this.AdvanceToNonTerminals(state, 11109, 11120, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, 11109, 11120, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockGet(IParserState state)
 		{
-			this.AdvanceToNonTerminals(state, 11109, 11121, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, 11109, 11121, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockIf(IParserState state)
 		{
 			// Recovery also resumes at ElseIf, so a bad line in one branch does not swallow the
 			// following branches.
-			this.AdvanceToNonTerminals(state, 11109, 11128, true, new string[] { "Statement", "ElseIfStatement" });
+			AdvanceToNonTerminals(state, 11109, 11128, true, new string[] { "Statement", "ElseIfStatement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockModule(IParserState state)
 		{
-			this.AdvanceToNonTerminals(state, 11109, 11144, false, new string[] { "ModuleMemberDeclaration" });
+			AdvanceToNonTerminals(state, 11109, 11144, false, new string[] { "ModuleMemberDeclaration" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockProperty(IParserState state)
 		{
-			this.AdvanceToNonTerminals(state, 11109, 11172, false, new string[] { "PropertyAccessorDeclaration" });
+			AdvanceToNonTerminals(state, 11109, 11172, false, new string[] { "PropertyAccessorDeclaration" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockSelect(IParserState state)
 		{
-			this.AdvanceToNonTerminals(state, 11109, 11183, true, new string[] { "Statement", "CaseStatement" });
+			AdvanceToNonTerminals(state, 11109, 11183, true, new string[] { "Statement", "CaseStatement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockSet(IParserState state)
 		{
-			this.AdvanceToNonTerminals(state, 11109, 11184, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, 11109, 11184, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockSub(IParserState state)
 		{
-			this.AdvanceToNonTerminals(state, 11109, 11194, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, 11109, 11194, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockTry(IParserState state)
 		{
-			this.AdvanceToNonTerminals(state, 11109, 11200, true, new string[] { "Statement", "CatchStatement", "FinallyStatement" });
+			AdvanceToNonTerminals(state, 11109, 11200, true, new string[] { "Statement", "CatchStatement", "FinallyStatement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockWhile(IParserState state)
 		{
-			this.AdvanceToNonTerminals(state, 11109, 11211, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, 11109, 11211, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockWith(IParserState state)
 		{
-			this.AdvanceToNonTerminals(state, 11109, 11213, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, 11109, 11213, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorCompilationUnit(IParserState state)
 		{
 			// Top-level recovery stops at any of the compilation unit sections so the rest of the
 			// file still parses.
-			this.AdvanceToNonTerminals(state, null, null, false, new string[] { "OptionStatement", "ImportsStatements", "AttributeStatement", "NamespaceDeclaration", "TypeDeclaration" });
+			AdvanceToNonTerminals(state, null, null, false, new string[] { "OptionStatement", "ImportsStatements", "AttributeStatement", "NamespaceDeclaration", "TypeDeclaration" });
 			return ParserErrorResults.Continue;
 		}
 		private static void PopPendingDocumentationComment(IParserState state)

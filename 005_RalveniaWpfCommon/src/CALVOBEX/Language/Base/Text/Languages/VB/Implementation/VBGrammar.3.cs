@@ -1,13 +1,8 @@
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implementation
 {
-    using ActiproSoftware.Text.Languages.DotNet.Reflection;
-    using ActiproSoftware.Text.Languages.VB;
     using ActiproSoftware.Text.Parsing.LLParser;
-    using ActiproSoftware.Text.Parsing.LLParser.Configuration;
-    using ActiproSoftware.Text.Parsing.LLParser.Engine;
     using ActiproSoftware.Text.Parsing.LLParser.Implementation;
-    using ActiproSoftware.Text.Resources;
-    using Ast.Implementation;
+    using ActiproSoftware.Text.Parsing;
     using DotNet.Ast;
     using DotNet.Ast.Implementation;
     using DotNet.Implementation;

@@ -7,7 +7,6 @@ using ActiproSoftware.Text.Parsing.LLParser;
 using ActiproSoftware.Text.Parsing.LLParser.Implementation;
 using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast;
 using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Implementation;
-using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resources;
 using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implementation

@@ -1,8 +1,5 @@
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implementation
 {
-    using ActiproSoftware.Text.Languages.DotNet.Reflection;
-    using ActiproSoftware.Text.Languages.VB;
-    using ActiproSoftware.Text.Resources;
     using System;
 
     /// <summary>

@@ -5,7 +5,6 @@ using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Implement
 using ActiproSoftware.Text;
 using ActiproSoftware.Text.Lexing; 
 using ActiproSoftware.Text.Lexing.Implementation; 
-using ActiproSoftware.Text.RegularExpressions;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implementation
 {

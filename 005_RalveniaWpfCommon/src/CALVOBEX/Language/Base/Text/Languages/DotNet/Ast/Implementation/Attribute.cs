@@ -1,7 +1,6 @@
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation{
 	using System;
 	using System.Collections.Generic;
-	using ActiproSoftware.ComponentModel;
 	using ActiproSoftware.Text.Parsing.Implementation;
 	using ActiproSoftware.Text.Utility;
 

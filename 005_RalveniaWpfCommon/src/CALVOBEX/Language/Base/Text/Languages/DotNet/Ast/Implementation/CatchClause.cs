@@ -6,7 +6,6 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.I
     using ActiproSoftware.Text.Lexing;
     using ActiproSoftware.Text.Parsing;
     using ActiproSoftware.Text.Parsing.Implementation;
-    using ActiproSoftware.Text.Scope;
     using ActiproSoftware.Text.Utility;
     
     [GeneratedCode("LanguageDesigner", "12.2.572.0")]

@@ -1,5 +1,4 @@
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation{
-	using ActiproSoftware.ComponentModel;
 	using ActiproSoftware.Text.Utility;
 
 

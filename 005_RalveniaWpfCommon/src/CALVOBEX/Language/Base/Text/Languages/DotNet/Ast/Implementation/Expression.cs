@@ -1,6 +1,5 @@
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation{
 	using System;
-	using ActiproSoftware.ComponentModel;
 	using ActiproSoftware.Text.Parsing;
 	using ActiproSoftware.Text.Parsing.Implementation;
 	using ActiproSoftware.Text.Utility;

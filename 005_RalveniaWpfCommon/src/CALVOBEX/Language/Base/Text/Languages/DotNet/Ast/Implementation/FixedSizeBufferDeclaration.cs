@@ -1,6 +1,5 @@
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation{
 	using System.Collections.Generic;
-	using ActiproSoftware.ComponentModel;
 	using ActiproSoftware.Text.Utility;
 
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Shared;
-using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Utility;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection.Implementation {
   /// <summary>

@@ -1,4 +1,3 @@
-using ActiproSoftware.Text.Languages.DotNet.Reflection.Utility.Internal;
 using System;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection.Implementation {

@@ -1,5 +1,3 @@
-using ActiproSoftware.Text.Languages.DotNet.Reflection.Utility;
-using ActiproSoftware.Text.Languages.DotNet.Reflection.Utility.Internal;
 using System.Collections.Generic;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection.Implementation {

@@ -1,4 +1,3 @@
-using ActiproSoftware.Text.Languages.DotNet.Reflection.Utility.Internal;
 using System;
 using System.Collections.Generic;
 using System.Linq;

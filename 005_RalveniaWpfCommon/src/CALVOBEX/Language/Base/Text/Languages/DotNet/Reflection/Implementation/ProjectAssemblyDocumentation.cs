@@ -1,4 +1,3 @@
-using ActiproSoftware.Text.Languages.DotNet.Resolution;
 using System;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection.Implementation {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ActiproSoftware.Text.Languages.DotNet.Reflection.Utility.Internal;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection.Implementation {
 	/// <summary>

@@ -1,4 +1,3 @@
-using ActiproSoftware.Text.Languages.DotNet.Reflection.Utility.Internal;
 using ActiproSoftware.Text.Utility;
 using System.Xml.Serialization;
 

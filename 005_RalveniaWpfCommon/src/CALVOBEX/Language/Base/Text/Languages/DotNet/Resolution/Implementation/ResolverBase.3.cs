@@ -78,7 +78,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 		/// <c>true</c> if the <paramref name="typeDecl"/> AST node was resolved in the <paramref name="scopeManager"/> context;
 		/// otherwise <c>false</c>.
 		/// </returns>
-		private bool ResolveTypeDeclaration(ResolverScopeManager scopeManager, TypeDeclaration typeDecl, bool? isInstance) {
+		private bool ResolveTypeDeclaration(ResolverScopeManager scopeManager, TypeDeclaration typeDecl, bool? isInstance = null) {
 			if (typeDecl != null) {
 				var name = typeDecl.GetAstQualifiedName();
 				if (name != null) {

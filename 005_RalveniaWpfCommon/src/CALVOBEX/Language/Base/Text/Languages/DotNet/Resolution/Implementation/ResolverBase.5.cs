@@ -8,6 +8,7 @@ using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast;
 using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation;
 using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection;
 using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection.Implementation;
+using UsingDirective = Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation.UsingDirective;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resolution.Implementation
 {
@@ -32,7 +33,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
                 // match anything.
                 if ((string.IsNullOrEmpty(localVariableName)) && (variableDecl.Source != null)) {
                     Expression expression = variableDecl.Source;
-                    if (!this.TryGetImplicitPropertyDefinitionData(allowAggregationFunctions, ref localVariableName, ref expression)) {
+                    if (!TryGetImplicitPropertyDefinitionData(allowAggregationFunctions, ref localVariableName, ref expression)) {
                         localVariableName = null;
                     }
                 }
@@ -65,7 +66,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
                                     if ((allowAggregationFunctions) && (variableDecl.Source.Id == AstNodeId.InvocationExpression)) {
                                         Expression tempExpression = variableDecl.Source;
                                         string tempVariableName = null;
-                                        if (this.TryGetImplicitPropertyDefinitionData(allowAggregationFunctions, ref tempVariableName, ref tempExpression)) {
+                                        if (TryGetImplicitPropertyDefinitionData(allowAggregationFunctions, ref tempVariableName, ref tempExpression)) {
                                             variableType = ResolveToTypeDefinition(scopeManager, tempExpression);
                                         }
                                     }
@@ -490,7 +491,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
         private PropertyDefinition CreateAnonymousTypePropertyDefinition(ResolverScopeManager scopeManager, AnonymousTypeDefinition anonymousType, string memberName, Expression initializer, bool allowAggregationFunctions, bool allowReturnTypeResolution, bool useItemType) {
             
             Expression expression = initializer;
-            if (this.TryGetImplicitPropertyDefinitionData(allowAggregationFunctions, ref memberName, ref expression)) {
+            if (TryGetImplicitPropertyDefinitionData(allowAggregationFunctions, ref memberName, ref expression)) {
                 PropertyDefinition propertyDefinition = new PropertyDefinition();
                 propertyDefinition.flags = TypeMemberDefinitionBase.Flags.IsProperty | TypeMemberDefinitionBase.Flags.IsPublic | TypeMemberDefinitionBase.Flags.IsReadOnly;
                 propertyDefinition.declaringType = anonymousType;

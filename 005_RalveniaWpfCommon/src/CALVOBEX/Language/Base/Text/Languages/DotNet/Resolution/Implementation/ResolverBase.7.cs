@@ -216,7 +216,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
                 var index = scopeManager.Context.ContainingAstNode;
                 // The with-statement enclosing the expression's own non-expression ancestor is
                 // excluded from the search.
-                var exceptNode = this.GetNonAstExpressionAncestor(expression);
+                var exceptNode = GetNonAstExpressionAncestor(expression);
                 // Walks outward from the containing node to the nearest with-statement whose
                 // target expression starts before this expression.
                 while (index != null)

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation;
-using CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection;
-using CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection.Implementation;
+using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation;
+using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection;
+using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection.Implementation;
 using System.Text;
 using System.Linq;
 
-namespace CALVOBEX.Language.Base.Text.Languages.DotNet.Resolution.Implementation
+namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resolution.Implementation
 {
 	/// <summary>
 	/// An <see cref="IResolver"/> that includes common implementation.

@@ -8,6 +8,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 	using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation;
 	using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection;
 	using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection.Implementation;
+	using QualifiedName = Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation.QualifiedName;
+	using SimpleName = Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation.SimpleName;
 	
 	/// <summary>
 	/// Class containing base functionality for language resolvers
@@ -25,6 +27,24 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 		/// Returns a value indicating whether the resolver can use qualified name aliases
 		/// </summary>
 		public abstract bool CanUseQualifiedNameAliases { get; }
+
+		/// <summary>Returns whether names compare case-sensitively in the language.</summary>
+		public abstract bool IsCaseSensitive { get; }
+
+		/// <summary>Returns whether a for each loop variable without a type takes its type from the enumerated collection.</summary>
+		public abstract bool CanResolveImplicitForEachStatementVariableDeclarators { get; }
+
+		/// <summary>Returns whether child namespaces of imported namespaces can be named without qualification.</summary>
+		public abstract bool CanResolveImportedChildNamespaces { get; }
+
+		/// <summary>Returns whether types of imported namespaces can be named without qualification.</summary>
+		public abstract bool CanResolveImportedTypes { get; }
+
+		/// <summary>Returns whether members of standard modules can be named without the module name.</summary>
+		public abstract bool CanResolveStandardModules { get; }
+
+		/// <summary>Returns whether a type's type parameters are found before its nested types of the same name.</summary>
+		public abstract bool CanResolveTypeParametersBeforeNestedTypes { get; }
 		
 		#endregion
 		
@@ -462,7 +482,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 										AggregateQueryOperator aggregateOperator = queryOperator as AggregateQueryOperator;
 										if (aggregateOperator != null)
 										{
-											ProjectionExpression projection = aggregateOperator.Projection;
+											RangeVariableDeclaration projection = aggregateOperator.Projection;
 											if ((projection != null) && projection.HasDeclarators)
 											{
 												foreach (RangeVariableDeclarator rangeVariableDeclarator in projection.Declarators)
@@ -616,7 +636,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 										LetQueryOperator letOperator = queryOperator as LetQueryOperator;
 										if (letOperator != null)
 										{
-											ProjectionExpression projection = letOperator.Projection;
+											RangeVariableDeclaration projection = letOperator.Projection;
 											if (projection != null)
 											{
 												if (projection.HasDeclarators)

@@ -1,9 +1,9 @@
-using CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation;
-using CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection;
+using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.Implementation;
+using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection;
 using System;
 using System.Collections.Generic;
 
-namespace CALVOBEX.Language.Base.Text.Languages.DotNet.Resolution.Implementation
+namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resolution.Implementation
 {
 	/// <summary>
 	/// Represents the data associated with a resolution process.
