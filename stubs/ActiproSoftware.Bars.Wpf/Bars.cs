@@ -34,3 +34,8 @@ namespace ActiproSoftware.Windows.Controls.Bars {
 	public class BarMenuItem : MenuItem { public string Key { get; set; } }
 	public class BarComboBox : ComboBox { public string Key { get; set; } }
 }
+
+namespace ActiproSoftware.Products.Bars {
+	public enum SRName { } // the stand-in shows no built-in texts
+	public static class SR { public static void SetCustomString(string name, string value) { } }
+}

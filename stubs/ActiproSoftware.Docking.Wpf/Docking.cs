@@ -73,3 +73,15 @@ namespace ActiproSoftware.Windows.Controls.Docking {
 	public class Workspace : ContentControl { }
 	public class TabbedMdiHost : Control { }
 }
+
+namespace ActiproSoftware.Windows.Controls.Docking.Serialization {
+	public class DockSiteLayoutSerializer {
+		public string SaveToString(DockSite dockSite) => string.Empty;
+		public void LoadFromString(string layout, DockSite dockSite) { }
+	}
+}
+
+namespace ActiproSoftware.Products.Docking {
+	public enum SRName { } // the stand-in shows no built-in texts
+	public static class SR { public static void SetCustomString(string name, string value) { } }
+}

@@ -36,6 +36,7 @@ namespace ActiproSoftware.Text.Implementation {
 
 	public class TextSnapshot : ITextSnapshot {
 		public TextSnapshot(ITextDocument document, string text) { Document = document; Text = text ?? string.Empty; }
+		public char this[int offset] => Text[offset];
 		public ITextDocument Document { get; }
 		public string Text { get; }
 		public int Length => Text.Length;
@@ -69,6 +70,7 @@ namespace ActiproSoftware.Text.Implementation {
 	internal class TextSnapshotReader : ITextSnapshotReader {
 		public TextSnapshotReader(ITextSnapshot snapshot) { Snapshot = snapshot; }
 		public ITextSnapshot Snapshot { get; }
+		public ITextBufferReader BufferReader => new TextBufferReader(Snapshot.Text) { Offset = Offset };
 		public int Offset { get; set; }
 		public IToken Token => null;
 		public string TokenText => null;
@@ -85,6 +87,24 @@ namespace ActiproSoftware.Text.Implementation {
 		public IToken ReadToken() => null;
 		public IToken ReadTokenReverse() => null;
 		public char ReadCharacterReverse() => IsAtSnapshotStart ? '\0' : Snapshot.Text[--Offset];
+	}
+
+	internal class TextBufferReader : ITextBufferReader {
+		private readonly string text;
+		private readonly Stack<int> offsets = new Stack<int>();
+		public TextBufferReader(string text) { this.text = text; }
+		public int Offset { get; set; }
+		public int Length => text.Length;
+		public bool IsAtEnd => Offset >= text.Length;
+		public bool IsAtStart => Offset <= 0;
+		public bool IsWhitespaceOnlyBeforeOnLine { get { int start = text.LastIndexOf('\n', Math.Max(0, Offset - 1)) + 1; return string.IsNullOrWhiteSpace(text.Substring(start, Math.Max(0, Offset - start))); } }
+		public char Peek() => IsAtEnd ? '\0' : text[Offset];
+		public char PeekReverse() => IsAtStart ? '\0' : text[Offset - 1];
+		public char Read() => IsAtEnd ? '\0' : text[Offset++];
+		public char ReadReverse() => IsAtStart ? '\0' : text[--Offset];
+		public void Push() => offsets.Push(Offset);
+		public void Pop() => Offset = offsets.Pop();
+		public string GetSubstring(int offset, int length) => text.Substring(offset, length);
 	}
 
 	internal class TextChange : ITextChange {

@@ -41,7 +41,6 @@ namespace ActiproSoftware.Text.Parsing.LLParser {
 
 	public interface ILLParseData : IParseData, IParseErrorProvider {
 		IAstNode Ast { get; }
-		ITextSnapshot Snapshot { get; }
 	}
 
 	public class NonTerminal {
@@ -80,6 +79,7 @@ namespace ActiproSoftware.Text.Parsing.LLParser.Implementation {
 	public abstract class LLParserBase : ILLParser {
 		protected LLParserBase(Grammar grammar) { Grammar = grammar; }
 		public Grammar Grammar { get; }
+		public virtual IParseData Parse(IParseRequest request) => CreateParseData(request, null);
 		protected virtual IParseData CreateParseData(IParseRequest request, IParserState state) { var data = new LLParseData(); InitializeParseData(data, state); return data; }
 		protected void InitializeParseData(LLParseData parseData, IParserState state) { parseData.Snapshot = null; }
 	}

@@ -25,10 +25,10 @@ namespace ActiproSoftware.Text.Parsing {
 	}
 
 	public interface IParseData { }
-	public interface IParseErrorProvider { IEnumerable<IParseError> Errors { get; } }
+	public interface IParseErrorProvider { IEnumerable<IParseError> Errors { get; } ITextSnapshot Snapshot { get; } }
 	public interface IParseRequest { string SourceKey { get; } }
 	public interface IParseTarget { Guid UniqueId { get; } void NotifyParseComplete(IParseRequest request, IParseData result); }
-	public interface IParser { }
+	public interface IParser { IParseData Parse(IParseRequest request); }
 
 	public class ParseDataPropertyChangedEventArgs : EventArgs {
 		public ParseDataPropertyChangedEventArgs(IParseData oldValue, IParseData newValue) { OldValue = oldValue; NewValue = newValue; }
@@ -38,6 +38,15 @@ namespace ActiproSoftware.Text.Parsing {
 }
 
 namespace ActiproSoftware.Text.Parsing.Implementation {
+	public class ParseRequest : IParseRequest {
+		public ParseRequest(string sourceKey, ITextBufferReader textBufferReader, IParser parser, IParseTarget parseTarget) { SourceKey = sourceKey; TextBufferReader = textBufferReader; Parser = parser; ParseTarget = parseTarget; }
+		public string SourceKey { get; }
+		public ITextBufferReader TextBufferReader { get; }
+		public IParser Parser { get; }
+		public IParseTarget ParseTarget { get; }
+		public ITextSnapshot Snapshot { get; set; }
+	}
+
 	public class ParseError : IParseError {
 		public ParseError(ParseErrorLevel level, string description, TextPositionRange positionRange) { Level = level; Description = description; PositionRange = positionRange; }
 		public ParseErrorLevel Level { get; }

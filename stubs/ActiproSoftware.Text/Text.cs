@@ -35,6 +35,7 @@ namespace ActiproSoftware.Text {
 		public int Length => EndOffset - StartOffset;
 		public int AbsoluteLength => Math.Abs(Length);
 		public bool IsDeleted => StartOffset < 0;
+		public bool Contains(int offset) => offset >= StartOffset && offset < EndOffset;
 		public bool Contains(TextRange textRange) => textRange.StartOffset >= StartOffset && textRange.EndOffset <= EndOffset;
 	}
 
@@ -113,6 +114,7 @@ namespace ActiproSoftware.Text {
 	}
 
 	public interface ITextSnapshot {
+		char this[int offset] { get; }
 		ITextDocument Document { get; }
 		int Length { get; }
 		string Text { get; }
@@ -128,6 +130,7 @@ namespace ActiproSoftware.Text {
 
 	public interface ITextSnapshotReader {
 		ITextSnapshot Snapshot { get; }
+		ITextBufferReader BufferReader { get; }
 		int Offset { get; set; }
 		IToken Token { get; }
 		string TokenText { get; }

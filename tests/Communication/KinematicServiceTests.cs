@@ -59,5 +59,18 @@ namespace Ralvenia.Tests.Communication
             Assert.Equal(SolverBase.JT1MSK | SolverBase.JT3MSK, this.service.InRange(this.pf400, new[] { -5.0, 0.0, 5.0, 0.0, 100.0 }));
             Assert.True(this.service.IsSupported(this.pf400));
         }
+
+        /// <summary>The stereo calibration defaults tell the standard sizes apart by the size read back.</summary>
+        [Fact]
+        public void DescriptorKeepsSizeAndRailOptions()
+        {
+            RobotDescriptor descriptor = SolverPRRR.CreatePF400RobotDescriptor(
+                PF400ZColumnLength.Tall, PF400Size.Standard1266, PF400TransverseLength.TwoMeter, PF400TransverseMount.Rotated, PF400Head.SingleHead23N);
+
+            SolverPRRR.GetPF400DescriptorDetails(descriptor, out var column, out var size, out var rail, out var mount, out var head);
+
+            Assert.Equal((PF400ZColumnLength.Tall, PF400Size.Standard1266, PF400TransverseLength.TwoMeter, PF400TransverseMount.Rotated, PF400Head.SingleHead23N),
+                (column, size, rail, mount, head));
+        }
     }
 }

@@ -221,7 +221,7 @@ namespace Ralvenia.Wpf.CALVOBEX.UI.Views
 			// Windows are copied to an array before closing because Close removes them from
 			// DocumentWindows and would break a live enumeration. Only Gpl documents whose project
 			// is not local are closed.
-			var onlineEditors = dockSite.DocumentWindows.Where(w => w.DataContext is GplDocumentData).Where(w => ((GplDocumentData)w.DataContext).Project.Source != GplProjectSource.Local).ToArray();
+			var onlineEditors = dockSite.DocumentWindows.Where(w => w.DataContext is GplDocumentData).Where(w => ((GplDocumentData)w.DataContext).Project.Source != ProjectSource.Local).ToArray();
 			foreach (var editor in onlineEditors)
 			{
 				editor.Close();

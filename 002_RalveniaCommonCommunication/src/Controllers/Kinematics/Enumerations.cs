@@ -21,7 +21,8 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
     public enum C3Size
     {
         Standard = 0,
-        Extended = 1
+        Extended = 1,
+        Standard300 = 2
     }
 
     /// <summary>
@@ -141,7 +142,8 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
     public enum PF400Size
     {
         Standard = 0,
-        Extended = 1
+        Extended = 1,
+        Standard1266 = 2
     }
 
     /// <summary>
@@ -191,5 +193,7 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
     {
         Below = 0,
         Above = 1,
+        /// <summary>Not read back from a descriptor, which holds only Below or Above.</summary>
+        Small = 2,
     }
 }

@@ -24,7 +24,7 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
         private const double ElbowSingularAngle = 2.0;
 
         // OptionFlags layout: column length, size, rail length, rail mount, head.
-        private const int ColumnShift = 0, SizeShift = 2, RailShift = 3, MountShift = 5, HeadShift = 6;
+        private const int ColumnShift = 0, SizeShift = 2, RailShift = 4, MountShift = 6, HeadShift = 7;
 
         private const int JointZ = 0, JointShoulder = 1, JointElbow = 2, JointWrist = 3;
 
@@ -59,7 +59,7 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
             out PF400TransverseLength transverseLength, out PF400TransverseMount transverseMount, out PF400Head head)
         {
             columnLength = (PF400ZColumnLength)Option(descriptor, ColumnShift, 3);
-            size = (PF400Size)Option(descriptor, SizeShift, 1);
+            size = (PF400Size)Option(descriptor, SizeShift, 3);
             transverseLength = (PF400TransverseLength)Option(descriptor, RailShift, 3);
             transverseMount = (PF400TransverseMount)Option(descriptor, MountShift, 1);
             head = (PF400Head)Option(descriptor, HeadShift, 7);
@@ -78,7 +78,7 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
             out C3TransverseLength transverseLength, out C3TransverseMount transverseMount, out C3Head head)
         {
             columnLength = (C3ZColumnLength)Option(descriptor, ColumnShift, 3);
-            size = (C3Size)Option(descriptor, SizeShift, 1);
+            size = (C3Size)Option(descriptor, SizeShift, 3);
             transverseLength = (C3TransverseLength)Option(descriptor, RailShift, 3);
             transverseMount = (C3TransverseMount)Option(descriptor, MountShift, 1);
             head = (C3Head)Option(descriptor, HeadShift, 7);

@@ -53,6 +53,8 @@ namespace Ralvenia.Common.Communication.Controllers.Trajectory
         InvalidConfiguration,
         AmbiguousStartingConfiguration,
         UnableToCalculateInterpolationFactors,
-        TooFewLocationsToCalculateTrajectory
+        TooFewLocationsToCalculateTrajectory,
+        /// <summary>The destination is in range but no trajectory reaches it.</summary>
+        NoSolution
     }
 }

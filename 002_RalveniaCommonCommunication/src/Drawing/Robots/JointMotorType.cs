@@ -7,6 +7,8 @@ namespace Ralvenia.Common.Communication.Drawing.Robots
     {
         Unknown = 0,
         Linear = 1,
-        Rotary = 2
+        Rotary = 2,
+        /// <summary>No joint axis: the drag moves the tool in the world frame.</summary>
+        Fixed = 3
     }
 }

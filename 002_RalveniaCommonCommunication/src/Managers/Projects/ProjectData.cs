@@ -6,11 +6,14 @@ namespace Ralvenia.Common.Communication.Managers.Projects
         /// Unknown is 0, so an unset file type reads as Unknown.
         /// </summary>
         Unknown, ProjectManifest, CompileLog, Code, Object, Protected, Sequence, Scene, SaveWarning, ProjectReferences,
-        Gpo = Object, GPOF = Object, Variables = Object, Visual = Scene, VisualDisplay = Scene, VisualDisplayScene = Scene
+        Gpo = Object, GPOF = Object, Variables = Object, Visual = Scene, VisualDisplay = Scene, VisualDisplayScene = Scene,
+        Main = ProjectReferences + 1, FlowChart, Binary, Compiled, Profile
     }
 
     public enum ProjectSource
     {
-        Local, RemoteFlash, RemoteMemory
+        Local, RemoteFlash, RemoteMemory,
+        /// <summary>Sources no repository of the project manager has; callers test for them.</summary>
+        External, User, Cache, System, Pytoxide, Repository
     }
 }

@@ -2,7 +2,9 @@ namespace Ralvenia.Common.Communication.Protocols.GplComm
 {
     public enum GplThreadState
     {
-        Idle, Running, Paused, ThreadError
+        Idle, Running, Paused, ThreadError,
+        /// <summary>No thread state known, e.g. while no thread is selected.</summary>
+        Unknown
     }
 
     /// <summary>

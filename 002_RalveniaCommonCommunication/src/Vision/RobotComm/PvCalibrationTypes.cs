@@ -38,6 +38,16 @@ namespace Ralvenia.Common.Communication.Vision.RobotComm
         /// <summary>
         /// The arm is mounted using standard calibration and stereoscopic calibration.
         /// </summary>
-        StereoscopicArm
+        StereoscopicArm,
+
+        /// <summary>
+        /// The robot locates the target with the camera.
+        /// </summary>
+        RoboticLocate,
+
+        /// <summary>
+        /// The offset of a taught location is calibrated.
+        /// </summary>
+        TeachOffset
     }
 }

@@ -45,14 +45,14 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
             }
         }
 
-        /// <summary>The markers of the current mode.</summary>
+        /// <summary>The markers of the current mode and the permanent ones.</summary>
         public MarkerBase[] Overlays
         {
             get
             {
                 lock (this.lockObject)
                 {
-                    return this.overlays.Where(o => o.Key == this.currentMode).Select(o => o.Value).ToArray();
+                    return this.overlays.Where(o => o.Key == this.currentMode || o.Key == RemoteCameraMarkerMode.Permanent).Select(o => o.Value).ToArray();
                 }
             }
         }

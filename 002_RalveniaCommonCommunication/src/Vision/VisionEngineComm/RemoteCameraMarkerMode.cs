@@ -13,6 +13,21 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         /// <summary>
         /// Markers are shown for configuration.
         /// </summary>
-        Configuration
+        Configuration,
+
+        /// <summary>
+        /// Markers shown in every mode.
+        /// </summary>
+        Permanent,
+
+        /// <summary>
+        /// Markers of an object finder template.
+        /// </summary>
+        OBJECTFINDER,
+
+        /// <summary>
+        /// Markers shown for both encoded and unencoded targets.
+        /// </summary>
+        EncodedAndUnEncoded
     }
 }

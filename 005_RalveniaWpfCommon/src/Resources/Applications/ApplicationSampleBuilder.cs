@@ -23,6 +23,7 @@ using Ralvenia.Wpf.Common.Resources.Applications.Views.PickPlace;
 using Ralvenia.Wpf.Common.Resources.Helpers;
 using Ralvenia.Wpf.Common.Resources.Services.Drivers;
 using Ralvenia.Wpf.Common.Resources.Services.Notification;
+using Ralvenia.Wpf.Common.Resources.Services.Selection;
 using System;
 using System.Linq;
 using System.Windows;
@@ -122,9 +123,11 @@ namespace Ralvenia.Wpf.Common.Resources.Applications
 
         public void GenerateStaticPickAndPlace()
         {
-            var driver = new CalvobexRobotProcessDriver(languageService, robotDescriptorContext, controllerHelper);
+            // The sample runs on the robot selected for jogging, as the teach dialogs do.
+            int robotNumber = new SelectedRobotService(jogControlManager).SelectedRobot;
+            var driver = new CalvobexRobotProcessDriver(languageService, robotDescriptorContext, controllerHelper, robotNumber);
             var visualizerHelper = visualizerHelperFactory();
-            var viewModel = new PickPlaceViewModel(languageService, logService, notificationService, nameService, statementRegistry, applicationSampleProjectFileGenerator, driver, jogControlManager, jogToManager, projectManager, gpoDataManager, sequenceDataManager, visualDisplayDataManager, visualizerHelper, controllerHelper);
+            var viewModel = new PickPlaceViewModel(languageService, logService, notificationService, nameService, statementRegistry, applicationSampleProjectFileGenerator, driver, jogControlManager, jogToManager, projectManager, gpoDataManager, sequenceDataManager, visualDisplayDataManager, visualizerHelper, controllerHelper, robotNumber);
             var view = new PickPlaceView(notificationService);
             view.DataContext = viewModel;
 
@@ -200,9 +203,10 @@ namespace Ralvenia.Wpf.Common.Resources.Applications
                 throw new InvalidOperationException();
             }
 
-            var driver = new CalvobexRobotProcessDriver(languageService, robotDescriptorContext, controllerHelper);
+            int robotNumber = new SelectedRobotService(jogControlManager).SelectedRobot;
+            var driver = new CalvobexRobotProcessDriver(languageService, robotDescriptorContext, controllerHelper, robotNumber);
             var visualizerHelper = visualizerHelperFactory();
-            var viewModel = new DualStereoViewModel(languageService, logService, notificationService, nameService, statementRegistry, visionEngineClientService, robotVisionCalibrationService, applicationSampleProjectFileGenerator, driver, jogControlManager, jogToManager, projectManager, gpoDataManager, sequenceDataManager, visualDisplayDataManager, visualizerHelper, controllerHelper, dualStereoVisionProjectInformation);
+            var viewModel = new DualStereoViewModel(languageService, logService, notificationService, nameService, statementRegistry, visionEngineClientService, robotVisionCalibrationService, applicationSampleProjectFileGenerator, driver, jogControlManager, jogToManager, projectManager, gpoDataManager, sequenceDataManager, visualDisplayDataManager, visualizerHelper, controllerHelper, dualStereoVisionProjectInformation, robotNumber);
             var view = new DualStereoView(notificationService);
             view.DataContext = viewModel;
 
@@ -295,9 +299,10 @@ namespace Ralvenia.Wpf.Common.Resources.Applications
                 throw new InvalidOperationException();
             }
 
-            var driver = new CalvobexRobotProcessDriver(languageService, robotDescriptorContext, controllerHelper);
+            int robotNumber = new SelectedRobotService(jogControlManager).SelectedRobot;
+            var driver = new CalvobexRobotProcessDriver(languageService, robotDescriptorContext, controllerHelper, robotNumber);
             var visualizerHelper = visualizerHelperFactory();
-            var viewModel = new ObjectFinderViewModel(languageService, logService, notificationService, nameService, statementRegistry, visionEngineClientService, robotVisionCalibrationService, applicationSampleProjectFileGenerator, driver, jogControlManager, jogToManager, projectManager, gpoDataManager, sequenceDataManager, visualDisplayDataManager, visualizerHelper, controllerHelper, objectFinderVisionProjectInformation);
+            var viewModel = new ObjectFinderViewModel(languageService, logService, notificationService, nameService, statementRegistry, visionEngineClientService, robotVisionCalibrationService, applicationSampleProjectFileGenerator, driver, jogControlManager, jogToManager, projectManager, gpoDataManager, sequenceDataManager, visualDisplayDataManager, visualizerHelper, controllerHelper, objectFinderVisionProjectInformation, robotNumber);
             var view = new ObjectFinderView(notificationService);
             view.DataContext = viewModel;
 

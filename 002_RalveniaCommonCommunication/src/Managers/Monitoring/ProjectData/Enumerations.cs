@@ -17,10 +17,11 @@ namespace Ralvenia.Common.Communication.Managers.Monitoring.ProjectData
     }
 
     /// <summary>
-    /// Values run from 0 to 7 by declaration order.
+    /// Values run from 0 to 7 by declaration order; None (-1) is a profile's group row.
     /// </summary>
     public enum ProfileItemMode
     {
+        None = -1,
         Speed, Speed2, Accel, Decel, AccelRamp, DecelRamp, Straight, InRange
     }
 }

@@ -35,6 +35,11 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm.Markers
         /// <summary>
         /// White.
         /// </summary>
-        White
+        White,
+
+        /// <summary>
+        /// Green.
+        /// </summary>
+        Green
     }
 }

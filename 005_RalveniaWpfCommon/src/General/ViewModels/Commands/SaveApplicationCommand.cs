@@ -20,6 +20,8 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Commands
             this.saveCommands = saveCommands;
         }
 
+        protected override bool OnCanExecute() => true;
+
         protected override void OnExecute()
         {
             foreach (CommandBase command in saveCommands())

@@ -21,7 +21,6 @@ using Ralvenia.Common.Communication.Managers.TCS;
 using Ralvenia.Common.Communication.Processes.Robot.AutoStart;
 using Ralvenia.Common.Communication.Processes.Robot.FrameTeach;
 using Ralvenia.Common.Communication.Processes.Robot.PalletTeach;
-using Ralvenia.Common.Communication.Processes.Robot.SafetyZoneConfiguration;
 using Ralvenia.Common.Communication.Processes.Robot.ToolTeach;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Core.Language;
@@ -856,7 +855,7 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
             NewProjectObjectViewModel viewModel = new NewProjectObjectViewModel(this.languageService, this.logService, this.gplNameService, true, allowScenes);
             // New objects start with the sequence type preselected. The user may change it because
             // CanChangeFileType is true.
-            viewModel.SelectedFileType = GplFileType.SequenceObject;
+            viewModel.SelectedFileType = GplFileType.Sequence;
             viewModel.CanChangeFileType = true;
 
             NewProjectObjectView control = new NewProjectObjectView();
@@ -876,7 +875,7 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
 
             bool selectionMade = false;
             string selectedName = string.Empty;
-            GplFileType selectedType = GplFileType.Normal;
+            GplFileType selectedType = GplFileType.Code;
             viewModel.SelectionMode = (accept) =>
             {
                 selectionMade = accept;
@@ -1280,8 +1279,8 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
         public bool ShowBreakpointModeUI(BreakpointExecutionMode mode, int[] customErrorCodes,
                                             out BreakpointExecutionMode selectedMode, out int[] selectedErrorCodes)
         {
-            selectedMode = BreakpointExecutionMode.Always;
-            // On cancel the caller gets Always and an eight-element array of zeros. On accept it
+            selectedMode = BreakpointExecutionMode.Standard;
+            // On cancel the caller gets Standard and an eight-element array of zeros. On accept it
             // gets the dialog's codes at whatever length they have.
             selectedErrorCodes = new int[8];
 
@@ -1303,7 +1302,7 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
             };
 
             bool selectionMade = false;
-            BreakpointExecutionMode newMode = BreakpointExecutionMode.Always;
+            BreakpointExecutionMode newMode = BreakpointExecutionMode.Standard;
             // Stays empty unless the dialog is accepted. On cancel it is not copied out.
             int[] newCodes = new int[0];
             viewModel.SelectionMode = (accept) =>
@@ -1699,7 +1698,7 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
 
             bool selectionMade = false;
             string newName = string.Empty;
-            UserTransitionConfiguration configuration = UserTransitionConfiguration.Always;
+            UserTransitionConfiguration configuration = UserTransitionConfiguration.Conditional;
             // Defaults used only if the dialog is accepted with a callback that skips these
             // assignments. On cancel they are not applied.
             int[] errorCodes = new int[0];
@@ -2560,7 +2559,7 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
         {
             // Unlike the other dialogs, the name defaults to null here, not to an empty string.
             name = null;
-            type = LocationType.CartesianTransform;
+            type = LocationType.Cartesian;
 
             NewLocationViewModel viewModel = new NewLocationViewModel(this.languageService, this.logService, this.gplNameService);
 
@@ -2581,12 +2580,12 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
 
             bool selectionMade = false;
             string selectedName = null;
-            LocationType selecteType = LocationType.CartesianTransform;
+            LocationType selecteType = LocationType.Cartesian;
             viewModel.SelectionMode = (accept) =>
             {
                 selectionMade = accept;
                 // Type and name are read on both outcomes and applied only on accept. Cancel
-                // leaves name null and the type as CartesianTransform.
+                // leaves name null and the type as Cartesian.
                 selecteType = viewModel.LocationType;
                 selectedName = viewModel.NewName;
                 window.Close();

@@ -80,7 +80,7 @@ namespace Ralvenia.Wpf.Common.Resources.Services.StereoRobotInfo
 								// Joint values are joined with commas at one decimal, e.g.
 								// 175,-45,90,-45 becomes "175.0,-45.0,90.0,-45.0" under an
 								// invariant culture.
-								string defaultPosition = string.Format(Translate("PV_StereoCalibrationRobotInfoResolver_DefaultPosition"), GplJointPosition.ToString(",", jointPosition, "F1"));
+								string defaultPosition = string.Format(Translate("PV_StereoCalibrationRobotInfoResolver_DefaultPosition"), string.Join(",", jointPosition.ToArray().Select(v => v.ToString("F1", System.Globalization.CultureInfo.InvariantCulture))));
 								detailList.Add(defaultPosition);
 						}
 

@@ -63,8 +63,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Commands
             if (result.GetValueOrDefault())
             {
                 string fileName = tempSaveFileDialog.FileName;
-                // Only the first DataLength bytes hold the image; the Bytes buffer can be longer.
-                using (var stream = new MemoryStream(camera.CameraImage.Bytes, 0, camera.CameraImage.DataLength))
+                using (var stream = new MemoryStream(camera.CameraImage))
                 using (var image = Image.FromStream(stream))
                 {
                     ImageFormat format = ImageFormat.Bmp;

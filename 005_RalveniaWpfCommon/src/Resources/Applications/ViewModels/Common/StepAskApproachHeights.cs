@@ -48,12 +48,12 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.Common
         /// </summary>
         public bool IsTwoDimensional
         {
-            get { return PalletProperties.Mode == PalletMode.TwoDimensional || PalletProperties.Mode == PalletMode.ThreeDimensional; }
+            get { return PalletProperties.Mode == PalletMode.OriginXY || PalletProperties.Mode == PalletMode.OriginXYZ; }
         }
 
         public bool IsThreeDimensional
         {
-            get { return PalletProperties.Mode == PalletMode.ThreeDimensional; }
+            get { return PalletProperties.Mode == PalletMode.OriginXYZ; }
         }
 
         #endregion

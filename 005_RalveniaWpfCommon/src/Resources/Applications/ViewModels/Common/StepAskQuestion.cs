@@ -1,5 +1,4 @@
 using Ralvenia.Common.Code.Processes;
-using Ralvenia.Common.Code.Processes.PickPlaces;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;

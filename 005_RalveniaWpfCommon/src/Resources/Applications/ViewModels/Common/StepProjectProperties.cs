@@ -122,12 +122,12 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.Common
 
         private void InitializeRepositoryNames()
         {
-            // Robot and vision repositories are offered only when connected, and only the first of
-            // each source; all local repositories always follow.
+            // The controller's flash and memory repositories are offered only when connected, and
+            // only the first of each source; all local repositories always follow.
             if (projectManager.IsConnected)
             {
                 var robotRepo = projectManager.Repositories.FirstOrDefault(
-                    r => r.Source == ProjectSource.Robot);
+                    r => r.Source == ProjectSource.RemoteFlash);
                 if (robotRepo != null)
                 {
                     RepositoryNames.Add(robotRepo.Alias);
@@ -135,7 +135,7 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.Common
                 }
 
                 var visionRepo = projectManager.Repositories.FirstOrDefault(
-                    r => r.Source == ProjectSource.VisionEngine);
+                    r => r.Source == ProjectSource.RemoteMemory);
                 if (visionRepo != null)
                 {
                     RepositoryNames.Add(visionRepo.Alias);

@@ -5,8 +5,6 @@ using Ralvenia.Common.Code.Processes.DualStereo;
 using Ralvenia.Common.Code.Statements.Registry;
 using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Drawing.Display.DataManagement;
-using Ralvenia.Common.Communication.Geometry;
-using Ralvenia.Common.Communication.Machine.RobotComm;
 using Ralvenia.Common.Communication.Managers.JogControl;
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Managers.Projects.DataManagement;
@@ -23,6 +21,7 @@ using Ralvenia.Wpf.Common.Resources.Applications.ViewModels.DualStereo.Steps;
 using Ralvenia.Wpf.Common.Resources.Helpers;
 using Ralvenia.Wpf.Common.Resources.Process;
 using Ralvenia.Wpf.Common.Resources.Services.Notification;
+using Ralvenia.Wpf.Common.Resources.Visualization;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -541,16 +540,16 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.DualStereo
             if (isDualStereo)
             {
                 // Only the vision-only and dual-stereo variants of the same vision kind are
-                // swapped here, so the normal or blob choice is kept. Any other mode is left as it
+                // swapped here, so the static or pallet choice is kept. Any other mode is left as it
                 // is.
                 switch (properties.Mode)
                 {
-                    case DualStereoMode.NormalVisionNormalVisionOnly: 
-                        properties.Mode = DualStereoMode.NormalVisionOtherVisionDualStereo; 
+                    case DualStereoMode.Static: 
+                        properties.Mode = DualStereoMode.StaticDualStereo; 
                         break;
 
-                    case DualStereoMode.BlobVisionBlobVisionOnly: 
-                        properties.Mode = DualStereoMode.BlobVisionOtherVisionDualStereo; 
+                    case DualStereoMode.StaticPallet: 
+                        properties.Mode = DualStereoMode.StaticPalletDualStereo; 
                         break;
                 }
             }
@@ -559,12 +558,12 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.DualStereo
                 // This is the reverse mapping used when this point no longer uses stereo vision.
                 switch (properties.Mode)
                 {
-                    case DualStereoMode.NormalVisionOtherVisionDualStereo: 
-                        properties.Mode = DualStereoMode.NormalVisionNormalVisionOnly; 
+                    case DualStereoMode.StaticDualStereo: 
+                        properties.Mode = DualStereoMode.Static; 
                         break;
 
-                    case DualStereoMode.BlobVisionOtherVisionDualStereo: 
-                        properties.Mode = DualStereoMode.BlobVisionBlobVisionOnly; 
+                    case DualStereoMode.StaticPalletDualStereo: 
+                        properties.Mode = DualStereoMode.StaticPallet; 
                         break;
                 }
             }
@@ -670,7 +669,7 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.DualStereo
             StepBase anchorStep, StepBase staticStep, StepBase palletDimensionSteps, StepBase palletTeachOriginStep, StepBase palletTeachXStep, StepBase palletTeachYStep, StepBase palletTeachZStep)
         {
             // First figure out the configuration
-            bool isStatic = properties.Mode == DualStereoMode.NormalVisionNormalVisionOnly || properties.Mode == DualStereoMode.NormalVisionOtherVisionDualStereo;
+            bool isStatic = properties.Mode == DualStereoMode.Static || properties.Mode == DualStereoMode.StaticDualStereo;
 
             // Based on if this is static, add or remove based on it
             var stepsToRemove = new List<StepBase>();
@@ -696,12 +695,12 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.DualStereo
                 // Layout of pallet will determine the ymz
                 switch(properties.PalletProperties.Mode)
                 {
-                    case PalletMode.Rectangular:
+                    case PalletMode.OriginXY:
                         stepsToInsert.Add(palletTeachYStep);
                         stepsToRemove.Add(palletTeachZStep);
                         break;
 
-                    case PalletMode.RectangularNonOrthogonal:
+                    case PalletMode.OriginXYZ:
                         stepsToInsert.Add(palletTeachYStep);
                         stepsToInsert.Add(palletTeachZStep);
                         break;

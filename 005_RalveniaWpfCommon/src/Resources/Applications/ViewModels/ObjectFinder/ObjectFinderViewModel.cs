@@ -1,6 +1,5 @@
 using Ralvenia.Common.Code.Processes.ObjectFinder;
 using Ralvenia.Common.Code.Statements.Registry;
-using Ralvenia.Common.Code.Statements.Vision;
 using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Managers.JogControl;
 using Ralvenia.Common.Communication.Managers.Projects;
@@ -12,7 +11,6 @@ using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Naming;
 using Ralvenia.Common.Core.Util;
-using Ralvenia.Common.Core.Util.Collections;
 using Ralvenia.Common.Communication.Processes;
 using Ralvenia.Wpf.Common.Resources.Applications.ViewModels.Common;
 using Ralvenia.Wpf.Common.Resources.Applications.ViewModels.ObjectFinder.Steps;
@@ -24,6 +22,7 @@ using System.Linq;
 using Ralvenia.Common.Code.Processes.Common;
 using Ralvenia.Common.Communication.Drawing.Display.DataManagement;
 using Ralvenia.Wpf.Common.Resources.Helpers;
+using Ralvenia.Wpf.Common.Resources.Visualization;
 using Ralvenia.Common.Code.Processes;
 using Ralvenia.Common.Code.DataTypes.Sequence.DataManagement;
 
@@ -355,7 +354,7 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.ObjectFinder
 
 		/// <summary>
 		/// Static mode shows only the static place teach step. Pallet mode shows dimensions, origin
-		/// and X, adds Y for Grid2D, and adds Y and Z for Grid3D. Every pallet mode not listed
+		/// and X, adds Y for OriginXY, and adds Y and Z for OriginXYZ. Every pallet mode not listed
 		/// falls into the default branch and gets only origin and X. The steps go in after the
 		/// approach-heights anchor.
 		/// </summary>
@@ -394,18 +393,18 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.ObjectFinder
 
 				switch (properties.PalletProperties.Mode)
 				{
-					case PalletMode.Grid2D:
+					case PalletMode.OriginXY:
 						includeSteps.Add(palletTeachYStep);
 						excludeSteps.Add(palletTeachZStep);
 						break;
 
-					case PalletMode.Grid3D:
+					case PalletMode.OriginXYZ:
 						includeSteps.Add(palletTeachYStep);
 						includeSteps.Add(palletTeachZStep);
 						break;
 
-					// Any PalletMode value not matched above is handled here, not only Simple2D.
-					default: // Simple2D
+					// Any PalletMode value not matched above is handled here, not only OriginX.
+					default: // OriginX
 						excludeSteps.Add(palletTeachYStep);
 						excludeSteps.Add(palletTeachZStep);
 						break;

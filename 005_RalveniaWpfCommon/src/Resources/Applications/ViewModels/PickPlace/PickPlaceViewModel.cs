@@ -8,30 +8,22 @@ using Ralvenia.Common.Code.Processes;
 using Ralvenia.Common.Code.Processes.Common;
 using Ralvenia.Common.Code.Processes.PickPlace;
 using Ralvenia.Common.Code.Statements.Registry;
-using Ralvenia.Common.Communication.Commands.Core.Projects;
-using Ralvenia.Common.Communication.Commands.Retrievers;
-using Ralvenia.Common.Communication.Commands.Utilities;
-using Ralvenia.Common.Communication.Configuration.Manager.Internal;
 using Ralvenia.Common.Communication.Controllers;
-using Ralvenia.Common.Communication.Drawing.Core.Overlay.Builders;
 using Ralvenia.Common.Communication.Drawing.Display.DataManagement;
 using Ralvenia.Common.Communication.Managers.JogControl;
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Managers.Projects.DataManagement;
 using Ralvenia.Common.Communication.Processes.Commands;
-using Ralvenia.Common.Core.Diagnostics.Util;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Naming;
-using Ralvenia.Common.Core.Structures;
-using Ralvenia.Common.Core.Text;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.Resources.Applications.ViewModels.Common;
 using Ralvenia.Wpf.Common.Resources.Applications.ViewModels.PickPlace.Steps;
 using Ralvenia.Wpf.Common.Resources.Helpers;
 using Ralvenia.Wpf.Common.Resources.Process;
-using Ralvenia.Wpf.Common.Resources.Properties;
 using Ralvenia.Wpf.Common.Resources.Services.Notification;
+using Ralvenia.Wpf.Common.Resources.Visualization;
 
 namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.PickPlace
 {
@@ -376,15 +368,15 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.PickPlace
                 stepsToAdd.Add(palletTeachOriginStep);
                 stepsToAdd.Add(palletTeachXStep);
 
-                // Only the pallet mode decides Y and Z: LineEven adds Y, LineUneven adds Y and Z,
+                // Only the pallet mode decides Y and Z: OriginXY adds Y, OriginXYZ adds Y and Z,
                 // and any other mode keeps just origin and X.
                 switch (properties.PalletProperties.Mode)
                 {
-                    case PalletMode.LineEven:
+                    case PalletMode.OriginXY:
                         stepsToAdd.Add(palletTeachYStep);
                         stepsToRemove.Add(palletTeachZStep);
                         break;
-                    case PalletMode.LineUneven:
+                    case PalletMode.OriginXYZ:
                         stepsToAdd.Add(palletTeachYStep);
                         stepsToAdd.Add(palletTeachZStep);
                         break;

@@ -17,7 +17,6 @@ using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Communication.Protocols.GplComm;
 using Ralvenia.Common.Communication.Drawing.Display;
 using Ralvenia.Common.Communication.Drawing.Display.DataManagement;
-using Ralvenia.Common.Communication.Exceptions;
 using Ralvenia.Wpf.Common.General.ViewModels;
 using Ralvenia.Wpf.Common.General.ViewModels.Commands;
 using Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers;
@@ -33,6 +32,40 @@ using Ralvenia.Wpf.Common.Resources.Services.Prompt;
 using Ralvenia.Wpf.Common.Resources.Services.Working;
 using Ralvenia.Wpf.Common.Resources.Visualization;
 using Ralvenia.Wpf.Common.Vision.ViewModels;
+using Ralvenia.Common.Code.DataTypes.Sequence.DataManagement;
+using Ralvenia.Common.Code.Statements.Custom;
+using Ralvenia.Common.Code.Statements.Registry;
+using Ralvenia.Common.Code.Statements.Resources;
+using Ralvenia.Common.Core.Naming;
+using Ralvenia.Common.Core.Protection;
+using Ralvenia.Common.Core.Settings;
+using Ralvenia.Common.Communication.Controllers;
+using Ralvenia.Common.Communication.Controllers.Trajectory;
+using Ralvenia.Common.Communication.Managers.Dialog;
+using Ralvenia.Common.Communication.Managers.Execution;
+using Ralvenia.Common.Communication.Managers.Files;
+using Ralvenia.Common.Communication.Managers.IOControl;
+using Ralvenia.Common.Communication.Managers.JogControl;
+using Ralvenia.Common.Communication.Managers.Monitoring;
+using Ralvenia.Common.Communication.Managers.Output;
+using Ralvenia.Common.Communication.Managers.SetTool;
+using Ralvenia.Common.Communication.Managers.TCS;
+using Ralvenia.Common.Communication.Managers.UserConsole;
+using Ralvenia.Common.Communication.Managers.VisualResources;
+using Ralvenia.Common.Communication.VisionEngineComm.Vision.Results;
+using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.DataLogs;
+using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Display;
+using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Gpl;
+using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Sequence;
+using Ralvenia.Wpf.Common.Resources.Applications;
+using Ralvenia.Wpf.Common.Resources.Services.About;
+using Ralvenia.Wpf.Common.Resources.Services.Clipboard;
+using Ralvenia.Wpf.Common.Resources.Services.Compilation;
+using Ralvenia.Wpf.Common.Resources.Services.DefaultProject;
+using Ralvenia.Wpf.Common.Resources.Services.Help;
+using Ralvenia.Wpf.Common.Resources.Services.Licensing;
+using Ralvenia.Wpf.Common.Resources.Services.Selection;
+using Ralvenia.Wpf.Common.Resources.Services.StatementDefaults;
 using Timer = System.Threading.Timer;
 using ViewModelBase = Ralvenia.Wpf.Common.Resources.Helpers.ViewModelBase;
 
@@ -126,6 +159,160 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
                     dataLogManager.Disable();
             }
         }
+        #endregion
+
+        #region Constructor
+
+        /// <summary>
+        /// The work source is built first, because every context takes it; the contexts are added
+        /// to it once they exist. The document generator comes after the contexts, whose state and
+        /// commands it hands to the documents. Commands are initialized last, since they read the
+        /// work source.
+        /// </summary>
+        public MainDeveloperViewModel(
+            ILanguageService languageService,
+            ILogService logService,
+            IKinematicService kinematicService,
+            ITrajectoryGenerator trajectoryGenerator,
+            IGplNameService gplNameService,
+            IGeneralPromptService generalPromptService,
+            IGDSPromptService calvoBexPromptService,
+            IGDSDefaultProjectGenerator defaultProjectGenerator,
+            IProtectionService protectionService,
+            IApplicationLicenseService applicationLicenseService,
+            IApplicationSampleBuilder applicationSampleBuilder,
+            ISettingsService settingsService,
+            INotificationService notificationService,
+            IUINotifier uiNotifier,
+            IVisionEngineClientService visionEngineClientService,
+            IDataLogDisplaySettingsService dataLogDisplaySettingsService,
+            IVisionPromptService visionPromptService,
+            IResultConverterFactory resultConverterFactory,
+            IHelpService helpService,
+            IAboutService aboutService,
+            IProjectCompilationHelper projectCompilationHelper,
+            IProjectManagerCompilationHelper projectManagerCompilationHelper,
+            IStatementRegistry statementRegistry,
+            IStatementResourceManager statementResourceManager,
+            ICustomStatementDefinitionManager customStatementDefinitionManager,
+            IStatementDefaultService statementDefaultService,
+            IClipboardService clipboardService,
+            ISelectedRobotService selectedRobotService,
+            IRobotDescriptorContext robotDescriptorContext,
+            ILayoutManager layoutManager,
+            IModuleResourceFileHelper moduleResourceFileHelper,
+            IGplFormatter gplFormatter,
+            IVisualizerContext visualizerContext,
+            TCSManager tcsManager,
+            ControllerHelper controllerHelper,
+            ConnectionManager connectionManager,
+            ProjectManager projectManager,
+            GpoDataManager gpoDataManager,
+            GplProgramFileManager gplProgramFileManager,
+            SequenceDataManager sequenceDataManager,
+            VisualDisplayDataManager visualDisplayDataManager,
+            ExecutionManager executionManager,
+            OutputManager outputManager,
+            DialogManager dialogManager,
+            UserConsoleManager userConsoleManager,
+            JogControlManager jogControlManager,
+            JogToManager jogToManager,
+            SetToolManager setToolManager,
+            IOControlManager ioControlManager,
+            FileManager fileManager,
+            MonitoringManager monitoringManager,
+            VisualResourceManager visualResourceManager,
+            IDefaultRobotVisualizerStateManager defaultRobotVisualizerManager,
+            IGplProjectVisualizerStateManager gplProjectVisualizerStateManager,
+            DataLogManager dataLogManager)
+            : base(languageService, logService)
+        {
+            this.languageService = languageService;
+            this.logService = logService;
+            this.generalPromptService = generalPromptService;
+            this.calvoBexPromptService = calvoBexPromptService;
+            this.robotDescriptorContext = robotDescriptorContext;
+            this.kinematicService = kinematicService;
+            this.visualizerContext = visualizerContext;
+            this.layoutManager = layoutManager;
+            this.visionEngineClientService = visionEngineClientService;
+            this.projectManager = projectManager;
+            this.gpoDataManager = gpoDataManager;
+            this.visualDisplayDataManager = visualDisplayDataManager;
+            this.connectionManager = connectionManager;
+            this.defaultRobotVisualizerManager = defaultRobotVisualizerManager;
+            this.gplProjectVisualizerStateManager = gplProjectVisualizerStateManager;
+            this.dataLogManager = dataLogManager;
+
+            NotificationService = notificationService;
+            UINotifier = uiNotifier;
+            EditingSequences = new List<GplSequence>();
+
+            var workSource = new WorkSourceAggregator();
+            WorkSource = workSource;
+
+            // Editor, viewer and find requests of the contexts go to the view through the UI
+            // notifier.
+            GeneralContext = new GeneralContext(languageService, logService, generalPromptService, statementRegistry, helpService, applicationLicenseService,
+                applicationSampleBuilder, aboutService, layoutManager, WorkSource, visualizerContext, fileManager, projectManager, visualResourceManager,
+                uiNotifier.OnOpenFileViewer, uiNotifier.OnNavigateToFindResult, uiNotifier.OnReplaceFindResult);
+            GeneralContext.LayoutFactory = OnGetCurrentLayout;
+
+            GplContext = new GplContext(languageService, logService, gplNameService, calvoBexPromptService, defaultProjectGenerator, protectionService,
+                applicationLicenseService, projectCompilationHelper, projectManagerCompilationHelper, statementRegistry, statementResourceManager,
+                customStatementDefinitionManager, selectedRobotService, WorkSource, moduleResourceFileHelper, gplFormatter, uiNotifier, controllerHelper,
+                connectionManager, projectManager, gpoDataManager, gplProgramFileManager, sequenceDataManager, visualResourceManager, jogControlManager,
+                setToolManager, executionManager, outputManager, dialogManager, userConsoleManager, ioControlManager, monitoringManager, tcsManager,
+                dataLogManager, visualDisplayDataManager,
+                (p, f) => gplProjectVisualizerStateManager.SelectProject(p, f),
+                (p, f) => OnIncompatibleVisualizerProjectSelected(p, f),
+                GeneralContext.UpdateFindResults);
+
+            VisionContext = new VisionContext(languageService, logService, visionPromptService, visionEngineClientService, resultConverterFactory,
+                WorkSource, fileManager, uiNotifier.OnShowVisionToolProperties);
+
+            workSource.AddSource(GeneralContext);
+            workSource.AddSource(GplContext);
+            workSource.AddSource(VisionContext);
+
+            // Find and save application act on what is registered here: the Gpl files, sequences
+            // and scenes, the Gpl projects and the vision project.
+            GeneralContext.RegisterFindProvider(new GplFindProvider(languageService, projectManager, () => GplContext.SelectedProject, () => GplContext.SelectedFile));
+            GeneralContext.RegisterFindProvider(new SequenceFindProvider(languageService, projectManager, sequenceDataManager, statementRegistry, () => GplContext.SelectedProject, () => GplContext.SelectedFile));
+            GeneralContext.RegisterFindProvider(new VisualDisplayFindProvider(languageService, projectManager, visualDisplayDataManager, () => GplContext.SelectedProject, () => GplContext.SelectedFile));
+            GeneralContext.RegisterApplicationSaveCommand(GplContext.Commands.SaveAllProjectsCommand);
+            GeneralContext.RegisterApplicationSaveCommand(VisionContext.Commands.SaveProjectCommand);
+
+            documentGenerator = new UIDocumentGenerator(languageService, logService, kinematicService, calvoBexPromptService, settingsService, notificationService,
+                uiNotifier, dataLogDisplaySettingsService, helpService, projectCompilationHelper, gplNameService, statementRegistry, statementDefaultService,
+                clipboardService, selectedRobotService, robotDescriptorContext, WorkSource, controllerHelper, connectionManager, gpoDataManager,
+                gplProgramFileManager, sequenceDataManager, visualDisplayDataManager, visualResourceManager, executionManager, jogToManager,
+                GeneralContext, GplContext, VisionContext);
+
+            // Context errors reach the view through this view model's error event.
+            GeneralContext.ErrorDetected += OnErrorDetected;
+            GplContext.ErrorDetected += OnErrorDetected;
+            VisionContext.ErrorDetected += OnErrorDetected;
+
+            GplContext.PropertyChanged += GplContext_PropertyChanged;
+            VisionContext.PropertyChanged += VisionContext_PropertyChanged;
+
+            // While a sample application is generated, the vision context follows the executing tool.
+            foreach (var command in new[] { GeneralContext.Commands.GenerateStaticPickAndPlaceApplicationSampleCommand,
+                GeneralContext.Commands.GenerateDualStereoPickAndPlaceApplicationSampleCommand, GeneralContext.Commands.GenerateObjectFinderPickAndPlaceApplicationSampleCommand })
+            {
+                command.BeforeSampleExecution += (s, t) => ApplicationSampleExecutionChanged(true);
+                command.AfterSampleExecution += (s, t) => ApplicationSampleExecutionChanged(false);
+            }
+
+            defaultRobotVisualizerManager.IncompatibleDescriptorDetected += DefaultRobotVisualizerManager_IncompatibleDescriptorDetected;
+            gplProjectVisualizerStateManager.ProjectReferenceChanged += GplProjectVisualizerStateManager_ProjectReferenceChanged;
+            gplProjectVisualizerStateManager.NavigateToProjectVariable = uiNotifier.OnNavigateToProjectVariable;
+            gplProjectVisualizerStateManager.NavigateToVisualResourceLink = uiNotifier.OnNavigateToVisualResourceLink;
+
+            InitializeCommands();
+        }
+
         #endregion
 
         #region Methods

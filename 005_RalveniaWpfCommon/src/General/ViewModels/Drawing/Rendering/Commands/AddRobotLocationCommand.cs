@@ -144,7 +144,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
                 link.LocationData = locationData;
                 link.Project = project;
                 link.File = objFile;
-                visualDisplayDataManager.AddProjectDataLink(project, displayFile, link);
+                visualDisplayDataManager.AddProjectDataLink(project, displayFile, new VisualProjectDataLinkBase[] { link });
                 visualDisplayDataManager.SaveFile(project, displayFile);
             }
             finally

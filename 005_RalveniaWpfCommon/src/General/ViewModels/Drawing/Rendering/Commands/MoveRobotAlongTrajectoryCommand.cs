@@ -8,7 +8,6 @@ using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.Resources.Services.Notification;
-using Ralvenia.Wpf.Common.Resources.Services.Windows;
 using Ralvenia.Wpf.Common.Resources.Visualization;
 using Ralvenia.Wpf.Common.Resources.Visualization.Selection;
 using System;

@@ -94,7 +94,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
             // Every selection change goes through BeginInvoke. Deletion and discard handlers that
             // call this from other threads are then applied on the visualizer's own execution
             // path.
-            this.BeginInvoke(() => this.SelectProjectInternal(project, file), immediate: true);
+            this.BeginInvoke(() => this.SelectProjectInternal(project, file), alwaysDispatch: false);
         }
 
         /// <summary>
@@ -344,7 +344,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
 
         private void OnDrawingUpdate(Action action)
         {
-            this.BeginInvoke(action, immediate: true);
+            this.BeginInvoke(action, alwaysDispatch: false);
         }
 
         private void OnProjectDataDoubleClick(VisualProjectDataLinkBase visualObject)

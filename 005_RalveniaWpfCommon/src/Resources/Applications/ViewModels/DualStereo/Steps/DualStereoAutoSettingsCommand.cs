@@ -11,7 +11,6 @@ using Ralvenia.Common.Communication.Util;
 using Ralvenia.Common.Code.Processes.Common;
 using Ralvenia.Common.Code.Processes.DualStereo;
 using System.Threading;
-using Ralvenia.Common.Communication.Processes.Common.Location;
 
 namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.DualStereo.Steps
 {

@@ -9,7 +9,6 @@ using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Communication.Util;
 using Ralvenia.Common.Code.Processes.Common;
 using Ralvenia.Common.Code.Processes.DualStereo;
-using Ralvenia.Common.Communication.Processes.Common.Location;
 
 namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.DualStereo.Steps
 {

@@ -4,7 +4,6 @@ using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Common.Communication.Controllers;
-using Ralvenia.Common.Communication.Controllers.Controller;
 using Ralvenia.Common.Communication.Util;
 using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;

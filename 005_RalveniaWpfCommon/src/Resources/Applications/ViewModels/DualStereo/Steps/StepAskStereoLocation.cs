@@ -6,7 +6,6 @@ using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Communication.Util;
-using Ralvenia.Common.Code.Notifications.Messages;
 using Ralvenia.Common.Code.Processes.DualStereo;
 using Ralvenia.Wpf.Common.Resources.Process;
 using Ralvenia.Wpf.Common.Resources.Applications.ViewModels.Common;

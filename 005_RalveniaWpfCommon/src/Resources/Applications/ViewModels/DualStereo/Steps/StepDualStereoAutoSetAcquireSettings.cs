@@ -48,7 +48,7 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.DualStereo.Steps
 		/// <summary>
 		/// Gets the command used to cancel the auto set
 		/// </summary>
-		public CommandBase CancelAutoSetCommand { get; private set; }
+		public DelegateCommand CancelAutoSetCommand { get; private set; }
 
 		/// <summary>
 		/// Constructor
@@ -64,7 +64,7 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.DualStereo.Steps
 			bool isPick,
 			Func<RemoteCamera> cameraFunction,
 			BackgroundCommandBase autoSetCommand,
-			CommandBase cancelCommand) :
+			DelegateCommand cancelCommand) :
 			base(languageService, logService, "StepDualStereoAutoSetAcquireSettingsTemplate")
 		{
 			IsPreviousAvailable = true;

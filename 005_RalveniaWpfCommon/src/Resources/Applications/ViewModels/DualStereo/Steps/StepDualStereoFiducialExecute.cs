@@ -9,12 +9,10 @@ using Ralvenia.Common.Core.Util;
 using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Communication.Controllers;
-using Ralvenia.Common.Communication.Processes.Common.Location;
 using Ralvenia.Common.Code.Processes.Common;
 using Ralvenia.Common.Code.Processes.DualStereo;
 using Ralvenia.Wpf.Common.Resources.Applications.ViewModels.Common;
 using Ralvenia.Wpf.Common.Resources.Process;
-using Ralvenia.Common.Core.Project;
 using Ralvenia.Common.Core.Settings;
 using Ralvenia.Wpf.Common.Resources.Services.Notification;
 

@@ -32,13 +32,12 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.DualStereo.Steps
             Details = Translate("CALVOBEX_Step_DualStereoPlaceConfiguration_Details");
          }
 
-         // Any mode other than PickStatic or PickStaticPallet reads as option 1, including every
-         // place mode.
-         GetCurrentOption = () => (properties.Mode == DualStereoMode.PickStatic || properties.Mode == DualStereoMode.PickStaticPallet) ? 
+         // Any mode other than Static or StaticDualStereo (a pallet mode) reads as option 1.
+         GetCurrentOption = () => (properties.Mode == DualStereoMode.Static || properties.Mode == DualStereoMode.StaticDualStereo) ? 
             0 :
             1;
 
-         // Writing an option converts the current mode and keeps the pallet and non-pallet variant
+         // Writing an option converts the current mode and keeps the dual stereo choice
          // as it was.
          SetCurrentOption = (value) => {
             UpdateOption(properties, value);
@@ -59,24 +58,24 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.DualStereo.Steps
       #region Private Functions
 
       /// <summary>
-      /// Only pick modes are converted; a mode already on the chosen side, or any other mode, is
-      /// left unchanged, and values other than 0 and 1 do nothing.
+      /// A mode already on the chosen side is left unchanged, and values other than 0 and 1 do
+      /// nothing.
       /// </summary>
       private void UpdateOption(DualStereoProperties properties, int value) {
          switch (value) { 
             case 0:
                switch (properties.Mode) {
-                  // For example, PickDynamicPallet with option 0 becomes PickStaticPallet, not
-                  // PickStatic.
-                  case DualStereoMode.PickDynamic: properties.Mode = DualStereoMode.PickStatic; break;
-                  case DualStereoMode.PickDynamicPallet: properties.Mode = DualStereoMode.PickStaticPallet; break;
+                  // For example, StaticPalletDualStereo with option 0 becomes StaticDualStereo, not
+                  // Static.
+                  case DualStereoMode.StaticPallet: properties.Mode = DualStereoMode.Static; break;
+                  case DualStereoMode.StaticPalletDualStereo: properties.Mode = DualStereoMode.StaticDualStereo; break;
                }
                break;
 
             case 1:
                switch (properties.Mode) {
-                  case DualStereoMode.PickStatic: properties.Mode = DualStereoMode.PickDynamic; break;
-                  case DualStereoMode.PickStaticPallet: properties.Mode = DualStereoMode.PickDynamicPallet; break;
+                  case DualStereoMode.Static: properties.Mode = DualStereoMode.StaticPallet; break;
+                  case DualStereoMode.StaticDualStereo: properties.Mode = DualStereoMode.StaticPalletDualStereo; break;
                }
                break;
          }

@@ -1,14 +1,11 @@
 using System;
 using System.Reflection;
 using Ralvenia.Common.Communication.Controllers;
-using Ralvenia.Common.Communication.Controllers.Process;
 using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Code.Processes.DualStereo;
-using Ralvenia.Common.Core.Commands;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Wpf.Common.Resources.Parts.Progress;
 using Ralvenia.Wpf.Common.Resources.Process;
 using Ralvenia.Wpf.Common.Resources.Services.Notification;
 

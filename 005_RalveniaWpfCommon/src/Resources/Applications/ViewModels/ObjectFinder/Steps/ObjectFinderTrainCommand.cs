@@ -1,14 +1,10 @@
 using Ralvenia.Common.Code.Processes.ObjectFinder;
-using Ralvenia.Common.Communication.Consumables;
 using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
-using Ralvenia.Common.Communication.Vision.VisionEngineComm.Support.Definitions;
 using Ralvenia.Common.Core;
-using Ralvenia.Common.Core.Configuration;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Common.Core.Processes;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.Resources.Process;
 using System;

@@ -1,11 +1,8 @@
-using Ralvenia.Common.Code.Constants;
 using Ralvenia.Common.Code.Processes;
-using Ralvenia.Common.Code.Processes.Measurements;
 using Ralvenia.Common.Code.Processes.ObjectFinder;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
-using Ralvenia.Common.Core.Math.Plane;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.Resources.Process;
 using Ralvenia.Wpf.Common.Resources.Services.Notification;

@@ -1,5 +1,4 @@
 using Ralvenia.Common.Code.Processes.ObjectFinder;
-using Ralvenia.Common.Code.Processes.PickPlaces;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Wpf.Common.Resources.Applications.ViewModels.Common;

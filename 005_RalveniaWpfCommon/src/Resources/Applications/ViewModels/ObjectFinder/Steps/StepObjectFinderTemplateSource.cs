@@ -1,4 +1,3 @@
-using Ralvenia.Common.Code.Constants;
 using Ralvenia.Common.Code.Processes;
 using Ralvenia.Common.Code.Processes.ObjectFinder;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;

@@ -117,11 +117,11 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
         }
 
         /// <summary>
-        /// A rail counts as present for any length other than Unknown. This compares translated
-        /// strings, so it relies on the Unknown text differing from every other length's text.
+        /// A rail counts as present for any length other than None. This compares translated
+        /// strings, so it relies on the None text differing from every other length's text.
         /// </summary>
         public Boolean IsPF400TransverseRailSelected =>
-            SelectedPF400TransverseLength != TranslateEnumeration(PF400TransverseLength.Unknown);
+            SelectedPF400TransverseLength != TranslateEnumeration(PF400TransverseLength.None);
 
         public ExtendedObservableCollection<String> PF400TransverseMounts { get; private set; }
 
@@ -201,11 +201,11 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
         }
 
         /// <summary>
-        /// Same rule as for PF400: any length other than the translated Unknown text means a rail
+        /// Same rule as for PF400: any length other than the translated None text means a rail
         /// is fitted.
         /// </summary>
         public Boolean IsPF3400TransverseRailSelected =>
-            SelectedPF3400TransverseLength != TranslateEnumeration(PF3400TransverseLength.Unknown);
+            SelectedPF3400TransverseLength != TranslateEnumeration(PF3400TransverseLength.None);
 
         public ExtendedObservableCollection<String> PF3400TransverseMounts { get; private set; }
 
@@ -280,10 +280,10 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
         }
 
         /// <summary>
-        /// Same rule: any C3 length other than the translated Unknown text means a rail is fitted.
+        /// Same rule: any C3 length other than the translated None text means a rail is fitted.
         /// </summary>
         public Boolean IsC3TransverseRailSelected =>
-            SelectedC3TransverseLength != TranslateEnumeration(C3TransverseLength.Unknown);
+            SelectedC3TransverseLength != TranslateEnumeration(C3TransverseLength.None);
 
         public ExtendedObservableCollection<String> C3TransverseMounts { get; private set; }
 
@@ -365,10 +365,10 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
         }
 
         /// <summary>
-        /// Same rule: any C5 length other than the translated Unknown text means a rail is fitted.
+        /// Same rule: any C5 length other than the translated None text means a rail is fitted.
         /// </summary>
         public Boolean IsC5TransverseRailSelected =>
-            SelectedC5TransverseLength != TranslateEnumeration(C5TransverseLength.Unknown);
+            SelectedC5TransverseLength != TranslateEnumeration(C5TransverseLength.None);
 
         public ExtendedObservableCollection<String> C5TransverseMounts { get; private set; }
 
@@ -655,32 +655,32 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
             PF400Sizes.Add(TranslateEnumeration(PF400Size.Extended));
 
             PF400TransverseLengths = new ExtendedObservableCollection<string>();
-            PF400TransverseLengths.Add(TranslateEnumeration(PF400TransverseLength.Unknown));
-            PF400TransverseLengths.Add(TranslateEnumeration(PF400TransverseLength.Small));
-            PF400TransverseLengths.Add(TranslateEnumeration(PF400TransverseLength.Medium));
-            PF400TransverseLengths.Add(TranslateEnumeration(PF400TransverseLength.Large));
+            PF400TransverseLengths.Add(TranslateEnumeration(PF400TransverseLength.None));
+            PF400TransverseLengths.Add(TranslateEnumeration(PF400TransverseLength.OneMeter));
+            PF400TransverseLengths.Add(TranslateEnumeration(PF400TransverseLength.OnePointFiveMeter));
+            PF400TransverseLengths.Add(TranslateEnumeration(PF400TransverseLength.TwoMeter));
 
             PF400TransverseMounts = new ExtendedObservableCollection<string>();
-            PF400TransverseMounts.Add(TranslateEnumeration(PF400TransverseMount.Unknown));
+            PF400TransverseMounts.Add(TranslateEnumeration(PF400TransverseMount.Rotated));
             PF400TransverseMounts.Add(TranslateEnumeration(PF400TransverseMount.Standard));
 
             PF400ZColumnLengths = new ExtendedObservableCollection<string>();
-            PF400ZColumnLengths.Add(TranslateEnumeration(PF400ZColumnLength.Unknown));
+            PF400ZColumnLengths.Add(TranslateEnumeration(PF400ZColumnLength.Medium));
             PF400ZColumnLengths.Add(TranslateEnumeration(PF400ZColumnLength.Short));
-            PF400ZColumnLengths.Add(TranslateEnumeration(PF400ZColumnLength.Long));
+            PF400ZColumnLengths.Add(TranslateEnumeration(PF400ZColumnLength.Tall));
 
             PF400Heads = new ExtendedObservableCollection<string>();
-            PF400Heads.Add(TranslateEnumeration(PF400Head.Unknown));
-            PF400Heads.Add(TranslateEnumeration(PF400Head.Follett));
-            PF400Heads.Add(TranslateEnumeration(PF400Head.Cognex));
+            PF400Heads.Add(TranslateEnumeration(PF400Head.None));
+            PF400Heads.Add(TranslateEnumeration(PF400Head.Generic));
+            PF400Heads.Add(TranslateEnumeration(PF400Head.SingleHead23N));
 
             InitializePF400Selections();
         }
 
         /// <summary>
         /// With PF400 selected, the values come from the stored descriptor. Otherwise fixed
-        /// defaults are used, so switching to PF400 later starts from Standard size and the Cognex
-        /// head.
+        /// defaults are used, so switching to PF400 later starts from Standard size and the
+        /// SingleHead23N head.
         /// </summary>
         private void InitializePF400Selections()
         {
@@ -704,44 +704,44 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
             }
             else
             {
-                SelectedPF400ZColumnLength = TranslateEnumeration(PF400ZColumnLength.Unknown);
+                SelectedPF400ZColumnLength = TranslateEnumeration(PF400ZColumnLength.Medium);
                 SelectedPF400Size = TranslateEnumeration(PF400Size.Standard);
-                SelectedPF400TransverseLength = TranslateEnumeration(PF400TransverseLength.Unknown);
-                SelectedPF400TransverseMount = TranslateEnumeration(PF400TransverseMount.Unknown);
-                SelectedPF400Head = TranslateEnumeration(PF400Head.Cognex);
+                SelectedPF400TransverseLength = TranslateEnumeration(PF400TransverseLength.None);
+                SelectedPF400TransverseMount = TranslateEnumeration(PF400TransverseMount.Rotated);
+                SelectedPF400Head = TranslateEnumeration(PF400Head.SingleHead23N);
             }
         }
 
         private void InitializePF3400Options()
         {
             PF3400TransverseLengths = new ExtendedObservableCollection<string>();
-            PF3400TransverseLengths.Add(TranslateEnumeration(PF3400TransverseLength.Unknown));
-            PF3400TransverseLengths.Add(TranslateEnumeration(PF3400TransverseLength.Short));
-            PF3400TransverseLengths.Add(TranslateEnumeration(PF3400TransverseLength.Medium));
-            PF3400TransverseLengths.Add(TranslateEnumeration(PF3400TransverseLength.Long));
+            PF3400TransverseLengths.Add(TranslateEnumeration(PF3400TransverseLength.None));
+            PF3400TransverseLengths.Add(TranslateEnumeration(PF3400TransverseLength.OneMeter));
+            PF3400TransverseLengths.Add(TranslateEnumeration(PF3400TransverseLength.OnePointFiveMeter));
+            PF3400TransverseLengths.Add(TranslateEnumeration(PF3400TransverseLength.TwoMeter));
 
             PF3400TransverseMounts = new ExtendedObservableCollection<string>();
-            PF3400TransverseMounts.Add(TranslateEnumeration(PF3400TransverseMount.Unknown));
+            PF3400TransverseMounts.Add(TranslateEnumeration(PF3400TransverseMount.Rotated));
             PF3400TransverseMounts.Add(TranslateEnumeration(PF3400TransverseMount.Standard));
 
             PF3400ZColumnLengths = new ExtendedObservableCollection<string>();
-            PF3400ZColumnLengths.Add(TranslateEnumeration(PF3400ZColumnLength.Unknown));
+            PF3400ZColumnLengths.Add(TranslateEnumeration(PF3400ZColumnLength.Medium));
             PF3400ZColumnLengths.Add(TranslateEnumeration(PF3400ZColumnLength.Short));
-            PF3400ZColumnLengths.Add(TranslateEnumeration(PF3400ZColumnLength.Long));
+            PF3400ZColumnLengths.Add(TranslateEnumeration(PF3400ZColumnLength.Tall));
 
             PF3400Heads = new ExtendedObservableCollection<string>();
-            PF3400Heads.Add(TranslateEnumeration(PF3400Head.Unknown));
-            PF3400Heads.Add(TranslateEnumeration(PF3400Head.Follett));
-            PF3400Heads.Add(TranslateEnumeration(PF3400Head.FollettLong));
-            PF3400Heads.Add(TranslateEnumeration(PF3400Head.Cognex));
-            PF3400Heads.Add(TranslateEnumeration(PF3400Head.Standard));
+            PF3400Heads.Add(TranslateEnumeration(PF3400Head.None));
+            PF3400Heads.Add(TranslateEnumeration(PF3400Head.Generic));
+            PF3400Heads.Add(TranslateEnumeration(PF3400Head.SingleHead23N));
+            PF3400Heads.Add(TranslateEnumeration(PF3400Head.DualHead23N));
+            PF3400Heads.Add(TranslateEnumeration(PF3400Head.SingleHead60N));
 
             InitializePF3400Selections();
         }
 
         /// <summary>
         /// Reads the stored PF3400 details only when that model is selected. Otherwise the defaults
-        /// are Unknown column, rail and mount with the FollettLong head.
+        /// are Medium column, no rail (None), Rotated mount and the SingleHead23N head.
         /// </summary>
         private void InitializePF3400Selections()
         {
@@ -763,23 +763,23 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
             }
             else
             {
-                SelectedPF3400ZColumnLength = TranslateEnumeration(PF3400ZColumnLength.Unknown);
-                SelectedPF3400TransverseLength = TranslateEnumeration(PF3400TransverseLength.Unknown);
-                SelectedPF3400TransverseMount = TranslateEnumeration(PF3400TransverseMount.Unknown);
-                SelectedPF3400Head = TranslateEnumeration(PF3400Head.FollettLong);
+                SelectedPF3400ZColumnLength = TranslateEnumeration(PF3400ZColumnLength.Medium);
+                SelectedPF3400TransverseLength = TranslateEnumeration(PF3400TransverseLength.None);
+                SelectedPF3400TransverseMount = TranslateEnumeration(PF3400TransverseMount.Rotated);
+                SelectedPF3400Head = TranslateEnumeration(PF3400Head.SingleHead23N);
             }
         }
 
         private void InitializeC3Options()
         {
             C3TransverseLengths = new ExtendedObservableCollection<string>();
-            C3TransverseLengths.Add(TranslateEnumeration(C3TransverseLength.Unknown));
-            C3TransverseLengths.Add(TranslateEnumeration(C3TransverseLength.Small));
-            C3TransverseLengths.Add(TranslateEnumeration(C3TransverseLength.Medium));
-            C3TransverseLengths.Add(TranslateEnumeration(C3TransverseLength.Large));
+            C3TransverseLengths.Add(TranslateEnumeration(C3TransverseLength.None));
+            C3TransverseLengths.Add(TranslateEnumeration(C3TransverseLength.OneMeter));
+            C3TransverseLengths.Add(TranslateEnumeration(C3TransverseLength.OnePointFiveMeter));
+            C3TransverseLengths.Add(TranslateEnumeration(C3TransverseLength.TwoMeter));
 
             C3TransverseMounts = new ExtendedObservableCollection<string>();
-            C3TransverseMounts.Add(TranslateEnumeration(C3TransverseMount.Unknown));
+            C3TransverseMounts.Add(TranslateEnumeration(C3TransverseMount.Rotated));
             C3TransverseMounts.Add(TranslateEnumeration(C3TransverseMount.Standard));
 
             C3Sizes = new ExtendedObservableCollection<string>();
@@ -787,23 +787,23 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
             C3Sizes.Add(TranslateEnumeration(C3Size.Extended));
 
             C3ZColumnLengths = new ExtendedObservableCollection<string>();
-            C3ZColumnLengths.Add(TranslateEnumeration(C3ZColumnLength.Unknown));
+            C3ZColumnLengths.Add(TranslateEnumeration(C3ZColumnLength.Medium));
             C3ZColumnLengths.Add(TranslateEnumeration(C3ZColumnLength.Short));
-            C3ZColumnLengths.Add(TranslateEnumeration(C3ZColumnLength.Long));
+            C3ZColumnLengths.Add(TranslateEnumeration(C3ZColumnLength.Tall));
 
             C3Heads = new ExtendedObservableCollection<string>();
-            C3Heads.Add(TranslateEnumeration(C3Head.Unknown));
-            C3Heads.Add(TranslateEnumeration(C3Head.Follett));
-            C3Heads.Add(TranslateEnumeration(C3Head.FollettLong));
-            C3Heads.Add(TranslateEnumeration(C3Head.Cognex));
-            C3Heads.Add(TranslateEnumeration(C3Head.Standard));
+            C3Heads.Add(TranslateEnumeration(C3Head.None));
+            C3Heads.Add(TranslateEnumeration(C3Head.Generic));
+            C3Heads.Add(TranslateEnumeration(C3Head.SingleHead23N));
+            C3Heads.Add(TranslateEnumeration(C3Head.DualHead23N));
+            C3Heads.Add(TranslateEnumeration(C3Head.SingleHead60N));
 
             InitializeC3Selections();
         }
 
         /// <summary>
         /// Reads the stored C3 details only when that model is selected. Otherwise the defaults are
-        /// Unknown rail, mount and column, Standard size and the FollettLong head.
+        /// no rail (None), Rotated mount, Medium column, Standard size and the SingleHead23N head.
         /// </summary>
         private void InitializeC3Selections()
         {
@@ -827,45 +827,45 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
             }
             else
             {
-                SelectedC3TransverseLength = TranslateEnumeration(C3TransverseLength.Unknown);
-                SelectedC3TransverseMount = TranslateEnumeration(C3TransverseMount.Unknown);
-                SelectedC3ZColumnLength = TranslateEnumeration(C3ZColumnLength.Unknown);
+                SelectedC3TransverseLength = TranslateEnumeration(C3TransverseLength.None);
+                SelectedC3TransverseMount = TranslateEnumeration(C3TransverseMount.Rotated);
+                SelectedC3ZColumnLength = TranslateEnumeration(C3ZColumnLength.Medium);
                 SelectedC3Size = TranslateEnumeration(C3Size.Standard);
-                SelectedC3Head = TranslateEnumeration(C3Head.FollettLong);
+                SelectedC3Head = TranslateEnumeration(C3Head.SingleHead23N);
             }
         }
 
         private void InitializeC5Options()
         {
             C5TransverseLengths = new ExtendedObservableCollection<string>();
-            C5TransverseLengths.Add(TranslateEnumeration(C5TransverseLength.Unknown));
-            C5TransverseLengths.Add(TranslateEnumeration(C5TransverseLength.Small));
-            C5TransverseLengths.Add(TranslateEnumeration(C5TransverseLength.Medium));
-            C5TransverseLengths.Add(TranslateEnumeration(C5TransverseLength.Large));
+            C5TransverseLengths.Add(TranslateEnumeration(C5TransverseLength.None));
+            C5TransverseLengths.Add(TranslateEnumeration(C5TransverseLength.OneMeter));
+            C5TransverseLengths.Add(TranslateEnumeration(C5TransverseLength.OnePointFiveMeter));
+            C5TransverseLengths.Add(TranslateEnumeration(C5TransverseLength.TwoMeter));
 
-            // Unlike the other mount lists, C5 has no Unknown entry. Standard is the only choice
+            // Unlike the other mount lists, C5 has no Rotated entry. Standard is the only choice
             // and also the default below.
             C5TransverseMounts = new ExtendedObservableCollection<string>();
             C5TransverseMounts.Add(TranslateEnumeration(C5TransverseMount.Standard));
 
             C5ZColumnLengths = new ExtendedObservableCollection<string>();
-            C5ZColumnLengths.Add(TranslateEnumeration(C5ZColumnLength.Unknown));
+            C5ZColumnLengths.Add(TranslateEnumeration(C5ZColumnLength.Medium));
             C5ZColumnLengths.Add(TranslateEnumeration(C5ZColumnLength.Short));
-            C5ZColumnLengths.Add(TranslateEnumeration(C5ZColumnLength.Long));
+            C5ZColumnLengths.Add(TranslateEnumeration(C5ZColumnLength.Tall));
 
             C5Heads = new ExtendedObservableCollection<string>();
-            C5Heads.Add(TranslateEnumeration(C5Head.Unknown));
-            C5Heads.Add(TranslateEnumeration(C5Head.Follett));
-            C5Heads.Add(TranslateEnumeration(C5Head.FollettLong));
-            C5Heads.Add(TranslateEnumeration(C5Head.Cognex));
-            C5Heads.Add(TranslateEnumeration(C5Head.Standard));
+            C5Heads.Add(TranslateEnumeration(C5Head.None));
+            C5Heads.Add(TranslateEnumeration(C5Head.Generic));
+            C5Heads.Add(TranslateEnumeration(C5Head.SingleHead23N));
+            C5Heads.Add(TranslateEnumeration(C5Head.DualHead23N));
+            C5Heads.Add(TranslateEnumeration(C5Head.SingleHead60N));
 
             InitializeC5Selections();
         }
 
         /// <summary>
         /// Reads the stored C5 details only when that model is selected. Otherwise the defaults are
-        /// Unknown rail and column, Standard mount and the FollettLong head.
+        /// no rail (None), Medium column, Standard mount and the SingleHead23N head.
         /// </summary>
         private void InitializeC5Selections()
         {
@@ -887,10 +887,10 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
             }
             else
             {
-                SelectedC5TransverseLength = TranslateEnumeration(C5TransverseLength.Unknown);
+                SelectedC5TransverseLength = TranslateEnumeration(C5TransverseLength.None);
                 SelectedC5TransverseMount = TranslateEnumeration(C5TransverseMount.Standard);
-                SelectedC5ZColumnLength = TranslateEnumeration(C5ZColumnLength.Unknown);
-                SelectedC5Head = TranslateEnumeration(C5Head.FollettLong);
+                SelectedC5ZColumnLength = TranslateEnumeration(C5ZColumnLength.Medium);
+                SelectedC5Head = TranslateEnumeration(C5Head.SingleHead23N);
             }
         }
 
@@ -899,27 +899,27 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
             // C10 and C8 share the CSeriesZColumnLength enumeration, but each keeps its own list
             // and selection.
             C10ZColumnLengths = new ExtendedObservableCollection<string>();
-            C10ZColumnLengths.Add(TranslateEnumeration(CSeriesZColumnLength.Unknown));
+            C10ZColumnLengths.Add(TranslateEnumeration(CSeriesZColumnLength.Medium));
             C10ZColumnLengths.Add(TranslateEnumeration(CSeriesZColumnLength.Short));
-            C10ZColumnLengths.Add(TranslateEnumeration(CSeriesZColumnLength.Long));
+            C10ZColumnLengths.Add(TranslateEnumeration(CSeriesZColumnLength.Tall));
 
             C10Heads = new ExtendedObservableCollection<string>();
-            C10Heads.Add(TranslateEnumeration(C10Head.Unknown));
-            C10Heads.Add(TranslateEnumeration(C10Head.Follett));
-            C10Heads.Add(TranslateEnumeration(C10Head.FollettLong));
-            C10Heads.Add(TranslateEnumeration(C10Head.Cognex));
-            C10Heads.Add(TranslateEnumeration(C10Head.Standard));
+            C10Heads.Add(TranslateEnumeration(C10Head.None));
+            C10Heads.Add(TranslateEnumeration(C10Head.Generic));
+            C10Heads.Add(TranslateEnumeration(C10Head.SingleHead23N));
+            C10Heads.Add(TranslateEnumeration(C10Head.DualHead23N));
+            C10Heads.Add(TranslateEnumeration(C10Head.SingleHead60N));
 
             C10OuterLinks = new ExtendedObservableCollection<string>();
-            C10OuterLinks.Add(TranslateEnumeration(C10OuterLink.Unknown));
-            C10OuterLinks.Add(TranslateEnumeration(C10OuterLink.Rectilinear));
+            C10OuterLinks.Add(TranslateEnumeration(C10OuterLink.Below));
+            C10OuterLinks.Add(TranslateEnumeration(C10OuterLink.Above));
 
             InitializeC10Selections();
         }
 
         /// <summary>
         /// Reads the stored C10 details only when that model is selected. Otherwise the defaults
-        /// are Unknown column and outer link with the FollettLong head.
+        /// are Medium column, Below outer link and the SingleHead23N head.
         /// </summary>
         private void InitializeC10Selections()
         {
@@ -939,18 +939,18 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
             }
             else
             {
-                SelectedC10ZColumnLength = TranslateEnumeration(CSeriesZColumnLength.Unknown);
-                SelectedC10Head = TranslateEnumeration(C10Head.FollettLong);
-                SelectedC10OuterLink = TranslateEnumeration(C10OuterLink.Unknown);
+                SelectedC10ZColumnLength = TranslateEnumeration(CSeriesZColumnLength.Medium);
+                SelectedC10Head = TranslateEnumeration(C10Head.SingleHead23N);
+                SelectedC10OuterLink = TranslateEnumeration(C10OuterLink.Below);
             }
         }
 
         private void InitializeC8Options()
         {
             C8ZColumnLengths = new ExtendedObservableCollection<string>();
-            C8ZColumnLengths.Add(TranslateEnumeration(CSeriesZColumnLength.Unknown));
+            C8ZColumnLengths.Add(TranslateEnumeration(CSeriesZColumnLength.Medium));
             C8ZColumnLengths.Add(TranslateEnumeration(CSeriesZColumnLength.Short));
-            C8ZColumnLengths.Add(TranslateEnumeration(CSeriesZColumnLength.Long));
+            C8ZColumnLengths.Add(TranslateEnumeration(CSeriesZColumnLength.Tall));
 
             InitializeC8Selections();
         }
@@ -972,7 +972,7 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
             }
             else
             {
-                SelectedC8ZColumnLength = TranslateEnumeration(CSeriesZColumnLength.Unknown);
+                SelectedC8ZColumnLength = TranslateEnumeration(CSeriesZColumnLength.Medium);
             }
         }
 

@@ -656,7 +656,7 @@ public class VBContextFactory : DotNetContextFactoryBase
       case 11152:
         // After this keyword a type is expected unless the target already has a non-name shape,
         // for example a member access on a call result.
-        if (context.SnapshotOffset.Offset > token.EndOffset && (context.TargetExpression == null || DotNetContextFactoryBase.IsQualifiedName(context.TargetExpression)))
+        if (context.SnapshotOffset.Offset > token.EndOffset && (context.TargetExpression == null || this.IsQualifiedName(context.TargetExpression)))
           context.Location = VBContextLocations.ObjectCreationExpressionType;
         break;
       case 11001:

@@ -382,6 +382,36 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 
     private bool CanMatchStatementBeforeEndCatchOrFinally(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, 11109, 11075, 11117);
 
+    private readonly NonTerminal identifierOrKeyword = new NonTerminal("IdentifierOrKeyword");
+
+    private readonly NonTerminal identifierOrContextualKeyword = new NonTerminal("IdentifierOrContextualKeyword");
+
+    /// <summary>
+    /// Creates the grammar and registers, by key, the non-terminals that error recovery and the
+    /// list predicates look up.
+    /// </summary>
+    public VBGrammar() : base("Visual Basic")
+    {
+      foreach (string key in new[] { "Statement", "ElseIfStatement", "CaseStatement", "CatchStatement", "FinallyStatement", "ClassMemberDeclaration",
+        "ModuleMemberDeclaration", "PropertyAccessorDeclaration", "NamespaceDeclaration", "TypeDeclaration", "AttributeStatement", "ImportsStatements", "OptionStatement" })
+        this.NonTerminals[key] = new NonTerminal(key);
+      this.NonTerminals["IdentifierOrKeyword"] = this.identifierOrKeyword;
+      this.NonTerminals["IdentifierOrContextualKeyword"] = this.identifierOrContextualKeyword;
+    }
+
+    /// <summary>
+    /// Returns false when the next token is one of the terminators; otherwise whether a statement
+    /// (or, for false, a member declaration) can start there.
+    /// </summary>
+    private static bool CanMatchIfNotEnd(IParserState state, bool isStatement, params int[] terminatorTokenIds)
+    {
+      ActiproSoftware.Text.Lexing.IToken token = state.TokenReader.LookAheadToken;
+      if ((token == null) || terminatorTokenIds.Contains(token.Id))
+        return false;
+      string[] keys = isStatement ? new[] { "Statement" } : new[] { "ClassMemberDeclaration", "ModuleMemberDeclaration", "NamespaceDeclaration", "TypeDeclaration" };
+      return GetNonTerminals(state, keys).Any(n => n.CanMatch(state));
+    }
+
     private bool CanMatchNamedFieldInitializer(IParserState state)
     {
       if (this.identifierOrKeyword.CanMatch(state))

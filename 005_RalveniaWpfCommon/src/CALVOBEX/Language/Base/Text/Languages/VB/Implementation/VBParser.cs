@@ -1,3 +1,4 @@
+using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet;
 using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Implementation;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implementation
@@ -7,5 +8,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 	{
 		/// <summary>Initializes a new instance with the grammar to parse with.</summary>
 		public VBParser(VBGrammar grammar) : base(grammar) { }
+
+	/// <summary>
+	/// Parses the text as a single expression. Parsing is done by the LL parser engine of the text
+	/// framework, whose stand-in parses nothing, so no parse data results (<c>null</c>); callers
+	/// then treat the text as no expression.
+	/// </summary>
+	public static IDotNetParseData ParseExpression(string text) => null;
 	}
 }

@@ -6,6 +6,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.I
 	/// <summary>Represents an argument of an invocation or object creation.</summary>
 	public class Argument : ActiproSoftware.Text.Parsing.Implementation.AstNodeBase
 	{
+		/// <summary>Initializes a new instance.</summary>
+		public Argument() { }
+
+		/// <summary>Initializes a new instance with the argument expression.</summary>
+		public Argument(Expression expression) { this.Expression = expression; }
+
 		public override int Id => DotNetAstNodeId.Argument;
 
 		public Expression Expression { get; set; }

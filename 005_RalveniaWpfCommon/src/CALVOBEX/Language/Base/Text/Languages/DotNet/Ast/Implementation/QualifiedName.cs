@@ -22,6 +22,13 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.I
 			if (identifiers != null) this.identifiers.AddRange(identifiers);
 		}
 
+			/// <summary>Initializes a new instance from a dotted name, such as <c>System.Int32</c>.</summary>
+		public QualifiedName(string name)
+		{
+			if (!string.IsNullOrEmpty(name))
+				this.identifiers.AddRange(name.Split('.').Select(part => new SimpleName(part)));
+		}
+
 		public override int Id => DotNetAstNodeId.QualifiedName;
 
 		public string Alias { get; set; }

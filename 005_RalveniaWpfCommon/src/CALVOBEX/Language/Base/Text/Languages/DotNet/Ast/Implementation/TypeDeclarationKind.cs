@@ -3,6 +3,6 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Ast.I
 	/// <summary>Specifies the kind of a type declaration.</summary>
 	public enum TypeDeclarationKind
 	{
-		Class, Structure, Interface, Enumeration,
+		Class, Structure, Interface, Enumeration, Delegate,
 	}
 }

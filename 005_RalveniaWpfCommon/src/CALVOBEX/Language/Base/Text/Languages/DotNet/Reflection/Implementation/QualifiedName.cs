@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection.Implementation
 {
-	/// <summary>Provides an immutable implementation of <see cref="IQualifiedName"/>.</summary>
+	/// <summary>Provides an implementation of <see cref="IQualifiedName"/>; only the tuple element name can change after construction.</summary>
 	public class QualifiedName : IQualifiedName
 	{
 		private readonly IList<ISimpleName> identifiers;
@@ -36,7 +36,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
 
 		public string Alias { get; }
 		public IList<int> ArrayRankSpecifiers => arrayRankSpecifiers;
-		public string ElementName { get; }
+		public string ElementName { get; set; }
 		public bool HasArrayRankSpecifiers => arrayRankSpecifiers.Count > 0;
 		public bool HasIdentifiers => identifiers.Count > 0;
 		public IList<ISimpleName> Identifiers => identifiers;

@@ -583,5 +583,78 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 			return null;
 		}
 
+
+		/// <summary>
+		/// Adds a variable result for a local declarator. Its type is the declared type, else the
+		/// initializer's type, else Object; a declarator without a name adds nothing.
+		/// </summary>
+		private void AppendVariableResolverResult(ResolverScopeManager scopeManager, IResolverResultSet resultSet, ITypeMemberDefinition declaringMember, VariableDeclarator variableDecl) {
+			if ((resultSet == null) || (variableDecl == null) || (variableDecl.Name == null) || string.IsNullOrEmpty(variableDecl.Name.Text))
+				return;
+
+			ITypeReference variableType = null;
+			if (variableDecl.Type != null)
+				variableType = this.ResolveToTypeDefinition(scopeManager, declaringMember, variableDecl.Type.CreateTypeReference());
+			if ((variableType == null) && (variableDecl.Initializer != null))
+				variableType = this.ResolveToTypeDefinition(scopeManager, variableDecl.Initializer);
+			variableType ??= TypeReference.SystemObject;
+
+			var variable = new VariableDefinition(variableType, variableDecl.Name.Text, declaringMember, variableDecl.Name, false, (variableDecl.Type != null) && variableDecl.Type.IsDynamic);
+			resultSet.Results.Add(new VariableResolverResult(variable));
+		}
+
+		/// <summary>
+		/// Adds a range variable result for a query declarator, typed as in
+		/// <see cref="TryResolveNameInAstRangeVariableDeclarator"/>: from the source expression (made
+		/// enumerable, or a grouping by the key), else from the declared type or the declarator's own
+		/// source. A declarator whose name can't be found or derived adds nothing.
+		/// </summary>
+		private void AppendRangeVariableResolverResult(ResolverScopeManager scopeManager, IResolverResultSet resultSet, ITypeMemberDefinition declaringMember, QueryOperator queryOp,
+			RangeVariableDeclarator variableDecl, Expression sourceExpression, Expression keyExpression, bool allowAggregationFunctions, bool useItemType) {
+			if ((resultSet == null) || (variableDecl == null))
+				return;
+
+			string variableName = (variableDecl.Name == null ? null : variableDecl.Name.Text);
+			if (string.IsNullOrEmpty(variableName) && (variableDecl.Source != null)) {
+				Expression expression = variableDecl.Source;
+				if (!TryGetImplicitPropertyDefinitionData(allowAggregationFunctions, ref variableName, ref expression))
+					variableName = null;
+			}
+			if (string.IsNullOrEmpty(variableName))
+				return;
+
+			ITypeDefinition variableType = null;
+			if (sourceExpression != null) {
+				variableType = useItemType ? GetAstEnumerableItemTypeDefinition(scopeManager, queryOp, sourceExpression, true) : ResolveToTypeDefinition(scopeManager, sourceExpression);
+				if (variableType != null) {
+					if (keyExpression != null) {
+						ITypeDefinition keyTypeDefinition = ResolveToTypeDefinition(scopeManager, keyExpression);
+						ITypeReference groupingTypeReference = variableType.MakeGrouping(keyTypeDefinition ?? TypeReference.SystemObject);
+						if (groupingTypeReference != null)
+							variableType = ResolveToTypeDefinition(scopeManager, declaringMember, groupingTypeReference);
+					}
+					else
+						variableType = MakeEnumerable(scopeManager, variableType);
+				}
+			}
+			else {
+				if (variableDecl.Type != null)
+					variableType = ResolveToTypeDefinition(scopeManager, declaringMember, variableDecl.Type.CreateTypeReference());
+				if ((variableType == null) && (variableDecl.Source != null)) {
+					if (useItemType)
+						variableType = GetAstEnumerableItemTypeDefinition(scopeManager, queryOp, variableDecl.Source, true);
+					else {
+						Expression expression = variableDecl.Source;
+						string implicitName = null;
+						if (allowAggregationFunctions && (expression.Id == AstNodeId.InvocationExpression) && TryGetImplicitPropertyDefinitionData(true, ref implicitName, ref expression))
+							variableType = ResolveToTypeDefinition(scopeManager, expression);
+						variableType ??= ResolveToTypeDefinition(scopeManager, variableDecl.Source);
+					}
+				}
+			}
+
+			var variable = new VariableDefinition(variableType ?? TypeReference.SystemObject, variableName, declaringMember, variableDecl.Name, true, false);
+			resultSet.Results.Add(new VariableResolverResult(variable));
+		}
 	}
 }

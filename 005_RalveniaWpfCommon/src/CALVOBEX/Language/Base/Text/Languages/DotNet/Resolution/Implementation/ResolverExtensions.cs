@@ -401,7 +401,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 			// are passed through directly.
 			return new Reflection.Implementation.AnonymousFunctionDefinition((expression.Modifiers & Modifiers.Async) == Modifiers.Async, expression.Parameters, expression.Statements);
 		}
-		public static ITypeDefinition ToAnonymousFunctionDefinition(this LambdaExpression expression)
+		public static Reflection.Implementation.AnonymousFunctionDefinition ToAnonymousFunctionDefinition(this LambdaExpression expression)
 		{
 			if ((expression == null))
 			{

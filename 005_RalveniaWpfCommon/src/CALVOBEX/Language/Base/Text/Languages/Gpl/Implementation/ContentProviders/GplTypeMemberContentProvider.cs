@@ -367,7 +367,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.Gpl.Implemen
 				}
 			}
 
-			Languages.DotNet.Implementation.DotNetContentProviderBase.TypeReferenceDisplayOptions options = (full ? Languages.DotNet.Implementation.DotNetContentProviderBase.TypeReferenceDisplayOptions.FullName : Languages.DotNet.Implementation.DotNetContentProviderBase.TypeReferenceDisplayOptions.Name);
+			Languages.DotNet.Implementation.DotNetContentProviderBase.TypeReferenceDisplayOptions options = (full ? Languages.DotNet.Implementation.DotNetContentProviderBase.TypeReferenceDisplayOptions.FullName : Languages.DotNet.Implementation.DotNetContentProviderBase.TypeReferenceDisplayOptions.None);
 			switch (memberDef.Kind)
 			{
 				case Languages.DotNet.Reflection.TypeMemberDefinitionKind.Constructor:

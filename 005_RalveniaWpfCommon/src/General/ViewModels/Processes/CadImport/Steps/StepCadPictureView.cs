@@ -1,0 +1,61 @@
+using System;
+using Ralvenia.Common.Core.Drawing;
+using Ralvenia.Common.Core.Drawing.Primitives.Visuals;
+using Ralvenia.Common.Core.Language;
+using Ralvenia.Common.Core.Logging;
+using Ralvenia.Common.Core.Util;
+using Ralvenia.Wpf.Common.Resources.Process;
+
+namespace Ralvenia.Wpf.Common.General.ViewModels.Processes.CadImport.Steps
+{
+    /// <summary>
+    /// Shows the converted model with its origin offset, and renders the resource thumbnail through
+    /// the view that shows it (HandleThumbnailExtraction).
+    /// </summary>
+    internal class StepCadPictureView : StepBase
+    {
+        private WavefrontVisualObject visualObject;
+
+        /// <summary>The converted model; the offset is its drawing offset.</summary>
+        public WavefrontVisualObject VisualObject
+        {
+            get => visualObject;
+            private set => UpdateValue(value, ref visualObject);
+        }
+
+        /// <summary>Origin offset of the model, edited on this page.</summary>
+        public GplTransform Position { get; private set; }
+
+        /// <summary>Set by the view: renders a visual object to an image file.</summary>
+        public Action<VisualObjectBase, string> HandleThumbnailExtraction { get; set; }
+
+        public StepCadPictureView(ILanguageService languageService, ILogService logService)
+            : base(languageService, logService, nameof(StepCadPictureView) + "Template")
+        {
+            Position = GplTransform.Identity;
+            IsPreviousAvailable = true;
+            IsNextAvailable = true;
+
+            Title = Translate("CALVOBEX_ImportCadView_StepCadPictureView_Title");
+            Instructions = Translate("CALVOBEX_ImportCadView_StepCadPictureView_Instructions");
+        }
+
+        /// <summary>Shows the given converted model file.</summary>
+        public void ShowModel(string modelFile)
+        {
+            VisualObject = new WavefrontVisualObject(modelFile) { DrawingOffset = Position };
+        }
+
+        /// <summary>Renders the model to filePath; false when no view is there to render it.</summary>
+        public bool ExtractThumbnail(string filePath)
+        {
+            if (HandleThumbnailExtraction == null || VisualObject == null)
+            {
+                return false;
+            }
+
+            HandleThumbnailExtraction(VisualObject, filePath);
+            return true;
+        }
+    }
+}
