@@ -375,7 +375,7 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization
         {
             // A None zone produces no visual. The switch below has no default, so any zone type it
             // does not list would leave visualObject null when Location is set.
-            if (safetyZoneItem.Configuration.ZoneType == SafetyZoneType.None)
+            if (safetyZoneItem.Configuration.ZoneType == SafetyZoneType.Undefined)
             {
                 return null;
             }
@@ -389,8 +389,8 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization
 
             switch (safetyZoneItem.Configuration.ZoneType)
             {
-                case SafetyZoneType.Cartesian_Sphere:
-                case SafetyZoneType.Joint_Sphere:
+                case SafetyZoneType.SphereKeepOut:
+                case SafetyZoneType.SphereStayWithin:
                 {
                     visualObject = new SphereVisualObject(id)
                     {
@@ -399,8 +399,8 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization
                     };
                     break;
                 }
-                case SafetyZoneType.Cartesian_Cylinder:
-                case SafetyZoneType.Joint_Cylinder:
+                case SafetyZoneType.CylinderKeepOut:
+                case SafetyZoneType.CylinderStayWithin:
                 {
                     visualObject = new CylinderVisualObject(id)
                     {
@@ -412,10 +412,10 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization
                 }
                 // Speed and plane zones are drawn as boxes too, using Dimension1 to Dimension3 as
                 // DX, DY, DZ.
-                case SafetyZoneType.Cartesian_AABB:
-                case SafetyZoneType.Joint_AABB:
-                case SafetyZoneType.Toolhead_Speed:
-                case SafetyZoneType.Plane:
+                case SafetyZoneType.RectangularKeepOut:
+                case SafetyZoneType.RectangularStayWithin:
+                case SafetyZoneType.RectangularZSpeedRestricted:
+                case SafetyZoneType.RectangularXYSpeedRestricted:
                     visualObject = new BoxVisualObject(id)
                     {
                         Color = color,
@@ -451,22 +451,22 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization
 
             switch (safetyZoneItem.Configuration.ZoneType)
             {
-                case SafetyZoneType.Joint_Sphere:
-                case SafetyZoneType.Joint_Cylinder:
-                case SafetyZoneType.Joint_AABB:
+                case SafetyZoneType.SphereStayWithin:
+                case SafetyZoneType.CylinderStayWithin:
+                case SafetyZoneType.RectangularStayWithin:
                     // Arguments are red, green, blue, then alpha 125, which is about half
                     // transparent for every zone type.
                     color = new VisualColor(255, 255, 0, 125);
                     break;
-                case SafetyZoneType.Cartesian_Sphere:
-                case SafetyZoneType.Cartesian_Cylinder:
-                case SafetyZoneType.Cartesian_AABB:
+                case SafetyZoneType.SphereKeepOut:
+                case SafetyZoneType.CylinderKeepOut:
+                case SafetyZoneType.RectangularKeepOut:
                     color = new VisualColor(0, 255, 0, 125);
                     break;
-                case SafetyZoneType.Toolhead_Speed:
+                case SafetyZoneType.RectangularZSpeedRestricted:
                     color = new VisualColor(255, 127, 0, 125);
                     break;
-                case SafetyZoneType.Plane:
+                case SafetyZoneType.RectangularXYSpeedRestricted:
                     color = new VisualColor(0, 0, 225, 125);
                     break;
             }

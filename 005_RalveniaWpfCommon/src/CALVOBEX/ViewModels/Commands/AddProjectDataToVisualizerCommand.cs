@@ -39,14 +39,14 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                 return;
             }
 
-            GplFile sceneFile = projectDataDropDescriptor.Project.Files.FirstOrDefault(f => f.Kind == GplFileType.CalvobexSceneFile);
+            GplFile sceneFile = projectDataDropDescriptor.Project.Files.FirstOrDefault(f => f.Kind == GplFileType.Scene);
             if (sceneFile == null)
             {
                 // The file is added by a background job, so the scene is searched again after
                 // waiting up to 10000 ms. If it is still missing, the command stops.
-                this.projectManager.AddDefaultProjectFile(projectDataDropDescriptor.Project, "Project.scene", GplFileType.CalvobexSceneFile);
+                this.projectManager.AddDefaultProjectFile(projectDataDropDescriptor.Project, "Project.scene", GplFileType.Scene);
                 Wait(() => !this.projectManager.IsBackgroundExecuting, 10000);
-                sceneFile = projectDataDropDescriptor.Project.Files.FirstOrDefault(f => f.Kind == GplFileType.CalvobexSceneFile);
+                sceneFile = projectDataDropDescriptor.Project.Files.FirstOrDefault(f => f.Kind == GplFileType.Scene);
             }
 
             if (sceneFile == null)

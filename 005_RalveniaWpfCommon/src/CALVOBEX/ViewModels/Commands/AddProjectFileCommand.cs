@@ -50,7 +50,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             {
                 return false;
             }
-            if (selectedProject.Source != ProjectSource.File)
+            if (selectedProject.Source != ProjectSource.Local)
             {
                 return true;
             }

@@ -46,7 +46,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             this.existenceChecker = existenceChecker;
             // Only the first GPO file is ever used; a project without one leaves the command
             // disabled.
-            this.firstGpoFile = this.project.Files.FirstOrDefault(f => f.Kind == GplFileType.GpoFile);
+            this.firstGpoFile = this.project.Files.FirstOrDefault(f => f.Kind == GplFileType.Object);
             this.variableCreatedHandler = variableCreatedHandler;
             this.variableName = string.Empty;
         }
@@ -113,7 +113,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             else if (expectedType == typeof(GplPalletLink))
             {
                 FrameData FrameData = new FrameData(firstGpoFile.Name);
-                FrameData.FrameType = FrameType.Pallet;
+                FrameData.FrameType = FrameType.PalletFrame;
                 FrameData.Name = this.variableName;
 
                 list.Add(FrameData);
@@ -121,7 +121,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             else if (expectedType == typeof(GplFrameLink))
             {
                 FrameData FrameData = new FrameData(firstGpoFile.Name);
-                FrameData.FrameType = FrameType.Frame;
+                FrameData.FrameType = FrameType.RefFrame;
                 FrameData.Name = this.variableName;
 
                 list.Add(FrameData);
@@ -185,7 +185,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                 {
                     FrameData FrameData = new FrameData(firstGpoFile.Name);
                     FrameData.Name = this.variableName;
-                    FrameData.FrameType = FrameType.Pallet;
+                    FrameData.FrameType = FrameType.PalletFrame;
                     FrameData.IsArray = true;
                     FrameData.Index = i;
 

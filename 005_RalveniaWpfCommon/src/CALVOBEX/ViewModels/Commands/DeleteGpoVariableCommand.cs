@@ -154,7 +154,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             }
 
             // Only the first scene-data file in the project is cleaned.
-            var sceneFile = project.Files.FirstOrDefault(f => f.Kind == GplFileType.SceneData);
+            var sceneFile = project.Files.FirstOrDefault(f => f.Kind == GplFileType.Scene);
             if (sceneFile is null)
             {
                 return;

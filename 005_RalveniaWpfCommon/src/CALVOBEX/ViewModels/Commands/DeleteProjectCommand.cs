@@ -121,7 +121,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
         /// </summary>
         public static void RemoveGplReferences(GplProgramFileManager gplProgramFileManager, GplProject project)
         {
-            foreach (var file in project.Files.Where(f => f.Kind == GplFileType.Gpl).ToArray())
+            foreach (var file in project.Files.Where(f => f.Kind == GplFileType.Code).ToArray())
             {
                 if (gplProgramFileManager.IsActive(project, file))
                 {

@@ -64,7 +64,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             }
 
             // Se il progetto è remoto non deve essere in esecuzione
-            return project.Source == ProjectSource.Remote ? !executionManager.IsProjectRunning(project.Name) : true;
+            return project.Source == ProjectSource.RemoteMemory ? !executionManager.IsProjectRunning(project.Name) : true;
         }
 
         protected override void OnExecute()
@@ -87,14 +87,14 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
 
             // Open data is released before the file is deleted so the manager keeps no hold on a
             // file that no longer exists.
-            if (file.Kind == GplFileType.GraphicsProgram && gpoDataManager.IsActive(project, file))
+            if (file.Kind == GplFileType.Object && gpoDataManager.IsActive(project, file))
             {
                 // Se il global è attivo prima di eliminarlo dal progetto ne rilascio la lettura
                 gpoDataManager.ReleaseFile(project, file);
             }
 
             // Same release rule for GPL statement files held by the program file manager.
-            if (file.Kind == GplFileType.GPLStatement && gplProgramFileManager.IsActive(project, file))
+            if (file.Kind == GplFileType.Code && gplProgramFileManager.IsActive(project, file))
             {
                 gplProgramFileManager.ReleaseFile(project, file);
             }

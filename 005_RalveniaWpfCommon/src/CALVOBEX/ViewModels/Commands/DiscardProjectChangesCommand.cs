@@ -91,7 +91,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                     this.gpoDataManager.DereferenceFile(project, file);
                 }
             }
-            foreach (var file in project.Files.Where(f => f.Kind == GplFileType.Gpl).ToArray())
+            foreach (var file in project.Files.Where(f => f.Kind == GplFileType.Code).ToArray())
             {
                 if (this.gplProgramFileManager.IsActive(project, file))
                 {

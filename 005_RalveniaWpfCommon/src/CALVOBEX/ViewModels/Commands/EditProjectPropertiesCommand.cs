@@ -50,7 +50,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
 
             // A remote project cannot be edited while it is running on the controller; local
             // projects only need the tool to be idle.
-            return project.Source != ProjectSource.Remote || !executionManager.IsProjectRunning(project.Name);
+            return project.Source != ProjectSource.RemoteMemory || !executionManager.IsProjectRunning(project.Name);
         }
 
         protected override void OnExecute()

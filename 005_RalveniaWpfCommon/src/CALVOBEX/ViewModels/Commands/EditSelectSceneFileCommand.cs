@@ -53,7 +53,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             var selectedFile = getSelectedFile();
             var selectedProject = getSelectedProject();
             // Unlike disconnecting, a controller connection is not needed to open a scene file.
-            return !workingSource.IsRunning && selectedProject is not null && selectedFile is not null && selectedFile.Kind == GplFileType.SceneData;
+            return !workingSource.IsRunning && selectedProject is not null && selectedFile is not null && selectedFile.Kind == GplFileType.Scene;
         }
 
         protected override void OnExecute()
@@ -62,7 +62,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             // check.
             var selectedProject = getSelectedProject();
             var selectedFile = getSelectedFile();
-            if (selectedProject is null || selectedFile is null || selectedFile.Kind != GplFileType.SceneData)
+            if (selectedProject is null || selectedFile is null || selectedFile.Kind != GplFileType.Scene)
             {
                 return;
             }

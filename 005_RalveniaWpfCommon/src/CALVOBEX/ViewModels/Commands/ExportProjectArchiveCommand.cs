@@ -174,7 +174,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
         {
             statementDefinitions = new CustomStatementDefinition[0];
             statementResources = new StatementResource[0];
-            GplFile[] projectFiles = project.Files.Where(p => p.Kind == GplFileType.SequenceFile).ToArray();
+            GplFile[] projectFiles = project.Files.Where(p => p.Kind == GplFileType.Sequence).ToArray();
             if (!projectFiles.Any())
             {
                 return;

@@ -58,7 +58,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                 return false;
             }
 
-            if (selectedProject.Source != ProjectSource.Live)
+            if (selectedProject.Source != ProjectSource.RemoteMemory)
             {
                 return true;
             }

@@ -61,7 +61,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                 return false;
             }
 
-            if (project.Source == ProjectSource.Memory)
+            if (project.Source == ProjectSource.RemoteMemory)
             {
                 return !(executionManager.IsProjectRunning(project.Name));
             }
@@ -109,7 +109,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                 WaitCondition(() => !(gpoDataManager.IsBackgroundExecuting), 15 * 1000);
             }
 
-            if (file.Kind == GplFileType.Gpl)
+            if (file.Kind == GplFileType.Code)
             {
                 gplProgramFileManager.ReferenceFile(project, file);
                 WaitCondition(() => !(gplProgramFileManager.IsBackgroundExecuting), 15 * 1000);
@@ -126,13 +126,13 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                 gpoDataManager.DereferenceFile(project, file);
             }
 
-            if (file.Kind == GplFileType.Gpl)
+            if (file.Kind == GplFileType.Code)
             {
                 gplProgramFileManager.SaveFile(project, file);
                 gplProgramFileManager.DereferenceFile(project, file);
             }
 
-            if (file.Kind == GplFileType.Gpo || file.Kind == GplFileType.Gpl)
+            if (file.Kind == GplFileType.Gpo || file.Kind == GplFileType.Code)
             {
                 // Only Gpo and Gpl files are re-parsed after the rename; other kinds skip this
                 // step.

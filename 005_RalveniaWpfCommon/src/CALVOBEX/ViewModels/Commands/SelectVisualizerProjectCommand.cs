@@ -68,7 +68,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             projectToSelect = selectedProject;
             // Only the first scene file of the project is used. A project without one ends the
             // command here.
-            fileToSelect = selectedProject.Files.FirstOrDefault(f => f.Kind == GplFileType.CalvobexSceneFile);
+            fileToSelect = selectedProject.Files.FirstOrDefault(f => f.Kind == GplFileType.Scene);
 
             return projectToSelect != null && fileToSelect != null;
         }

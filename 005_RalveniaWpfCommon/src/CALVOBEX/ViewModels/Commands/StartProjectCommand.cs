@@ -208,7 +208,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                     {
                         // Only GPL code files get breakpoint lines, and files without breakpoints
                         // are left out of the map.
-                        if (file.Kind == GplFileType.Gpl)
+                        if (file.Kind == GplFileType.Code)
                         {
                             var lines = breakpoints.Where(b => b.FileName == file.Name).Select(b => b.FileLine)
                                 .ToArray();

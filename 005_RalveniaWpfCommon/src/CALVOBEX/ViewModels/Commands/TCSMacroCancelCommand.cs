@@ -32,8 +32,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             var isConnected = this.connectionManager.IsConnected;
             // A suspended macro can be cancelled as well as one that is executing.
             var isExecuting =
-                this.tCSManager.MacroStatus == TCSMacroStatus.Executing ||
-                this.tCSManager.MacroStatus == TCSMacroStatus.Suspended;
+                this.tCSManager.MacroStatus == TCSMacroStatus.Recording ||
+                this.tCSManager.MacroStatus == TCSMacroStatus.Paused;
             var isRunning = this.workingSource.IsRunning;
             var canExecute = isConnected && isExecuting && !isRunning;
             return

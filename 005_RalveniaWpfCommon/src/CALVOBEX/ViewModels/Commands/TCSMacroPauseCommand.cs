@@ -21,7 +21,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
         {
             // Pause is only offered while a macro is running, so pausing a paused or stopped macro
             // is not possible.
-            return this.connectionManager.IsConnected && this.tCSManager.MacroStatus == TCSMacroStatus.Running && !this.workingSource.IsRunning;
+            return this.connectionManager.IsConnected && this.tCSManager.MacroStatus == TCSMacroStatus.Recording && !this.workingSource.IsRunning;
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             // Start is offered from Stopped or Paused, so it both starts and resumes.
             if (this.connectionManager.IsConnected)
             {
-                if (this.tCSManager.MacroStatus == TCSMacroStatus.Stopped || this.tCSManager.MacroStatus == TCSMacroStatus.Paused)
+                if (this.tCSManager.MacroStatus == TCSMacroStatus.Idle || this.tCSManager.MacroStatus == TCSMacroStatus.Paused)
                 {
                     // Even in a startable state, start waits until no other operation is running.
                     return !this.workingSource.IsRunning;

@@ -23,7 +23,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             // stopped.
             if (this.connectionManager.IsConnected)
             {
-                if (this.tCSManager.MacroStatus == TCSMacroStatus.Running || this.tCSManager.MacroStatus == TCSMacroStatus.Paused)
+                if (this.tCSManager.MacroStatus == TCSMacroStatus.Recording || this.tCSManager.MacroStatus == TCSMacroStatus.Paused)
                 {
                     // Even in a stoppable state, stop waits until no other operation is running.
                     return !this.workingSource.IsRunning;

@@ -32,7 +32,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
 
             // The caller's extra condition is checked last and only once the frame and project
             // data are present.
-            return frame != null && frame.FrameType == FrameType.Pallet && projectDatab != null && this.conditionCheck();
+            return frame != null && frame.FrameType == FrameType.PalletFrame && projectDatab != null && this.conditionCheck();
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
 
             // Only the first shape file is shown; with no shape file the teach dialog gets a null
             // scene.
-            GplFile gplFile = project.Files.FirstOrDefault(f => f.Kind == GplFileType.Shape);
+            GplFile gplFile = project.Files.FirstOrDefault(f => f.Kind == GplFileType.Scene);
 
             if (gplFile != null)
             {

@@ -37,7 +37,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
 
             VisualDisplay visualDisplay = null;
             // Only the first shape file is shown; with no shape file the dialog gets a null scene.
-            GplFile gplFile = project.Files.FirstOrDefault(f => f.Kind == GplFileType.Shape);
+            GplFile gplFile = project.Files.FirstOrDefault(f => f.Kind == GplFileType.Scene);
             if (gplFile != null)
             {
                 // Referencing must come before the scene is read and be matched by the dereference

@@ -31,7 +31,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             // -1 means no line is targeted.
             return !this.workingSource.IsRunning
                 && thread != null
-                && thread.ThreadState == GplThreadState.PausedAtBreakpoint
+                && thread.ThreadState == GplThreadState.Paused
                 && this.executionState.TargetedThreadLineNumber != -1;
         }
 

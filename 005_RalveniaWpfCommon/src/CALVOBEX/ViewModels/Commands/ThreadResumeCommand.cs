@@ -31,7 +31,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             // Resume is offered for any state except Running and Done.
             return !this.workingSource.IsRunning
                 && thread != null
-                && (thread.ThreadState != GplThreadState.Running && thread.ThreadState != GplThreadState.Done);
+                && (thread.ThreadState != GplThreadState.Running && thread.ThreadState != GplThreadState.Idle);
         }
 
         protected override void OnExecute()
@@ -43,7 +43,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             }
 
             // A finished thread cannot resume, so its project is run again instead.
-            if (thread.ThreadState == GplThreadState.Done)
+            if (thread.ThreadState == GplThreadState.Idle)
             {
                 this.executionState.ProjectRun(thread.Project);
                 return;

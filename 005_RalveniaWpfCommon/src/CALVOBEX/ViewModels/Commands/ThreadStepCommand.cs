@@ -32,7 +32,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             // Stepping is only offered for a thread paused at a breakpoint.
             return !this.workingSource.IsRunning
                 && thread != null
-                && thread.ThreadState == GplThreadState.PausedAtBreakpoint;
+                && thread.ThreadState == GplThreadState.Paused;
         }
 
         protected override void OnExecute()

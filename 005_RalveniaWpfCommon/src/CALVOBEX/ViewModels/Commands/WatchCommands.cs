@@ -130,7 +130,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             var isProject = project != null;
             if (isProject)
             {
-                var isProjectFile = project.Source == ProjectSource.Live;
+                var isProjectFile = project.Source == ProjectSource.RemoteMemory;
                 isProject = isProjectFile;
             }
 
@@ -261,7 +261,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
 
                 // Pallet frames get one child for each PalletItemMode value, so a new enum value
                 // automatically adds a row.
-                if (frameData.FrameType == FrameType.Pallet)
+                if (frameData.FrameType == FrameType.PalletFrame)
                 {
                     var all = (PalletItemMode[])Enum.GetValues(typeof(PalletItemMode));
                     foreach (var mode in all)
@@ -328,7 +328,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                                 project.Name,
                                 locationData);
                         break;
-                    case LocationType.Joint:
+                    case LocationType.Angles:
                         group =
                             new JointLocationItem(
                                 this.languageService,

@@ -32,7 +32,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors
 
         public string Title { get { return FileName; } }
 
-        public bool IsInMemory { get { return Project.Source == ProjectSource.Memory; } }
+        public bool IsInMemory { get { return Project.Source == ProjectSource.RemoteMemory; } }
 
         private bool isProjectRunning;
 

@@ -286,7 +286,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Execution
                 ThreadInfo thread = threadsAvailable.FirstOrDefault(t => t.ThreadState == GplThreadState.Paused);
                 if (thread == null)
                 {
-                    thread = threadsAvailable.FirstOrDefault(t => t.ThreadState == GplThreadState.Stopped);
+                    thread = threadsAvailable.FirstOrDefault(t => t.ThreadState == GplThreadState.ThreadError);
                 }
 
                 if (thread == null)
@@ -549,7 +549,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Execution
         public void ThreadStep(String threadName, StepFlags stepFlags)
         {
             // Until we return a stepped event, mask the stop event coming back from performing the step
-            this.SetActiveThreadState(threadName, GplThreadState.Executing);
+            this.SetActiveThreadState(threadName, GplThreadState.Running);
             this.executionManager.Step(threadName, stepFlags);
         }
 
@@ -560,7 +560,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Execution
         public void ThreadResume(String threadName)
         {
             // Until we return a stepped event, mask the stop event coming back from performing the step
-            this.SetActiveThreadState(threadName, GplThreadState.Executing);
+            this.SetActiveThreadState(threadName, GplThreadState.Running);
             this.executionManager.ResumeThread(threadName);
         }
 
@@ -724,7 +724,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Execution
 
                 // Stacks are only requested for paused or stopped threads; any other state leaves
                 // the stack empty.
-                if (threadInfo.ThreadState != GplThreadState.Paused && threadInfo.ThreadState != GplThreadState.Stopped)
+                if (threadInfo.ThreadState != GplThreadState.Paused && threadInfo.ThreadState != GplThreadState.ThreadError)
                 {
                     threadInfo.StackDetails.Clear();
                     continue;

@@ -425,19 +425,19 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Project
             if (element == this.MemoryProjectsTreeView)
             {
                 // We are on the memory item - get the memory repository
-                return viewModel.ProjectRepositories.FirstOrDefault(r => r.Source == ProjectSource.Memory);
+                return viewModel.ProjectRepositories.FirstOrDefault(r => r.Source == ProjectSource.RemoteMemory);
             }
             if (element == this.FlashProjectsTreeView)
             {
                 // We are on the flash item - get the flash repository
-                return viewModel.ProjectRepositories.FirstOrDefault(r => r.Source == ProjectSource.Flash);
+                return viewModel.ProjectRepositories.FirstOrDefault(r => r.Source == ProjectSource.RemoteFlash);
             }
 
             var projectManagerItem = TreeViewUtils.GetItemAtDragPoint(element, e);
             if (projectManagerItem is null)
             {
                 // We are not on a Memory or Flash item, nor are we on a specific repository item - so target the PC directory
-                return viewModel.ProjectRepositories.FirstOrDefault(r => r.Source == ProjectSource.PC);
+                return viewModel.ProjectRepositories.FirstOrDefault(r => r.Source == ProjectSource.Local);
             }
             // We are on a specific repository in the PC section (or one of its children) - so target the folder
             var treeViewItems = TreeViewUtils.GetTreeViewItem(PCProjectsTreeView, projectManagerItem.DataContext);
@@ -540,18 +540,18 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Project
             {
                 return;
             }
-            var projectSource = ProjectSource.PC;
+            var projectSource = ProjectSource.Local;
             if (treeView == MemoryProjectsTreeView)
             {
-                projectSource = ProjectSource.Memory;
+                projectSource = ProjectSource.RemoteMemory;
             }
             else if (treeView == FlashProjectsTreeView)
             {
-                projectSource = ProjectSource.Flash;
+                projectSource = ProjectSource.RemoteFlash;
             }
             // A right click in empty PC space keeps any PC repository already selected rather than
             // switching to the first one.
-            if ((projectSource == ProjectSource.PC) && (viewModel.SelectedRepository?.Source == ProjectSource.PC))
+            if ((projectSource == ProjectSource.Local) && (viewModel.SelectedRepository?.Source == ProjectSource.PC))
             {
                 return;
             }
@@ -563,7 +563,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Project
             // For PC, selecting the repository item makes SelectedItemChanged fill in the view
             // model; memory and flash are set directly, with project and file cleared.
             TreeViewUtils.ClearTreeViewSelection(this.MemoryProjectsTreeView, this.FlashProjectsTreeView, this.PCProjectsTreeView);
-            if (projectSource == ProjectSource.PC)
+            if (projectSource == ProjectSource.Local)
             {
                 TreeViewUtils.SelectTreeViewItem(this.PCProjectsTreeView, repo);
             }

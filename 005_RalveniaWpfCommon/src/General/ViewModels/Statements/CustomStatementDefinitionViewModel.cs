@@ -392,7 +392,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Statements
             // Every new output starts with the same defaults; the token name is the default name
             // wrapped in '@'. Adding twice gives duplicate names until one is renamed.
             var newOutput = new CustomStatementOutputDefinition();
-            newOutput.ArgumentType = CustomOutputArgumentType.Variable;
+            newOutput.ArgumentType = CustomOutputArgumentType.Double;
             newOutput.VariableTokenName = "@var_output@";
             newOutput.DefaultVariableName = "var_output";
             newOutput.Name = "var_output";
@@ -447,7 +447,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Statements
             // Every new input starts as a required value argument included in the argument text,
             // with the same name and token, so repeated adds give duplicates.
             var newInput = new CustomStatementInputDefinition();
-            newInput.ArgumentType = CustomInputArgumentType.Value;
+            newInput.ArgumentType = CustomInputArgumentType.Double;
             newInput.VariableTokenName = "@var_input@";
             newInput.IsRequired = true;
             newInput.IncludeInArgumentText = true;

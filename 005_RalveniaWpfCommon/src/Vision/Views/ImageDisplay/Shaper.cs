@@ -23,7 +23,7 @@ namespace Ralvenia.Wpf.Common.Vision.Views.ImageDisplay
                 // Unknown colours fall through to the Yellow case and paint as gold, the same as
                 // the initial value.
                 default:
-                case DisplayColor.Yellow:
+                case DisplayColor.Gold:
                     brush = Brushes.Gold;
                     break;
 
@@ -31,7 +31,7 @@ namespace Ralvenia.Wpf.Common.Vision.Views.ImageDisplay
                     brush = Brushes.Blue;
                     break;
 
-                case DisplayColor.Purple:
+                case DisplayColor.Violet:
                     brush = Brushes.Violet;
                     break;
 

@@ -347,7 +347,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Objects
                 LocationData selectedLocation = Properties.SelectedLocation as LocationData;
                 if (selectedLocation != null)
                 {
-                    if (selectedLocation.Type == LocationType.Joints)
+                    if (selectedLocation.Type == LocationType.Angles)
                     {
                         if (jointPosition != null) selectedLocation.JointPosition = jointPosition;
                     }
@@ -602,11 +602,11 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Objects
                     newPersistedType = typeof(ProfileData);
                     break;
                 case MotionObjectCategories.ReferenceFrames:
-                    initializeFunction = f => { ((FrameData)f).FrameType = FrameType.Reference; };
+                    initializeFunction = f => { ((FrameData)f).FrameType = FrameType.RefFrame; };
                     newPersistedType = typeof(FrameData);
                     break;
                 case MotionObjectCategories.PalletFrames:
-                    initializeFunction = f => { ((FrameData)f).FrameType = FrameType.Pallet; };
+                    initializeFunction = f => { ((FrameData)f).FrameType = FrameType.PalletFrame; };
                     newPersistedType = typeof(FrameData);
                     break;
                 case MotionObjectCategories.IntegerVariables:
@@ -810,7 +810,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Objects
         private bool CanWatchWindowAdd()
         {
             // Watching needs live values, so this is enabled only for runtime projects.
-            return Project.Source == ProjectSource.Runtime &&  Properties.CurrentSelection != null;
+            return Project.Source == ProjectSource.RemoteMemory &&  Properties.CurrentSelection != null;
         }
 
         private void OnWatchWindowAdd()
@@ -1110,7 +1110,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Objects
             Properties.SelectedCategory == MotionObjectCategories.PalletFrames && 
             Properties.SelectedPalletFrame is FrameData selectedFrame && 
             Properties.CurrentSelections.Length == 1 && 
-            selectedFrame.FrameType == FrameType.Pallet && IsProjectNotRunning;
+            selectedFrame.FrameType == FrameType.PalletFrame && IsProjectNotRunning;
 
         /// <summary>
         /// Gets the TeachPalletCommand.

@@ -298,12 +298,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Scenes
           // The original position is rewritten in the new parent's frame by composing the negated
           // parent position with it. This is why the link is then flagged Relative.
           item.ResourceLink.Position = (-parentPosition) * orgPosition;
-          item.ResourceLink.RelativeConfiguration = VisualResourceRelativeConfiguration.Relative;
+          item.ResourceLink.RelativeConfiguration = VisualResourceRelativeConfiguration.ResourceLink;
         }
       }
       else
       {
-        var configuration = item.ResourceLink?.Parent.RelativeConfiguration ?? VisualResourceRelativeConfiguration.Absolute;
+        var configuration = item.ResourceLink?.Parent.RelativeConfiguration ?? VisualResourceRelativeConfiguration.World;
         item.ResourceLink.RelativeConfiguration = configuration;
         item.ResourceLink.Parent = null;
         // Unparented links take back the position captured before removal.
@@ -377,8 +377,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Scenes
     private void InitializeResourceLinks()
     {
       visualDisplayDataManager.GetResourceLinks(Project, File, out var links);
-      var parentLinks = links.Where(rl => rl.RelativeConfiguration != VisualResourceRelativeConfiguration.Relative);
-      var childLinks = links.Where(rl => rl.RelativeConfiguration == VisualResourceRelativeConfiguration.Relative);
+      var parentLinks = links.Where(rl => rl.RelativeConfiguration != VisualResourceRelativeConfiguration.ResourceLink);
+      var childLinks = links.Where(rl => rl.RelativeConfiguration == VisualResourceRelativeConfiguration.ResourceLink);
 
       foreach (var link in parentLinks)
       {
@@ -416,7 +416,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Scenes
 
       // A relative link goes under its parent item when that item is found among the group's
       // direct children. Otherwise it falls back to its configuration group.
-      if (visualResourceLinkItem.ResourceLink.RelativeConfiguration == VisualResourceRelativeConfiguration.Relative)
+      if (visualResourceLinkItem.ResourceLink.RelativeConfiguration == VisualResourceRelativeConfiguration.ResourceLink)
       {
         if (visualResourceLinkItem.ResourceLink.Parent != null)
         {
@@ -683,7 +683,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Scenes
     private void OnRelativeConfigurtionChanged(GplProject project, GplFile file, VisualResourceLink item)
     {
       RemoveResourceLink(item);
-      if (item.RelativeConfiguration != VisualResourceRelativeConfiguration.Relative)
+      if (item.RelativeConfiguration != VisualResourceRelativeConfiguration.ResourceLink)
         item.Parent = null;
       SelectedResourceLink = AddResourceLink(item);
     }

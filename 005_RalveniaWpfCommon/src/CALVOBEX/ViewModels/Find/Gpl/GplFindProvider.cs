@@ -21,7 +21,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Gpl
             var position = CurrentPosition;
             // The provider stays active with no current position, so a search can run before any
             // file is focused; otherwise only Flash and Memory program files qualify.
-            return position == null || (position.File?.Kind == GplFileType.Flash || position.File?.Kind == GplFileType.Memory);
+            return position == null || (position.File?.Kind == GplFileType.Code || position.File?.Kind == GplFileType.Code);
         }
 
         public override FindResultBase[] FindAll(FindReplaceSettings settings)
@@ -121,7 +121,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Gpl
         private Match PerformFindInline(FindReplaceSettings settings, GplFile file, string text)
         {
             // If this is not a gpl text file
-            if (file.Kind != GplFileType.Flash && file.Kind != GplFileType.Memory)
+            if (file.Kind != GplFileType.Code && file.Kind != GplFileType.Code)
                 return null;
 
             var findText = settings.FindText;

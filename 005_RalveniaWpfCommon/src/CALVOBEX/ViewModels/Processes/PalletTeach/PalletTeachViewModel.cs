@@ -168,16 +168,16 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Processes.PalletTeach
             {
                 switch (currentMode.Value)
                 {
-                    case PalletTeachMode.OneDimension:
+                    case PalletTeachMode.OneDimensionalPallet:
                         // This removes whichever list was added for the previous mode, and the new
                         // mode's list is added below, so the step order stays options, origin,
                         // axes, complete.
                         ProcessSteps.RemoveRange(oneDSteps);
                         break;
-                    case PalletTeachMode.TwoDimensions:
+                    case PalletTeachMode.TwoDimensionalPallet:
                         ProcessSteps.RemoveRange(twoDSteps);
                         break;
-                    case PalletTeachMode.ThreeDimensions:
+                    case PalletTeachMode.ThreeDimensionalPallet:
                         ProcessSteps.RemoveRange(threeDSteps);
                         break;
                 }
@@ -187,13 +187,13 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Processes.PalletTeach
 
             switch (Process.Settings.Mode)
             {
-                case PalletTeachMode.OneDimension:
+                case PalletTeachMode.OneDimensionalPallet:
                     ProcessSteps.AddRange(oneDSteps);
                     break;
-                case PalletTeachMode.TwoDimensions:
+                case PalletTeachMode.TwoDimensionalPallet:
                     ProcessSteps.AddRange(twoDSteps);
                     break;
-                case PalletTeachMode.ThreeDimensions:
+                case PalletTeachMode.ThreeDimensionalPallet:
                     ProcessSteps.AddRange(threeDSteps);
                     break;
             }

@@ -65,7 +65,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Editors.Objects
             checkBoxBelow.IsChecked = IsBitSet(LocationConfiguration.Below);
             checkBoxFlip.IsChecked = IsBitSet(LocationConfiguration.Flip);
             checkBoxNoFlip.IsChecked = IsBitSet(LocationConfiguration.NoFlip);
-            checkBoxSingle.IsChecked = IsBitSet(LocationConfiguration.SingleBcs);
+            checkBoxSingle.IsChecked = IsBitSet(LocationConfiguration.Single);
         }
 
         /// <summary>
@@ -181,12 +181,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Editors.Objects
         /// </summary>
         private void checkBoxSingle_Checked(object sender, RoutedEventArgs e)
         {
-            AddValue(LocationConfiguration.SingleBcs);
+            AddValue(LocationConfiguration.Single);
         }
 
         private void checkBoxSingle_Unchecked(object sender, RoutedEventArgs e)
         {
-            RemoveValue(LocationConfiguration.SingleBcs);
+            RemoveValue(LocationConfiguration.Single);
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers
             // uses OtherColor.
             materialMap.Add(TrajectoryStates.Acceleration,
                 new DiffuseMaterial(new SolidColorBrush(VisualizerUtils.ToColor(visualObject.AccelerationColor))));
-            materialMap.Add(TrajectoryStates.ImmediateWithSetSpeed,
+            materialMap.Add(TrajectoryStates.ConstantVelocity,
                 new DiffuseMaterial(new SolidColorBrush(VisualizerUtils.ToColor(visualObject.ConstantVelocityColor))));
             materialMap.Add(TrajectoryStates.Deceleration,
                 new DiffuseMaterial(new SolidColorBrush(VisualizerUtils.ToColor(visualObject.DecelerationColor))));

@@ -238,7 +238,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot
 			Settings.CalibrationType = calibrationType;
 			// The link number is 2 for an eye-mounted camera; for every other calibration type it
 			// is -1.
-			Settings.RobotLinkNumber = (calibrationType == PvCalibrationTypes.EyeMounted) ? 2 : -1;
+			Settings.RobotLinkNumber = (calibrationType == PvCalibrationTypes.CameraOnRobot) ? 2 : -1;
 			Settings.Initialize();
 			Settings.PropertyChanged += Settings_PropertyChanged;
 

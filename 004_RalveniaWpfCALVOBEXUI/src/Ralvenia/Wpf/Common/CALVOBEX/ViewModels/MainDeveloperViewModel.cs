@@ -447,7 +447,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
                 return;
 
             var threadInfo = GplContext.ExecutionState.SelectedThread;
-            if (threadInfo == null || threadInfo.ThreadState == GplThreadState.Ended)
+            if (threadInfo == null || threadInfo.ThreadState == GplThreadState.Idle)
                 return;
 
             ThreadInfo.GetFileDetails(threadInfo, out var threadProject, out var threadFile);

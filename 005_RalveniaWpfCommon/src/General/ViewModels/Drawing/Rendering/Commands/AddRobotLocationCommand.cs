@@ -83,11 +83,11 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
             if (project == null)
                 return;
 
-            GplFile displayFile = project.Files.FirstOrDefault((f) => f.Kind == GplFileType.VisualDisplayFile);
+            GplFile displayFile = project.Files.FirstOrDefault((f) => f.Kind == GplFileType.Scene);
             if (displayFile == null)
                 return;
 
-            GplFile objFile = project.Files.FirstOrDefault((f) => f.Kind == GplFileType.ObjectTemplateFile);
+            GplFile objFile = project.Files.FirstOrDefault((f) => f.Kind == GplFileType.Object);
             if (objFile == null)
             {
                 calvoBexPromptService.NotifyMissingObjectFile(project.Name);
@@ -105,7 +105,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
             locationData.Type = locationType;
             // Joint-relative locations store the current joint angles; every other type stores the
             // current Cartesian pose instead.
-            if (locationData.Type == LocationType.JointRelative)
+            if (locationData.Type == LocationType.Angles)
             {
                 locationData.JointPosition = new GplJointPosition(robotDescriptorContext.RobotPosition);
             }

@@ -84,7 +84,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
 
 			// Joint locations are checked against the joint limits and applied directly; other
 			// types go through inverse kinematics.
-			if(locationData.Type == LocationType.Joint)
+			if(locationData.Type == LocationType.Angles)
 			{
 				string messages;
 				int errorIndex;

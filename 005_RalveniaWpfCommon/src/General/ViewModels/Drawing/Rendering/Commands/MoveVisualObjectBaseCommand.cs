@@ -249,7 +249,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
             // removed again when caching, so the cached value is in visualizer coordinates.
             var updatedPosition = this.kinematicService.AddKinematicCartesianOffset(descriptor, position);
 
-            if (variable.Type == LocationType.Joint)
+            if (variable.Type == LocationType.Angles)
             {
                 // Joint locations store joint angles; a pose with no joint solution counts as
                 // unreachable and is reverted.
@@ -424,7 +424,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
 
             var descriptor = this.robotDescriptorContext.RobotDescriptor;
 
-            if (locationData.Type == LocationType.Joint)
+            if (locationData.Type == LocationType.Angles)
             {
                 // A joint value is converted to Cartesian through the robot model before the
                 // offset is removed.

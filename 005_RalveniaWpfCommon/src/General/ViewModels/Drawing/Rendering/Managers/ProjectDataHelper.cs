@@ -553,11 +553,11 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
             ResolveLocation(projectData, firstLocation, out position, out configuration, out jointPosition, out isInRange);
             // The start must be fully reachable with a known configuration; a configuration of 0
             // means the pose does not fix one, so the start joint position is not well defined.
-            if (isInRange != InRangeStatus.Yes || configuration == 0)
+            if (isInRange != InRangeStatus.InRange || configuration == 0)
             {
                 // Only a definite No is reported as out of reach; partial reach (Connected) or an
                 // unknown configuration is reported as no solution.
-                generatorStatus = (isInRange == InRangeStatus.No) ? TrajectoryGeneratorStatus.DestinationOutOfReach : TrajectoryGeneratorStatus.NoSolution;
+                generatorStatus = (isInRange == InRangeStatus.NotInRange) ? TrajectoryGeneratorStatus.PointNotInRange : TrajectoryGeneratorStatus.NoSolution;
                 MarkTrajectoryFailure(visualObjectTrajectory, trajectoryLink, generatorStatus);
                 return;
             }
@@ -566,7 +566,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
 
             TrajectoryLocation[] trajectoryLocations;
             generatorStatus = GetTrajectoryLocations(projectData, locations, out trajectoryLocations);
-            if (generatorStatus != TrajectoryGeneratorStatus.Ok)
+            if (generatorStatus != TrajectoryGeneratorStatus.Success)
             {
                 MarkTrajectoryFailure(visualObjectTrajectory, trajectoryLink, generatorStatus);
                 return;
@@ -618,9 +618,9 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
                 {
                     GplTransform position;
                     LocationTeachStatus locationTeachStatus = new LocationTeachUtils(projectData).ResolvePosition(location, out position);
-                    if (locationTeachStatus != LocationTeachStatus.Ok)
+                    if (locationTeachStatus != LocationTeachStatus.Success)
                     {
-                        return TrajectoryGeneratorStatus.DestinationOutOfReach;
+                        return TrajectoryGeneratorStatus.PointNotInRange;
                     }
                     trajectoryLocation = new TrajectoryLocation(position, location.Config);
                 }
@@ -632,7 +632,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
             }
 
             calculatedLocations = trajectoryLocations.ToArray();
-            return TrajectoryGeneratorStatus.Ok;
+            return TrajectoryGeneratorStatus.Success;
         }
 
         #endregion Trajectory Utils
@@ -656,7 +656,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
                 GplTransform sourcePosition;
                 // If the reference chain cannot be resolved, the stored Cartesian value is used so
                 // the point is still drawn.
-                inputPosition = new LocationTeachUtils(projectData).ResolvePosition(locationData, out sourcePosition) == LocationTeachStatus.Ok ? sourcePosition : locationData.CartesianLocation;
+                inputPosition = new LocationTeachUtils(projectData).ResolvePosition(locationData, out sourcePosition) == LocationTeachStatus.Success ? sourcePosition : locationData.CartesianLocation;
 
                 // Best effort calculation
                 bool isValid = robotDescriptorContext.ToJointPosition(inputPosition, configuration, out jointPosition);
@@ -678,20 +678,20 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
 
                     if (validConfigurations == validCartesianConfigurations.Length)
                     {
-                        isInRange = InRangeStatus.Yes;
+                        isInRange = InRangeStatus.InRange;
                     }
                     else if (validConfigurations == 0)
                     {
-                        isInRange = InRangeStatus.No;
+                        isInRange = InRangeStatus.NotInRange;
                     }
                     else
                     {
-                        isInRange = InRangeStatus.Connected;
+                        isInRange = InRangeStatus.Ambiguous;
                     }
                 }
                 else
                 {
-                    isInRange = isValid ? InRangeStatus.Yes : InRangeStatus.No;
+                    isInRange = isValid ? InRangeStatus.InRange : InRangeStatus.NotInRange;
                 }
             }
             else
@@ -702,7 +702,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
                 jointPosition = new GplJointPosition(locationData.JointPosition);
 
                 bool isValid = robotDescriptorContext.IsInRange(locationData.JointPosition);
-                isInRange = isValid ? InRangeStatus.Yes : InRangeStatus.No;
+                isInRange = isValid ? InRangeStatus.InRange : InRangeStatus.NotInRange;
             }
 
             inputPosition = kinematicService.RemoveKinematicCartesianOffset(robotDescriptor, inputPosition);
@@ -724,7 +724,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
 
             locationTeachStatus = new LocationTeachUtils(projectData).ResolvePosition(frameData, out GplTransform resolvedPosition, out slotPositions);
             // An unresolved frame falls back to its stored offset so it is still drawn.
-            transform = (locationTeachStatus == LocationTeachStatus.Ok) ? resolvedPosition : frameData.Offset;
+            transform = (locationTeachStatus == LocationTeachStatus.Success) ? resolvedPosition : frameData.Offset;
 
             // Take every slot and see if it's in range
             foreach (GplTransform slotPosition in slotPositions)

@@ -393,7 +393,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.ArmOrFixed
         var robot = new GplTransform(travelLoc[index]);
         // For an up-looking camera the robot point is mapped through the inverted picture position
         // before storing.
-        if (settings.CalibrationType == PvCalibrationTypes.UpLooking)
+        if (settings.CalibrationType == PvCalibrationTypes.CameraUpward)
         {
           //Calcs for uplook.
           robot = -settings.PicturePosition * robot;

@@ -51,7 +51,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Stereoscopic
 			IVisionPromptService visionPromptService, IVisionEngineClientService communicationService,
 			IRobotVisionCalibrationService robotCommService, RemoteCamera camera)
 			: base(languageService, logService, settingsService, visionPromptService,
-				  communicationService, robotCommService, camera, PvCalibrationTypes.Robot_Stereoscopic_Calibration)
+				  communicationService, robotCommService, camera, PvCalibrationTypes.StereoscopicArm)
 		{
 			this.languageService = languageService;
 			this.logService = logService;

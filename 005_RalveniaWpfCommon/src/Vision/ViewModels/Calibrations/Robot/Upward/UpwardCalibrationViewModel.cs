@@ -31,7 +31,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Upward
         public UpwardCalibrationAutoCommand AutoCalibrateCommand { get; set; }
 
         public UpwardCalibrationViewModel(ILanguageService languageService, ILogService logService, INotificationService notificationService, ISettingsService settingsService, IVisionPromptService visionPromptService, IVisionEngineClientService communicationService, IRobotVisionCalibrationService robotCommService, RemoteCamera camera) 
-            : base(languageService, logService, settingsService, visionPromptService, communicationService, robotCommService, camera, PvCalibrationTypes.Upward) 
+            : base(languageService, logService, settingsService, visionPromptService, communicationService, robotCommService, camera, PvCalibrationTypes.CameraUpward) 
         {
             this.languageService = languageService;
             this.logService = logService;

@@ -137,7 +137,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.ArmOrFixed.St
 
                     // In fixed mode the taught pose is moved into the picture position frame using
                     // the negated picture position transform; arm mode keeps the pose as taught.
-                    if (calibrationSettings.CalibrationType == PvCalibrationTypes.Fixed)
+                    if (calibrationSettings.CalibrationType == PvCalibrationTypes.CameraAboveRobot)
                     {
                         location = -(GplTransform)calibrationSettings.PicturePosition * location;
                     }

@@ -1,7 +1,7 @@
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection
 {
 	/// <summary>Provides the base requirements for a type member definition in the reflection model.</summary>
-	public interface ITypeMemberDefinition
+	public interface ITypeMemberDefinition : IResolverReflectionContext
 	{
 		TypeMemberAccess Access { get; }
 		ITypeDefinition DeclaringType { get; }
