@@ -11,6 +11,8 @@ namespace Ralvenia.Common.Communication.Controllers
         JointOutOfRange = -1012,
         NOT_IN_RANGE = -1013,
         INV_DISP_LOC = -1014,
+        /// <summary>A Cartesian position rejected because it lies outside the robot's work space.</summary>
+        CartRejectOutOfWork = -1016,
         GplTransformInitializationFailed = -1020,
         CannotWriteValueWhenPowerOn = -1030,
     }

@@ -15,6 +15,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         private int cameraNumber;
         private bool useOffset;
         private GplTransform offset = new GplTransform();
+        private GplTransform templateOrigin = new GplTransform();
 
         public string Name { get; private set; }
 
@@ -36,6 +37,13 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
             set { this.UpdateValue(new GplTransform(value), ref this.offset, nameof(Offset)); }
         }
 
+        /// <summary>Pose of the trained model in the camera image; the offset is relative to it.</summary>
+        public GplTransform TemplateOrigin
+        {
+            get { return this.templateOrigin; }
+            set { this.UpdateValue(new GplTransform(value), ref this.templateOrigin, nameof(TemplateOrigin)); }
+        }
+
         public ObjectFinderTemplateInformation(string name)
         {
             this.Name = name;
@@ -53,6 +61,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
             this.CameraNumber = copy.CameraNumber;
             this.UseOffset = copy.UseOffset;
             this.Offset = copy.Offset;
+            this.TemplateOrigin = copy.TemplateOrigin;
         }
 
         /// <summary>
@@ -71,6 +80,9 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
                 double[] values = clientConnection.GetPropertyList<double>("objectfinderengine.offset");
                 if (values.Length == 6)
                     this.Offset = new GplTransform(values);
+                values = clientConnection.GetPropertyList<double>("objectfinderengine.origin");
+                if (values.Length == 6)
+                    this.TemplateOrigin = new GplTransform(values);
                 return true;
             }
             catch

@@ -22,6 +22,8 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
 
         public int CameraNumber { get; private set; }
         public string Name { get; private set; }
+        /// <summary>The name the user gave the camera; empty when none was given.</summary>
+        public string Alias { get; set; } = string.Empty;
         public int FrameWidth { get; private set; }
         public int FrameHeight { get; private set; }
         public double MMPerPixelX { get; private set; }

@@ -436,11 +436,11 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
             this.ReadObjectFinderTemplates();
         }
 
-        /// <summary>Each camera entry is "number|name|width|height|mm per pixel x|mm per pixel y".</summary>
+        /// <summary>Each camera entry is "number|name|width|height|mm per pixel x|mm per pixel y[|alias]".</summary>
         private void ReadCameras()
         {
             this.Cameras = this.GetList("system.cameras").Select(c => c.Split('|'))
-                .Select(f => new RemoteCamera(Int(f[0]), f[1], Int(f[2]), Int(f[3]), Dbl(f[4]), Dbl(f[5]))).ToArray();
+                .Select(f => new RemoteCamera(Int(f[0]), f[1], Int(f[2]), Int(f[3]), Dbl(f[4]), Dbl(f[5])) { Alias = f.Length > 6 ? f[6] : string.Empty }).ToArray();
         }
 
         private void ReadLicenses()

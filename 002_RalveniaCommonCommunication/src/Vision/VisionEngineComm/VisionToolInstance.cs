@@ -13,6 +13,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         private VisionExecutionResult[] results = new VisionExecutionResult[0];
         private int resultsCounter;
         private int cameraNumber;
+        private bool resultsDisplayControlAllowed = true;
 
         public string InstanceName { get; private set; }
 
@@ -25,6 +26,13 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         }
 
         public ExtendedObservableCollection<VisionToolInstanceProperty> Properties { get; private set; }
+
+        /// <summary>Whether the user may choose which of the tool's results are shown; allowed by default.</summary>
+        public bool ResultsDisplayControlAllowed
+        {
+            get { return this.resultsDisplayControlAllowed; }
+            set { this.UpdateValue(value, ref this.resultsDisplayControlAllowed, "ResultsDisplayControlAllowed"); }
+        }
 
         /// <summary>The results of the tool's last run.</summary>
         public VisionExecutionResult[] Results

@@ -52,6 +52,9 @@ namespace Ralvenia.Common.Communication.Processes.Vision.Classification
         /// </summary>
         public bool IsAddingSample => classifyCommand.IsRunning;
 
+        /// <summary>True while a sample is added or the solve runs.</summary>
+        public bool IsRunning => classifyCommand.IsRunning || ClassifySolveCommand.IsRunning;
+
         /// <summary>
         /// Gets the capture positive sample command.
         /// </summary>
@@ -198,6 +201,7 @@ namespace Ralvenia.Common.Communication.Processes.Vision.Classification
             // IsAddingSample is computed from classifyCommand and has no setter. Its change is
             // announced here whenever the command states are refreshed.
             OnPropertyChanged("IsAddingSample");
+            OnPropertyChanged(nameof(IsRunning));
         }
 
         /// <summary>

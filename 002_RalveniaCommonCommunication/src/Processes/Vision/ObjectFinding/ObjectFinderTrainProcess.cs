@@ -32,6 +32,9 @@ namespace Ralvenia.Common.Communication.Processes.Vision.ObjectFinding
 
         public DelegateCommand CancelTrainingCommand { get; private set; }
 
+        /// <summary>True while the train, offset or picture command runs in the background.</summary>
+        public bool IsRunning => TrainCommand.IsRunning || UpdateOffsetCommand.IsRunning || TakeTemplatePictureCommand.IsRunning;
+
         #endregion
 
         #region Constructor
@@ -125,6 +128,9 @@ namespace Ralvenia.Common.Communication.Processes.Vision.ObjectFinding
 
             // Update the cancel training command.
             CancelTrainingCommand.RaiseCanExecuteChanged();
+
+            // IsRunning is computed from the commands, so its change is announced with theirs.
+            OnPropertyChanged(nameof(IsRunning));
         }
 
         protected override void SettingChanged(string propertyName)

@@ -3,6 +3,7 @@ using ActiproSoftware.Text.Parsing;
 using ActiproSoftware.Windows.Controls.SyntaxEditor;
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Protocols;
+using GplComm = Ralvenia.Common.Communication.Protocols.GplComm;
 using Ralvenia.Wpf.Common.Resources.Services.Find;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Compilation;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Execution;
@@ -58,7 +59,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Programs
             {
                 ThreadInfo threadInfo = ExecutionState.SelectedThread;
 
-                if (DoesThreadMatch(threadInfo) && (threadInfo.ThreadState != GplComm.GplThreadState.NotRunning) && (threadInfo.ThreadState != GplComm.GplThreadState.None))
+                if (DoesThreadMatch(threadInfo) && (threadInfo.ThreadState != GplComm.GplThreadState.Idle) && (threadInfo.ThreadState != GplComm.GplThreadState.Unknown))
                 {
                     return threadInfo.LineNumber;
                 }
@@ -108,9 +109,9 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Programs
         /// Each step or resume call acts only when the selected thread is running in this file;
         /// otherwise it does nothing.
         /// </summary>
-        public void StepOver()                                          { ThreadInfo threadInfo = ExecutionState.SelectedThread; if (!DoesThreadMatch(threadInfo)) return; ExecutionState.ThreadStep(threadInfo.ThreadName, GplComm.StepFlags.STEP_OVER); }
-        public void StepInto()                                          { ThreadInfo threadInfo = ExecutionState.SelectedThread; if (!DoesThreadMatch(threadInfo)) return; ExecutionState.ThreadStep(threadInfo.ThreadName, GplComm.StepFlags.STEP_INTO); }
-        public void StepOut()                                           { ThreadInfo threadInfo = ExecutionState.SelectedThread; if (!DoesThreadMatch(threadInfo)) return; ExecutionState.ThreadStep(threadInfo.ThreadName, GplComm.StepFlags.STEP_OUT); }
+        public void StepOver()                                          { ThreadInfo threadInfo = ExecutionState.SelectedThread; if (!DoesThreadMatch(threadInfo)) return; ExecutionState.ThreadStep(threadInfo.ThreadName, GplComm.StepFlags.StepOver); }
+        public void StepInto()                                          { ThreadInfo threadInfo = ExecutionState.SelectedThread; if (!DoesThreadMatch(threadInfo)) return; ExecutionState.ThreadStep(threadInfo.ThreadName, GplComm.StepFlags.StepInto); }
+        public void StepOut()                                           { ThreadInfo threadInfo = ExecutionState.SelectedThread; if (!DoesThreadMatch(threadInfo)) return; ExecutionState.ThreadStep(threadInfo.ThreadName, GplComm.StepFlags.StepOut); }
         public void ResumeExecution()                                   { ThreadInfo threadInfo = ExecutionState.SelectedThread; if (!DoesThreadMatch(threadInfo)) return; ExecutionState.ThreadResume(threadInfo.ThreadName); }
 
         public void UpdateCompilationErrors(IEnumerable<IParseError> parseErrors) { compilationStatus.UpdateEditorResults(Project, File, parseErrors); }

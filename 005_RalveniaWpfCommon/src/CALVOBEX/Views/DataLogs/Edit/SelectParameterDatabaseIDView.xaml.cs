@@ -16,7 +16,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.DataLogs.Edit
 			{
 				// A double-click accepts only when the command allows it; otherwise it is ignored.
 				if (viewModel.AcceptCommand.CanExecute())
-					viewModel.AcceptCommand.Execute(null);
+					viewModel.AcceptCommand.Execute();
 			}
 		}
 	}

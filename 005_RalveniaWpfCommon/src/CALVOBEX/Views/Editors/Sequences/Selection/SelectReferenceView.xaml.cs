@@ -21,7 +21,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Editors.Sequences.Selection
         /// </summary>
         private void ListBox_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            this.ViewModel?.AcceptCommand.Execute(null);
+            this.ViewModel?.AcceptCommand.Execute();
         }
     }
 }

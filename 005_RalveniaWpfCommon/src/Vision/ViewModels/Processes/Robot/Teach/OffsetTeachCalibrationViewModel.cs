@@ -149,7 +149,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.Teach
         {
             // Marshalled through BeginInvoke because ProcessSteps is bound to the UI and the
             // change may be raised off the UI thread.
-            if (e.PropertyName == nameof(VisionLocationSettings.IsTeach) || e.PropertyName == nameof(VisionLocationSettings.IsTest))
+            if (e.PropertyName == nameof(TeachOffsetSettings.IsTeach) || e.PropertyName == nameof(TeachOffsetSettings.IsTest))
                 BeginInvoke(new Action(() =>
                 {
                     UpdateCalibrationSteps();

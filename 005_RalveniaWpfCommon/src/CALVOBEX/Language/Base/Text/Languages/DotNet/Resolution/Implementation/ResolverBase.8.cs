@@ -72,7 +72,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 		  ResolverScopeManager scopeManager,
 		  IEnumerable<ITypeMemberDefinition> memberDefs,
 		  IList<Argument> arguments,
-		  int minArgumentCount)
+		  int minArgumentCount = 0)
 		{
 			if (memberDefs != null)
 			{
