@@ -24,6 +24,7 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Outlining.Implementation
 
 	public abstract class RangeOutliningSourceBase : IOutliningSource {
 		protected RangeOutliningSourceBase(ITextSnapshot snapshot) { }
+		public void TranslateTo(ITextSnapshot snapshot) { }
 		protected void AddNode(TextRange textRange, IOutliningNodeDefinition definition) { }
 		protected void AddOpenNode(int startOffset, IOutliningNodeDefinition definition) { }
 	}

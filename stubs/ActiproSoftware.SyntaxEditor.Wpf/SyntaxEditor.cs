@@ -146,10 +146,10 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 	}
 
 	public static class EditorCommands {
-		public static readonly RoutedUICommand CommentLines = new RoutedUICommand("Comment Lines", nameof(CommentLines), typeof(EditorCommands));
-		public static readonly RoutedUICommand UncommentLines = new RoutedUICommand("Uncomment Lines", nameof(UncommentLines), typeof(EditorCommands));
-		public static readonly RoutedUICommand FormatDocument = new RoutedUICommand("Format Document", nameof(FormatDocument), typeof(EditorCommands));
-		public static readonly RoutedUICommand FormatSelection = new RoutedUICommand("Format Selection", nameof(FormatSelection), typeof(EditorCommands));
+		public static readonly ICommand CommentLines = new RoutedUICommand("Comment Lines", nameof(CommentLines), typeof(EditorCommands));
+		public static readonly ICommand UncommentLines = new RoutedUICommand("Uncomment Lines", nameof(UncommentLines), typeof(EditorCommands));
+		public static readonly ICommand FormatDocument = new RoutedUICommand("Format Document", nameof(FormatDocument), typeof(EditorCommands));
+		public static readonly ICommand FormatSelection = new RoutedUICommand("Format Selection", nameof(FormatSelection), typeof(EditorCommands));
 	}
 
 	public class SyntaxEditor : Control {

@@ -50,6 +50,7 @@ namespace ActiproSoftware.Text.Implementation {
 		}
 		public TextSnapshotRange SnapshotRange => new TextSnapshotRange(this, 0, Length);
 		public string GetSubstring(TextRange textRange) => Text.Substring(textRange.StartOffset, textRange.Length);
+		public string GetSubstring(int offset, int length) => Text.Substring(offset, length);
 		public ITextSnapshotReader GetReader(int offset) => new TextSnapshotReader(this) { Offset = offset };
 		public TextPosition OffsetToPosition(int offset) { var line = Lines.Last(l => l.StartOffset <= offset); return new TextPosition(line.Index, offset - line.StartOffset); }
 		public int PositionToOffset(TextPosition position) => Lines[position.Line].StartOffset + position.Character;

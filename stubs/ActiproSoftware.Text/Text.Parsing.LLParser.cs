@@ -67,7 +67,8 @@ namespace ActiproSoftware.Text.Parsing.LLParser.Implementation {
 	}
 
 	public abstract class ParentTreeConstructionNodeBase : TreeConstructionNodeBase {
-		protected ParentTreeConstructionNodeBase(IEnumerable<ITreeConstructionNode> childNodes) { }
+		protected ParentTreeConstructionNodeBase(IEnumerable<ITreeConstructionNode> childNodes) { Children = childNodes?.ToList() ?? new List<ITreeConstructionNode>(); }
+		public IList<ITreeConstructionNode> Children { get; }
 	}
 
 	public class LLParseData : ILLParseData {
@@ -95,8 +96,9 @@ namespace ActiproSoftware.Text.Parsing.LLParser.Implementation {
 		public IToken GetLookAheadToken(int count) => count <= 1 ? LookAheadToken : null;
 		public string GetTokenText(IToken token) => token == null ? null : BufferReader.GetSubstring(token.StartOffset, token.Length);
 		public TextPosition OffsetToPosition(int offset) => new TextPosition(0, offset);
-		protected void Push() => BufferReader.Push();
-		protected void Pop() => BufferReader.Pop();
+		protected int StackLevel { get; private set; }
+		protected void Push() { BufferReader.Push(); StackLevel++; }
+		protected void Pop() { BufferReader.Pop(); StackLevel--; }
 		protected virtual IToken GetNextToken() => null;
 	}
 }

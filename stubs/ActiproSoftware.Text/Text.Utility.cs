@@ -27,6 +27,8 @@ namespace ActiproSoftware.Text.Utility {
 		public event EventHandler<CollectionChangeEventArgs<T>> ItemAdded;
 		public event EventHandler<CollectionChangeEventArgs<T>> ItemRemoved;
 		public virtual bool IsReadOnly => false;
+		public object SyncRoot { get; } = new object();
+		public bool TryFindItem(Predicate<T> predicate, out T item) { foreach (T candidate in this) if (predicate(candidate)) { item = candidate; return true; } item = default; return false; }
 		protected override void InsertItem(int index, T item) { base.InsertItem(index, item); ItemAdded?.Invoke(this, new CollectionChangeEventArgs<T>(item)); }
 		protected override void RemoveItem(int index) { T item = this[index]; base.RemoveItem(index); ItemRemoved?.Invoke(this, new CollectionChangeEventArgs<T>(item)); }
 	}

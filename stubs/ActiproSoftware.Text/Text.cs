@@ -121,6 +121,7 @@ namespace ActiproSoftware.Text {
 		IList<ITextSnapshotLine> Lines { get; }
 		TextSnapshotRange SnapshotRange { get; }
 		string GetSubstring(TextRange textRange);
+		string GetSubstring(int offset, int length);
 		ITextSnapshotReader GetReader(int offset);
 		TextPosition OffsetToPosition(int offset);
 		int PositionToOffset(TextPosition position);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
+using Ralvenia.Common.Core.Util;
 
 namespace Ralvenia.Common.Communication.Managers.Monitoring
 {
@@ -13,6 +14,7 @@ namespace Ralvenia.Common.Communication.Managers.Monitoring
     {
         private readonly object lockObject = new object();
         private readonly List<IGplMonitoringItem> items = new List<IGplMonitoringItem>();
+        private readonly BackgroundMonitor backgroundMonitor;
 
         public IGplMonitoringItem[] Items
         {
@@ -28,6 +30,27 @@ namespace Ralvenia.Common.Communication.Managers.Monitoring
         public MonitoringManager(ILanguageService languageService, ILogService logService, ControllerHelper controller)
             : base(languageService, logService, controller, nameof(MonitoringManager))
         {
+            // The watched items are read again on the monitor's thread while the manager is enabled.
+            this.backgroundMonitor = new BackgroundMonitor(logService, this.RefreshItems);
+            this.backgroundMonitor.Interval = 500;
+        }
+
+        protected override void OnEnable()
+        {
+            this.backgroundMonitor.Start();
+        }
+
+        protected override void OnDisable()
+        {
+            this.backgroundMonitor.Stop();
+        }
+
+        private void RefreshItems()
+        {
+            foreach (IGplMonitoringItem item in this.Items)
+            {
+                (item as MonitoringItemBase)?.Refresh();
+            }
         }
 
         /// <summary>Adds an item; an item already watched is not added twice.</summary>

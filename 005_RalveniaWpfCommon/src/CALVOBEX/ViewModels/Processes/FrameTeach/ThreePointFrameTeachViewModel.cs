@@ -8,6 +8,7 @@ using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Processes.FrameTeach.Steps;
 using Ralvenia.Wpf.Common.Resources.Helpers;
 using Ralvenia.Wpf.Common.Resources.Process;
+using Ralvenia.Wpf.Common.Resources.Visualization;
 using Ralvenia.Wpf.Common.Resources.Services.Notification;
 using System;
 using System.ComponentModel;

@@ -10,6 +10,7 @@ using Ralvenia.Common.Core.Settings;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Processes.PalletTeach.Steps;
 using Ralvenia.Wpf.Common.Resources.Helpers;
 using Ralvenia.Wpf.Common.Resources.Process;
+using Ralvenia.Wpf.Common.Resources.Visualization;
 using Ralvenia.Wpf.Common.Resources.Services.Notification;
 using System;
 using System.Collections.Generic;

@@ -35,18 +35,18 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Processes.PalletTeach.Controls
 		/// </summary>
 		private void JogToButton_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
-			Step?.JogToCommand.Execute(null);
+			Step?.JogToCommand.Execute();
 		}
 		private void JogApproachButton_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
-			Step?.JogApproachCommand.Execute(null);
+			Step?.JogApproachCommand.Execute();
 		}
 		/// <summary>
 		/// Releasing the button stops the jog; this must stay paired with the down handlers.
 		/// </summary>
 		private void JogButton_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
 		{
-			Step?.JogStopCommand.Execute(null);
+			Step?.JogStopCommand.Execute();
 		}
 		/// <summary>
 		/// Leaving the button while held never raises the up event here, so the jog is stopped on
@@ -54,7 +54,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Processes.PalletTeach.Controls
 		/// </summary>
 		private void JogButton_MouseLeave(object sender, MouseEventArgs e)
 		{
-			Step?.JogStopCommand.Execute(null);
+			Step?.JogStopCommand.Execute();
 		}
 	}
 }
