@@ -19,6 +19,10 @@ namespace ActiproSoftware.Windows.Themes {
 }
 
 namespace ActiproSoftware.Windows.Extensions {
+	public static class CollectionExtensions {
+		public static void AddRange<T>(this System.Collections.Generic.ICollection<T> collection, System.Collections.Generic.IEnumerable<T> items) { foreach (T item in items) collection.Add(item); }
+	}
+
 	public static class DependencyObjectExtensions {
 		public static BindingExpressionBase BindToProperty(this DependencyObject target, DependencyProperty property, object source, string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null, object converterParameter = null)
 			=> BindingOperations.SetBinding(target, property, new Binding(path) { Source = source, Mode = mode, Converter = converter, ConverterParameter = converterParameter });

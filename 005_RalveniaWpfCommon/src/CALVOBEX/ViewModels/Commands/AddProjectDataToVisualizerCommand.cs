@@ -1,3 +1,4 @@
+using Ralvenia.Common.Communication.Drawing.Display;
 using Ralvenia.Common.Communication.Drawing.Display.DataManagement;
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Managers.Projects.Variables;

@@ -25,6 +25,11 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             this.navigateToCompilationError = navigateToCompilationError;
         }
 
+        protected override bool OnCanExecute()
+        {
+            return true;
+        }
+
         /// <summary>
         /// Does nothing when no error is selected or the error has no project or file.
         /// </summary>

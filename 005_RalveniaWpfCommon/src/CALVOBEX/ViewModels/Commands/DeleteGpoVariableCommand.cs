@@ -1,3 +1,4 @@
+using Ralvenia.Common.Communication.Drawing.Display;
 using Ralvenia.Common.Communication.Drawing.Display.DataManagement;
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Managers.Projects.DataManagement;
@@ -65,7 +66,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
 
             // The file is referenced for the whole delete and released below, even when the user
             // declines.
-            var _ = gpoDataManager.ReferenceFile(project, file);
+            gpoDataManager.ReferenceFile(project, file);
             var projectDatum = gpoDataManager.GetProjectData(project, file);
 
             var itemsDeleted = new List<GplProjectData>();
@@ -84,19 +85,19 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                 var amountToDelete = isTypeDeletion ? itemsToDelete.Length : 1;
                 if (calvoBexPromptService.ConfirmVariableDelete(project, name, isTypeDeletion, amountToDelete))
                 {
-                    var _2 = gpoDataManager.DeleteData(project, file, itemsToDelete);
+                    gpoDataManager.DeleteData(project, file, itemsToDelete);
                     itemsDeleted.AddRange(itemsToDelete);
                 }
             }
             else if (calvoBexPromptService.ConfirmMultiVariableDelete(project))
             {
-                var _2 = gpoDataManager.DeleteData(project, file, projectData);
+                gpoDataManager.DeleteData(project, file, projectData);
                 itemsDeleted.AddRange(projectData);
             }
 
             // Dereferenced before the scene cleanup. On decline, itemsDeleted is empty and the
             // cleanup returns at once.
-            var _3 = gpoDataManager.DereferenceFile(project, file);
+            gpoDataManager.DereferenceFile(project, file);
 
             RemoveFromScene(project, file, itemsDeleted);
         }
@@ -134,7 +135,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
 
             foreach (var projectDatum in projectData)
             {
-                var _ = gpoDataManager.DeleteArrayData(project, file, projectDatum);
+                gpoDataManager.DeleteArrayData(project, file, projectDatum);
             }
 
             RemoveFromScene(project, file, projectData);
@@ -160,7 +161,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                 return;
             }
 
-            var __ = visualDisplayDataManager.ReferenceFile(project, sceneFile);
+            visualDisplayDataManager.ReferenceFile(project, sceneFile);
             var sceneFileChanged = false;
             foreach (var location in locationDatum)
             {
@@ -204,10 +205,10 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             // Saving only on change keeps the scene file untouched when nothing was linked.
             if (sceneFileChanged)
             {
-                var _2 = visualDisplayDataManager.SaveFile(project, sceneFile);
+                visualDisplayDataManager.SaveFile(project, sceneFile);
             }
 
-            var _3 = visualDisplayDataManager.DereferenceFile(project, sceneFile);
+            visualDisplayDataManager.DereferenceFile(project, sceneFile);
         }
     }
 }

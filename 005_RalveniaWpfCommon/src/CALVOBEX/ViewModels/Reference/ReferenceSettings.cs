@@ -808,7 +808,7 @@ public class ReferenceSettings : NotifierBase
                                 var validator = new GplFindResultValidator(projectManager);
                                 var result = new SequenceFindResult(
                                     languageService,
-                                    validator, project, file, friendlyName, ((Ralvenia.Common.Code.DataTypes.IDataTypeBase)state).Name, stateIndex: stateIndex, instructionIndex: instructionIndex + 1, isArgument: true
+                                    validator, project, file, friendlyName, ((Ralvenia.Common.Code.DataTypes.IDataTypeBase)state).Name, stateIndex: stateIndex, lineNumber: instructionIndex + 1, canChange: true
                                 );
                                 result.ArgumentIdentifier = inputArgument.Identifier;
                                 results.Add(result);
@@ -921,7 +921,7 @@ public class ReferenceSettings : NotifierBase
             validator, project, file,
             propertyName, languageService.GetLanguageText("CALVOBEX_TypeName_VisualProjectDataLinkLocation"),
             locationLink.Identifier, index,
-            isArgument: true
+            canChange: true
         ) { OriginalSymbolName = locationLink.ProjectDataName };
 
         return result;
@@ -955,7 +955,7 @@ public class ReferenceSettings : NotifierBase
             propertyName,
             languageService.GetLanguageText("CALVOBEX_TypeName_VisualProjectDataLinkTrajectory"),
             trajectoryLink.Identifier, index,
-            isArgument: true
+            canChange: true
         )
         { OriginalSymbolName = originalSymbolName };
 
@@ -972,7 +972,7 @@ public class ReferenceSettings : NotifierBase
             validator, project, file,
             propertyName, languageService.GetLanguageText("CALVOBEX_TypeName_VisualProjectDataLinkLocation"),
             frameLink.Identifier, index,
-            isArgument: true
+            canChange: true
         ) { OriginalSymbolName = frameLink.ProjectDataName };
 
         return result;

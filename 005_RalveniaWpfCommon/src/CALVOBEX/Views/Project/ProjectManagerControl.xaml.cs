@@ -551,7 +551,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Project
             }
             // A right click in empty PC space keeps any PC repository already selected rather than
             // switching to the first one.
-            if ((projectSource == ProjectSource.Local) && (viewModel.SelectedRepository?.Source == ProjectSource.PC))
+            if ((projectSource == ProjectSource.Local) && (viewModel.SelectedRepository?.Source == ProjectSource.Local))
             {
                 return;
             }

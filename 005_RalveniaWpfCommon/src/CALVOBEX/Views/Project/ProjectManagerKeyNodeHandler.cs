@@ -52,7 +52,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Project {
                     if (selectedProject != null) {
                         // Starts one past the current file so repeated presses of the same key
                         // step on to the next match. A file not found gives -1 + 1 = 0.
-                        index = Array.IndexOf(selectedProject.Files, file) + 1;
+                        index = selectedProject.Files.IndexOf(file) + 1;
                     }
                 } else {
                     selectedProject = this.treeView.SelectedItem as GplProject;

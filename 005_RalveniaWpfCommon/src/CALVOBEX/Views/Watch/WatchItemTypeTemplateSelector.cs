@@ -45,13 +45,13 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Watch
             }
             else if (item is ProfileItem profileItem)
             {
-                // Joint-mode profiles show integers; every other mode shows doubles.
-                return profileItem.Mode == ProfileItemMode.JOINT ? IntegerTemplate : DoubleTemplate;
+                // The Straight flag shows an integer; every other profile field shows a double.
+                return profileItem.Mode == ProfileItemMode.Straight ? IntegerTemplate : DoubleTemplate;
             }
             else if (item is LocationItem locationItem)
             {
-                // Only Cartesian locations show doubles; any other mode falls to integers.
-                return locationItem.Mode == LocationItemMode.CARTESIAN ? DoubleTemplate : IntegerTemplate;
+                // Only the Z clearance shows a double; any other field falls to integers.
+                return locationItem.Mode == LocationItemMode.ZClearance ? DoubleTemplate : IntegerTemplate;
             }
             else if (item is ReferenceFrameItem)
             {
