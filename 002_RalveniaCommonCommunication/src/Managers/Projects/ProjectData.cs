@@ -12,8 +12,6 @@ namespace Ralvenia.Common.Communication.Managers.Projects
 
     public enum ProjectSource
     {
-        Local, RemoteFlash, RemoteMemory,
-        /// <summary>Sources no repository of the project manager has; callers test for them.</summary>
-        External, User, Cache, System, Pytoxide, Repository
+        Local, RemoteFlash, RemoteMemory
     }
 }

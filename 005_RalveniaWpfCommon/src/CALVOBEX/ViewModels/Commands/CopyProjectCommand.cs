@@ -89,7 +89,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             if (this.projectManager.DoesProjectExist(destinationRepository, newProjectName))
             {
                 // the project name is in use, so check if the project is running
-                if (destinationRepository.Source == ProjectSource.External && this.executionManager.IsProjectRunning(newProjectName))
+                if (destinationRepository.Source == ProjectSource.RemoteMemory && this.executionManager.IsProjectRunning(newProjectName))
                 {
                     this.calvoBexPromptService.NotifyProjectRunning(newProjectName);
                     return;
@@ -141,7 +141,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             if (destinationProject != null)
             {
                 // the project name is in use, so check if the project is running
-                if (destinationRepository.Source == ProjectSource.External && !this.executionManager.IsProjectIdle(project.Name))
+                if (destinationRepository.Source == ProjectSource.RemoteMemory && !this.executionManager.IsProjectIdle(project.Name))
                 {
                     this.calvoBexPromptService.NotifyProjectRunning(project.Name);
                     return;

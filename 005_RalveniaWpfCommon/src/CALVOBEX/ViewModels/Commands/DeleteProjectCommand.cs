@@ -87,14 +87,14 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
 
             // An external project may still be executing, so it is stopped first, with up to 15000
             // ms to wait for background execution to end before references are released.
-            if (project.Source == ProjectSource.External)
+            if (project.Source == ProjectSource.RemoteMemory)
             {
                 this.executionManager.StopProject(project.Name);
                 this.WaitCondition(() => !this.executionManager.IsBackgroundExecuting, 15000);
             }
 
             // Projects from other sources skip the release step and go straight to deletion.
-            if (project.Source == ProjectSource.External || project.Source == ProjectSource.User)
+            if (project.Source == ProjectSource.RemoteMemory || project.Source == ProjectSource.Local)
             {
                 RemoveGpoReferences(this.gpoDataManager, project);
                 RemoveGplReferences(this.gplProgramFileManager, project);

@@ -220,7 +220,7 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
             string sourceName = string.Empty;
             // Repository projects show the repository alias in the message. Every other source
             // shows its translated ProjectSource text.
-            if (project.Source == ProjectSource.Repository)
+            if (project.Source == ProjectSource.Local)
             {
                 sourceName = project.Repository.Alias;
             }

@@ -35,9 +35,9 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Programs
         {
             get
             {
-                // Breakpoints are shown only for projects whose source is the system; any other
+                // Breakpoints are shown only for projects in controller memory; any other
                 // source gets an empty array, never null.
-                if (Project.Source != ProjectSource.System)
+                if (Project.Source != ProjectSource.RemoteMemory)
                 {
                     return new Breakpoint[] { };
                 }
@@ -120,7 +120,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Programs
         /// Returns null, not an empty array, when the project is not a system project or is not
         /// running.
         /// </summary>
-        internal string[] VariableHover(string variableName)            { if (Project.Source != ProjectSource.System || !IsProjectRunning) return null; return ExecutionState.ResolveVariable(variableName); }
+        internal string[] VariableHover(string variableName)            { if (Project.Source != ProjectSource.RemoteMemory || !IsProjectRunning) return null; return ExecutionState.ResolveVariable(variableName); }
 
         internal void ContextMenuOpening(IEditorView editorView, int offset)      { referenceSettings.UpdateSourceReferences(Project, editorView, offset); }
         public void UpdateFindText(string text) => findReplaceSettings.FindText = text;

@@ -56,7 +56,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Scenes {
             foreach (var repository in projectManager.Repositories) {
                 // Cache and local repositories are listed only while the manager is connected; all
                 // other sources are always listed.
-                if (!(repository.Source == ProjectSource.Cache || repository.Source == ProjectSource.Local) || projectManager.IsConnected) {
+                if (!(repository.Source == ProjectSource.Local || repository.Source == ProjectSource.Local) || projectManager.IsConnected) {
                     var projects = repository.Projects.Where((p) => HasSceneFile(p));
 
                     // Repositories with no scene-bearing project are left out, so the list never
@@ -64,7 +64,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Scenes {
                     if (projects.Any()) {
                         string name = repository.Alias;
 
-                        if (repository.Source == ProjectSource.Cache || repository.Source == ProjectSource.Local) {
+                        if (repository.Source == ProjectSource.Local || repository.Source == ProjectSource.Local) {
                             name = repository.Alias;
                         }
 

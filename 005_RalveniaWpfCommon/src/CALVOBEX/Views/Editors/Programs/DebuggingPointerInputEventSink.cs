@@ -44,9 +44,9 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Editors.Programs
             {
                 return;
             }
-            // Toggles breakpoints only for Pytoxide-sourced projects whose editor DataContext is a
+            // Toggles breakpoints only for projects in controller memory whose editor DataContext is a
             // GplProgramDocumentData.
-            if(view.SyntaxEditor.DataContext is not GplProgramDocumentData vm || vm.Project.Source != ProjectSource.Pytoxide)
+            if(view.SyntaxEditor.DataContext is not GplProgramDocumentData vm || vm.Project.Source != ProjectSource.RemoteMemory)
             {
                 return;
             }    
