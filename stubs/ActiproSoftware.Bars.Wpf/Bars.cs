@@ -28,11 +28,11 @@ namespace ActiproSoftware.Windows.Controls.Bars {
 	}
 
 	public class RibbonApplicationMenu : ItemsControl { }
-	public class RibbonTabItem : ItemsControl { }
-	public class RibbonGroup : ItemsControl { }
-	public class BarButton : Button { public string Key { get; set; } }
-	public class BarMenuItem : MenuItem { public string Key { get; set; } }
-	public class BarComboBox : ComboBox { public string Key { get; set; } }
+	public class RibbonTabItem : ItemsControl { public string Label { get; set; } }
+	public class RibbonGroup : ItemsControl { public string Label { get; set; } }
+	public class BarButton : Button { public string Key { get; set; } public string Label { get; set; } }
+	public class BarMenuItem : MenuItem { public string Key { get; set; } public string Label { get; set; } }
+	public class BarComboBox : ComboBox { public string Key { get; set; } public string Label { get; set; } }
 }
 
 namespace ActiproSoftware.Products.Bars {

@@ -422,7 +422,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
             this.ConnectCommand = new ConnectCommand(this.applicationLicenseService, this.connectionManager, this.workingSource, () => gplContext.ControllerAddress);
             this.ConnectCommand.ErrorDetected += (object sender, Exception ex) => { base.OnErrorDetected(ex); };
 
-            this.DisconnectCommand = new ConnectCommand(this.applicationLicenseService, this.connectionManager, this.workingSource, () => gplContext.ControllerAddress);
+            this.DisconnectCommand = new DisconnectCommand(this.applicationLicenseService, this.connectionManager, () => this.workingSource.IsRunning);
             this.DisconnectCommand.ErrorDetected += (object sender, Exception ex) => { base.OnErrorDetected(ex); };
 
             // The selection getters and the editor callbacks are lambdas rather than captured

@@ -120,6 +120,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
         public ReferenceSettings ReferenceSettings { get; private set; }
         public WatchConfiguration WatchConfiguration { get; private set; }
         public IOState IOState { get; private set; }
+        public TCSManager TCSManager => tcsManager;
 
         /// <summary>
         /// Indicates if a project operation or a background Gpl command is running
@@ -216,6 +217,10 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
             Commands.GenerateCodeFromStatementCommand.PropertyChanged += BackgroundCommand_PropertyChanged;
 
             ExecutionState.PropertyChanged += ExecutionState_PropertyChanged;
+            // The TCS, watch list and watch selection states decide what their commands allow.
+            tcsManager.PropertyChanged += CommandState_PropertyChanged;
+            MonitoringManager.PropertyChanged += CommandState_PropertyChanged;
+            WatchConfiguration.PropertyChanged += CommandState_PropertyChanged;
             this.workSource.PropertyChanged += WorkSource_PropertyChanged;
             // Runs last, once every handler it can trigger has its dependencies in place.
             ChangeManagerState(true);
@@ -373,10 +378,16 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
         private void WorkSource_PropertyChanged(object sender, PropertyChangedEventArgs e)
             => BeginInvoke(() => Commands.UpdateCommandStates());
 
+        private void CommandState_PropertyChanged(object sender, PropertyChangedEventArgs e)
+            => BeginInvoke(() => Commands.UpdateCommandStates());
+
         protected override void Dispose(bool disposing)
         {
             ExecutionState.PropertyChanged -= ExecutionState_PropertyChanged;
             workSource.PropertyChanged -= WorkSource_PropertyChanged;
+            tcsManager.PropertyChanged -= CommandState_PropertyChanged;
+            MonitoringManager.PropertyChanged -= CommandState_PropertyChanged;
+            WatchConfiguration.PropertyChanged -= CommandState_PropertyChanged;
             ChangeManagerState(false);
             base.Dispose(disposing);
         }
