@@ -1,10 +1,13 @@
-// Stand-in for the ActiproSoftware Docking & MDI for WPF library: written from this project's callers only; docks and draws nothing.
+// Stand-in for the ActiproSoftware Docking & MDI for WPF library: written from this project's callers only; lays its windows out on WPF's own Grid and TabControl, docks and floats nothing.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
 
@@ -13,13 +16,51 @@ using System.Windows.Markup;
 namespace ActiproSoftware.Windows.Controls.Docking {
 	public enum DockingWindowState { Docked, AutoHide }
 
+	// A window is an item of its tab control (ToolWindowContainer or TabbedMdiHost), so it is that control's
+	// logical child and inherits its DataContext; a closed tool window stays there with its tab collapsed.
 	public class DockingWindow : ContentControl {
 		public static readonly DependencyProperty TitleProperty = DependencyProperty.Register("Title", typeof(string), typeof(DockingWindow));
+		public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
 		public DockingWindowState State { get; set; }
 		public ICommand ActivateCommand => new ActivateWindowCommand(this);
+		internal DockSite DockSite => DockSite.Find(this);
+		internal Selector Container => Parent as Selector;
 		public void Activate() => Activate(true);
-		public void Activate(bool focus) { if (focus) Focus(); }
-		public void Close() { }
+
+		public void Activate(bool focus) {
+			Visibility = Visibility.Visible;
+			if (Container != null) Container.SelectedItem = this;
+			if (DockSite != null) DockSite.ActiveWindow = this;
+			if (focus) Focus();
+		}
+
+		public void Close() {
+			DockSite site = DockSite;
+			if (site == null) return;
+			site.OnWindowsClosing(new[] { this });
+			if (this is DocumentWindow document) site.DocumentWindows.Remove(document);
+			else Hide();
+			if (site.ActiveWindow == this) site.ActiveWindow = null;
+		}
+
+		internal void Hide() {
+			Visibility = Visibility.Collapsed;
+			if (Container != null && Container.SelectedItem == this) Container.SelectedItem = Container.Items.OfType<DockingWindow>().FirstOrDefault(w => w.Visibility == Visibility.Visible);
+		}
+
+		// The tab shows the title (the window's name when it has none) and a button that closes the window.
+		internal static void PrepareTab(TabItem tab, DockingWindow window) {
+			var title = new TextBlock { VerticalAlignment = VerticalAlignment.Center };
+			title.SetBinding(TextBlock.TextProperty, new Binding(nameof(Title)) { Source = window, TargetNullValue = window.Name });
+			var close = new Button { Content = "x", ToolTip = "Close", Margin = new Thickness(6, 0, 0, 0), Padding = new Thickness(3, 0, 3, 0) };
+			close.Click += (sender, e) => window.Close();
+			var header = new StackPanel { Orientation = Orientation.Horizontal };
+			header.Children.Add(title);
+			header.Children.Add(close);
+			tab.Header = header;
+			tab.SetBinding(VisibilityProperty, new Binding(nameof(Visibility)) { Source = window });
+		}
+
 		private class ActivateWindowCommand : ICommand {
 			private readonly DockingWindow window;
 			public ActivateWindowCommand(DockingWindow window) { this.window = window; }
@@ -45,39 +86,153 @@ namespace ActiproSoftware.Windows.Controls.Docking {
 		public IList<DockingWindow> Windows { get; }
 	}
 
+	// Documents added to DocumentWindows are shown as tabs of the TabbedMdiHost inside the site.
 	[ContentProperty(nameof(Child))]
-	public class DockSite : Control {
-		public UIElement Child { get; set; }
+	public class DockSite : ContentControl {
+		private TabbedMdiHost host;
+
+		public DockSite() { DocumentWindows.CollectionChanged += OnDocumentWindowsChanged; }
+
+		public UIElement Child { get => Content as UIElement; set => Content = value; }
 		public ObservableCollection<DocumentWindow> DocumentWindows { get; } = new ObservableCollection<DocumentWindow>();
 		public DockingWindow ActiveWindow { get; set; }
+		internal IEnumerable<ToolWindow> ToolWindows => FindAll<ToolWindow>(this);
 		public event EventHandler<DockingWindowsEventArgs> WindowsOpened;
 		public event EventHandler<DockingWindowsEventArgs> WindowsClosing;
 		public event EventHandler<DockingWindowEventArgs> PrimaryDocumentChanged;
-		public void CloseAllDocuments() => DocumentWindows.Clear();
+
+		public void CloseAllDocuments() {
+			if (DocumentWindows.Count == 0) return;
+			OnWindowsClosing(DocumentWindows.ToArray());
+			DocumentWindows.Clear();
+			ActiveWindow = null;
+		}
+
 		public void CascadeDocuments() { }
 		public void TileDocumentsHorizontally() { }
 		public void TileDocumentsVertically() { }
+
+		internal void OnWindowsClosing(IEnumerable<DockingWindow> windows) => WindowsClosing?.Invoke(this, new DockingWindowsEventArgs(windows));
+
+		internal void OnPrimaryDocumentChanged(DocumentWindow window) {
+			if (window != null) ActiveWindow = window;
+			PrimaryDocumentChanged?.Invoke(this, new DockingWindowEventArgs(window));
+		}
+
+		private void OnDocumentWindowsChanged(object sender, NotifyCollectionChangedEventArgs e) {
+			host ??= FindAll<TabbedMdiHost>(this).FirstOrDefault();
+			if (host == null) return;
+			if (e.Action == NotifyCollectionChangedAction.Reset) {
+				foreach (DocumentWindow window in host.Items.OfType<DocumentWindow>().ToArray()) host.Items.Remove(window);
+				return;
+			}
+			foreach (DocumentWindow window in e.OldItems ?? new DocumentWindow[0]) host.Items.Remove(window);
+			foreach (DocumentWindow window in e.NewItems ?? new DocumentWindow[0]) host.Items.Add(window);
+			if (e.NewItems != null) WindowsOpened?.Invoke(this, new DockingWindowsEventArgs(e.NewItems.Cast<DockingWindow>()));
+		}
+
+		internal static DockSite Find(DependencyObject element) {
+			while (element != null && !(element is DockSite)) element = LogicalTreeHelper.GetParent(element);
+			return element as DockSite;
+		}
+
+		// Walks the site's panes and tab controls, not the windows' own content.
+		private static IEnumerable<T> FindAll<T>(DependencyObject parent) {
+			foreach (object child in LogicalTreeHelper.GetChildren(parent)) {
+				if (child is T found) yield return found;
+				if (child is DependencyObject element && !(child is DockingWindow))
+					foreach (T inner in FindAll<T>(element)) yield return inner;
+			}
+		}
 	}
 
+	// Horizontal places the children side by side, Vertical one above the other, with a splitter between each two.
 	[ContentProperty(nameof(Children))]
-	public class SplitContainer : Control {
-		public Orientation Orientation { get; set; }
-		public Collection<UIElement> Children { get; } = new Collection<UIElement>();
+	public class SplitContainer : ContentControl {
+		private readonly Grid grid = new Grid();
+		private Orientation orientation;
+
+		public SplitContainer() {
+			Content = grid;
+			Children.CollectionChanged += (sender, e) => ArrangeChildren();
+		}
+
+		public Orientation Orientation { get => orientation; set { orientation = value; ArrangeChildren(); } }
+		public ObservableCollection<UIElement> Children { get; } = new ObservableCollection<UIElement>();
+
+		private void ArrangeChildren() {
+			grid.Children.Clear();
+			grid.ColumnDefinitions.Clear();
+			grid.RowDefinitions.Clear();
+			foreach (UIElement child in Children) {
+				if (grid.Children.Count > 0) Add(new GridSplitter { HorizontalAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Stretch }, new GridLength(4));
+				// tool windows take one share of the room, the workspace and nested splits two
+				Add(child, new GridLength(child is ToolWindowContainer ? 1 : 2, GridUnitType.Star));
+			}
+		}
+
+		private void Add(UIElement element, GridLength size) {
+			if (orientation == Orientation.Horizontal) {
+				Grid.SetColumn(element, grid.ColumnDefinitions.Count);
+				grid.ColumnDefinitions.Add(new ColumnDefinition { Width = size });
+			}
+			else {
+				Grid.SetRow(element, grid.RowDefinitions.Count);
+				grid.RowDefinitions.Add(new RowDefinition { Height = size });
+			}
+			grid.Children.Add(element);
+		}
 	}
 
 	[ContentProperty(nameof(Windows))]
-	public class ToolWindowContainer : Control {
-		public Collection<DockingWindow> Windows { get; } = new Collection<DockingWindow>();
+	public class ToolWindowContainer : TabControl {
+		public ItemCollection Windows => Items;
+
+		protected override void PrepareContainerForItemOverride(DependencyObject element, object item) {
+			base.PrepareContainerForItemOverride(element, item);
+			if (item is DockingWindow window) DockingWindow.PrepareTab((TabItem)element, window);
+		}
 	}
 
 	public class Workspace : ContentControl { }
-	public class TabbedMdiHost : Control { }
+
+	// The tab of the selected document is the primary document.
+	public class TabbedMdiHost : TabControl {
+		protected override void PrepareContainerForItemOverride(DependencyObject element, object item) {
+			base.PrepareContainerForItemOverride(element, item);
+			if (item is DockingWindow window) DockingWindow.PrepareTab((TabItem)element, window);
+		}
+
+		protected override void OnSelectionChanged(SelectionChangedEventArgs e) {
+			base.OnSelectionChanged(e);
+			DockSite.Find(this)?.OnPrimaryDocumentChanged(SelectedItem as DocumentWindow);
+		}
+	}
 }
 
 namespace ActiproSoftware.Windows.Controls.Docking.Serialization {
+	// The layout is one line per tool window: its name, "open" or "closed", and "selected" when its tab is the
+	// one shown in its container.
 	public class DockSiteLayoutSerializer {
-		public string SaveToString(DockSite dockSite) => string.Empty;
-		public void LoadFromString(string layout, DockSite dockSite) { }
+		public string SaveToString(DockSite dockSite) {
+			var lines = dockSite.ToolWindows.Where(w => !string.IsNullOrEmpty(w.Name)).Select(w =>
+				w.Name + (w.Visibility == Visibility.Visible ? " open" : " closed") + (w.Container?.SelectedItem == w ? " selected" : string.Empty));
+			return string.Join(Environment.NewLine, lines);
+		}
+
+		public void LoadFromString(string layout, DockSite dockSite) {
+			var windows = dockSite.ToolWindows.Where(w => !string.IsNullOrEmpty(w.Name)).ToDictionary(w => w.Name);
+			foreach (string line in layout.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)) {
+				string[] parts = line.Split(' ');
+				if (!windows.TryGetValue(parts[0], out ToolWindow window)) continue;
+				if (parts.Contains("closed")) {
+					if (window.Visibility == Visibility.Visible) window.Close();
+					continue;
+				}
+				window.Visibility = Visibility.Visible;
+				if (parts.Contains("selected") && window.Container != null) window.Container.SelectedItem = window;
+			}
+		}
 	}
 }
 

@@ -1,12 +1,14 @@
-// Stand-in for the ActiproSoftware SyntaxEditor for WPF library: written from this project's callers only; draws and parses nothing.
+// Stand-in for the ActiproSoftware SyntaxEditor for WPF library: written from this project's callers only; shows and edits its document's text in a WPF TextBox, highlights, outlines and parses nothing.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
+using System.Windows.Threading;
 using ActiproSoftware.Text;
 using ActiproSoftware.Text.Implementation;
 using ActiproSoftware.Text.Tagging.Implementation;
@@ -25,24 +27,35 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 	public interface IDelimiterAutoCompleter { }
 
 	public class TextViewScrollState {
-		public TextViewScrollState(TextPosition position, TextViewVerticalAnchorPlacement placement, double verticalAnchorOffset, double horizontalAmount) { }
+		public TextViewScrollState(TextPosition position, TextViewVerticalAnchorPlacement placement, double verticalAnchorOffset, double horizontalAmount) { Position = position; }
+		internal TextPosition Position { get; }
 	}
 
+	// Brings a line of the editor's text box into view once the box has laid its lines out.
 	public class TextViewScroller {
-		public void ScrollLineToVisibleMiddle() { }
-		public void ScrollTo(TextViewScrollState scrollState) { }
-		public void ScrollToCaret() { }
+		private readonly SyntaxEditor editor;
+		internal TextViewScroller(SyntaxEditor editor) { this.editor = editor; }
+		public void ScrollLineToVisibleMiddle() => ScrollToCaret();
+		public void ScrollTo(TextViewScrollState scrollState) => ScrollToLine(() => scrollState.Position.Line);
+		public void ScrollToCaret() => ScrollToLine(() => editor.TextBox.GetLineIndexFromCharacterIndex(editor.TextBox.CaretIndex));
+
+		private void ScrollToLine(Func<int> line) => editor.Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() => {
+			int index = line();
+			if (index >= 0 && index < editor.TextBox.LineCount) editor.TextBox.ScrollToLine(index);
+		}));
 	}
 
+	// The selection and caret are the text box's own.
 	public class EditorSelection {
 		internal EditorSelection(IEditorView view) { this.view = view; }
 		private readonly IEditorView view;
-		public int StartOffset { get; set; }
-		public int EndOffset { get; set; }
-		public int CaretOffset { get => EndOffset; set => StartOffset = EndOffset = value; }
-		public TextPosition StartPosition { get => view.CurrentSnapshot.OffsetToPosition(StartOffset); set => StartOffset = EndOffset = view.CurrentSnapshot.PositionToOffset(value); }
+		private TextBox TextBox => view.SyntaxEditor.TextBox;
+		public int StartOffset { get => TextBox.SelectionStart; set => TextBox.Select(value, 0); }
+		public int EndOffset { get => TextBox.SelectionStart + TextBox.SelectionLength; set { int start = TextBox.SelectionStart; TextBox.Select(Math.Min(start, value), Math.Abs(value - start)); } }
+		public int CaretOffset { get => TextBox.CaretIndex; set => TextBox.Select(value, 0); }
+		public TextPosition StartPosition { get => view.CurrentSnapshot.OffsetToPosition(StartOffset); set => CaretOffset = view.CurrentSnapshot.PositionToOffset(value); }
 		public TextSnapshotOffset EndSnapshotOffset => new TextSnapshotOffset(view.CurrentSnapshot, EndOffset);
-		internal TextSnapshotRange SnapshotRange => new TextSnapshotRange(view.CurrentSnapshot, Math.Min(StartOffset, EndOffset), Math.Max(StartOffset, EndOffset));
+		internal TextSnapshotRange SnapshotRange => new TextSnapshotRange(view.CurrentSnapshot, Math.Min(StartOffset, view.CurrentSnapshot.Length), Math.Min(EndOffset, view.CurrentSnapshot.Length));
 	}
 
 	public interface IEditorView {
@@ -60,20 +73,23 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 	}
 
 	internal class EditorView : IEditorView {
-		public EditorView(SyntaxEditor editor) { SyntaxEditor = editor; Selection = new EditorSelection(this); }
+		public EditorView(SyntaxEditor editor) { SyntaxEditor = editor; Selection = new EditorSelection(this); Scroller = new TextViewScroller(editor); }
 		public SyntaxEditor SyntaxEditor { get; }
 		public FrameworkElement VisualElement => SyntaxEditor;
 		public ITextSnapshot CurrentSnapshot => SyntaxEditor.Document.CurrentSnapshot;
 		public EditorSelection Selection { get; }
 		public string SelectedText => Selection.SnapshotRange.Text;
-		public TextViewScroller Scroller { get; } = new TextViewScroller();
+		public TextViewScroller Scroller { get; }
 		public IList<ITextViewLine> VisibleViewLines { get; } = new List<ITextViewLine>();
 		public event EventHandler<TextViewTextAreaLayoutEventArgs> TextAreaLayout;
 		public event EventHandler<EditorViewSelectionEventArgs> SelectionChanged;
+		internal void OnTextAreaLayout() => TextAreaLayout?.Invoke(this, new TextViewTextAreaLayoutEventArgs());
+		internal void OnSelectionChanged(EditorViewSelectionEventArgs e) => SelectionChanged?.Invoke(this, e);
 		public void InsertSurroundingText(string preText, string postText) => SyntaxEditor.Document.InsertText(TextChangeTypes.Paste, Selection.StartOffset, preText + postText);
 		public void ReplaceSelectedText(ITextChangeType type, string text) {
-			var range = Selection.SnapshotRange;
-			SyntaxEditor.Document.SetText(CurrentSnapshot.Text.Remove(range.StartOffset, range.EndOffset - range.StartOffset).Insert(range.StartOffset, text ?? string.Empty));
+			ITextChange change = SyntaxEditor.Document.CreateTextChange(type, null);
+			change.ReplaceText(Selection.SnapshotRange, text ?? string.Empty);
+			change.Apply();
 		}
 	}
 
@@ -152,15 +168,46 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 		public static readonly ICommand FormatSelection = new RoutedUICommand("Format Selection", nameof(FormatSelection), typeof(EditorCommands));
 	}
 
-	public class SyntaxEditor : Control {
+	// The document's text is shown and edited in a TextBox; each edit in the box becomes the document's new snapshot,
+	// and each change of the document's text is shown in the box. Zoom scales the font; the margins draw nothing.
+	public class SyntaxEditor : ContentControl {
 		public static readonly DependencyProperty IsLineNumberMarginVisibleProperty = DependencyProperty.Register(nameof(IsLineNumberMarginVisible), typeof(bool), typeof(SyntaxEditor));
 		public static readonly DependencyProperty LineNumberMarginBackgroundProperty = DependencyProperty.Register(nameof(LineNumberMarginBackground), typeof(Brush), typeof(SyntaxEditor));
 		public static readonly DependencyProperty OutliningMarginBackgroundProperty = DependencyProperty.Register(nameof(OutliningMarginBackground), typeof(Brush), typeof(SyntaxEditor));
 		public static readonly DependencyProperty SelectionMarginBackgroundProperty = DependencyProperty.Register(nameof(SelectionMarginBackground), typeof(Brush), typeof(SyntaxEditor));
-		public static readonly DependencyProperty ZoomLevelProperty = DependencyProperty.Register(nameof(ZoomLevel), typeof(double), typeof(SyntaxEditor), new PropertyMetadata(1.0));
+		public static readonly DependencyProperty ZoomLevelProperty = DependencyProperty.Register(nameof(ZoomLevel), typeof(double), typeof(SyntaxEditor), new PropertyMetadata(1.0, OnZoomLevelChanged, (d, value) => Math.Max((double)value, 0.2)));
 		public static readonly DependencyProperty ZoomLevelIncrementProperty = DependencyProperty.Register(nameof(ZoomLevelIncrement), typeof(double), typeof(SyntaxEditor), new PropertyMetadata(0.1));
-		public SyntaxEditor() { ActiveView = new EditorView(this); }
-		public IEditorDocument Document { get; set; } = new SyntaxEditorDocument();
+		private readonly EditorView view;
+		private readonly double fontSize;
+		private IEditorDocument document;
+		private bool userInterfaceUpdatePending;
+
+		public SyntaxEditor() {
+			TextBox = new TextBox { AcceptsReturn = true, AcceptsTab = true, TextWrapping = TextWrapping.NoWrap, FontFamily = new FontFamily("Consolas, Courier New"),
+				HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+			TextBox.SetBinding(BackgroundProperty, new Binding(nameof(Background)) { Source = this });
+			TextBox.SetBinding(ContextMenuProperty, new Binding(nameof(ContextMenu)) { Source = this });
+			TextBox.TextChanged += OnTextBoxTextChanged;
+			TextBox.SelectionChanged += OnTextBoxSelectionChanged;
+			Background = SystemColors.WindowBrush;
+			fontSize = TextBox.FontSize;
+			Content = TextBox;
+			ActiveView = view = new EditorView(this);
+			Document = new SyntaxEditorDocument();
+		}
+
+		internal TextBox TextBox { get; }
+
+		public IEditorDocument Document {
+			get => document;
+			set {
+				if (document is EditorDocument previous) { previous.TextChanged -= OnDocumentTextChanged; previous.IsModifiedChanged -= OnDocumentIsModifiedChanged; }
+				document = value;
+				if (document is EditorDocument current) { current.TextChanged += OnDocumentTextChanged; current.IsModifiedChanged += OnDocumentIsModifiedChanged; }
+				OnDocumentTextChanged(document, EventArgs.Empty);
+			}
+		}
+
 		public IEditorView ActiveView { get; }
 		public bool IsLineNumberMarginVisible { get => (bool)GetValue(IsLineNumberMarginVisibleProperty); set => SetValue(IsLineNumberMarginVisibleProperty, value); }
 		public Brush LineNumberMarginBackground { get => (Brush)GetValue(LineNumberMarginBackgroundProperty); set => SetValue(LineNumberMarginBackgroundProperty, value); }
@@ -175,6 +222,51 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 		public event EventHandler<EditorViewSelectionEventArgs> ViewSelectionChanged;
 		public event EventHandler<PasteDragDropEventArgs> PasteDragDrop;
 		public IHitTestResult HitTest(Point point) => new HitTestResult();
+
+		protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e) {
+			base.OnGotKeyboardFocus(e);
+			if (e.NewFocus == this) TextBox.Focus();
+		}
+
+		private static void OnZoomLevelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
+			var editor = (SyntaxEditor)d;
+			editor.TextBox.FontSize = editor.fontSize * (double)e.NewValue;
+			editor.view.OnTextAreaLayout();
+		}
+
+		private void OnTextBoxTextChanged(object sender, TextChangedEventArgs e) {
+			string text = document.CurrentSnapshot.Text;
+			if (TextBox.Text == text) return;
+			ITextChange change = document.CreateTextChange(TextChangeTypes.Replace, null);
+			change.ReplaceText(new TextRange(0, text.Length), TextBox.Text);
+			change.Apply();
+		}
+
+		private void OnTextBoxSelectionChanged(object sender, RoutedEventArgs e) {
+			var args = new EditorViewSelectionEventArgs();
+			view.OnSelectionChanged(args);
+			ViewSelectionChanged?.Invoke(this, args);
+		}
+
+		// A change made by the program (load, set, insert, replace) is shown in the box with the caret kept where it was;
+		// the user interface update follows once the dispatcher is idle.
+		private void OnDocumentTextChanged(object sender, EventArgs e) {
+			ITextSnapshot snapshot = document.CurrentSnapshot;
+			if (TextBox.Text != snapshot.Text) {
+				int caret = TextBox.CaretIndex;
+				TextBox.Text = snapshot.Text;
+				TextBox.CaretIndex = Math.Min(caret, snapshot.Length);
+			}
+			DocumentTextChanged?.Invoke(this, new EditorSnapshotChangedEventArgs(snapshot));
+			if (userInterfaceUpdatePending) return;
+			userInterfaceUpdatePending = true;
+			Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => {
+				userInterfaceUpdatePending = false;
+				UserInterfaceUpdate?.Invoke(this, new RoutedEventArgs());
+			}));
+		}
+
+		private void OnDocumentIsModifiedChanged(object sender, EventArgs e) => DocumentIsModifiedChanged?.Invoke(this, new RoutedEventArgs());
 	}
 
 	public class NavigableSymbolSelector : Control {

@@ -1,4 +1,4 @@
-// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Implementation): written from this project's callers only; holds no logic.
+// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Implementation): written from this project's callers only; keeps a document's text in snapshots and raises its change events, parses nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,9 +40,11 @@ namespace ActiproSoftware.Text.Implementation {
 		public ITextDocument Document { get; }
 		public string Text { get; }
 		public int Length => Text.Length;
+		private List<ITextSnapshotLine> lines;
 		public IList<ITextSnapshotLine> Lines {
 			get {
-				var lines = new List<ITextSnapshotLine>();
+				if (lines != null) return lines;
+				lines = new List<ITextSnapshotLine>();
 				int start = 0;
 				foreach (string line in Text.Split('\n')) { lines.Add(new TextSnapshotLine(this, lines.Count, start, line)); start += line.Length + 1; }
 				return lines;
@@ -53,7 +55,7 @@ namespace ActiproSoftware.Text.Implementation {
 		public string GetSubstring(int offset, int length) => Text.Substring(offset, length);
 		public ITextSnapshotReader GetReader(int offset) => new TextSnapshotReader(this) { Offset = offset };
 		public TextPosition OffsetToPosition(int offset) { var line = Lines.Last(l => l.StartOffset <= offset); return new TextPosition(line.Index, offset - line.StartOffset); }
-		public int PositionToOffset(TextPosition position) => Lines[position.Line].StartOffset + position.Character;
+		public int PositionToOffset(TextPosition position) { var line = Lines[Math.Max(0, Math.Min(position.Line, Lines.Count - 1))]; return Math.Min(line.StartOffset + position.Character, line.EndOffset); }
 		public TextRange PositionRangeToTextRange(TextPositionRange positionRange) => new TextRange(PositionToOffset(positionRange.StartPosition), PositionToOffset(positionRange.EndPosition));
 		public TextPositionRange TextRangeToPositionRange(TextRange textRange) => new TextPositionRange(OffsetToPosition(textRange.StartOffset), OffsetToPosition(textRange.EndOffset));
 	}
@@ -118,6 +120,7 @@ namespace ActiproSoftware.Text.Implementation {
 			string text = document.CurrentSnapshot.Text;
 			foreach (var edit in edits.OrderByDescending(e => e.Range.StartOffset)) text = text.Remove(edit.Range.StartOffset, edit.Range.Length).Insert(edit.Range.StartOffset, edit.Text);
 			document.SetText(text);
+			if (edits.Count > 0) document.IsModified = true;
 			return edits.Count > 0;
 		}
 	}
@@ -129,10 +132,14 @@ namespace ActiproSoftware.Text.Implementation {
 		public Guid UniqueId { get; } = Guid.NewGuid();
 		public PropertyDictionary Properties { get; } = new PropertyDictionary();
 		public string FileName { get; set; }
-		public bool IsModified { get; set; }
+		private bool isModified;
+		public bool IsModified { get => isModified; set { if (isModified == value) return; isModified = value; IsModifiedChanged?.Invoke(this, EventArgs.Empty); } }
 		public ITextSnapshot CurrentSnapshot { get; private set; }
+		// Raised after each change of the current snapshot, and when IsModified changes.
+		public event EventHandler TextChanged;
+		public event EventHandler IsModifiedChanged;
 		public ITextChange CreateTextChange(ITextChangeType type, TextChangeOptions options) => new TextChange(this);
-		public void SetText(string text) => CurrentSnapshot = new TextSnapshot(this, text);
+		public void SetText(string text) { CurrentSnapshot = new TextSnapshot(this, text); TextChanged?.Invoke(this, EventArgs.Empty); }
 		public void InsertText(ITextChangeType type, int offset, string text) { SetText(CurrentSnapshot.Text.Insert(offset, text)); IsModified = true; }
 		public void LoadFile(string path) { SetText(File.ReadAllText(path)); FileName = path; IsModified = false; }
 		public void SaveFile(string path, LineTerminator lineTerminator) { File.WriteAllText(path, CurrentSnapshot.Text.Replace("\r\n", "\n")); IsModified = false; }
