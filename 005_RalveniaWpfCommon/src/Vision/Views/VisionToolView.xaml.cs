@@ -60,6 +60,27 @@ namespace Ralvenia.Wpf.Common.Vision.Views
         }
 
         /// <summary>
+        /// Keeps the view model's selected tool instances in step with the list's selection, so
+        /// the commands act on every selected tool.
+        /// </summary>
+        private void VisionToolInstanceList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var visionContext = ViewModel;
+            if (visionContext == null) return;
+
+            foreach (var item in e.RemovedItems.OfType<VisionToolInstance>())
+            {
+                visionContext.SelectedToolInstances.Remove(item);
+            }
+
+            foreach (var item in e.AddedItems.OfType<VisionToolInstance>())
+            {
+                if (!visionContext.SelectedToolInstances.Contains(item))
+                    visionContext.SelectedToolInstances.Add(item);
+            }
+        }
+
+        /// <summary>
         /// Opens the properties of the selected tool; a double-click with nothing or a non-tool
         /// selected does nothing.
         /// </summary>

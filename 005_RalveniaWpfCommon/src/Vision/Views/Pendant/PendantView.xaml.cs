@@ -63,6 +63,31 @@ namespace Ralvenia.Wpf.Common.Vision.Views.Pendant
             this.ViewModel.Manager.JogStop();
         }
 
+        private void IdleModeButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.ViewModel.Manager.SetComputerControl();
+        }
+
+        private void WorldModeButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.ViewModel.Manager.SetWorldMode();
+        }
+
+        private void ToolModeButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.ViewModel.Manager.SetToolMode();
+        }
+
+        private void JointModeButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.ViewModel.Manager.SetJointMode();
+        }
+
+        private void FreeModeButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.ViewModel.Manager.SetFreeMode();
+        }
+
         private void SystemSpeedSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             // The slider value is truncated toward zero, e.g. 42.9 is sent as 42.
