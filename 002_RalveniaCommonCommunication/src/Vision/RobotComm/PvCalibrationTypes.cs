@@ -48,6 +48,16 @@ namespace Ralvenia.Common.Communication.Vision.RobotComm
         /// <summary>
         /// The offset of a taught location is calibrated.
         /// </summary>
-        TeachOffset
+        TeachOffset,
+
+        /// <summary>
+        /// The camera is mounted on the robot's arm; the same calibration as CameraOnRobot.
+        /// </summary>
+        ArmCamera = CameraOnRobot,
+
+        /// <summary>
+        /// The camera is fixed above the robot; the same calibration as CameraAboveRobot.
+        /// </summary>
+        FixedCamera = CameraAboveRobot
     }
 }

@@ -121,6 +121,11 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         /// </summary>
         ObjectFinderTemplateInformation[] ObjectFinderTemplates { get; }
 
+        /// <summary>
+        /// Gets the calibration methods the server offers.
+        /// </summary>
+        CalibrationMethodFlags AvailableCalibrationMethods { get; }
+
         #endregion
         #region Methods
 
@@ -319,6 +324,31 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         /// </summary>
         /// <param name="pixelWindowColor">Pixel Window Color Tool</param>
         void TrainPixelWindowColor(VisionToolInstance pixelWindowColor);
+
+        /// <summary>
+        /// Clears the pixel calibration of the camera, so its image is no longer scaled to
+        /// millimetres.
+        /// </summary>
+        /// <param name="camera">The camera.</param>
+        void ClearPixelCalibration(RemoteCamera camera);
+
+        /// <summary>
+        /// Computes the camera's calibration to the robot from matched points, each point's
+        /// coordinates given per axis.
+        /// </summary>
+        /// <param name="camera">The camera.</param>
+        /// <param name="visionX">The X of each point as seen by the camera.</param>
+        /// <param name="visionY">The Y of each point as seen by the camera.</param>
+        /// <param name="visionZ">The Z of each point as seen by the camera.</param>
+        /// <param name="robotX">The X of each point as reached by the robot.</param>
+        /// <param name="robotY">The Y of each point as reached by the robot.</param>
+        /// <param name="robotZ">The Z of each point as reached by the robot.</param>
+        /// <param name="notifier">The function to accept the calibration.</param>
+        void VisionToRobotCalibration(
+            RemoteCamera camera,
+            double[] visionX, double[] visionY, double[] visionZ,
+            double[] robotX, double[] robotY, double[] robotZ,
+            Action<RobotCalibrationUpdatedArguments> notifier);
 
         /// <summary>
         /// Install the license with the vision system.

@@ -50,6 +50,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         private VisionProcess[] visionProcesses = new VisionProcess[0];
         private ClassifierModelInformation[] classifierModels = new ClassifierModelInformation[0];
         private ObjectFinderTemplateInformation[] objectFinderTemplates = new ObjectFinderTemplateInformation[0];
+        private CalibrationMethodFlags availableCalibrationMethods;
 
         #endregion
 
@@ -80,6 +81,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         public VisionProcess[] VisionProcesses { get => this.visionProcesses; private set => this.UpdateValue(value, ref this.visionProcesses); }
         public ClassifierModelInformation[] ClassifierModels { get => this.classifierModels; private set => this.UpdateValue(value, ref this.classifierModels); }
         public ObjectFinderTemplateInformation[] ObjectFinderTemplates { get => this.objectFinderTemplates; private set => this.UpdateValue(value, ref this.objectFinderTemplates); }
+        public CalibrationMethodFlags AvailableCalibrationMethods { get => this.availableCalibrationMethods; private set => this.UpdateValue(value, ref this.availableCalibrationMethods); }
 
         #endregion
 
@@ -102,7 +104,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
 
         #region Connection
 
-        /// <summary>Connects to the server and reads its version, cameras, tool types, projects and the active project.</summary>
+        /// <summary>Connects to the server and reads its version, calibration methods, cameras, tool types, projects and the active project.</summary>
         public void Connect(string ipAddress)
         {
             this.Request(() =>
@@ -116,6 +118,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
                 this.ConnectedAddress = ipAddress;
                 this.OnPropertyChanged(nameof(IsConnected));
                 this.EngineVersion = this.Get<string>("system.version");
+                this.AvailableCalibrationMethods = (CalibrationMethodFlags)this.Get<int>("system.calibrationmethods");
                 this.VisionToolTypes = this.GetList("system.tooltypes").Select(t => new VisionToolType(this.languageService, this.logService, t)).ToArray();
                 this.ReadCameras();
                 this.ReadLicenses();
@@ -136,6 +139,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
             this.VisionToolInstances = new VisionToolInstance[0];
             this.VisionProcesses = new VisionProcess[0];
             this.Cameras = new RemoteCamera[0];
+            this.AvailableCalibrationMethods = CalibrationMethodFlags.None;
             this.OnPropertyChanged(nameof(IsConnected));
         }
 
@@ -306,6 +310,20 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         }
 
         public void TrainPixelWindowColor(VisionToolInstance pixelWindowColor) => this.Request(() => this.Set(pixelWindowColor.InstanceName + ".train", 1));
+
+        /// <summary>The cameras are read again, so the camera's millimetres per pixel show the cleared calibration.</summary>
+        public void ClearPixelCalibration(RemoteCamera camera) => this.Request(() => { this.Set("camera.clearpixelcalibration", camera.CameraNumber); this.ReadCameras(); });
+
+        /// <summary>The points go as the camera number, then each axis's values in turn; the reply is "calibrated x y z roll rms maxerror", calibrated being 1 or 0.</summary>
+        public void VisionToRobotCalibration(RemoteCamera camera, double[] visionX, double[] visionY, double[] visionZ, double[] robotX, double[] robotY, double[] robotZ, Action<RobotCalibrationUpdatedArguments> notifier)
+        {
+            this.Request(() =>
+            {
+                object[] values = new object[] { camera.CameraNumber }.Concat(visionX.Concat(visionY).Concat(visionZ).Concat(robotX).Concat(robotY).Concat(robotZ).Cast<object>()).ToArray();
+                string[] reply = this.Get<string>("camera.robotcalibration", Join(values)).Split(' ');
+                notifier(new RobotCalibrationUpdatedArguments(Int(reply[0]) != 0, Dbl(reply[1]), Dbl(reply[2]), Dbl(reply[3]), Dbl(reply[4]), Dbl(reply[5]), Dbl(reply[6])));
+            });
+        }
 
         public void ChangeCameraNumber(VisionToolInstance instance, int cameraNumber)
         {

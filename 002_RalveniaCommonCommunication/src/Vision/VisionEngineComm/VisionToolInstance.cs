@@ -1,4 +1,5 @@
 using System.Linq;
+using Ralvenia.Common.Communication.Vision.VisionEngineComm.Markers;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
@@ -10,6 +11,11 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
     /// </summary>
     public class VisionToolInstance : PropertyNotifierBase
     {
+        /// <summary>Length of the axes drawn at each result.</summary>
+        private const double AxisMarkerLength = 10.0;
+
+        private readonly ILanguageService languageService;
+        private readonly ILogService logService;
         private VisionExecutionResult[] results = new VisionExecutionResult[0];
         private int resultsCounter;
         private int cameraNumber;
@@ -57,6 +63,8 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         public VisionToolInstance(ILanguageService languageService, ILogService logService, string instanceName, string typeName, int cameraNumber, VisionToolInstanceProperty[] properties)
             : base(languageService, logService)
         {
+            this.languageService = languageService;
+            this.logService = logService;
             this.InstanceName = instanceName;
             this.TypeName = typeName;
             this.cameraNumber = cameraNumber;
@@ -68,6 +76,22 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         public VisionToolInstanceProperty GetProperty(string propertyName)
         {
             return this.Properties.FirstOrDefault(p => string.Compare(p.PropertyName, propertyName, true) == 0);
+        }
+
+        /// <summary>
+        /// Draws axes at the found position and angle of each of the tool's last results over the
+        /// camera's image, shown while tools are edited; none for a tool that locates nothing.
+        /// </summary>
+        public void AddMarkersToDisplay(RemoteCamera camera)
+        {
+            if (!this.IsToolLinkable())
+                return;
+
+            foreach (VisionExecutionResult result in this.Results)
+            {
+                camera.AddOverlayMarker(RemoteCameraMarkerMode.ToolEdit, new AxisReferenceMarker(this.languageService, this.logService,
+                    this.InstanceName, result.XPosition, result.YPosition, result.ThetaPosition, AxisMarkerLength, DisplayColor.Green));
+            }
         }
 
         public override string ToString()

@@ -1,9 +1,14 @@
+using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Drawing.Display;
 using Ralvenia.Common.Communication.Managers.Projects;
+using Ralvenia.Common.Communication.Managers.Projects.Variables;
+using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.Vision.ViewModels;
+using Ralvenia.Wpf.Common.Vision.ViewModels.Pendant;
 using System.Collections.Generic;
+using System.Windows;
 
 namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
 {
@@ -74,6 +79,11 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
         bool ConfirmObjectFinderTemplateOverwrite(string modelName);
 
         bool ConfirmObjectFinderTemplateDelete(string templateName);
+
+        /// <summary>
+        /// Asks the user to confirm clearing a camera's pixel calibration.
+        /// </summary>
+        bool ConfirmVisionClearPixelCalibration();
 
         #endregion With Answer
 
@@ -191,6 +201,32 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
         void ShowCalibrationManagerProcess();
 
         void ShowVisionToolResultSelection(VisionToolInstance visionToolInstance);
+
+        /// <summary>
+        /// Shows the robot to camera calibration of an arm-mounted or fixed camera; the
+        /// calibration type says which.
+        /// </summary>
+        void ShowArmOrFixedCalibrationProcess(RemoteCamera camera, PvCalibrationTypes calibrationType);
+
+        void ShowUpwardCalibrationProcess(RemoteCamera camera);
+
+        void ShowPixelCalibrationProcess(RemoteCamera camera);
+
+        /// <summary>
+        /// Shows the visual teach of the slots of a pallet location. Returns true when the operator
+        /// finished the process rather than cancelling it.
+        /// </summary>
+        bool ShowVisionAutoTeachProcess(RemoteCamera camera, LocationData palletLocation, IEnumerable<GplProjectData> projectData);
+
+        /// <summary>
+        /// Shows the training of the object finder template that the Finder tool names.
+        /// </summary>
+        void ShowTemplateTrainingUI(VisionToolInstance toolInstance, RemoteCamera camera);
+
+        /// <summary>
+        /// Creates, without showing it, a pendant window jogging the controller's robot.
+        /// </summary>
+        void CreatePendantDisplay(ControllerHelper controller, out Window window, out PendantViewModel viewModel);
 
         #endregion User Inputs
     }

@@ -9,7 +9,11 @@ using Ralvenia.Wpf.Common.Resources.Services.Selection;
 using Ralvenia.Wpf.Common.Resources.Services.StereoRobotInfo;
 using Ralvenia.Wpf.Common.Vision.ViewModels;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Acquire;
+using Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.ArmOrFixed;
+using Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Upward;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Camera;
+using Ralvenia.Wpf.Common.Vision.ViewModels.Pendant;
+using Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.AutoTeach;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.Calibration;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.Classifier;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.Locate;
@@ -20,7 +24,12 @@ using Ralvenia.Wpf.Common.Vision.ViewModels.Results;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Scan;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Selection;
 using Ralvenia.Wpf.Common.Vision.Views.Acquire;
+using Ralvenia.Wpf.Common.Vision.Views.Calibrations.Pixel;
+using Ralvenia.Wpf.Common.Vision.Views.Calibrations.Robot.ArmOrFixed;
+using Ralvenia.Wpf.Common.Vision.Views.Calibrations.Robot.Upward;
 using Ralvenia.Wpf.Common.Vision.Views.Camera;
+using Ralvenia.Wpf.Common.Vision.Views.Pendant;
+using Ralvenia.Wpf.Common.Vision.Views.Processes.Robot.AutoTeach;
 using Ralvenia.Wpf.Common.Vision.Views.Processes.Robot.Calibration;
 using Ralvenia.Wpf.Common.Vision.Views.Processes.Robot.Classifier;
 using Ralvenia.Wpf.Common.Vision.Views.Processes.Robot.Locate;
@@ -30,13 +39,17 @@ using Ralvenia.Wpf.Common.Vision.Views.Processes.Robot.TemplateTrain;
 using Ralvenia.Wpf.Common.Vision.Views.Results;
 using Ralvenia.Wpf.Common.Vision.Views.Scan;
 using Ralvenia.Wpf.Common.Vision.Views.Selection;
+using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Managers.Discovery;
+using Ralvenia.Common.Communication.Managers.JogControl;
 using Ralvenia.Common.Communication.Managers.Projects;
+using Ralvenia.Common.Communication.Managers.Projects.Variables;
 using Ralvenia.Common.Communication.Processes.Vision;
 using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Communication.VisionEngineComm.Vision.Results;
 using System;
+using System.Linq;
 using System.Windows;
 using System.Collections.Generic;
 
@@ -152,6 +165,12 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
         public bool ConfirmVisionPixelWindowColorTrain()
         {
             return AskOkayCancelConfirmation("Confirm_Title", "PV_PixelWindowColorTrainConfirm_Message",
+                MessageBoxImage.Question);
+        }
+
+        public bool ConfirmVisionClearPixelCalibration()
+        {
+            return AskOkayCancelConfirmation("Confirm_Title", "PV_ClearPixelCalibrationConfirm_Message",
                 MessageBoxImage.Question);
         }
 
@@ -1103,6 +1122,177 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
             window.ShowDialog();
 
             viewModel.Dispose();
+        }
+
+        public void ShowArmOrFixedCalibrationProcess(RemoteCamera camera, PvCalibrationTypes calibrationType)
+        {
+            ArmOrFixedCalibrationViewModel viewModel = new ArmOrFixedCalibrationViewModel(languageService, logService,
+                notificationService, settingsService, this, visionEngineClientService, robotVisionCalibrationService,
+                camera, calibrationType);
+
+            ArmOrFixedCalibrationView view = new ArmOrFixedCalibrationView(notificationService);
+            view.DataContext = viewModel;
+
+            // The arm and the fixed camera share the process; only the title tells them apart.
+            string title = calibrationType == PvCalibrationTypes.ArmCamera
+                ? "PV_RobotVisionCalibration_ArmCamera_Title"
+                : "PV_RobotVisionCalibration_FixedCamera_Title";
+
+            DisplayWindow window = new DisplayWindow
+            {
+                Content = view,
+                Height = 700.0,
+                Width = 900.0,
+                ShowInTaskbar = false,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                ResizeMode = ResizeMode.CanResizeWithGrip,
+                Title = languageService.GetLanguageText(title),
+                Owner = WindowUtils.GetActiveWindow()
+            };
+
+            // The calibration is recorded on the controller and the vision server as it runs, so
+            // nothing is handed back and the okay flag is ignored.
+            viewModel.Close = (okay) => window.Close();
+
+            window.ShowDialog();
+
+            viewModel.Dispose();
+        }
+
+        public void ShowUpwardCalibrationProcess(RemoteCamera camera)
+        {
+            UpwardCalibrationViewModel viewModel = new UpwardCalibrationViewModel(languageService, logService,
+                notificationService, settingsService, this, visionEngineClientService, robotVisionCalibrationService,
+                camera);
+
+            UpwardCalibrationView view = new UpwardCalibrationView(notificationService);
+            view.DataContext = viewModel;
+
+            DisplayWindow window = new DisplayWindow
+            {
+                Content = view,
+                Height = 700.0,
+                Width = 900.0,
+                ShowInTaskbar = false,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                ResizeMode = ResizeMode.CanResizeWithGrip,
+                Title = languageService.GetLanguageText("PV_RobotVisionCalibration_Upward_Title"),
+                Owner = WindowUtils.GetActiveWindow()
+            };
+
+            viewModel.Close = (okay) => window.Close();
+
+            window.ShowDialog();
+
+            viewModel.Dispose();
+        }
+
+        /// <summary>
+        /// Shows the camera's pixel calibration, its image size and millimetres per pixel; the
+        /// camera is the view's data.
+        /// </summary>
+        public void ShowPixelCalibrationProcess(RemoteCamera camera)
+        {
+            PixelCalibrationView view = new PixelCalibrationView();
+            view.DataContext = camera;
+
+            DisplayWindow window = new DisplayWindow
+            {
+                Content = view,
+                Height = 250.0,
+                Width = 350.0,
+                ShowInTaskbar = false,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                ResizeMode = ResizeMode.CanResizeWithGrip,
+                Title = languageService.GetLanguageText("PV_PixelCalibration_Title"),
+                Owner = WindowUtils.GetActiveWindow()
+            };
+
+            window.ShowDialog();
+        }
+
+        public bool ShowVisionAutoTeachProcess(RemoteCamera camera, LocationData palletLocation, IEnumerable<GplProjectData> projectData)
+        {
+            AutoTeachViewModel viewModel = new AutoTeachViewModel(languageService, logService, notificationService,
+                settingsService, visionEngineClientService, robotVisionCalibrationService, palletLocation, projectData, camera);
+            viewModel.Process.Settings.RobotNumber = selectedRobotService.SelectedRobot;
+
+            AutoTeachView view = new AutoTeachView(notificationService);
+            view.DataContext = viewModel;
+
+            DisplayWindow window = new DisplayWindow
+            {
+                Content = view,
+                Height = 700.0,
+                Width = 900.0,
+                ShowInTaskbar = false,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                ResizeMode = ResizeMode.CanResizeWithGrip,
+                Title = languageService.GetLanguageText("PV_AutoTeach_Title"),
+                Owner = WindowUtils.GetActiveWindow()
+            };
+
+            // Closing the window without the callback counts as a cancel.
+            bool wasCanceled = true;
+
+            viewModel.Close = (okay) =>
+            {
+                wasCanceled = !okay;
+                window.Close();
+            };
+
+            window.ShowDialog();
+
+            viewModel.Dispose();
+
+            return !wasCanceled;
+        }
+
+        /// <summary>
+        /// The Finder tool names its template in a property such as TemplateName; a tool naming
+        /// no saved template has nothing to train, and nothing is shown.
+        /// </summary>
+        public void ShowTemplateTrainingUI(VisionToolInstance toolInstance, RemoteCamera camera)
+        {
+            VisionToolInstanceProperty property = toolInstance.Properties.FirstOrDefault(p =>
+                p.PropertyName.StartsWith("Template", StringComparison.OrdinalIgnoreCase) &&
+                p.PropertyName.EndsWith("Name", StringComparison.OrdinalIgnoreCase));
+            string templateName = property?.CurrentValueAsCustom;
+
+            ObjectFinderTemplateInformation template = visionEngineClientService.ObjectFinderTemplates
+                .FirstOrDefault(t => !string.IsNullOrEmpty(templateName) && t.Name == templateName);
+            if (template == null)
+            {
+                return;
+            }
+
+            ShowObjectFinderTemplateTrainProcess(camera, template, false);
+        }
+
+        /// <summary>
+        /// Built as UIRobotProcess builds its pendant: owned by the active window, 400 by 650 and
+        /// off the taskbar. The caller shows and closes it.
+        /// </summary>
+        public void CreatePendantDisplay(ControllerHelper controller, out Window window, out PendantViewModel viewModel)
+        {
+            viewModel = new PendantViewModel(languageService, logService, new JogControllerDriver(languageService, controller), controller);
+
+            PendantView view = new PendantView
+            {
+                DataContext = viewModel
+            };
+
+            window = new Window
+            {
+                Content = view,
+                Height = 650,
+                Width = 400,
+                ShowInTaskbar = false,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                ResizeMode = ResizeMode.NoResize,
+                Title = languageService.GetLanguageText("PV_PendantView_Title"),
+                Owner = WindowUtils.GetActiveWindow()
+            };
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Commands
         /// calibration methods, checked as a flag.
         /// </summary>
         protected override bool OnCanExecute() => IsConnected &&
-            communicationService.AvailableCalibrationMethods.HasFlag(PvCalibrationTypes.ArmCamera);
+            communicationService.AvailableCalibrationMethods.HasFlag(CalibrationMethodFlags.ArmCamera);
 
         // based on FixedCameraCalibrationCommand
         protected override void OnExecute()

@@ -31,7 +31,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Commands
         /// available calibration methods.
         /// </summary>
         protected override bool OnCanExecute() => IsConnected &&
-            communicationService.AvailableCalibrationMethods.HasFlag(PvCalibrationTypes.FixedCamera);
+            communicationService.AvailableCalibrationMethods.HasFlag(CalibrationMethodFlags.FixedCamera);
 
         protected override void OnExecute()
         {

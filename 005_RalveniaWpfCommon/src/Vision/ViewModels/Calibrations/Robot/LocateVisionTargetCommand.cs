@@ -49,7 +49,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot
             WaitCondition(() => tool.ResultsCounter != prevCounter, 1000);
             // Zero or several results both count as not found, so an ambiguous match is never
             // taught.
-            if (tool.Results.Count != 1)
+            if (tool.Results.Length != 1)
                 throw new InvalidOperationException(Translate("PV_RobotVisionCalibration_VisionTargetNotFound"));
             var result = tool.Results.First();
 

@@ -13,6 +13,7 @@ using Ralvenia.Wpf.Common.Resources.Helpers;
 using Ralvenia.Wpf.Common.Resources.Services.Prompt;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Steps;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Pendant;
+using Ralvenia.Wpf.Common.Resources.Process;
 
 namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot
 {
@@ -26,7 +27,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot
 		private readonly IRobotVisionCalibrationService robotCommService;
 		private readonly ISettingsService settingsService;
 
-		private Wpf.Common.Vision.ViewModels.Calibrations.Robot.Steps.StepBase currentStep;
+		private StepBase currentStep;
 
 		private Window pendantWindow;
 		private PendantViewModel pendantViewModel;
@@ -99,7 +100,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot
 		/// <summary>
 		/// The list of all the calibration steps
 		/// </summary>
-		public System.Collections.ObjectModel.ObservableCollection<StepBase> CalibrationSteps { get; set; }
+		public ExtendedObservableCollection<StepBase> CalibrationSteps { get; set; }
 
 		/// <summary>
 		/// The calibration step that is currently in use
@@ -123,17 +124,17 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot
 		/// <summary>
 		///  A collection of vision tools available for use
 		/// </summary>
-		public System.Collections.ObjectModel.ObservableCollection<VisionToolInstance> AvailableVisionTools { get; set; }
+		public ExtendedObservableCollection<VisionToolInstance> AvailableVisionTools { get; set; }
 
 		/// <summary>
 		///  A collection of vision process available for use
 		/// </summary>
-		public System.Collections.ObjectModel.ObservableCollection<VisionProcess> AvailableVisionProcesses { get; set; }
+		public ExtendedObservableCollection<VisionProcess> AvailableVisionProcesses { get; set; }
 
 		/// <summary>
 		/// A collection of all projects that are available for use
 		/// </summary>
-		public System.Collections.ObjectModel.ObservableCollection<string> AvailableVisionProjects { get; set; }
+		public ExtendedObservableCollection<string> AvailableVisionProjects { get; set; }
 		#endregion
 
 		#region Command Properties
@@ -253,10 +254,10 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot
 			CalibrationData = new RobotToCameraCalibrationData(languageService, logService);
 
 			// Initialize the steps and collections
-			CalibrationSteps = new System.Collections.ObjectModel.ObservableCollection<StepBase>();
-			AvailableVisionTools = new System.Collections.ObjectModel.ObservableCollection<VisionToolInstance>();
-			AvailableVisionProcesses = new System.Collections.ObjectModel.ObservableCollection<VisionProcess>();
-			AvailableVisionProjects = new System.Collections.ObjectModel.ObservableCollection<string>();
+			CalibrationSteps = new ExtendedObservableCollection<StepBase>();
+			AvailableVisionTools = new ExtendedObservableCollection<VisionToolInstance>();
+			AvailableVisionProcesses = new ExtendedObservableCollection<VisionProcess>();
+			AvailableVisionProjects = new ExtendedObservableCollection<string>();
 
 			// Initialize all commands
 			InitializeCommands();
@@ -277,7 +278,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot
 		protected virtual void OnRobotControllerConnected()
 		{
 			// Read the Calibration location from the service
-			robotCommService.GetPicturePosition(Settings.Camera.CameraNumber, OnPictureLocationRead);
+			robotCommService.GetPicturePosition(Settings.Camera.CameraNumber, Settings.RobotNumber, OnPictureLocationRead);
 		}
 
 		/// <summary>
@@ -595,7 +596,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot
 
 		private void OnRecordRobotPosition()
 		{
-			Action<GplLocation> method = (loc) =>
+			Action<GplLocation, GplTransform> method = (loc, tool) =>
 			{
 				BeginInvoke(() => RobotPositionRecorded(loc));
 			};
@@ -617,7 +618,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot
 
 		private void OnTeachPicturePosition()
 		{
-			Action<GplLocation> method = (loc) =>
+			Action<GplLocation, GplTransform> method = (loc, tool) =>
 			{
 				BeginInvoke(() => RobotPicturePositionRecorded(loc));
 			};
@@ -724,7 +725,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot
 
 		#region Controller Events
 
-		private void OnPictureLocationRead(GplLocation location)
+		private void OnPictureLocationRead(GplLocation location, GplTransform tool)
 		{
 			Settings.PicturePosition = location;
 		}

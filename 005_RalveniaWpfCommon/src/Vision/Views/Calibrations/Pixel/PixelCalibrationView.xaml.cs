@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Pixel;
 using Point = System.Windows.Point;
 
 namespace Ralvenia.Wpf.Common.Vision.Views.Calibrations.Pixel

@@ -4,6 +4,7 @@ using System.Threading;
 using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
+using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.Resources.Services.Notification;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Communication.Controllers;
@@ -203,7 +204,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.ArmOrFixed
       WaitCondition(() => { return !communicationService.IsRunning; }, CommandWaitTime);
       WaitCondition(() => { return tool.ResultsCounter != resultCounter; }, CommandWaitTime);
       // Exactly one result is required; zero or several matches throw and stop the calibration.
-      if (tool.Results.Count != 1)
+      if (tool.Results.Length != 1)
       {
         throw new InvalidOperationException(Translate("PV_RobotVisionCalibration_VisionTargetNotFound"));
       }

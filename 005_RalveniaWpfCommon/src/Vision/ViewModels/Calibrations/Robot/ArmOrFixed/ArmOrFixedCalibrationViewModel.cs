@@ -12,6 +12,7 @@ using Ralvenia.Wpf.Common.Resources.Services.Notification;
 using Ralvenia.Wpf.Common.Resources.Services.Prompt;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.ArmOrFixed.Steps;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Steps;
+using Ralvenia.Wpf.Common.Resources.Process;
 
 namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.ArmOrFixed
 {

@@ -1,5 +1,6 @@
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
+using Ralvenia.Wpf.Common.Resources.Process;
 
 namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Steps
 {

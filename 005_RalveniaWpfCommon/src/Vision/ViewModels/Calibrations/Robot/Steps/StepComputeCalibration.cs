@@ -2,6 +2,7 @@ using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using System.ComponentModel;
+using Ralvenia.Wpf.Common.Resources.Process;
 
 namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Steps
 {

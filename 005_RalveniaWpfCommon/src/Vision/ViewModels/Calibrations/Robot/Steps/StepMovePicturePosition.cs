@@ -2,6 +2,7 @@ using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
+using Ralvenia.Wpf.Common.Resources.Process;
 
 namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Steps
 {
@@ -86,7 +87,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Steps
 		/// This callback comes from the robot service and may not arrive on the thread that owns
 		/// the step. The state change is passed through BeginInvoke instead of being applied here.
 		/// </summary>
-		private void UpdateLocation(GplLocation location)
+		private void UpdateLocation(GplLocation location, Ralvenia.Common.Core.Util.GplTransform tool)
 		{
 			BeginInvoke(() => { UpdateLocationInternal(location); });
 		}

@@ -3,6 +3,7 @@ using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using System.ComponentModel;
+using Ralvenia.Wpf.Common.Resources.Process;
 
 namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Steps
 {
@@ -73,7 +74,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Steps
 			}
 		}
 
-		private void CheckCurrentLocation(GplLocation location)
+		private void CheckCurrentLocation(GplLocation location, Ralvenia.Common.Core.Util.GplTransform tool)
 		{
 			BeginInvoke(() => { CheckCurrentLocationInternal(location); });
 		}

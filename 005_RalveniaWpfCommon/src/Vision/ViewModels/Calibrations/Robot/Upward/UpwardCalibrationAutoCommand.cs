@@ -57,7 +57,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Upward
             // it.
             GplLocation locationToReturn = null;
 
-            Action<GplLocation> callback = (GplLocation location) =>
+            Action<GplLocation, Ralvenia.Common.Core.Util.GplTransform> callback = (GplLocation location, Ralvenia.Common.Core.Util.GplTransform tool) =>
             {
                 locationToReturn = location;
             };
@@ -145,7 +145,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Upward
             // process reports done.
             this.WaitCondition(() => iInitialCounter != tool.ResultsCounter, 1000);
             // Exactly one result is required; none or several throws and ends the run.
-            if (tool.Results.Count != 1)
+            if (tool.Results.Length != 1)
             {
                 throw new InvalidOperationException(this.Translate("PV_RobotVisionCalibration_VisionTargetNotFound"));
             }

@@ -4,7 +4,9 @@ using Ralvenia.Common.Communication.Vision.RobotComm;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Settings;
+using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Steps;
+using Ralvenia.Wpf.Common.Resources.Process;
 
 namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.ArmOrFixed.Steps
 {

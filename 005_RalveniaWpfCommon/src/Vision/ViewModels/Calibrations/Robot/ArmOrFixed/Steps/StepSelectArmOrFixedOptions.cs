@@ -2,6 +2,7 @@ using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Settings;
 using Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Steps;
+using Ralvenia.Wpf.Common.Resources.Process;
 
 namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.ArmOrFixed.Steps
 {
