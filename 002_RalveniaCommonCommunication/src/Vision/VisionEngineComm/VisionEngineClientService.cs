@@ -118,7 +118,9 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
                 this.ConnectedAddress = ipAddress;
                 this.OnPropertyChanged(nameof(IsConnected));
                 this.EngineVersion = this.Get<string>("system.version");
-                this.AvailableCalibrationMethods = (CalibrationMethodFlags)this.Get<int>("system.calibrationmethods");
+                // A server that does not list its calibration methods offers none.
+                this.AvailableCalibrationMethods = this.Connection().TryGetProperty("system.calibrationmethods", out int methods) < 0
+                    ? CalibrationMethodFlags.None : (CalibrationMethodFlags)methods;
                 this.VisionToolTypes = this.GetList("system.tooltypes").Select(t => new VisionToolType(this.languageService, this.logService, t)).ToArray();
                 this.ReadCameras();
                 this.ReadLicenses();
