@@ -14,6 +14,9 @@ using Ralvenia.Common.Code.Statements;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors;
 using Ralvenia.Common.Core.Language;
+using Ralvenia.Common.Code.Statements.Custom.Definition;
+using Ralvenia.Common.Code.Statements.Resources;
+using System.Linq;
 
 namespace Ralvenia.Wpf.Common.General.Views.Statements
 {
@@ -23,12 +26,34 @@ namespace Ralvenia.Wpf.Common.General.Views.Statements
 	public partial class CustomStatementsView : Page
 	{
 		/// <summary>
-		/// The page has no code-behind logic beyond loading its XAML. All of its behaviour comes
-		/// from bindings on the DataContext.
+		/// The page's behaviour comes from bindings on the DataContext; the code-behind only copies
+		/// the lists' multiple selections into the view model.
 		/// </summary>
 		public CustomStatementsView()
 		{
 			InitializeComponent();
+		}
+
+		private CustomStatementsViewModel ViewModel => DataContext as CustomStatementsViewModel;
+
+		private void StatementList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			var viewModel = ViewModel;
+			if (viewModel == null)
+				return;
+
+			viewModel.SelectedStatements.Clear();
+			viewModel.SelectedStatements.AddRange(statementList.SelectedItems.Cast<CustomStatementDefinition>());
+		}
+
+		private void ResourceList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			var viewModel = ViewModel;
+			if (viewModel == null)
+				return;
+
+			viewModel.SelectedResources.Clear();
+			viewModel.SelectedResources.AddRange(resourceList.SelectedItems.Cast<StatementResource>());
 		}
 	}
 }
