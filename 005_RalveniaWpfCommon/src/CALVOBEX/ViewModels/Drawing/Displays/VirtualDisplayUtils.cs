@@ -1,5 +1,3 @@
-using Ralvenia.Common.Communication.Cells.Fab.Positions;
-using Ralvenia.Common.Communication.Cells.Fab.Types;
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Managers.VirtualDisplays;
 using Ralvenia.Common.Core.Logging;

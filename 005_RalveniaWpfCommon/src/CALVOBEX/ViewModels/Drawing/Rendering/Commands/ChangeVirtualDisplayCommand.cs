@@ -1,8 +1,7 @@
-using Ralvenia.Common.Communication.Enums;
 using Ralvenia.Common.Communication.Managers.VirtualDisplays;
-using Ralvenia.Common.Communication.ParameterDefinitions.VirtualDisplays;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
+using Ralvenia.Wpf.Common.Resources.Visualization;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Rendering.Commands
 {
@@ -25,8 +24,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Rendering.Commands
             }
         }
 
-        public ChangeVirtualDisplayCommand(ILogService logService, ILanguageService languageService, IVisualizerService visualizerService, VirtualDisplayManager virtualDisplayManager)
-            : base(logService, languageService, visualizerService)
+        public ChangeVirtualDisplayCommand(ILogService logService, ILanguageService languageService, IVisualizerContext visualizerContext, VirtualDisplayManager virtualDisplayManager)
+            : base(logService, languageService, visualizerContext)
         {
             VirtualDisplayManager = virtualDisplayManager;
             Description = Translate("CALVOBEX_VisualizerControl_ChangeVirtualDisplay");
