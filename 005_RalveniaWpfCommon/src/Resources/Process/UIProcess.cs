@@ -12,7 +12,7 @@ namespace Ralvenia.Wpf.Common.Resources.Process
     /// Ordered list of steps with next/back navigation; Close receives true when the procedure
     /// finishes and false when it is cancelled.
     /// </summary>
-    internal class UIProcess : ViewModelBase
+    internal class UIProcess : ViewModelBase, IStepProvider
     {
         #region Private Fields
 
