@@ -48,7 +48,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Processes.CadImport
             this.cadImportService = cadImportService;
 
             fileStep = new StepCadFileSelection(languageService, logService, generalPromptService, visualResourceManager);
-            pictureStep = new StepCadPictureView(languageService, logService);
+            pictureStep = new StepCadPictureView(languageService, logService, wavefrontFileManager);
             ProcessSteps.Add(fileStep);
             ProcessSteps.Add(pictureStep);
             CurrentStep = fileStep;

@@ -5,6 +5,8 @@ using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
 using Ralvenia.Common.Core.Util;
 using Ralvenia.Wpf.Common.Resources.Process;
+using Ralvenia.Wpf.Common.Resources.Visualization;
+using Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers;
 
 namespace Ralvenia.Wpf.Common.General.ViewModels.Processes.CadImport.Steps
 {
@@ -26,12 +28,16 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Processes.CadImport.Steps
         /// <summary>Origin offset of the model, edited on this page.</summary>
         public GplTransform Position { get; private set; }
 
+        /// <summary>Scene the page shows the model in.</summary>
+        public IVisualizerContext VisualizerContext { get; private set; }
+
         /// <summary>Set by the view: renders a visual object to an image file.</summary>
         public Action<VisualObjectBase, string> HandleThumbnailExtraction { get; set; }
 
-        public StepCadPictureView(ILanguageService languageService, ILogService logService)
+        public StepCadPictureView(ILanguageService languageService, ILogService logService, IWavefrontFileManager wavefrontFileManager)
             : base(languageService, logService, nameof(StepCadPictureView) + "Template")
         {
+            VisualizerContext = new VisualizerContext(logService, languageService, wavefrontFileManager);
             Position = GplTransform.Identity;
             IsPreviousAvailable = true;
             IsNextAvailable = true;
@@ -43,7 +49,14 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Processes.CadImport.Steps
         /// <summary>Shows the given converted model file.</summary>
         public void ShowModel(string modelFile)
         {
+            var scene = VisualizerContext.VisualizerProperties.Scene;
+            if (VisualObject != null)
+            {
+                scene.RemoveVisualObject(VisualObject);
+            }
+
             VisualObject = new WavefrontVisualObject(modelFile) { DrawingOffset = Position };
+            scene.AddVisualObject(VisualObject);
         }
 
         /// <summary>Renders the model to filePath; false when no view is there to render it.</summary>
@@ -56,6 +69,16 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Processes.CadImport.Steps
 
             HandleThumbnailExtraction(VisualObject, filePath);
             return true;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                VisualizerContext.Dispose();
+            }
+
+            base.Dispose(disposing);
         }
     }
 }
