@@ -34,9 +34,15 @@ namespace Ralvenia.Common.Communication.Protocols.PVComm.VisionServer
 
         /// <summary>Starts listening on <paramref name="port"/>, on loopback only when <paramref name="anyAddress"/> is false.</summary>
         public ServerClassRemote(ILogService logService, int port, bool anyAddress)
+            : this(logService, anyAddress ? IPAddress.Any : IPAddress.Loopback, port)
+        {
+        }
+
+        /// <summary>Starts listening on <paramref name="port"/> of <paramref name="address"/>.</summary>
+        public ServerClassRemote(ILogService logService, IPAddress address, int port)
         {
             this.logSource = logService.GetLogSource(nameof(ServerClassRemote));
-            this.listener = new TcpListener(anyAddress ? IPAddress.Any : IPAddress.Loopback, port);
+            this.listener = new TcpListener(address, port);
             this.listener.Start();
             this.thread = new Thread(this.Serve) { IsBackground = true, Name = nameof(ServerClassRemote) };
             this.thread.Start();

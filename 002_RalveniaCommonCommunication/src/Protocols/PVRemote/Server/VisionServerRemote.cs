@@ -183,7 +183,7 @@ namespace Ralvenia.Common.Communication.Protocols.PVRemote.Server
                                         sRespDataall += "|";
                                 }
 
-                                Response = sRespDataall + "\n";
+                                pvEncodeResponse(sRespDataall, 0, "", out Response);
 
                                 break;
 
