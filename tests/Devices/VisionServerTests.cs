@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
@@ -8,6 +9,7 @@ using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Protocols.PVComm;
 using Ralvenia.Common.Communication.Protocols.PVComm.VisionServer;
 using Ralvenia.Common.Communication.Protocols.PVRemote.Client;
+using Ralvenia.Common.Communication.Vision.Files;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm;
 using Ralvenia.Common.Communication.VisionEngineComm.Vision.Results;
 using Ralvenia.Common.Core.Language;
@@ -62,6 +64,26 @@ namespace Ralvenia.Tests.Devices
 			Assert.Equal(12.5f, Assert.Single(results).Xpos);
 			VisionExecutionResult shown = Assert.Single(this.service.VisionToolInstances.Single(t => t.InstanceName == "Fiducial1").Results);
 			Assert.Equal(12.5, shown.XPosition);
+		}
+
+		[Fact]
+		public void FileManagerBacksUpVisionServerFiles()
+		{
+			string backup = Path.Combine(Path.GetTempPath(), "RalveniaVisionBackup-" + Guid.NewGuid().ToString("N"));
+			using (var files = new VisionFileManagerConnection(this.languageService, this.logService, "Vision", this.service))
+			{
+				this.service.Connect(VisionServer.Address.ToString());
+				var helper = new VisionProjectClientHelper(this.service);
+				helper.ClearActiveProject();
+				helper.CreateAcquisitionTool(1, "Acquire1");
+				helper.SaveProject("BackupProject");
+				Assert.True(files.IsActive);
+
+				files.PerformBackup(backup);
+			}
+
+			Assert.Contains("tool Acquire1 Acquire 1", File.ReadAllLines(Path.Combine(backup, "Projects", "BackupProject.txt")));
+			Directory.Delete(backup, true);
 		}
 
 		[Fact]
