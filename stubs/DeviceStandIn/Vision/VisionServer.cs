@@ -414,6 +414,7 @@ namespace DeviceStandIn.Vision
 				case "autothreshold" when !set:
 					if (camera?.Pixels == null)
 						return ErrorCodes.AcquireFailed;
+					// The image is uniform: its grey level is the threshold found.
 					value = camera.Pixels[0].ToString(VisionProject.Invariant);
 					return ErrorCodes.Success;
 				case "autosettings" when !set:
