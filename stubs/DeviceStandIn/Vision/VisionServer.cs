@@ -25,8 +25,8 @@ namespace DeviceStandIn.Vision
 		private VisionServerRemote remote;
 		private VisionFtpServer ftp;
 		private VisionProject project = new VisionProject();
-		private VisionEngineStore classifier;
-		private VisionEngineStore objectFinder;
+		private readonly VisionEngineStore classifier;
+		private readonly VisionEngineStore objectFinder;
 		private int liveCamera = -1;
 		private string continuousProcess = string.Empty;
 
@@ -54,9 +54,6 @@ namespace DeviceStandIn.Vision
 			var server = new VisionServer(folder);
 			var logService = new LogService();
 			server.remote = new VisionServerRemote(logService, 0);
-			// The remote protocol server listens on loopback; the stand-in moves it to its own address.
-			server.remote.pvComm.StopServer();
-			server.remote.pvComm = new ServerClassRemote(logService, Address, server.remote.pvPort);
 			server.remote.ProcessRun += server.OnRun;
 			server.remote.ProcessGetResults += server.OnGetResults;
 			server.remote.ProcessGetAllResults += server.OnGetAllResults;
@@ -64,6 +61,9 @@ namespace DeviceStandIn.Vision
 			server.remote.RemoteLoadCommand += server.OnLoad;
 			server.remote.RemoteSetCommand += server.OnSet;
 			server.remote.PropertyQuery += server.OnProperty;
+			// The remote protocol server listens on loopback; the stand-in moves it to its own address.
+			server.remote.pvComm.StopServer();
+			server.remote.pvComm = new ServerClassRemote(logService, Address, server.remote.pvPort);
 			server.ftp = VisionFtpServer.Start(Address, folder);
 			return server;
 		}
