@@ -2,9 +2,9 @@ namespace Ralvenia.Common.Communication.Controllers
 {
     /// <summary>
     /// Identifiers of the controller's parameter database entries, sent as the DataID of a
-    /// DataIdGet/DataIdPut exchange. Names are Section_Parameter. The numbers must equal the
-    /// controller's own parameter IDs (grouped here by section, a hundred per section); they are
-    /// also stored in data log configurations.
+    /// DataIdGet/DataIdPut exchange. Names are Section_Parameter, grouped by section, a hundred
+    /// per section, clear of the IDs written as numbers (the data-log slots 701 to 715 and 1700);
+    /// they are also stored in data log configurations.
     /// </summary>
     public enum ParameterDatabase
     {
@@ -85,14 +85,14 @@ namespace Ralvenia.Common.Communication.Controllers
         Dynamic_SafetyZoneConfiguration = 603,
 
         // Homing and jogging
-        HomingAndJogging_RobotHomed = 700,
-        HomingAndJogging_JogTickJointStepAsPercent = 701,
-        HomingAndJogging_JogTickWorldToolStepAsPercent = 702,
-        HomingAndJogging_ActualJointAnglesInDegOrMm = 703,
-        HomingAndJogging_ActualCartesianPositionInMmAndDeg = 704,
-        HomingAndJogging_CurrentTool = 705,
-        HomingAndJogging_TorqueControlJointMask = 706,
-        HomingAndJogging_TrajectoryGeneratorState = 707,
+        HomingAndJogging_RobotHomed = 1200,
+        HomingAndJogging_JogTickJointStepAsPercent = 1201,
+        HomingAndJogging_JogTickWorldToolStepAsPercent = 1202,
+        HomingAndJogging_ActualJointAnglesInDegOrMm = 1203,
+        HomingAndJogging_ActualCartesianPositionInMmAndDeg = 1204,
+        HomingAndJogging_CurrentTool = 1205,
+        HomingAndJogging_TorqueControlJointMask = 1206,
+        HomingAndJogging_TrajectoryGeneratorState = 1207,
 
         // Amplifiers and servo boards
         AmplifierBaseline_RMSRatedMotorTorque = 800,

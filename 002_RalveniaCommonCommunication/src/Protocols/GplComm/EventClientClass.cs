@@ -465,6 +465,7 @@ namespace Ralvenia.Common.Communication.Protocols.GplComm
                 len = spos;
                 DecodeMessage.EventCode = (GPLEventObj.GPLEvents)NumberUtils.ToInteger(Encoding.UTF8.GetString(msg, len, 1));
             }
+            DecodeMessage.EventValid = true;
             return DecodeMessage;
         }
     }
