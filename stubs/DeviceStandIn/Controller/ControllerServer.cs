@@ -20,6 +20,9 @@ namespace DeviceStandIn.Controller
 
 		public ControllerState State { get; private set; }
 
+		/// <summary>The clients connected to the event port.</summary>
+		public int EventClientCount => eventPort.ClientCount;
+
 		public static ControllerServer Start(string folder)
 		{
 			var server = new ControllerServer();

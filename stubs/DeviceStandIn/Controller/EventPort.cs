@@ -19,6 +19,16 @@ namespace DeviceStandIn.Controller
 		private readonly TcpListener listener;
 		private readonly List<TcpClient> clients = new List<TcpClient>();
 
+		/// <summary>The clients accepted so far that have not been dropped.</summary>
+		public int ClientCount
+		{
+			get
+			{
+				lock (clients)
+					return clients.Count;
+			}
+		}
+
 		public EventPort(ControllerState state, IPAddress address, int port)
 		{
 			this.state = state;

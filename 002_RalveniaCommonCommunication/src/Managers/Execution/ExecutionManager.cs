@@ -224,7 +224,7 @@ namespace Ralvenia.Common.Communication.Managers.Execution
                 return;
 
             var state = new ThreadExecutionState();
-            foreach (ThreadStatusObj thread in this.Controller.Handle.ThreadShowAll())
+            foreach (ThreadStatusObj thread in this.Controller.Handle.ThreadShowAll() ?? new ThreadStatusObj[0])
             {
                 StackObj stack = thread.objThreadState == GplThreadState.Idle ? null : this.Controller.Handle.StackShow(thread.objThreadName, 0);
                 state.Associate(thread, stack);
