@@ -189,6 +189,7 @@ namespace Ralvenia.Tests.Devices
 				trigger.MaxSaveTime = 5;
 				trigger.Comment = "Joint 2";
 				logs.ApplyParameters();
+				ControllerSession.Wait(() => !logs.IsBackgroundExecuting);
 				logs.PrimeTrigger();
 				ControllerSession.Wait(() => logs.Status.NumberOfRecordsInBuffer >= 3);
 				logs.StopCollection();
