@@ -300,7 +300,7 @@ namespace DeviceStandIn.Controller
 				if (parts.Length < 2 || ProjectName(parts[1]) == null)
 					return Error(UnknownProject, "Project not loaded", string.Empty);
 				globals[parts[1] + "." + parts[0]] = value;
-				return ControllerReply.Success(value);
+				return ControllerReply.Success();
 			}
 		}
 

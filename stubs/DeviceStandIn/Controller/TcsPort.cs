@@ -127,16 +127,16 @@ namespace DeviceStandIn.Controller
 				case "hp":
 					if (args.Length == 0)
 						return Reply(Read(ParameterDatabase.OperationModes_PowerEnable));
-					return Reply(Write(ParameterDatabase.OperationModes_PowerEnable, -1, 0, args[0]));
+					return Done(Write(ParameterDatabase.OperationModes_PowerEnable, -1, 0, args[0]));
 				case "home":
 				case "homeall":
-					return Reply(Write(ParameterDatabase.OperationModes_PerformHoming, -1, 0, "1"));
+					return Done(Write(ParameterDatabase.OperationModes_PerformHoming, -1, 0, "1"));
 				case "selectrobot":
 					return args.Length == 1 && args[0] == "1" ? "0" : Code(ControllerState.InvalidArgument);
 				case "mspeed":
 					if (args.Length == 0)
 						return Reply(Read(ParameterDatabase.DigitalIO_SystemWideTestSpeedInPercent));
-					return Reply(Write(ParameterDatabase.DigitalIO_SystemWideTestSpeedInPercent, -1, 0, args[0]));
+					return Done(Write(ParameterDatabase.DigitalIO_SystemWideTestSpeedInPercent, -1, 0, args[0]));
 				case "sysstate":
 				case "state":
 					return Reply(Read(ParameterDatabase.OperationModes_PowerAutoExecuteState));
@@ -147,7 +147,7 @@ namespace DeviceStandIn.Controller
 				case "pc":
 					if (args.Length != 5 || !args.Take(4).All(a => int.TryParse(a, out _)))
 						return Code(ControllerState.InvalidArgument);
-					return Reply(state.WriteParameter(Int(args[0]), Int(args[1]), Int(args[2]), Int(args[3]), args[4]));
+					return Done(state.WriteParameter(Int(args[0]), Int(args[1]), Int(args[2]), Int(args[3]), args[4]));
 				case "sig":
 					if (args.Length == 2)
 					{
@@ -155,7 +155,10 @@ namespace DeviceStandIn.Controller
 						if (forced.Code < 0)
 							return Code(forced.Code);
 					}
-					return args.Length >= 1 ? Reply(state.ShowSignal(args[0])) : Code(ControllerState.InvalidArgument);
+					if (args.Length == 0)
+						return Code(ControllerState.InvalidArgument);
+					ControllerReply shown = state.ShowSignal(args[0]);
+					return shown.Code < 0 ? Code(shown.Code) : "0 " + shown.Data.Substring(shown.Data.IndexOf(':') + 1).Trim();
 				case "wherej":
 					return Reply(Read(ParameterDatabase.HomingAndJogging_ActualJointAnglesInDegOrMm));
 				case "wherec":
@@ -165,9 +168,9 @@ namespace DeviceStandIn.Controller
 				case "tool":
 					if (args.Length == 0)
 						return Reply(Read(ParameterDatabase.HomingAndJogging_CurrentTool));
-					return Reply(Write(ParameterDatabase.HomingAndJogging_CurrentTool, 1, 0, string.Join(",", args)));
+					return Done(Write(ParameterDatabase.HomingAndJogging_CurrentTool, 1, 0, string.Join(",", args)));
 				case "halt":
-					return Reply(Write(ParameterDatabase.DigitalIO_JogSpeedInPercent, 0, 0, "0"));
+					return Done(Write(ParameterDatabase.DigitalIO_JogSpeedInPercent, 0, 0, "0"));
 			}
 			return Code(ControllerState.UnknownCommand);
 		}
@@ -185,6 +188,9 @@ namespace DeviceStandIn.Controller
 			var values = replies.Select(r => r.Data).Where(d => d.Length > 0).Select(d => d.Substring(d.IndexOf('=') + 1).Trim('"').Replace(',', ' '));
 			return string.Join(" ", new[] { "0" }.Concat(values));
 		}
+
+		/// <summary>"0" when a write is taken, else its error code.</summary>
+		private static string Done(ControllerReply reply) => reply.Code < 0 ? Code(reply.Code) : "0";
 
 		private static string Code(int code) => code.ToString(CultureInfo.InvariantCulture);
 
