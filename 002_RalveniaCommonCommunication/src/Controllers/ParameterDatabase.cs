@@ -3,8 +3,7 @@ namespace Ralvenia.Common.Communication.Controllers
     /// <summary>
     /// Identifiers of the controller's parameter database entries, sent as the DataID of a
     /// DataIdGet/DataIdPut exchange. Names are Section_Parameter, grouped by section, a hundred
-    /// per section, clear of the IDs written as numbers (the data-log slots 701 to 715 and 1700);
-    /// they are also stored in data log configurations.
+    /// per section; the numbers are also stored in data log configurations.
     /// </summary>
     public enum ParameterDatabase
     {
