@@ -11,6 +11,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Project
     using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
+    using System.Windows.Data;
     using System.Windows.Input;
 
     public partial class ProjectManagerControl : UserControl
@@ -72,6 +73,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Project
                     this.Dispatcher.SafeBeginInvoke(() => this.FocusFileInProjectDisplay(file));
                 }
             }
+        }
+
+        private void LocalRepositories_Filter(object sender, FilterEventArgs e)
+        {
+            // Memory and flash have their own trees; the PC tree lists the local repositories.
+            e.Accepted = (e.Item as ProjectRepository)?.Source == ProjectSource.Local;
         }
 
         private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
