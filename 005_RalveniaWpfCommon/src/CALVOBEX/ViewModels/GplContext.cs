@@ -217,6 +217,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
 
             ExecutionState.PropertyChanged += ExecutionState_PropertyChanged;
             this.workSource.PropertyChanged += WorkSource_PropertyChanged;
+            // A data log read from a file or pulled from the controller opens in its own document.
+            dataLogManager.DataLogDetected += (sender, e) => uiNotifier.OnViewDataLog(e.Source, e.DataLog);
             // Runs last, once every handler it can trigger has its dependencies in place.
             ChangeManagerState(true);
         }
