@@ -162,6 +162,8 @@ namespace DeviceStandIn.Controller
 					return state.ShowBreak();
 				case "global":
 					return state.ShowGlobal(rest);
+				case "variable":
+					return state.ShowVariable(rest);
 				case "dio":
 					return state.ShowSignal(rest);
 			}

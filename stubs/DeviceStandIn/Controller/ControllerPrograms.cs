@@ -315,6 +315,23 @@ namespace DeviceStandIn.Controller
 			}
 		}
 
+		/// <summary>"Show Variable Thread frame Name": a global of the thread's project, seen from its one stack frame.</summary>
+		public ControllerReply ShowVariable(string arguments)
+		{
+			lock (lockObject)
+			{
+				string[] parts = arguments.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				ThreadEntry thread = parts.Length == 3 ? Thread(parts[0]) : null;
+				if (thread == null || thread.State == "idle")
+					return Error(UnknownThread, "Thread not running", parts.FirstOrDefault());
+				if (parts[1] != "0")
+					return Error(InvalidArgument, "Invalid stack frame", thread.Name);
+				if (!globals.TryGetValue(thread.Project + "." + parts[2], out string value))
+					return Error(UnknownVariable, "Undefined variable", thread.Name);
+				return ControllerReply.Success(value);
+			}
+		}
+
 		#endregion
 	}
 }

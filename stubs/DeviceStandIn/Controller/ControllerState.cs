@@ -250,6 +250,10 @@ namespace DeviceStandIn.Controller
 				case ParameterDatabase.DataLogger_DataLoggerEnable:
 					EnableDataLogger(value.Trim() != "0");
 					return null;
+				case ParameterDatabase.HomingAndJogging_CurrentTool:
+					parameters.Set((int)id, unit, unit2, index, value);
+					cartesian = kinematics.ForwardKinematics(robot, new GplTransform(), CurrentTool(), joints);
+					return null;
 				case ParameterDatabase.System_ParameterDatabaseSave:
 					File.WriteAllLines(Path.Combine(Folder, "flash/config/pdb.txt"), parameters.Lines());
 					return null;
@@ -286,6 +290,9 @@ namespace DeviceStandIn.Controller
 			parameters.Set(ParameterDatabase.OperationModes_PowerAutoExecuteState, ((int)state).ToString(CultureInfo.InvariantCulture));
 		}
 
+		/// <summary>The tool the Cartesian position is of, as last written.</summary>
+		private GplTransform CurrentTool() => new GplTransform(Enumerable.Range(1, 6).Select(i => parameters.GetDouble(ParameterDatabase.HomingAndJogging_CurrentTool, i)).ToArray());
+
 		/// <summary>
 		/// One jog heartbeat: the selected joint (joint mode) or Cartesian axis (world or tool mode)
 		/// moves by its jog tick at the jog speed, the other position following by the robot's
@@ -303,7 +310,7 @@ namespace DeviceStandIn.Controller
 			if (parameters.GetInt(ParameterDatabase.HomingAndJogging_RobotHomed) == 0)
 				return Error(NotHomed, "Robot not homed", string.Empty);
 
-			GplTransform tool = kinematics.GetDefaultTool(robot);
+			GplTransform tool = CurrentTool();
 			string error = string.Empty;
 			if (mode == JogMode.Joint && axis <= joints.Length)
 			{
