@@ -167,6 +167,28 @@ namespace Ralvenia.Tests.Devices
 		}
 
 		[Fact]
+		public void FolderNavigationsShowTheFolderAskedLast()
+		{
+			using (var session = new ControllerSession(fixture))
+			{
+				FileManager files = new FileManager(session.LanguageService, session.LogService);
+				var connection = new GplFileManagerConnection(session.LanguageService, "Common_FileManager_Controller", session.Controller);
+				files.AddConnection(connection);
+				session.Add(files);
+
+				// Navigations run in the order asked, so the listing ends on the last folder each round.
+				string[] folders = { "/flash/config", "/flash/sys", "/flash/projects", "/flash/pv" };
+				for (int round = 0; round < 10; round++)
+				{
+					foreach (string folder in folders)
+						files.Navigate(folder);
+					ControllerSession.Wait(() => !files.IsBackgroundExecuting);
+					Assert.Equal("/flash/pv", connection.Folder);
+				}
+			}
+		}
+
+		[Fact]
 		public void DataLogConfiguredTriggeredAndTransferredIsRead()
 		{
 			using (var session = new ControllerSession(fixture))

@@ -97,7 +97,7 @@ namespace Ralvenia.Common.Communication.Managers.Files
 				languageService,
 				logService,
 				managerName: "FileManager",
-				enableQueue: false)
+				enableQueue: true)
 		{
 			lockObject = new object();
 			fileConnections = new List<IFileManagerConnection>();
