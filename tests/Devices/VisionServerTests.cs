@@ -82,7 +82,7 @@ namespace Ralvenia.Tests.Devices
 				files.PerformBackup(backup);
 			}
 
-			Assert.Contains("tool Acquire1 Acquire 1", File.ReadAllLines(Path.Combine(backup, "Projects", "BackupProject.txt")));
+			Assert.Contains("tool Acquire1 Acquire 1", File.ReadAllLines(Path.Combine(backup, "Project Data", "BackupProject", "BackupProject.txt")));
 			Directory.Delete(backup, true);
 		}
 

@@ -1,22 +1,25 @@
-// Stand-in for the vision server: the classifier models or object finder templates, one folder each holding its settings, and the settings of the one loaded.
+// Stand-in for the vision server: the classifier models or object finder templates, a folder each and beside it a settings file named after it, and the settings of the one loaded.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 
 namespace DeviceStandIn.Vision
 {
 	public sealed class VisionEngineStore
 	{
 		private readonly Dictionary<string, string> defaults;
+		private readonly string extension;
 
 		public string Folder { get; }
 		/// <summary>The settings of the loaded entry (the defaults until one is loaded).</summary>
 		public Dictionary<string, string> Current { get; private set; }
 
-		public VisionEngineStore(string folder, Dictionary<string, string> defaults)
+		public VisionEngineStore(string folder, string extension, Dictionary<string, string> defaults)
 		{
 			Folder = folder;
+			this.extension = extension;
 			Directory.CreateDirectory(folder);
 			this.defaults = defaults;
 			Current = new Dictionary<string, string>(defaults, StringComparer.OrdinalIgnoreCase);
@@ -34,11 +37,8 @@ namespace DeviceStandIn.Vision
 			Current = new Dictionary<string, string>(this.defaults, StringComparer.OrdinalIgnoreCase);
 			string file = SettingsFile(name);
 			if (File.Exists(file))
-				foreach (string line in File.ReadAllLines(file))
-				{
-					int space = line.IndexOf(' ');
-					Current[line.Substring(0, space)] = line.Substring(space + 1);
-				}
+				foreach (XElement setting in XElement.Load(file).Elements())
+					Current[setting.Name.LocalName] = setting.Value;
 			return true;
 		}
 
@@ -46,7 +46,7 @@ namespace DeviceStandIn.Vision
 		public void Save(string name)
 		{
 			Directory.CreateDirectory(Path.Combine(Folder, name));
-			File.WriteAllLines(SettingsFile(name), Current.Select(s => s.Key + " " + s.Value));
+			new XElement("settings", Current.Select(s => new XElement(s.Key, s.Value))).Save(SettingsFile(name));
 		}
 
 		public bool Delete(string name)
@@ -54,6 +54,7 @@ namespace DeviceStandIn.Vision
 			if (!Exists(name))
 				return false;
 			Directory.Delete(Path.Combine(Folder, name), true);
+			File.Delete(SettingsFile(name));
 			return true;
 		}
 
@@ -69,9 +70,11 @@ namespace DeviceStandIn.Vision
 				File.Copy(file, target);
 			}
 			Directory.CreateDirectory(Path.Combine(Folder, copyName));
+			if (File.Exists(SettingsFile(name)))
+				File.Copy(SettingsFile(name), SettingsFile(copyName));
 			return true;
 		}
 
-		private string SettingsFile(string name) => Path.Combine(Folder, name, "settings.txt");
+		private string SettingsFile(string name) => Path.Combine(Folder, name + this.extension);
 	}
 }

@@ -35,15 +35,15 @@ namespace DeviceStandIn.Vision
 		private VisionServer(string folder)
 		{
 			Folder = folder;
-			this.projectsFolder = Path.Combine(folder, "Projects");
+			this.projectsFolder = Path.Combine(folder, "Project Data");
 			Directory.CreateDirectory(this.projectsFolder);
 			Directory.CreateDirectory(Path.Combine(folder, "Calibrations"));
-			this.classifier = new VisionEngineStore(Path.Combine(folder, "Models"), new Dictionary<string, string>
+			this.classifier = new VisionEngineStore(Path.Combine(folder, "Cache", "Classifier"), ".xml", new Dictionary<string, string>
 			{
 				["cameranumber"] = "1", ["roi_x"] = "32", ["roi_y"] = "24", ["roi_height"] = "12", ["roi_width"] = "16",
 				["image_scale_percent"] = "5", ["contextpercent"] = "5", ["usecolor"] = "0", ["usepca"] = "1", ["usesift"] = "1",
 			});
-			this.objectFinder = new VisionEngineStore(Path.Combine(folder, "Templates"), new Dictionary<string, string>
+			this.objectFinder = new VisionEngineStore(Path.Combine(folder, "Cache", "Finder"), ".template", new Dictionary<string, string>
 			{
 				["cameranumber"] = "1", ["useoffset"] = "0", ["offset"] = "0 0 0 0 0 0", ["origin"] = "0 0 0 0 0 0",
 			});
@@ -168,7 +168,7 @@ namespace DeviceStandIn.Vision
 
 		#region Load and display commands
 
-		/// <summary>"load project name" makes a stored project the active one; "load importproject path" stores a project file.</summary>
+		/// <summary>"load project name" makes a stored project the active one; "load importproject path" stores a project file as a project.</summary>
 		private void OnLoad(string command, ref string[] data, ref int status)
 		{
 			lock (this.stateLock)
@@ -191,7 +191,9 @@ namespace DeviceStandIn.Vision
 							status = (int)ErrorCodes.InvalidProjectName;
 							return;
 						}
-						File.Copy(name, Path.Combine(this.projectsFolder, Path.GetFileName(name)), true);
+						string imported = ProjectFile(Path.GetFileNameWithoutExtension(name));
+						Directory.CreateDirectory(Path.GetDirectoryName(imported));
+						File.Copy(name, imported, true);
 						break;
 					default:
 						status = (int)ErrorCodes.UnknownCommand;
@@ -213,7 +215,7 @@ namespace DeviceStandIn.Vision
 		{
 			if (string.IsNullOrWhiteSpace(name) || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
 				return null;
-			return Path.Combine(this.projectsFolder, name + ".txt");
+			return Path.Combine(this.projectsFolder, name, name + ".txt");
 		}
 
 		#endregion
@@ -255,7 +257,7 @@ namespace DeviceStandIn.Vision
 					// No licence is installed on the stand-in.
 					case "licenses": value = string.Empty; break;
 					case "licensenetwork": value = string.Empty; break;
-					case "projects": value = string.Join(" ", Directory.GetFiles(this.projectsFolder, "*.txt").Select(Path.GetFileNameWithoutExtension).OrderBy(n => n)); break;
+					case "projects": value = string.Join(" ", Directory.GetDirectories(this.projectsFolder).Select(Path.GetFileName).Where(n => File.Exists(ProjectFile(n))).OrderBy(n => n)); break;
 					case "activeproject": value = this.project.Name; break;
 					case "modified": value = this.project.Modified ? "1" : "0"; break;
 					case "tools": value = string.Join(" ", this.project.Tools.Select(t => t.Name)); break;
@@ -286,6 +288,7 @@ namespace DeviceStandIn.Vision
 					if (file == null)
 						return ErrorCodes.InvalidProjectName;
 					this.project.Name = value;
+					Directory.CreateDirectory(Path.GetDirectoryName(file));
 					this.project.Save(file);
 					this.project.Modified = false;
 					return ErrorCodes.Success;
@@ -293,7 +296,7 @@ namespace DeviceStandIn.Vision
 					file = ProjectFile(value);
 					if (file == null || !File.Exists(file))
 						return ErrorCodes.InvalidProjectName;
-					File.Delete(file);
+					Directory.Delete(Path.GetDirectoryName(file), true);
 					return ErrorCodes.Success;
 				case "clearproject":
 					this.project = new VisionProject();
@@ -444,7 +447,7 @@ namespace DeviceStandIn.Vision
 					case "negativetrainingfolder":
 						if (args.Length != 1)
 							return ErrorCodes.InvalidArguments;
-						value = "/" + Path.GetFileName(engine.Folder) + "/" + args[0] + "/" + (member.StartsWith("positive") ? "Positive" : "Negative");
+						value = "/" + Path.GetRelativePath(Folder, engine.Folder).Replace('\\', '/') + "/" + args[0] + "/" + (member.StartsWith("positive") ? "Positive" : "Negative");
 						return ErrorCodes.Success;
 					default:
 						if (!engine.Current.TryGetValue(member, out string setting))
