@@ -18,112 +18,112 @@ using Xunit;
 
 namespace Ralvenia.Tests.Devices
 {
-	// The vision client, created as App.xaml.cs creates it, against the stand-in vision server at its own address.
-	[Collection("Devices")]
-	public sealed class VisionServerTests : IDisposable
-	{
-		private const int Timeout = 20000;
+    // The vision client, created as App.xaml.cs creates it, against the stand-in vision server at its own address.
+    [Collection("Devices")]
+    public sealed class VisionServerTests : IDisposable
+    {
+        private const int Timeout = 20000;
 
-		private readonly LogService logService = new LogService();
-		private readonly LanguageService languageService;
-		private readonly List<Exception> errors = new List<Exception>();
-		private readonly VisionEngineClientService service;
+        private readonly LogService logService = new LogService();
+        private readonly LanguageService languageService;
+        private readonly List<Exception> errors = new List<Exception>();
+        private readonly VisionEngineClientService service;
 
-		public VisionServerTests()
-		{
-			this.languageService = new LanguageService(this.logService);
-			LanguageUtils.LoadEmbeddedLanguageFile(this.languageService, typeof(ControllerHelper).Assembly, "Ralvenia.Common.Communication", "DefaultLanguageKeys.xml");
-			VisionEngineClientService client = null;
-			var factory = new ResultConverterFactory(this.languageService, this.logService, () => client.VisionToolInstances.ToArray());
-			this.service = client = new VisionEngineClientService(this.languageService, this.logService, factory);
-			this.service.ErrorDetected += ex => { lock (this.errors) this.errors.Add(ex); };
-		}
+        public VisionServerTests()
+        {
+            this.languageService = new LanguageService(this.logService);
+            LanguageUtils.LoadEmbeddedLanguageFile(this.languageService, typeof(ControllerHelper).Assembly, "Ralvenia.Common.Communication", "DefaultLanguageKeys.xml");
+            VisionEngineClientService client = null;
+            var factory = new ResultConverterFactory(this.languageService, this.logService, () => client.VisionToolInstances.ToArray());
+            this.service = client = new VisionEngineClientService(this.languageService, this.logService, factory);
+            this.service.ErrorDetected += ex => { lock (this.errors) this.errors.Add(ex); };
+        }
 
-		[Fact]
-		public void ConnectsLoadsProjectRunsProcessAndReadsResult()
-		{
-			this.service.Connect(VisionServer.Address.ToString());
-			var helper = new VisionProjectClientHelper(this.service);
-			helper.ClearActiveProject();
-			helper.CreateAcquisitionTool(1, "Acquire1");
-			helper.CreateFiducialLocatorTool(1, "Fiducial1");
-			helper.SetToolProperty("Fiducial1", "xpos", 12.5);
-			helper.CreateProcess("Locate", "Acquire1", "Fiducial1");
-			helper.SaveProject("LocateProject");
-			helper.ClearActiveProject();
+        [Fact]
+        public void ConnectsLoadsProjectRunsProcessAndReadsResult()
+        {
+            this.service.Connect(VisionServer.Address.ToString());
+            var helper = new VisionProjectClientHelper(this.service);
+            helper.ClearActiveProject();
+            helper.CreateAcquisitionTool(1, "Acquire1");
+            helper.CreateFiducialLocatorTool(1, "Fiducial1");
+            helper.SetToolProperty("Fiducial1", "xpos", 12.5);
+            helper.CreateProcess("Locate", "Acquire1", "Fiducial1");
+            helper.SaveProject("LocateProject");
+            helper.ClearActiveProject();
 
-			helper.LoadProject("LocateProject");
-			Assert.Equal(new[] { "Acquire1", "Fiducial1" }, this.service.VisionProcesses.Single().VisionTools.Select(t => t.VisionTool.InstanceName));
-			this.service.RunVisionProcess("Locate");
-			PvResults[] results = null;
-			this.service.GetProcessResults("Locate", r => results = r);
-			WaitFor(() => results != null);
+            helper.LoadProject("LocateProject");
+            Assert.Equal(new[] { "Acquire1", "Fiducial1" }, this.service.VisionProcesses.Single().VisionTools.Select(t => t.VisionTool.InstanceName));
+            this.service.RunVisionProcess("Locate");
+            PvResults[] results = null;
+            this.service.GetProcessResults("Locate", r => results = r);
+            WaitFor(() => results != null);
 
-			Assert.Empty(this.errors);
-			Assert.Equal(VisionServer.Version, this.service.EngineVersion);
-			Assert.Equal(12.5f, Assert.Single(results).Xpos);
-			VisionExecutionResult shown = Assert.Single(this.service.VisionToolInstances.Single(t => t.InstanceName == "Fiducial1").Results);
-			Assert.Equal(12.5, shown.XPosition);
-		}
+            Assert.Empty(this.errors);
+            Assert.Equal(VisionServer.Version, this.service.EngineVersion);
+            Assert.Equal(12.5f, Assert.Single(results).Xpos);
+            VisionExecutionResult shown = Assert.Single(this.service.VisionToolInstances.Single(t => t.InstanceName == "Fiducial1").Results);
+            Assert.Equal(12.5, shown.XPosition);
+        }
 
-		[Fact]
-		public void FileManagerBacksUpVisionServerFiles()
-		{
-			string backup = Path.Combine(Path.GetTempPath(), "RalveniaVisionBackup-" + Guid.NewGuid().ToString("N"));
-			using (var files = new VisionFileManagerConnection(this.languageService, this.logService, "Vision", this.service))
-			{
-				this.service.Connect(VisionServer.Address.ToString());
-				var helper = new VisionProjectClientHelper(this.service);
-				helper.ClearActiveProject();
-				helper.CreateAcquisitionTool(1, "Acquire1");
-				helper.SaveProject("BackupProject");
-				Assert.True(files.IsActive);
+        [Fact]
+        public void FileManagerBacksUpVisionServerFiles()
+        {
+            string backup = Path.Combine(Path.GetTempPath(), "RalveniaVisionBackup-" + Guid.NewGuid().ToString("N"));
+            using (var files = new VisionFileManagerConnection(this.languageService, this.logService, "Vision", this.service))
+            {
+                this.service.Connect(VisionServer.Address.ToString());
+                var helper = new VisionProjectClientHelper(this.service);
+                helper.ClearActiveProject();
+                helper.CreateAcquisitionTool(1, "Acquire1");
+                helper.SaveProject("BackupProject");
+                Assert.True(files.IsActive);
 
-				files.PerformBackup(backup);
-			}
+                files.PerformBackup(backup);
+            }
 
-			Assert.Contains("tool Acquire1 Acquire 1", File.ReadAllLines(Path.Combine(backup, "Project Data", "BackupProject", "BackupProject.txt")));
-			Directory.Delete(backup, true);
-		}
+            Assert.Contains("tool Acquire1 Acquire 1", File.ReadAllLines(Path.Combine(backup, "Project Data", "BackupProject", "BackupProject.txt")));
+            Directory.Delete(backup, true);
+        }
 
-		[Fact]
-		public void ErrorStatusOfServerIsReported()
-		{
-			this.service.Connect(VisionServer.Address.ToString());
-			this.service.RunVisionProcess("NoSuchProcess");
-			this.service.LoadProject("NoSuchProject");
-			WaitFor(() => this.ErrorCount == 2);
+        [Fact]
+        public void ErrorStatusOfServerIsReported()
+        {
+            this.service.Connect(VisionServer.Address.ToString());
+            this.service.RunVisionProcess("NoSuchProcess");
+            this.service.LoadProject("NoSuchProject");
+            WaitFor(() => this.ErrorCount == 2);
 
-			Assert.Equal(2, this.errors.Count);
-			Assert.Equal((int)ErrorCodes.UnknownProcessName, Assert.IsType<CommunicationException>(this.errors[0]).ErrorCode);
-			Assert.Contains(((int)ErrorCodes.InvalidProjectName).ToString(), Assert.IsType<CommunicationException>(this.errors[1]).Response);
-		}
+            Assert.Equal(2, this.errors.Count);
+            Assert.Equal((int)ErrorCodes.UnknownProcessName, Assert.IsType<CommunicationException>(this.errors[0]).ErrorCode);
+            Assert.Contains(((int)ErrorCodes.InvalidProjectName).ToString(), Assert.IsType<CommunicationException>(this.errors[1]).Response);
+        }
 
-		[Fact]
-		public void RefusedConnectionIsReported()
-		{
-			// Nothing listens on the vision port of this loopback address.
-			this.service.Connect("127.0.0.3");
-			WaitFor(() => this.ErrorCount == 1);
+        [Fact]
+        public void RefusedConnectionIsReported()
+        {
+            // Nothing listens on the vision port of this loopback address.
+            this.service.Connect("127.0.0.3");
+            WaitFor(() => this.ErrorCount == 1);
 
-			Assert.IsType<SocketException>(Assert.Single(this.errors).GetBaseException());
-			Assert.False(this.service.IsConnected);
-		}
+            Assert.IsType<SocketException>(Assert.Single(this.errors).GetBaseException());
+            Assert.False(this.service.IsConnected);
+        }
 
-		// The stand-in serves one client at a time.
-		public void Dispose()
-		{
-			this.service.Disconnect();
-		}
+        // The stand-in serves one client at a time.
+        public void Dispose()
+        {
+            this.service.Disconnect();
+        }
 
-		private int ErrorCount
-		{
-			get { lock (this.errors) return this.errors.Count; }
-		}
+        private int ErrorCount
+        {
+            get { lock (this.errors) return this.errors.Count; }
+        }
 
-		private static void WaitFor(Func<bool> condition)
-		{
-			Assert.True(SpinWait.SpinUntil(condition, Timeout));
-		}
-	}
+        private static void WaitFor(Func<bool> condition)
+        {
+            Assert.True(SpinWait.SpinUntil(condition, Timeout));
+        }
+    }
 }
