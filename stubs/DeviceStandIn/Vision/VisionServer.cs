@@ -257,6 +257,8 @@ namespace DeviceStandIn.Vision
 					// No licence is installed on the stand-in.
 					case "licenses": value = string.Empty; break;
 					case "licensenetwork": value = string.Empty; break;
+					// It computes no robot to camera calibration, so it offers no calibration method.
+					case "calibrationmethods": value = "0"; break;
 					case "projects": value = string.Join(" ", Directory.GetDirectories(this.projectsFolder).Select(Path.GetFileName).Where(n => File.Exists(ProjectFile(n))).OrderBy(n => n)); break;
 					case "activeproject": value = this.project.Name; break;
 					case "modified": value = this.project.Modified ? "1" : "0"; break;

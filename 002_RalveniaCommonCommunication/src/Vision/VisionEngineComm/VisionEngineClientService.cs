@@ -118,9 +118,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
                 this.ConnectedAddress = ipAddress;
                 this.OnPropertyChanged(nameof(IsConnected));
                 this.EngineVersion = this.Get<string>("system.version");
-                // A server that does not list its calibration methods offers none.
-                this.AvailableCalibrationMethods = this.Connection().TryGetProperty("system.calibrationmethods", out int methods) < 0
-                    ? CalibrationMethodFlags.None : (CalibrationMethodFlags)methods;
+                this.AvailableCalibrationMethods = (CalibrationMethodFlags)this.Get<int>("system.calibrationmethods");
                 this.VisionToolTypes = this.GetList("system.tooltypes").Select(t => new VisionToolType(this.languageService, this.logService, t)).ToArray();
                 this.ReadCameras();
                 this.ReadLicenses();
@@ -322,7 +320,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
             this.Request(() =>
             {
                 object[] values = new object[] { camera.CameraNumber }.Concat(visionX.Concat(visionY).Concat(visionZ).Concat(robotX).Concat(robotY).Concat(robotZ).Cast<object>()).ToArray();
-                string[] reply = this.Get<string>("camera.robotcalibration", Join(values)).Split(' ');
+                string[] reply = this.GetList("camera.robotcalibration", Join(values));
                 notifier(new RobotCalibrationUpdatedArguments(Int(reply[0]) != 0, Dbl(reply[1]), Dbl(reply[2]), Dbl(reply[3]), Dbl(reply[4]), Dbl(reply[5]), Dbl(reply[6])));
             });
         }

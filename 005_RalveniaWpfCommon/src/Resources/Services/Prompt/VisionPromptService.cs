@@ -1133,7 +1133,7 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
             ArmOrFixedCalibrationView view = new ArmOrFixedCalibrationView(notificationService);
             view.DataContext = viewModel;
 
-            // The arm and the fixed camera share the process; only the title tells them apart.
+            // The title names which of the two calibrations runs.
             string title = calibrationType == PvCalibrationTypes.ArmCamera
                 ? "PV_RobotVisionCalibration_ArmCamera_Title"
                 : "PV_RobotVisionCalibration_FixedCamera_Title";
