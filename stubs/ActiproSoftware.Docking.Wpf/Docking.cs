@@ -10,6 +10,8 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
+using System.Windows.Media;
+using System.Windows.Threading;
 
 [assembly: XmlnsDefinition("http://schemas.actiprosoftware.com/winfx/xaml/docking", "ActiproSoftware.Windows.Controls.Docking")]
 
@@ -18,8 +20,11 @@ namespace ActiproSoftware.Windows.Controls.Docking {
 
 	// A window is an item of its tab control (ToolWindowContainer or TabbedMdiHost), so it is that control's
 	// logical child and inherits its DataContext; a closed tool window stays there with its tab collapsed.
+	// The window holding the keyboard focus is the site's active window; focus given to the window itself goes
+	// back to the element inside it that had it last.
 	public class DockingWindow : ContentControl {
 		public static readonly DependencyProperty TitleProperty = DependencyProperty.Register("Title", typeof(string), typeof(DockingWindow));
+		private IInputElement lastFocused;
 		public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
 		public DockingWindowState State { get; set; }
 		public ICommand ActivateCommand => new ActivateWindowCommand(this);
@@ -27,11 +32,27 @@ namespace ActiproSoftware.Windows.Controls.Docking {
 		internal Selector Container => Parent as Selector;
 		public void Activate() => Activate(true);
 
+		// The tab's content is laid out before the window can take the focus.
 		public void Activate(bool focus) {
 			Visibility = Visibility.Visible;
 			if (Container != null) Container.SelectedItem = this;
 			if (DockSite != null) DockSite.ActiveWindow = this;
-			if (focus) Focus();
+			if (focus) Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() => Focus()));
+		}
+
+		protected override void OnPreviewGotKeyboardFocus(KeyboardFocusChangedEventArgs e) {
+			base.OnPreviewGotKeyboardFocus(e);
+			if (e.NewFocus is Visual element && element != this && IsAncestorOf(element)) lastFocused = e.NewFocus;
+		}
+
+		protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e) {
+			base.OnGotKeyboardFocus(e);
+			if (e.NewFocus == this) lastFocused?.Focus();
+		}
+
+		protected override void OnIsKeyboardFocusWithinChanged(DependencyPropertyChangedEventArgs e) {
+			base.OnIsKeyboardFocusWithinChanged(e);
+			if ((bool)e.NewValue && DockSite != null) DockSite.ActiveWindow = this;
 		}
 
 		public void Close() {
@@ -101,6 +122,12 @@ namespace ActiproSoftware.Windows.Controls.Docking {
 		public event EventHandler<DockingWindowsEventArgs> WindowsClosing;
 		public event EventHandler<DockingWindowEventArgs> PrimaryDocumentChanged;
 
+		// Focus given to the site itself goes to its active window.
+		protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e) {
+			base.OnGotKeyboardFocus(e);
+			if (e.NewFocus == this) ActiveWindow?.Focus();
+		}
+
 		public void CloseAllDocuments() {
 			if (DocumentWindows.Count == 0) return;
 			OnWindowsClosing(DocumentWindows.ToArray());
@@ -122,8 +149,9 @@ namespace ActiproSoftware.Windows.Controls.Docking {
 		private void OnDocumentWindowsChanged(object sender, NotifyCollectionChangedEventArgs e) {
 			host ??= FindAll<TabbedMdiHost>(this).FirstOrDefault();
 			if (host == null) return;
+			// the host holds only the documents: clearing them at once leaves no other document selected on the way
 			if (e.Action == NotifyCollectionChangedAction.Reset) {
-				foreach (DocumentWindow window in host.Items.OfType<DocumentWindow>().ToArray()) host.Items.Remove(window);
+				host.Items.Clear();
 				return;
 			}
 			foreach (DocumentWindow window in e.OldItems ?? new DocumentWindow[0]) host.Items.Remove(window);

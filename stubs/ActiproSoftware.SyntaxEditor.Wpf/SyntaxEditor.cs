@@ -18,7 +18,7 @@ using ActiproSoftware.Windows.Input;
 
 namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 	public enum HitTestResultType { None, ViewMarginItem }
-	public enum PasteDragDropAction { Paste, DragDrop }
+	public enum PasteDragDropAction { Paste, DragOver, DragDrop }
 	public enum TextViewVerticalAnchorPlacement { Center }
 
 	public interface ITextViewLine { TextPositionRange PositionRange { get; } TextPosition StartPosition { get; } }
@@ -169,7 +169,8 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 	}
 
 	// The document's text is shown and edited in a TextBox; each edit in the box becomes the document's new snapshot,
-	// and each change of the document's text is shown in the box. Zoom scales the font; the margins draw nothing.
+	// and each change of the document's text is shown in the box. A selection made by the program shows while the
+	// focus is elsewhere. Zoom scales the font; the margins draw nothing.
 	public class SyntaxEditor : ContentControl {
 		public static readonly DependencyProperty IsLineNumberMarginVisibleProperty = DependencyProperty.Register(nameof(IsLineNumberMarginVisible), typeof(bool), typeof(SyntaxEditor));
 		public static readonly DependencyProperty LineNumberMarginBackgroundProperty = DependencyProperty.Register(nameof(LineNumberMarginBackground), typeof(Brush), typeof(SyntaxEditor));
@@ -184,11 +185,13 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 
 		public SyntaxEditor() {
 			TextBox = new TextBox { AcceptsReturn = true, AcceptsTab = true, TextWrapping = TextWrapping.NoWrap, FontFamily = new FontFamily("Consolas, Courier New"),
-				HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+				HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, VerticalScrollBarVisibility = ScrollBarVisibility.Auto, IsInactiveSelectionHighlightEnabled = true };
 			TextBox.SetBinding(BackgroundProperty, new Binding(nameof(Background)) { Source = this });
 			TextBox.SetBinding(ContextMenuProperty, new Binding(nameof(ContextMenu)) { Source = this });
 			TextBox.TextChanged += OnTextBoxTextChanged;
 			TextBox.SelectionChanged += OnTextBoxSelectionChanged;
+			TextBox.PreviewDragOver += OnTextBoxDragOverOrDrop;
+			TextBox.PreviewDrop += OnTextBoxDragOverOrDrop;
 			Background = SystemColors.WindowBrush;
 			fontSize = TextBox.FontSize;
 			Content = TextBox;
@@ -221,7 +224,16 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 		public event RoutedEventHandler UserInterfaceUpdate;
 		public event EventHandler<EditorViewSelectionEventArgs> ViewSelectionChanged;
 		public event EventHandler<PasteDragDropEventArgs> PasteDragDrop;
-		public IHitTestResult HitTest(Point point) => new HitTestResult();
+		// The offset is the caret position nearest the point: after a character when the point is past its middle.
+		public IHitTestResult HitTest(Point point) {
+			Point at = TranslatePoint(point, TextBox);
+			string text = TextBox.Text;
+			int offset = TextBox.GetCharacterIndexFromPoint(at, true);
+			if (offset < 0) offset = text.Length;
+			else if (offset < text.Length && text[offset] != '\r' && text[offset] != '\n'
+				&& at.X > (TextBox.GetRectFromCharacterIndex(offset).X + TextBox.GetRectFromCharacterIndex(offset, true).X) / 2) offset++;
+			return new HitTestResult { Offset = offset };
+		}
 
 		protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e) {
 			base.OnGotKeyboardFocus(e);
@@ -240,6 +252,15 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 			ITextChange change = document.CreateTextChange(TextChangeTypes.Replace, null);
 			change.ReplaceText(new TextRange(0, text.Length), TextBox.Text);
 			change.Apply();
+		}
+
+		// A drag over or a drop is offered to the program first: when it picks an effect, the box leaves the data alone.
+		private void OnTextBoxDragOverOrDrop(object sender, DragEventArgs e) {
+			DragDropEffects effects = e.Effects;
+			e.Effects = DragDropEffects.None;
+			PasteDragDrop?.Invoke(this, new PasteDragDropEventArgs(e.RoutedEvent == DragDrop.PreviewDropEvent ? PasteDragDropAction.DragDrop : PasteDragDropAction.DragOver, e));
+			if (e.Effects != DragDropEffects.None) e.Handled = true;
+			else e.Effects = effects;
 		}
 
 		private void OnTextBoxSelectionChanged(object sender, RoutedEventArgs e) {
