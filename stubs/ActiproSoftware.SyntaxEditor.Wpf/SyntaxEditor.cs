@@ -129,7 +129,9 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 		void SetHeaderAndFooterText(string headerText, string footerText);
 	}
 
+	// The editor's lines end in a single line feed, as the program's offsets count them.
 	internal class SyntaxEditorDocument : EditorDocument, IEditorDocument {
+		public override void SetText(string text) => base.SetText(text?.Replace("\r\n", "\n"));
 		public IndicatorManager IndicatorManager { get; } = new IndicatorManager();
 		public OutliningManager OutliningManager { get; } = new OutliningManager();
 		public void SetHeaderAndFooterText(string headerText, string footerText) { }
@@ -169,8 +171,9 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 	}
 
 	// The document's text is shown and edited in a TextBox; each edit in the box becomes the document's new snapshot,
-	// and each change of the document's text is shown in the box. A selection made by the program shows while the
-	// focus is elsewhere. Zoom scales the font; the margins draw nothing.
+	// and each change of the document's text is shown in the box. Enter and pasted text bring single line feeds, as the
+	// document holds them. A selection made by the program shows while the focus is elsewhere. Zoom scales the font;
+	// the margins draw nothing.
 	public class SyntaxEditor : ContentControl {
 		public static readonly DependencyProperty IsLineNumberMarginVisibleProperty = DependencyProperty.Register(nameof(IsLineNumberMarginVisible), typeof(bool), typeof(SyntaxEditor));
 		public static readonly DependencyProperty LineNumberMarginBackgroundProperty = DependencyProperty.Register(nameof(LineNumberMarginBackground), typeof(Brush), typeof(SyntaxEditor));
@@ -182,6 +185,7 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 		private readonly double fontSize;
 		private IEditorDocument document;
 		private bool userInterfaceUpdatePending;
+		private bool showingDocumentText;
 
 		public SyntaxEditor() {
 			TextBox = new TextBox { AcceptsReturn = true, AcceptsTab = true, TextWrapping = TextWrapping.NoWrap, FontFamily = new FontFamily("Consolas, Courier New"),
@@ -190,6 +194,8 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 			TextBox.SetBinding(ContextMenuProperty, new Binding(nameof(ContextMenu)) { Source = this });
 			TextBox.TextChanged += OnTextBoxTextChanged;
 			TextBox.SelectionChanged += OnTextBoxSelectionChanged;
+			TextBox.PreviewKeyDown += OnTextBoxPreviewKeyDown;
+			DataObject.AddPastingHandler(TextBox, OnTextBoxPasting);
 			TextBox.PreviewDragOver += OnTextBoxDragOverOrDrop;
 			TextBox.PreviewDrop += OnTextBoxDragOverOrDrop;
 			Background = SystemColors.WindowBrush;
@@ -254,6 +260,19 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 			change.Apply();
 		}
 
+		private void OnTextBoxPreviewKeyDown(object sender, KeyEventArgs e) {
+			if (e.Key != Key.Enter) return;
+			int start = TextBox.SelectionStart;
+			TextBox.SelectedText = "\n";
+			TextBox.Select(start + 1, 0);
+			e.Handled = true;
+		}
+
+		private static void OnTextBoxPasting(object sender, DataObjectPastingEventArgs e) {
+			if (e.DataObject.GetData(DataFormats.UnicodeText) is string text && text.Contains('\r'))
+				e.DataObject = new DataObject(DataFormats.UnicodeText, text.Replace("\r\n", "\n"));
+		}
+
 		// A drag over or a drop is offered to the program first: when it picks an effect, the box leaves the data alone.
 		private void OnTextBoxDragOverOrDrop(object sender, DragEventArgs e) {
 			DragDropEffects effects = e.Effects;
@@ -264,19 +283,23 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor {
 		}
 
 		private void OnTextBoxSelectionChanged(object sender, RoutedEventArgs e) {
+			if (showingDocumentText) return;
 			var args = new EditorViewSelectionEventArgs();
 			view.OnSelectionChanged(args);
 			ViewSelectionChanged?.Invoke(this, args);
 		}
 
-		// A change made by the program (load, set, insert, replace) is shown in the box with the caret kept where it was;
-		// the user interface update follows once the dispatcher is idle.
+		// A change made by the program (load, set, insert, replace) is shown in the box with the caret kept where it was,
+		// raising one selection change; the user interface update follows once the dispatcher is idle.
 		private void OnDocumentTextChanged(object sender, EventArgs e) {
 			ITextSnapshot snapshot = document.CurrentSnapshot;
 			if (TextBox.Text != snapshot.Text) {
 				int caret = TextBox.CaretIndex;
+				showingDocumentText = true;
 				TextBox.Text = snapshot.Text;
 				TextBox.CaretIndex = Math.Min(caret, snapshot.Length);
+				showingDocumentText = false;
+				OnTextBoxSelectionChanged(TextBox, null);
 			}
 			DocumentTextChanged?.Invoke(this, new EditorSnapshotChangedEventArgs(snapshot));
 			if (userInterfaceUpdatePending) return;

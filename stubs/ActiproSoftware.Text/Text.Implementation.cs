@@ -139,7 +139,7 @@ namespace ActiproSoftware.Text.Implementation {
 		public event EventHandler TextChanged;
 		public event EventHandler IsModifiedChanged;
 		public ITextChange CreateTextChange(ITextChangeType type, TextChangeOptions options) => new TextChange(this);
-		public void SetText(string text) { CurrentSnapshot = new TextSnapshot(this, text); TextChanged?.Invoke(this, EventArgs.Empty); }
+		public virtual void SetText(string text) { CurrentSnapshot = new TextSnapshot(this, text); TextChanged?.Invoke(this, EventArgs.Empty); }
 		public void InsertText(ITextChangeType type, int offset, string text) { SetText(CurrentSnapshot.Text.Insert(offset, text)); IsModified = true; }
 		public void LoadFile(string path) { SetText(File.ReadAllText(path)); FileName = path; IsModified = false; }
 		public void SaveFile(string path, LineTerminator lineTerminator) { File.WriteAllText(path, CurrentSnapshot.Text.Replace("\r\n", "\n")); IsModified = false; }
