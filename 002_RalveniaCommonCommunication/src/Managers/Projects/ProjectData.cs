@@ -7,7 +7,7 @@ namespace Ralvenia.Common.Communication.Managers.Projects
         /// </summary>
         Unknown, ProjectManifest, CompileLog, Code, Object, Protected, Sequence, Scene, SaveWarning, ProjectReferences,
         Gpo = Object, GPOF = Object, Variables = Object, Visual = Scene, VisualDisplay = Scene, VisualDisplayScene = Scene,
-        Main = ProjectReferences + 1, FlowChart, Binary, Compiled, Profile
+        Main = ProjectReferences + 1, FlowChart, Binary, Compiled, Profile, Variable
     }
 
     public enum ProjectSource

@@ -52,6 +52,9 @@ namespace Ralvenia.Common.Communication.Managers.Projects
 
         public ObservableCollection<ProjectRepository> Repositories => this.repositories;
 
+        /// <summary>The lock held while the repository and project lists change.</summary>
+        public object SyncRoot => this.lockObject;
+
         /// <summary>Every project of every repository.</summary>
         public GplProject[] Projects
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Windows.Data;
 using Ralvenia.Common.Code.DataTypes.Sequence.DataManagement;
 using Ralvenia.Common.Code.Statements.Custom;
 using Ralvenia.Common.Code.Statements.Registry;
@@ -70,7 +71,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
         public string ControllerAddress
         {
             get => controllerAddress;
-            set => UpdateValue(value, ref controllerAddress, nameof(ControllerAddress));
+            set => UpdateSelection(value, ref controllerAddress, nameof(ControllerAddress));
         }
 
         public GplProject SelectedProject
@@ -224,6 +225,13 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
             this.workSource.PropertyChanged += WorkSource_PropertyChanged;
             // A data log read from a file or pulled from the controller opens in its own document.
             dataLogManager.DataLogDetected += (sender, e) => uiNotifier.OnViewDataLog(e.Source, e.DataLog);
+            // The project manager changes its repository, project and file lists on its own
+            // threads, so the views bound to those lists take the changes under its lock.
+            BindingOperations.CollectionRegistering += (sender, e) =>
+            {
+                if (e.Collection is ObservableCollection<ProjectRepository> || e.Collection is ObservableCollection<GplProject> || e.Collection is ObservableCollection<GplFile>)
+                    BindingOperations.EnableCollectionSynchronization(e.Collection, projectManager.SyncRoot);
+            };
             // Runs last, once every handler it can trigger has its dependencies in place.
             ChangeManagerState(true);
         }

@@ -47,7 +47,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             var file = this.getSelectedFile();
             var project = this.getSelectedProject();
 
-            return !this.workingSource.IsRunning && project != null && file != null && file.Kind != GplFileType.Object;
+            return !this.workingSource.IsRunning && project != null && file != null && file.Kind != GplFileType.Variable;
         }
 
         protected override void OnExecute()
@@ -56,7 +56,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             var file = this.getSelectedFile();
             // The selection can change between the enable check and execution, so the same
             // conditions are tested again here.
-            if (project == null || file == null || file.Kind == GplFileType.Object)
+            if (project == null || file == null || file.Kind == GplFileType.Variable)
             {
                 return;
             }
