@@ -19,10 +19,10 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
         private const int SW_SHOWNORMAL = 1;
         private const int SW_SHOWMINIMIZED = 2;
         /// <summary>
-        /// Ten ints cover the struct after its length field: flags, showCmd, two points and a rect.
-        /// The writer emits eleven, 44 bytes, so restore checks against this value.
+        /// Eleven ints cover the struct: length, flags, showCmd, two points and a rect, as the
+        /// writer emits them.
         /// </summary>
-        private const int PlacementDataSize = 10 * sizeof(int);
+        private const int PlacementDataSize = 11 * sizeof(int);
 
         #endregion Constants
 
