@@ -64,12 +64,16 @@ namespace Ralvenia.Tests.Communication
             manager.CreateNewProject(repository, "Demo");
             WaitIdle(manager);
             GplProject project = repository.Projects.Single();
+            // The file list changes under the lock the views bound to it take.
+            int unlocked = 0;
+            project.Files.CollectionChanged += (sender, e) => unlocked += Monitor.IsEntered(manager.SyncRoot) ? 0 : 1;
 
             manager.DeleteProjectFile(project, project.Files.Single());
             WaitIdle(manager);
             Assert.Empty(project.Files);
             manager.ClearCache(project);
             Assert.Equal("Main.gpl", project.Files.Single().Name);
+            Assert.Equal(0, unlocked);
 
             manager.DeleteProjectFile(project, project.Files.Single());
             manager.SaveProject(project);

@@ -235,12 +235,16 @@ namespace Ralvenia.Tests.Devices
                 string macros = Directory.CreateDirectory(Path.Combine(session.Folder, "TCS")).FullName;
                 TCSManager tcs = session.Add(new TCSManager(session.LanguageService, session.LogService, session.Controller,
                     new TCSConnection(session.LogService, 10000, 10100), macros));
+                // The history changes on the manager's thread under the lock its views take.
+                bool locked = false;
+                tcs.CommandHistory.CollectionChanged += (sender, e) => locked = System.Threading.Monitor.IsEntered(tcs.SyncRoot);
 
                 tcs.CommandText = "version";
                 tcs.SendCommand();
                 ControllerSession.Wait(() => !string.IsNullOrEmpty(tcs.CommandResponse));
                 Assert.Equal("0 2.170", tcs.CommandResponse);
                 Assert.Contains("version", tcs.CommandHistory);
+                Assert.True(locked);
             }
         }
 

@@ -52,7 +52,7 @@ namespace Ralvenia.Common.Communication.Managers.Projects
 
         public ObservableCollection<ProjectRepository> Repositories => this.repositories;
 
-        /// <summary>The lock held while the repository and project lists change.</summary>
+        /// <summary>The lock held while the repository, project and file lists change.</summary>
         public object SyncRoot => this.lockObject;
 
         /// <summary>Every project of every repository.</summary>
@@ -187,7 +187,8 @@ namespace Ralvenia.Common.Communication.Managers.Projects
                         fileSystem.GetFile(project.SourcePath + "/" + entry.EntryName, Path.Combine(project.CachePath, entry.EntryName));
                 }
 
-                project.LoadManifest(project.CachePath);
+                lock (this.lockObject)
+                    project.LoadManifest(project.CachePath);
                 project.IsCacheValid = true;
                 return true;
             }
@@ -202,7 +203,8 @@ namespace Ralvenia.Common.Communication.Managers.Projects
                 if (Directory.Exists(project.CachePath))
                     Directory.Delete(project.CachePath, true);
                 if (project.Source == ProjectSource.Local)
-                    project.LoadManifest(project.SourcePath);
+                    lock (this.lockObject)
+                        project.LoadManifest(project.SourcePath);
             }
         }
 
@@ -359,7 +361,8 @@ namespace Ralvenia.Common.Communication.Managers.Projects
             {
                 this.ProjectFileDeleting?.Invoke(project, file);
                 this.UpdateCache(project, 20000);
-                project.Files.Remove(file);
+                lock (this.lockObject)
+                    project.Files.Remove(file);
                 string path = Path.Combine(project.CachePath, file.Name);
                 if (File.Exists(path))
                     File.Delete(path);
@@ -399,7 +402,8 @@ namespace Ralvenia.Common.Communication.Managers.Projects
                 string protectedName = Path.ChangeExtension(file.Name, ".gpp");
                 this.AddFile(project, protectedName, target => this.protectionService.Protect(source, target, password, author));
                 this.ProjectFileDeleting?.Invoke(project, file);
-                project.Files.Remove(file);
+                lock (this.lockObject)
+                    project.Files.Remove(file);
                 File.Delete(source);
             });
         }
@@ -509,7 +513,8 @@ namespace Ralvenia.Common.Communication.Managers.Projects
             if (file == null)
             {
                 file = new GplFile(project, fileName);
-                project.Files.Add(file);
+                lock (this.lockObject)
+                    project.Files.Add(file);
             }
             file.IsModified = true;
         }

@@ -98,6 +98,15 @@ namespace Ralvenia.Common.Communication.Managers.TCS
 
 		public ExtendedObservableCollection<string> CommandHistory { get; private set; }
 
+		/// <summary>The lock held while the command lists change.</summary>
+		public object SyncRoot
+		{
+			get
+			{
+				return this.lockObject;
+			}
+		}
+
 		public TCSCommandDefinition SelectedCustomCommand
 		{
 			get
@@ -555,7 +564,10 @@ namespace Ralvenia.Common.Communication.Managers.TCS
 					this.CheckCustomCommands(commandText);
 				}
 
-				this.AddToHistory(commandText);
+				lock (this.lockObject)
+				{
+					this.AddToHistory(commandText);
+				}
 
 				// Clearing the text also clears CommandMatch through the CommandText setter.
 				this.CommandText = string.Empty;

@@ -226,11 +226,14 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
             // A data log read from a file or pulled from the controller opens in its own document.
             dataLogManager.DataLogDetected += (sender, e) => uiNotifier.OnViewDataLog(e.Source, e.DataLog);
             // The project manager changes its repository, project and file lists on its own
-            // threads, so the views bound to those lists take the changes under its lock.
+            // threads, so the views bound to those lists take the changes under its lock; the
+            // terminal adds sent commands to its history on its own thread too.
             BindingOperations.CollectionRegistering += (sender, e) =>
             {
                 if (e.Collection is ObservableCollection<ProjectRepository> || e.Collection is ObservableCollection<GplProject> || e.Collection is ObservableCollection<GplFile>)
                     BindingOperations.EnableCollectionSynchronization(e.Collection, projectManager.SyncRoot);
+                else if (e.Collection == tcsManager.CommandHistory)
+                    BindingOperations.EnableCollectionSynchronization(e.Collection, tcsManager.SyncRoot);
             };
             // Runs last, once every handler it can trigger has its dependencies in place.
             ChangeManagerState(true);
