@@ -41,9 +41,9 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             }
 
             // The command is enabled only when there is something to do: either project-level
-            // resources are missing or the sequence data differs.
+            // resources are missing or the sequence data differs (CheckForDifferences is false).
             var projectResourcesMissing = this.sequenceDataManager.AreProjectLevelResourcesMissing(args.Project, args.File);
-            var shouldUpdateSequenceResources = this.sequenceDataManager.CheckForDifferences(args.Project, args.File);
+            var shouldUpdateSequenceResources = !this.sequenceDataManager.CheckForDifferences(args.Project, args.File);
             return
                 projectResourcesMissing || shouldUpdateSequenceResources;
         }
