@@ -445,8 +445,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Sequences
 
             var seqState = States.SelectedState?.Handle;
             // The program file is matched by base name against the sequence name, ignoring case,
-            // and must be of sequence kind.
-            var controlFile = Project.ProjectFiles.FirstOrDefault(p => string.Compare(p.BaseName, Sequence.Name, true) == 0 && p.Kind == GplFileType.Sequence);
+            // and must be of code kind: the generated <name>.gpl.
+            var controlFile = Project.ProjectFiles.FirstOrDefault(p => string.Compare(p.BaseName, Sequence.Name, true) == 0 && p.Kind == GplFileType.Code);
 
             if (seqState == null || controlFile == null)
             {
