@@ -35,10 +35,9 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
 
             double[] gainData = ComputeGain(dataLogFFTArguments.DataType.Data.Select(d => d.Value).ToArray());
             // The first pass scales gainData in place, so the second pass works on already scaled
-            // values; its return is discarded and only its in-place zeroing of bins below 5
-            // remains in gainData.
+            // values; its rescale to 0..100 gives the same result, with bins below 5 zeroed.
             double[] valuesAmplitude = NormalizeData(gainData, dataLogFFTArguments.DataLog.SamplingInterval, false);
-            NormalizeData(gainData, dataLogFFTArguments.DataLog.SamplingInterval, true);
+            double[] valuesAmplitudeIgnoreLow = NormalizeData(gainData, dataLogFFTArguments.DataLog.SamplingInterval, true);
 
             double[] fftDataValues = new double[valuesAmplitude.Length];
             for (int i = 0; i < fftDataValues.Length; i++)
@@ -52,7 +51,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             dataType1.Description = Translate("CALVOBEX_DataLogFFTCommand_AllFrequencies");
             dataType1.CanOperate = false;
 
-            DataType dataType2 = new DataType(fftDataValues, valuesAmplitude);
+            DataType dataType2 = new DataType(fftDataValues, valuesAmplitudeIgnoreLow);
             dataType2.Description = Translate("CALVOBEX_DataLogFFTCommand_IgnoreLowFrequency");
             dataType2.CanOperate = false;
 

@@ -54,8 +54,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                 return;
             }
 
-            // The variable is matched by exact name; if no data matches, nothing is changed.
-            GplProjectData projectData = gpoDataManager.GetProjectData(project, file).FirstOrDefault(d => d.Name == variableName);
+            // The variable is matched by reference name; if no data matches, nothing is changed.
+            GplProjectData projectData = gpoDataManager.GetProjectData(project, file).FirstOrDefault(d => d.ReferenceName == variableName);
             if (projectData != null)
             {
                 // The parent item's value is written first, then each sub-item is written in order

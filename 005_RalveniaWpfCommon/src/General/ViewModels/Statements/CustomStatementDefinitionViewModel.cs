@@ -515,7 +515,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Statements
             statementDefinition.Category = editDefinition.Category;
 
             // Segment Code.
-            bool segmentCodeChanged = (statementDefinition.SegmentCode != editDefinition.SegmentCode);
+            bool segmentCodeChanged = (IsSegmentCodeEqual() == false);
 
             if (segmentCodeChanged == true)
             {

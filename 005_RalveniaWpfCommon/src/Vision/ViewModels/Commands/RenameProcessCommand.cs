@@ -71,11 +71,11 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Commands
             // copy to new name
             communicationService.CopyVisionProcess(selection.ProcessName, newName);
             // wait for the copy
-            Wait(() => { return communicationService.IsRunning; }, 10000);
+            Wait(() => { return !communicationService.IsRunning; }, 10000);
             // delete the original
             communicationService.DeleteVisionProcess(selection.ProcessName);
             // wait for delete
-            Wait(() => { return communicationService.IsRunning; }, 10000);
+            Wait(() => { return !communicationService.IsRunning; }, 10000);
         }
     }
 }

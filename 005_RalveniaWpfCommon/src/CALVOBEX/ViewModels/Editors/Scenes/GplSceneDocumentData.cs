@@ -255,13 +255,13 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Scenes
     }
     /// <summary>
     /// Moving is refused when the parent would not change, including null to null for a top-level
-    /// link. It is also refused when the new parent already holds the item below it.
+    /// link. It is also refused when the new parent is the item itself or lies below it.
     /// </summary>
     public bool CanChangeParentage(VisualResourceLinkItem newParent, VisualResourceLinkItem item)
     {
       if (item.ResourceLink.Parent == newParent?.ResourceLink)
         return false;
-      if (newParent != null && newParent.FindChild(item.ResourceLink, out _))
+      if (newParent != null && item.FindChild(newParent.ResourceLink, out _))
       {
         return false;
       }
