@@ -135,9 +135,14 @@ namespace ActiproSoftware.Windows.Controls.Docking {
 			ActiveWindow = null;
 		}
 
-		public void CascadeDocuments() { }
-		public void TileDocumentsHorizontally() { }
-		public void TileDocumentsVertically() { }
+		public void CascadeDocuments() => ArrangeDocuments(null);
+		public void TileDocumentsHorizontally() => ArrangeDocuments("Columns='1'");
+		public void TileDocumentsVertically() => ArrangeDocuments("Rows='1'");
+
+		private void ArrangeDocuments(string grid) {
+			host ??= FindAll<TabbedMdiHost>(this).FirstOrDefault();
+			host?.Arrange(grid);
+		}
 
 		internal void OnWindowsClosing(IEnumerable<DockingWindow> windows) => WindowsClosing?.Invoke(this, new DockingWindowsEventArgs(windows));
 
@@ -224,16 +229,44 @@ namespace ActiproSoftware.Windows.Controls.Docking {
 
 	public class Workspace : ContentControl { }
 
-	// The tab of the selected document is the primary document.
+	// The tab of the selected document is the primary document. Tiled, the documents are shown all at once, each
+	// under its tab's title and close button, in a grid: horizontally one row each (Columns='1', one above another),
+	// vertically one column each (Rows='1', side by side). Cascaded, they are tabs again.
 	public class TabbedMdiHost : TabControl {
+		private const string Xmlns = "xmlns='http://schemas.microsoft.com/winfx/2006/xaml/presentation'";
+		private ControlTemplate tileTemplate;
+		private bool arranging;
+
+		// The documents are taken out and put back, so that each leaves the place that shows it and gets a new tab
+		// laid out the new way; the selected document stays selected.
+		internal void Arrange(string grid) {
+			object selected = SelectedItem;
+			List<object> windows = Items.Cast<object>().ToList();
+			arranging = true;
+			Items.Clear();
+			if (grid == null) {
+				tileTemplate = null;
+				ClearValue(TemplateProperty);
+			}
+			else {
+				tileTemplate = (ControlTemplate)XamlReader.Parse("<ControlTemplate TargetType='TabItem' " + Xmlns + "><Border BorderBrush='Gray' BorderThickness='1' Margin='1'><DockPanel>" +
+					"<Border DockPanel.Dock='Top' Background='WhiteSmoke' Padding='4,2'><ContentPresenter ContentSource='Header' /></Border><ContentPresenter /></DockPanel></Border></ControlTemplate>");
+				Template = (ControlTemplate)XamlReader.Parse("<ControlTemplate TargetType='TabControl' " + Xmlns + "><UniformGrid IsItemsHost='True' " + grid + " /></ControlTemplate>");
+			}
+			foreach (object window in windows) Items.Add(window);
+			SelectedItem = selected;
+			arranging = false;
+		}
+
 		protected override void PrepareContainerForItemOverride(DependencyObject element, object item) {
 			base.PrepareContainerForItemOverride(element, item);
 			if (item is DockingWindow window) DockingWindow.PrepareTab((TabItem)element, window);
+			if (tileTemplate != null) ((TabItem)element).Template = tileTemplate;
 		}
 
 		protected override void OnSelectionChanged(SelectionChangedEventArgs e) {
 			base.OnSelectionChanged(e);
-			DockSite.Find(this)?.OnPrimaryDocumentChanged(SelectedItem as DocumentWindow);
+			if (!arranging) DockSite.Find(this)?.OnPrimaryDocumentChanged(SelectedItem as DocumentWindow);
 		}
 	}
 }
