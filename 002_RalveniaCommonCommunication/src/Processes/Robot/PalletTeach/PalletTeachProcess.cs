@@ -355,10 +355,10 @@ namespace Ralvenia.Common.Communication.Processes.Robot.PalletTeach
 		private void InitializePalletDimensions()
 		{
 			// A pallet with more than one column is two or three dimensional; only then is the
-			// layer index checked to pick three.
+			// layer count checked to pick three.
 			if (frameData.PalletMaxColumns > 1)
 			{
-				if (frameData.PalletIndexLayer > 1)
+				if (frameData.PalletMaxLayers > 1)
 				{
 					Settings.Mode = PalletTeachMode.ThreeDimensionalPallet;
 				}
@@ -432,9 +432,9 @@ namespace Ralvenia.Common.Communication.Processes.Robot.PalletTeach
 		/// <returns></returns>
 		private bool CanCalculatePallet()
 		{
-			// Enabled only while none of the taught points lies any distance from the identity
-			// transform, so any real recorded point disables it.
-			return !GetTransforms().Any(t => GplTransform.DistanceBetween(identityTransform, t) > 0);
+			// Enabled once every point the mode uses has been taught, that is none of them is
+			// still the identity transform; ValidatePoints then checks their spacing.
+			return !GetTransforms().Any(t => GplTransform.DistanceBetween(identityTransform, t) <= 0);
 		}
 
 		/// <summary>
