@@ -60,7 +60,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             }
 
             // Cancelling the prompt leaves the file open and unchanged.
-            if (!calvoBexPromptService.ShowProtectionUI(file.Name, out string author, out string password))
+            if (!calvoBexPromptService.ShowProtectionUI(file.Name, out string password, out string author))
             {
                 return;
             }
