@@ -87,6 +87,8 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
             this.projectManager.ProjectFileDeleting += this.ProjectManager_ProjectFileDeleting;
             this.visualDisplayDataManager.FileDiscarded += this.VisualDisplayDataManager_FileDiscarded;
             this.visualResourceManager.ResourceRemoved += this.VisualResourceManager_ResourceRemoved;
+            visualizerContext.VisualizerProperties.RegisterAssociation<ProjectDataDropDescriptor>(this.OnProjectDataDrop, this.CanProjectDataDrop);
+            visualizerContext.VisualizerProperties.RegisterAssociation<ResourceDropDescriptor>(this.OnResourceDrop, this.CanResourceDrop);
         }
 
         public void SelectProject(GplProject project, GplFile file)
