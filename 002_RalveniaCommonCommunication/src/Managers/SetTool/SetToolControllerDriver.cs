@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Ralvenia.Common.Communication.Controllers;
+using Ralvenia.Common.Communication.Controllers.Context;
 using Ralvenia.Common.Communication.Managers.Execution;
 using Ralvenia.Common.Communication.Managers.Projects;
 using Ralvenia.Common.Communication.Util;
@@ -18,6 +19,7 @@ namespace Ralvenia.Common.Communication.Managers.SetTool
     {
         #region Fields
 
+        private readonly IRobotDescriptorContext robotDescriptorContext;
         private readonly ControllerHelper controller;
 
         #endregion
@@ -34,10 +36,11 @@ namespace Ralvenia.Common.Communication.Managers.SetTool
         /// The tool is written as a controller parameter, so the project and execution managers and
         /// the folder resolver are not needed to run anything on the controller.
         /// </summary>
-        public SetToolControllerDriver(ILanguageService languageService, ControllerHelper controller, ProjectManager projectManager,
+        public SetToolControllerDriver(ILanguageService languageService, IRobotDescriptorContext robotDescriptorContext, ControllerHelper controller, ProjectManager projectManager,
             ExecutionManager executionManager, Func<IDirectoryResolver> directoryResolverHelper)
             : base(languageService)
         {
+            this.robotDescriptorContext = robotDescriptorContext;
             this.controller = controller;
         }
 
@@ -45,10 +48,10 @@ namespace Ralvenia.Common.Communication.Managers.SetTool
 
         #region Public Methods
 
-        /// <summary>Clears the tool offset (identity transform); returns the controller's status code.</summary>
+        /// <summary>Restores the descriptor's default tool offset; returns the controller's status code.</summary>
         public override int ResetTool(int robotNumber)
         {
-            return this.SetTool(robotNumber, GplTransform.Identity);
+            return this.SetTool(robotNumber, this.robotDescriptorContext.GetDefaultToolOffset());
         }
 
         /// <summary>Returns the controller's status code, 0 on success.</summary>

@@ -49,7 +49,7 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Drivers
             : base(languageService)
         {
             this.robotDescriptorContext = robotDescriptorContext;
-            this.onlineDriver = new SetToolControllerDriver(languageService, controller, projectManager, executionManager, directoryResolverHelper);
+            this.onlineDriver = new SetToolControllerDriver(languageService, robotDescriptorContext, controller, projectManager, executionManager, directoryResolverHelper);
             this.offlineDriver = new SetToolVirtualDriver(languageService, robotDescriptorContext);
         }
 
