@@ -446,7 +446,8 @@ namespace Ralvenia.Common.Communication.Managers.Projects
         }
 
         /// <summary>
-        /// Lists the projects of a repository: the sub folders of a local or flash repository.
+        /// Lists the projects of a repository: the sub folders of a local or flash repository, the
+        /// memory area left out of flash.
         /// Memory projects are those this manager loaded, so memory keeps its list.
         /// </summary>
         private void ScanRepository(ProjectRepository repository)
@@ -456,7 +457,7 @@ namespace Ralvenia.Common.Communication.Managers.Projects
 
             string[] names = repository.Source == ProjectSource.Local
                 ? Directory.GetDirectories(repository.Location).Select(Path.GetFileName).ToArray()
-                : this.Controller.FileSystem.GetDirectories(repository.Location).Where(e => e.IsDirectory).Select(e => e.EntryName).ToArray();
+                : this.Controller.FileSystem.GetDirectories(repository.Location).Where(e => e.IsDirectory && repository.Location + "/" + e.EntryName != MemoryProjectFolder).Select(e => e.EntryName).ToArray();
 
             lock (this.lockObject)
             {
