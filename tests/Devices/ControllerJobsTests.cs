@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using Ralvenia.Common.Communication.Controllers;
+using Ralvenia.Common.Communication.Controllers.Context;
+using Ralvenia.Common.Communication.Controllers.Kinematics;
 using Ralvenia.Common.Communication.Managers.Connection;
 using Ralvenia.Common.Communication.Managers.DataLogs;
 using Ralvenia.Common.Communication.Managers.Execution;
@@ -9,10 +11,13 @@ using Ralvenia.Common.Communication.Managers.Files;
 using Ralvenia.Common.Communication.Managers.IOControl;
 using Ralvenia.Common.Communication.Managers.JogControl;
 using Ralvenia.Common.Communication.Managers.Output;
+using Ralvenia.Common.Communication.Managers.Projects;
+using Ralvenia.Common.Communication.Managers.SetTool;
 using Ralvenia.Common.Communication.Managers.TCS;
 using Ralvenia.Common.Communication.Protocols.GplComm;
 using Ralvenia.Common.Communication.Protocols.TCS;
 using Ralvenia.Common.Core.Settings;
+using Ralvenia.Common.Core.Util;
 using Xunit;
 
 namespace Ralvenia.Tests.Devices
@@ -280,6 +285,43 @@ namespace Ralvenia.Tests.Devices
                 ControllerSession.Wait(() => error != null);
                 Assert.False(session.Controller.IsActive);
                 Assert.IsType<System.Net.Sockets.SocketException>(error.GetBaseException());
+            }
+        }
+
+        [Fact]
+        public void ResetToolRestoresTheStartingPosition()
+        {
+            using (var session = new ControllerSession(fixture))
+            {
+                JogControlManager jog = session.Add(new JogControlManager(session.LanguageService, session.LogService,
+                    new JogControllerDriver(session.LanguageService, session.Controller), session.Controller));
+                SetToolManager tool = session.Add(new SetToolManager(session.LanguageService, session.LogService, session.Controller,
+                    new SetToolControllerDriver(session.LanguageService, new RobotDescriptorContext(new KinematicService()), session.Controller, null, null, null)));
+                ControllerSession.Wait(() => jog.JointPositions.Length == 1);
+                double start = jog.CartesianPosition.Z;
+
+                tool.SetTool(new GplTransform(0, 0, 75));
+                ControllerSession.Wait(() => jog.CartesianPosition.Z != start);
+                double withTool = jog.CartesianPosition.Z;
+                tool.ResetTool();
+                ControllerSession.Wait(() => jog.CartesianPosition.Z != withTool);
+                Assert.Equal(start, jog.CartesianPosition.Z, 3);
+            }
+        }
+
+        [Fact]
+        public void FlashRepositoryListsFlashProjectsWithoutTheMemoryArea()
+        {
+            using (var session = new ControllerSession(fixture))
+            {
+                ProjectManager projects = session.Projects();
+                ProjectRepository flash = projects.Repositories.Single(r => r.Source == ProjectSource.RemoteFlash);
+                projects.CreateNewProject(flash, "OnFlash");
+                projects.RefreshRepository(flash);
+                ControllerSession.Wait(() => !projects.IsBackgroundExecuting);
+
+                Assert.Contains(flash.Projects, p => p.Name == "OnFlash");
+                Assert.DoesNotContain(flash.Projects, p => p.Name == "memory");
             }
         }
     }
