@@ -67,6 +67,26 @@ namespace Ralvenia.Tests.Devices
         }
 
         [Fact]
+        public void ToolPropertyEditReachesServer()
+        {
+            this.service.Connect(VisionServer.Address.ToString());
+            var helper = new VisionProjectClientHelper(this.service);
+            helper.ClearActiveProject();
+            helper.CreateAcquisitionTool(1, "Acquire1");
+
+            // The Tool Properties window binds the typed value two-way.
+            VisionToolInstanceProperty brightness = this.service.VisionToolInstances.Single().GetProperty("brightness");
+            brightness.CurrentValueAsInt32 = 90;
+            WaitFor(() => !brightness.IsUpdating);
+            this.service.Disconnect();
+            this.service.Connect(VisionServer.Address.ToString());
+            WaitFor(() => this.service.VisionToolInstances.Length == 1);
+
+            Assert.Empty(this.errors);
+            Assert.Equal(90, this.service.VisionToolInstances.Single().GetProperty("brightness").CurrentValueAsInt32);
+        }
+
+        [Fact]
         public void FileManagerBacksUpVisionServerFiles()
         {
             string backup = Path.Combine(Path.GetTempPath(), "RalveniaVisionBackup-" + Guid.NewGuid().ToString("N"));

@@ -436,7 +436,11 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
                 var properties = this.GetList(name + ".properties").Select(p => new VisionToolInstanceProperty(
                     this.languageService, this.logService, type, p, this.Get<string>(name + "." + p), this.Get<string>(name + "." + p + ".info"),
                     this.CreateHandler(p, name))).ToArray();
-                tools.Add(new VisionToolInstance(this.languageService, this.logService, name, type, this.Get<int>(name + ".cameranumber"), properties));
+                var tool = new VisionToolInstance(this.languageService, this.logService, name, type, this.Get<int>(name + ".cameranumber"), properties);
+                // A value set through the property's typed views (the Tool Properties window binds them) is sent to the server.
+                foreach (VisionToolInstanceProperty property in properties)
+                    property.PropertyChanged += (sender, e) => this.UpdateProperty(tool, property);
+                tools.Add(tool);
             }
             this.VisionToolInstances = tools.ToArray();
 
