@@ -42,6 +42,8 @@ namespace Ralvenia.Tests.Devices
         [Fact]
         public void ConnectsLoadsProjectRunsProcessAndReadsResult()
         {
+            RemoteCamera shownCamera = null;
+            this.service.ImageUpdated += (sender, e) => shownCamera = e.Camera;
             this.service.Connect(VisionServer.Address.ToString());
             var helper = new VisionProjectClientHelper(this.service);
             helper.ClearActiveProject();
@@ -64,6 +66,7 @@ namespace Ralvenia.Tests.Devices
             Assert.Equal(12.5f, Assert.Single(results).Xpos);
             VisionExecutionResult shown = Assert.Single(this.service.VisionToolInstances.Single(t => t.InstanceName == "Fiducial1").Results);
             Assert.Equal(12.5, shown.XPosition);
+            Assert.NotEmpty(shownCamera.CameraImage);
         }
 
         [Fact]

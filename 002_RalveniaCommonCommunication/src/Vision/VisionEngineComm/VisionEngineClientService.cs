@@ -268,17 +268,8 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
 
         public void DeleteVisionProcess(string processName) => this.Request(() => { this.Set("system.deleteprocess", processName); this.ReadProjectState(); });
 
-        /// <summary>Runs a process and reports the results of each of its tools.</summary>
-        public void RunVisionProcess(string processName)
-        {
-            this.Request(() =>
-            {
-                this.Connection().Run(processName);
-                VisionProcess process = this.VisionProcesses.FirstOrDefault(p => p.ProcessName == processName);
-                foreach (VisionProcessTool tool in process?.VisionTools ?? new VisionProcessTool[0])
-                    this.ReportResults(tool.VisionTool.InstanceName, processName + "." + tool.VisionTool.InstanceName);
-            });
-        }
+        /// <summary>Runs a process and reads the images of its cameras and the results of each of its tools.</summary>
+        public void RunVisionProcess(string processName) => this.Request(() => { this.Connection().Run(processName); this.ReadProcess(processName); });
 
         /// <summary>Reads the last results of a process without running it.</summary>
         public void GetProcessResults(string processName, Action<PvResults[]> notifier)
@@ -498,7 +489,18 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         private void RunAndReport(string runName, string toolName)
         {
             this.Connection().Run(runName);
+            this.ReadImage(this.VisionToolInstances.FirstOrDefault(t => t.InstanceName == toolName)?.CameraNumber ?? 0);
             this.ReportResults(toolName, toolName);
+        }
+
+        /// <summary>Reads the images of a process's cameras and the results of each of its tools.</summary>
+        private void ReadProcess(string processName)
+        {
+            VisionProcessTool[] tools = this.VisionProcesses.FirstOrDefault(p => p.ProcessName == processName)?.VisionTools ?? new VisionProcessTool[0];
+            foreach (int cameraNumber in tools.Select(t => t.VisionTool.CameraNumber).Distinct())
+                this.ReadImage(cameraNumber);
+            foreach (VisionProcessTool tool in tools)
+                this.ReportResults(tool.VisionTool.InstanceName, processName + "." + tool.VisionTool.InstanceName);
         }
 
         /// <summary>Stores a tool's results and raises <see cref="ResultsDetected"/>.</summary>
