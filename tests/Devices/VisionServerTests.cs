@@ -90,6 +90,23 @@ namespace Ralvenia.Tests.Devices
         }
 
         [Fact]
+        public void LiveVideoBringsNewImagesUntilStopped()
+        {
+            int images = 0;
+            this.service.ImageUpdated += (sender, e) => Interlocked.Increment(ref images);
+            this.service.Connect(VisionServer.Address.ToString());
+            this.service.LiveVideo(1);
+            WaitFor(() => Volatile.Read(ref images) >= 2);
+            this.service.StopLiveVideo();
+            WaitFor(() => !this.service.IsLive);
+            int stopped = Volatile.Read(ref images);
+            Thread.Sleep(200);
+
+            Assert.Empty(this.errors);
+            Assert.Equal(stopped, Volatile.Read(ref images));
+        }
+
+        [Fact]
         public void FileManagerBacksUpVisionServerFiles()
         {
             string backup = Path.Combine(Path.GetTempPath(), "RalveniaVisionBackup-" + Guid.NewGuid().ToString("N"));

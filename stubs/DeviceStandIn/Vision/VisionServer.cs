@@ -414,6 +414,11 @@ namespace DeviceStandIn.Vision
 				case "image" when !set:
 					if (camera == null)
 						return ErrorCodes.InvalidCameraConfiguration;
+					// While live each read takes a new image; while a process runs continuously each read runs it.
+					if (camera.Number == this.liveCamera)
+						CameraProperty(true, "acquire", ref value);
+					else
+						Array.ForEach(ToolsOf(this.continuousProcess) ?? new VisionTool[0], Run);
 					value = Convert.ToBase64String(camera.Bitmap());
 					return ErrorCodes.Success;
 				case "autothreshold" when !set:

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
 using Ralvenia.Common.Communication.Protocols.PVComm.VisionServer;
 using Ralvenia.Common.Communication.Protocols.PVRemote.Client;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm.CustomProperties;
@@ -27,6 +28,9 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         /// <summary>Port of the server's remote protocol.</summary>
         public const int DefaultPort = 1450;
 
+        /// <summary>Milliseconds between two reads while live.</summary>
+        private const int LiveReadInterval = 40;
+
         private readonly ILanguageService languageService;
         private readonly ILogService logService;
         private readonly ILogSource logSource;
@@ -35,6 +39,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         private readonly object connectionLock = new object();
         private ClientConnectionRemote connection;
         private volatile bool cancelRequested;
+        private int liveRun;
 
         private string connectedAddress = string.Empty;
         private bool isLive;
@@ -149,9 +154,9 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
 
         public void AcquireImage(int cameraNumber) => this.Request(() => { this.Set("camera.acquire", cameraNumber); this.ReadImage(cameraNumber); });
 
-        public void LiveVideo(int cameraNumber) => this.Request(() => { this.Set("system.live", cameraNumber); this.IsLive = true; });
+        public void LiveVideo(int cameraNumber) => this.Request(() => { this.Set("system.live", cameraNumber); this.IsLive = true; this.ReadLive(++this.liveRun, () => this.ReadImage(cameraNumber)); });
 
-        public void ContinuousProcess(string processName) => this.Request(() => { this.Set("system.continuous", processName); this.IsLive = true; });
+        public void ContinuousProcess(string processName) => this.Request(() => { this.Set("system.continuous", processName); this.IsLive = true; this.ReadLive(++this.liveRun, () => this.ReadProcess(processName)); });
 
         public void StopLiveVideo() => this.Request(() => { this.Set("system.live", -1); this.IsLive = false; });
 
@@ -501,6 +506,18 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
                 this.ReadImage(cameraNumber);
             foreach (VisionProcessTool tool in tools)
                 this.ReportResults(tool.VisionTool.InstanceName, processName + "." + tool.VisionTool.InstanceName);
+        }
+
+        /// <summary>
+        /// Reads now and again every <see cref="LiveReadInterval"/> ms, each read a request of its own so other
+        /// requests go between them, until live video stops or another live run starts.
+        /// </summary>
+        private void ReadLive(int run, Action read)
+        {
+            if (!this.IsLive || run != this.liveRun)
+                return;
+            read();
+            Task.Delay(LiveReadInterval).ContinueWith(t => this.Request(() => this.ReadLive(run, read)));
         }
 
         /// <summary>Stores a tool's results and raises <see cref="ResultsDetected"/>.</summary>
