@@ -42,6 +42,8 @@ namespace Ralvenia.Tests.Devices
         [Fact]
         public void ConnectsLoadsProjectRunsProcessAndReadsResult()
         {
+            RemoteCamera shownCamera = null;
+            this.service.ImageUpdated += (sender, e) => shownCamera = e.Camera;
             this.service.Connect(VisionServer.Address.ToString());
             var helper = new VisionProjectClientHelper(this.service);
             helper.ClearActiveProject();
@@ -64,6 +66,44 @@ namespace Ralvenia.Tests.Devices
             Assert.Equal(12.5f, Assert.Single(results).Xpos);
             VisionExecutionResult shown = Assert.Single(this.service.VisionToolInstances.Single(t => t.InstanceName == "Fiducial1").Results);
             Assert.Equal(12.5, shown.XPosition);
+            Assert.NotEmpty(shownCamera.CameraImage);
+        }
+
+        [Fact]
+        public void ToolPropertyEditReachesServer()
+        {
+            this.service.Connect(VisionServer.Address.ToString());
+            var helper = new VisionProjectClientHelper(this.service);
+            helper.ClearActiveProject();
+            helper.CreateAcquisitionTool(1, "Acquire1");
+
+            // The Tool Properties window binds the typed value two-way.
+            VisionToolInstanceProperty brightness = this.service.VisionToolInstances.Single().GetProperty("brightness");
+            brightness.CurrentValueAsInt32 = 90;
+            WaitFor(() => !brightness.IsUpdating);
+            this.service.Disconnect();
+            this.service.Connect(VisionServer.Address.ToString());
+            WaitFor(() => this.service.VisionToolInstances.Length == 1);
+
+            Assert.Empty(this.errors);
+            Assert.Equal(90, this.service.VisionToolInstances.Single().GetProperty("brightness").CurrentValueAsInt32);
+        }
+
+        [Fact]
+        public void LiveVideoBringsNewImagesUntilStopped()
+        {
+            int images = 0;
+            this.service.ImageUpdated += (sender, e) => Interlocked.Increment(ref images);
+            this.service.Connect(VisionServer.Address.ToString());
+            this.service.LiveVideo(1);
+            WaitFor(() => Volatile.Read(ref images) >= 2);
+            this.service.StopLiveVideo();
+            WaitFor(() => !this.service.IsLive);
+            int stopped = Volatile.Read(ref images);
+            Thread.Sleep(200);
+
+            Assert.Empty(this.errors);
+            Assert.Equal(stopped, Volatile.Read(ref images));
         }
 
         [Fact]

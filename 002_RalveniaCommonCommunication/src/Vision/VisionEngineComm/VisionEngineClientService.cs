@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
 using Ralvenia.Common.Communication.Protocols.PVComm.VisionServer;
 using Ralvenia.Common.Communication.Protocols.PVRemote.Client;
 using Ralvenia.Common.Communication.Vision.VisionEngineComm.CustomProperties;
@@ -27,6 +28,9 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         /// <summary>Port of the server's remote protocol.</summary>
         public const int DefaultPort = 1450;
 
+        /// <summary>Milliseconds between two reads while live.</summary>
+        private const int LiveReadInterval = 40;
+
         private readonly ILanguageService languageService;
         private readonly ILogService logService;
         private readonly ILogSource logSource;
@@ -35,6 +39,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         private readonly object connectionLock = new object();
         private ClientConnectionRemote connection;
         private volatile bool cancelRequested;
+        private int liveRun;
 
         private string connectedAddress = string.Empty;
         private bool isLive;
@@ -149,9 +154,9 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
 
         public void AcquireImage(int cameraNumber) => this.Request(() => { this.Set("camera.acquire", cameraNumber); this.ReadImage(cameraNumber); });
 
-        public void LiveVideo(int cameraNumber) => this.Request(() => { this.Set("system.live", cameraNumber); this.IsLive = true; });
+        public void LiveVideo(int cameraNumber) => this.Request(() => { this.Set("system.live", cameraNumber); this.IsLive = true; this.ReadLive(++this.liveRun, () => this.ReadImage(cameraNumber)); });
 
-        public void ContinuousProcess(string processName) => this.Request(() => { this.Set("system.continuous", processName); this.IsLive = true; });
+        public void ContinuousProcess(string processName) => this.Request(() => { this.Set("system.continuous", processName); this.IsLive = true; this.ReadLive(++this.liveRun, () => this.ReadProcess(processName)); });
 
         public void StopLiveVideo() => this.Request(() => { this.Set("system.live", -1); this.IsLive = false; });
 
@@ -268,17 +273,8 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
 
         public void DeleteVisionProcess(string processName) => this.Request(() => { this.Set("system.deleteprocess", processName); this.ReadProjectState(); });
 
-        /// <summary>Runs a process and reports the results of each of its tools.</summary>
-        public void RunVisionProcess(string processName)
-        {
-            this.Request(() =>
-            {
-                this.Connection().Run(processName);
-                VisionProcess process = this.VisionProcesses.FirstOrDefault(p => p.ProcessName == processName);
-                foreach (VisionProcessTool tool in process?.VisionTools ?? new VisionProcessTool[0])
-                    this.ReportResults(tool.VisionTool.InstanceName, processName + "." + tool.VisionTool.InstanceName);
-            });
-        }
+        /// <summary>Runs a process and reads the images of its cameras and the results of each of its tools.</summary>
+        public void RunVisionProcess(string processName) => this.Request(() => { this.Connection().Run(processName); this.ReadProcess(processName); });
 
         /// <summary>Reads the last results of a process without running it.</summary>
         public void GetProcessResults(string processName, Action<PvResults[]> notifier)
@@ -436,7 +432,11 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
                 var properties = this.GetList(name + ".properties").Select(p => new VisionToolInstanceProperty(
                     this.languageService, this.logService, type, p, this.Get<string>(name + "." + p), this.Get<string>(name + "." + p + ".info"),
                     this.CreateHandler(p, name))).ToArray();
-                tools.Add(new VisionToolInstance(this.languageService, this.logService, name, type, this.Get<int>(name + ".cameranumber"), properties));
+                var tool = new VisionToolInstance(this.languageService, this.logService, name, type, this.Get<int>(name + ".cameranumber"), properties);
+                // A value set through the property's typed views (the Tool Properties window binds them) is sent to the server.
+                foreach (VisionToolInstanceProperty property in properties)
+                    property.PropertyChanged += (sender, e) => this.UpdateProperty(tool, property);
+                tools.Add(tool);
             }
             this.VisionToolInstances = tools.ToArray();
 
@@ -494,7 +494,30 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         private void RunAndReport(string runName, string toolName)
         {
             this.Connection().Run(runName);
+            this.ReadImage(this.VisionToolInstances.FirstOrDefault(t => t.InstanceName == toolName)?.CameraNumber ?? 0);
             this.ReportResults(toolName, toolName);
+        }
+
+        /// <summary>Reads the images of a process's cameras and the results of each of its tools.</summary>
+        private void ReadProcess(string processName)
+        {
+            VisionProcessTool[] tools = this.VisionProcesses.FirstOrDefault(p => p.ProcessName == processName)?.VisionTools ?? new VisionProcessTool[0];
+            foreach (int cameraNumber in tools.Select(t => t.VisionTool.CameraNumber).Distinct())
+                this.ReadImage(cameraNumber);
+            foreach (VisionProcessTool tool in tools)
+                this.ReportResults(tool.VisionTool.InstanceName, processName + "." + tool.VisionTool.InstanceName);
+        }
+
+        /// <summary>
+        /// Reads now and again every <see cref="LiveReadInterval"/> ms, each read a request of its own so other
+        /// requests go between them, until live video stops or another live run starts.
+        /// </summary>
+        private void ReadLive(int run, Action read)
+        {
+            if (!this.IsLive || run != this.liveRun)
+                return;
+            read();
+            Task.Delay(LiveReadInterval).ContinueWith(t => this.Request(() => this.ReadLive(run, read)));
         }
 
         /// <summary>Stores a tool's results and raises <see cref="ResultsDetected"/>.</summary>
