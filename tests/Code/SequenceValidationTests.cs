@@ -2,6 +2,7 @@ using System.Linq;
 using Ralvenia.Common.Code.DataTypes.Sequence;
 using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Code.Statements.Definition.Inputs;
+using Ralvenia.Common.Code.Statements.Instances;
 using Ralvenia.Common.Code.Statements.Standard.Conditionals;
 using Ralvenia.Common.Code.Statements.Standard.Motion;
 using Xunit;
@@ -17,8 +18,14 @@ namespace Ralvenia.Tests.Code
             return validator.Errors;
         }
 
-        private static void AddIf(CodeTestContext context) =>
-            context.Add(IfStatement.Statement_Identifier).SetInputArgument(ConditionalStatementBase.Argument_Condition, context.Condition("count", 3));
+        private static void AddIf(CodeTestContext context) => AddConditional(context, IfStatement.Statement_Identifier);
+
+        private static StatementInstance AddConditional(CodeTestContext context, string identifier)
+        {
+            var instance = context.Add(identifier);
+            instance.SetInputArgument(ConditionalStatementBase.Argument_Condition, context.Condition("count", 3));
+            return instance;
+        }
 
         [Fact]
         public void IfWithoutEnd_IsReportedAsMissingEnd()
@@ -51,6 +58,32 @@ namespace Ralvenia.Tests.Code
             context.Add(EndStatement.Statement_Identifier);
 
             Assert.Empty(Validate(context));
+        }
+
+        [Fact]
+        public void SelectCase_ClosesNestedBlocksAndCountsThemAsStatementsOfTheirCase()
+        {
+            // A disabled If...End inside the first case is closed by its own End.
+            var context = new CodeTestContext();
+            context.Add(SelectStatement.Statement_Identifier);
+            AddConditional(context, CaseStatement.Statement_Identifier);
+            AddConditional(context, IfStatement.Statement_Identifier).Disabled = true;
+            context.Add(EndStatement.Statement_Identifier).Disabled = true;
+            AddConditional(context, CaseStatement.Statement_Identifier);
+            context.Add(EndStatement.Statement_Identifier);
+
+            Assert.Empty(Validate(context));
+
+            // An If...End in a disabled case before the first enabled one falls directly under the select.
+            var nested = new CodeTestContext();
+            nested.Add(SelectStatement.Statement_Identifier);
+            AddConditional(nested, CaseStatement.Statement_Identifier).Disabled = true;
+            var ifInstance = AddConditional(nested, IfStatement.Statement_Identifier);
+            nested.Add(EndStatement.Statement_Identifier);
+            AddConditional(nested, CaseStatement.Statement_Identifier);
+            nested.Add(EndStatement.Statement_Identifier);
+
+            Assert.Same(ifInstance, Assert.IsType<SelectInstructionCountValidationError>(Assert.Single(Validate(nested))).Instance);
         }
 
         [Fact]

@@ -316,6 +316,8 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence
                         case "GPL_Value":
                         case "GPL_Else":
                         case "GPL_Case":
+                            if (instance.StatementIdentifier != "GPL_Case" && IsTopStatement(instances, "GPL_Value", "GPL_Case"))
+                                countStatments[instances.Peek()].Add(instance);
                             instances.Push(instance);
                             countStatments.Add(instance, new List<StatementInstance>());
                             break;
@@ -323,12 +325,9 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence
                             // GPL_Value conditionals are emptied out at the GPL_Case or GPL_Else level
                             if (IsTopStatement(instances, "GPL_Else"))
                             {
-                                // The end itself is never a key here, so this removal does
-                                // nothing.
-                                countStatments.Remove(instance);
-
                                 StatementInstance elseInstance = instances.Pop();
                                 countStatments.Remove(elseInstance);
+                                countStatments.Remove(instances.Pop());
                             }
                             else if (IsTopStatement(instances, "GPL_Case"))
                             {
@@ -407,6 +406,8 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence
                                 foreach (var c in statements)
                                     countStatments.Remove(c);
                             }
+                            else
+                                countStatments.Remove(instances.Pop());
 
                             break;
                         default:
