@@ -309,18 +309,14 @@ namespace Ralvenia.Common.Communication.Managers.TCS
 			builder.CreateCommand("locZClearance", "StationZClearance", 2);
 			builder.CreateCommand("locConfig", "StationConfiguration", 2);
 			builder.CreateCommand("DestC", "CartesianDestination", 1);
-			// The name "DestC" is registered for both the Cartesian and the joint destination;
-			// prefix matching returns whichever comes first.
-			builder.CreateCommand("DestC", "JointDestination", 1);
+			builder.CreateCommand("DestJ", "JointDestination", 1);
 			builder.CreateCommand("HereJ", "TeachJoint", 1);
 			builder.CreateCommand("HereC", "TeachCartesian", 1);
 			builder.CreateCommand("where", "Where", 0);
 			builder.CreateCommand("wherec", "WhereCartesian", 0);
 			builder.CreateCommand("wherej", "WhereJoint", 0);
-			// The same name registered twice is harmless for AllTextCommands, because names are
-			// made distinct there.
 			builder.CreateCommand("Speed", "ProfileSpeed", 2);
-			builder.CreateCommand("Speed", "ProfileSpeed2", 2);
+			builder.CreateCommand("Speed2", "ProfileSpeed2", 2);
 			builder.CreateCommand("Accel", "ProfileAcceleration", 2);
 			builder.CreateCommand("AccRamp", "ProfileAccelerationRamp", 2);
 			builder.CreateCommand("Decel", "ProfileDeceleration", 2);
