@@ -1,10 +1,12 @@
 using System;
 using System.Linq;
 using Ralvenia.Common.Code.DataTypes.Conditions;
+using Ralvenia.Common.Code.DataTypes.Gpl;
 using Ralvenia.Common.Code.DataTypes.Sequence;
 using Ralvenia.Common.Code.Generation;
 using Ralvenia.Common.Code.Statements.Standard.Conditionals;
 using Ralvenia.Common.Code.Statements.Standard.Motion;
+using Ralvenia.Common.Code.Statements.Standard.Vision;
 using Ralvenia.Common.Core.Naming;
 using Xunit;
 
@@ -82,6 +84,24 @@ namespace Ralvenia.Tests.Code
             Assert.Contains("' Motion_DoMove(0, 0, P1, Fast, True)", lines);
             Assert.DoesNotContain("Motion_DoMove(0, 0, P1, Fast, True)", lines);
             Assert.Contains("End If", lines);
+        }
+
+        [Fact]
+        public void GetVisionLocationInFrameNoOffsetMode_CopiesTheResultIntoTheFrame()
+        {
+            var context = new CodeTestContext();
+            var getLocation = context.Add(GetVisionLocationStatement.Statement_Identifier);
+            getLocation.SetInputArgument(GetVisionLocationStatement.Argument_LocationMode, VisionLocationMode.FrameNoOffset);
+            getLocation.SetInputArgument(GetVisionLocationStatement.Argument_VisionProcess, new VisionProcessLink(context.Language, context.Log) { Name = "Find" });
+            getLocation.SetInputArgument(GetVisionLocationStatement.Argument_VisionTool, new VisionToolLink(context.Language, context.Log) { Name = "Part" });
+            getLocation.SetInputArgument(GetVisionLocationStatement.Argument_PickingSurfaceLocation, context.Location("Surface"));
+            getLocation.SetInputArgument(GetVisionLocationStatement.Argument_Frame, new GplFrameLink(context.Language, context.Log) { Name = "Tray" });
+
+            var lines = Generate(context, out _).Select(l => l.Trim()).ToArray();
+
+            var load = IndexOf(lines, "targetLocation = Vision_LoadResult(1, \"Find\", \"Part\", 1, Nothing, Surface)");
+            Assert.True(load >= 0, string.Join("\n", lines));
+            Assert.Equal("Tray.Loc.XYZ(targetLocation.X, targetLocation.Y, targetLocation.Z, targetLocation.Yaw, targetLocation.Pitch, targetLocation.Roll)", lines[load + 1]);
         }
 
         [Fact]

@@ -57,8 +57,8 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Generators
          segment.Lines.Add(locationName + " = Vision_LoadResult(" + cameraNumber + ", \"" + process.Name +
             "\", \"" + tool.Name + "\", " + resultIndex + ", " + offset + ", " + pickingSurfaceLocation.Name + ")");
 
-         // Unlike the stereo generator, FrameNoOffset has no case here, so in that mode the result
-         // stays in the local and is never copied anywhere.
+         // FrameNoOffset writes into the frame's Loc, just as Frame does, but it passes Nothing as
+         // the offset.
          switch (mode)
          {
             case VisionLocationMode.LocationNoOffset:
@@ -70,6 +70,7 @@ namespace Ralvenia.Common.Code.Statements.Standard.Vision.Generators
                break;
 
             case VisionLocationMode.Frame:
+            case VisionLocationMode.FrameNoOffset:
                GplFrameLink frame = statementInstance.GetInputArgument<GplFrameLink>(GetVisionLocationStatement.Argument_Frame);
                segment.Lines.Add(frame.Name + ".Loc.XYZ(" + locationName + ".X, " + locationName + ".Y, " + locationName + ".Z, " +
                   locationName + ".Yaw, " + locationName + ".Pitch, " + locationName + ".Roll)");
