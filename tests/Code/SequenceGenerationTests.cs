@@ -3,11 +3,14 @@ using System.Linq;
 using Ralvenia.Common.Code.DataTypes.Conditions;
 using Ralvenia.Common.Code.DataTypes.Gpl;
 using Ralvenia.Common.Code.DataTypes.Sequence;
+using Ralvenia.Common.Code.DataTypes.Sequence.States;
 using Ralvenia.Common.Code.Generation;
+using Ralvenia.Common.Code.Processes.PickPlace;
 using Ralvenia.Common.Code.Statements.Standard.Conditionals;
 using Ralvenia.Common.Code.Statements.Standard.Motion;
 using Ralvenia.Common.Code.Statements.Standard.Vision;
 using Ralvenia.Common.Core.Naming;
+using Ralvenia.Common.Core.Util;
 using Xunit;
 
 namespace Ralvenia.Tests.Code
@@ -105,6 +108,20 @@ namespace Ralvenia.Tests.Code
         }
 
         [Fact]
+        public void SampleWithDumpPosition_MovesThereWithTheDumpProfile()
+        {
+            var context = new CodeTestContext();
+            var settings = new PickPlaceApplicationSampleSettings(context.Language, context.Log, new GplNameService());
+            settings.InitialPositionProperties.SafePosition = new GplTransform(0, 0, 100);
+            settings.InitialPositionProperties.UseDumpPosition = true;
+            new SampleCommand(context, settings).FillInitialState(context.Sequence.States[0]);
+
+            var lines = Generate(context, out _).Select(l => l.Trim()).ToArray();
+
+            Assert.Contains("Motion_DoMove(0, 0, dump_location, dump_profile, True)", lines);
+        }
+
+        [Fact]
         public void Variables_GetUniqueNamesAndOutputReferencesUseThem()
         {
             var context = new CodeTestContext();
@@ -123,6 +140,20 @@ namespace Ralvenia.Tests.Code
             Assert.Contains("Dim loopCount2 As Integer", lines);
             Assert.Contains("If (loopCount = 2) Then", lines);
             Assert.Equal(new[] { "End If", "Next", "Next" }, lines.Where(l => l == "End If" || l == "Next"));
+        }
+
+        /// <summary>
+        /// The pick-and-place sample's generate command, filling a start state on its own; the
+        /// steps that need the project and the managers are not run.
+        /// </summary>
+        private sealed class SampleCommand : PickPlaceGenerateCommand
+        {
+            public SampleCommand(CodeTestContext context, PickPlaceApplicationSampleSettings settings)
+                : base(context.Language, context.Log, context.Registry, null, null, null, null, null, null, null, settings)
+            {
+            }
+
+            public void FillInitialState(ISequenceState state) => UpdateInitialState(state);
         }
     }
 }

@@ -188,9 +188,7 @@ namespace Ralvenia.Common.Code.Processes
 				moveToDumpStatement = statementRegistry.CreateStatement<MoveStatement>();
 				moveToDumpStatement.SetInputArgument("Mode", MoveMode.Move);
 				moveToDumpStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(initialPositionProperties.DumpPositionName));
-				// The dump move reuses the safe profile, not DumpProfileName, although that
-				// profile is still written to the gpo file.
-				moveToDumpStatement.SetInputArgument("Profile", CreateLinkableType<GplProfileLink>(initialPositionProperties.SafeProfileName));
+				moveToDumpStatement.SetInputArgument("Profile", CreateLinkableType<GplProfileLink>(initialPositionProperties.DumpProfileName));
 				state.AddStatement(moveToDumpStatement);
 				openGripperStatement = statementRegistry.CreateStatement<GripperStatement>();
 				openGripperStatement.SetInputArgument("Mode", GripperMode.Open);
