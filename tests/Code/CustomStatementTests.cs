@@ -41,6 +41,28 @@ namespace Ralvenia.Tests.Code
         }
 
         [Fact]
+        public void NewerDefinitionOfTheSameIdentifier_ReplacesTheListedOne()
+        {
+            var context = new CodeTestContext();
+            var manager = new CustomStatementDefinitionManager(context.Language, context.Log, context.Registry, CodeTestContext.TempFolder());
+            var definition = new CustomStatementDefinition(context.Language, context.Log) { Name = "Glue", Author = "A", Description = "D" };
+            manager.AddCustomStatementDefinition(definition);
+
+            var newer = Newer(context, definition);
+            manager.AddCustomStatementDefinition(newer);
+
+            Assert.Same(newer, Assert.Single(manager.Definitions));
+        }
+
+        /// <summary>A copy of the definition, as an imported archive brings it, one version on.</summary>
+        private static CustomStatementDefinition Newer(CodeTestContext context, CustomStatementDefinition definition)
+        {
+            var newer = CustomStatementDefinition.Deserialize(context.Language, context.Log, CustomStatementDefinition.Serialize(definition));
+            newer.VersionNumber = definition.VersionNumber + 1;
+            return newer;
+        }
+
+        [Fact]
         public void UnreadableFile_IsSkippedAndTheOthersLoad()
         {
             var context = new CodeTestContext();

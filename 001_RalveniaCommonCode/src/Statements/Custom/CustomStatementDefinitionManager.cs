@@ -94,7 +94,8 @@ namespace Ralvenia.Common.Code.Statements.Custom
 
         /// <summary>
         /// Adds or replaces: an already registered identifier is unregistered and registered again,
-        /// otherwise it is added to the collection. The file is written last.
+        /// and its definition replaced in the collection, otherwise it is added to the collection.
+        /// The file is written last.
         /// </summary>
         public void AddCustomStatementDefinition(CustomStatementDefinition customStatementDefinition)
         {
@@ -104,6 +105,7 @@ namespace Ralvenia.Common.Code.Statements.Custom
             {
                 // Existing, so remove it
                 statementRegistry.UnregisterStatement(definition);
+                customStatementDefinitions[customStatementDefinitions.FindIndex(d => d.Identifier == customStatementDefinition.Identifier)] = customStatementDefinition;
             }
             else
             {
