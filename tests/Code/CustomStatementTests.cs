@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Ralvenia.Common.Code.DataTypes.Sequence.Versioning;
 using Ralvenia.Common.Code.Statements.Custom;
 using Ralvenia.Common.Code.Statements.Custom.Definition;
 using Ralvenia.Common.Code.Statements.Registry;
@@ -52,6 +53,27 @@ namespace Ralvenia.Tests.Code
             manager.AddCustomStatementDefinition(newer);
 
             Assert.Same(newer, Assert.Single(manager.Definitions));
+        }
+
+        [Fact]
+        public void SequenceUpdatedToAVersionWithoutAnOutput_LosesThatOutputAndKeepsItsInputs()
+        {
+            var context = new CodeTestContext();
+            var manager = new CustomStatementDefinitionManager(context.Language, context.Log, context.Registry, CodeTestContext.TempFolder());
+            var definition = new CustomStatementDefinition(context.Language, context.Log) { Name = "Glue", Author = "A", Description = "D" };
+            definition.AddInput("Result", "Previous result", CustomInputArgumentType.Double, "@RESULT@");
+            definition.AddOutput(new CustomStatementOutputDefinition { Identifier = "Result", Name = "Result", ArgumentType = CustomOutputArgumentType.Double });
+            definition.AddOutput(new CustomStatementOutputDefinition { Identifier = "Other", Name = "Other", ArgumentType = CustomOutputArgumentType.Double });
+            manager.AddCustomStatementDefinition(definition);
+            var instance = context.Add(definition.Identifier);
+
+            var newer = Newer(context, definition);
+            newer.RemoveOutput(newer.Outputs.Single(o => o.Identifier == "Result"));
+            manager.AddCustomStatementDefinition(newer);
+            new SequenceVersionManager(context.Registry, context.Sequence).Update();
+
+            Assert.Equal(new[] { "Other" }, instance.OutputArguments.Select(o => o.OutputIdentifier));
+            Assert.Equal(new[] { "Result" }, instance.InputArguments.Select(i => i.InputIdentifier));
         }
 
         /// <summary>A copy of the definition, as an imported archive brings it, one version on.</summary>

@@ -141,7 +141,7 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.Versioning
         }
 
         /// <summary>
-        /// Output identifiers missing from the definition are collected. The new identifiers are
+        /// Output identifiers missing from the definition are removed. The new identifiers are
         /// appended without an initializer.
         /// </summary>
         private void AlignOutputArgumentNames(StatementDefinitionBase statement, StatementInstance instruction)
@@ -154,10 +154,10 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.Versioning
 
             foreach (var argument in intersection)
             {
-                var arg = instruction.InputArguments.FirstOrDefault(oa => oa.InputIdentifier == argument);
+                var arg = instruction.OutputArguments.FirstOrDefault(oa => oa.OutputIdentifier == argument);
                 if (arg != null)
                 {
-                    instruction.RemoveInputArgument(arg);
+                    instruction.RemoveOutputArgument(arg);
                 }
             }
 
