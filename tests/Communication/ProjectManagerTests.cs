@@ -5,6 +5,8 @@ using System.Text;
 using System.Threading;
 using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Managers.Projects;
+using Ralvenia.Common.Communication.Managers.Projects.DataManagement;
+using Ralvenia.Common.Communication.Managers.Projects.Variables;
 using Ralvenia.Common.Communication.Protocols.GplComm;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Core.Logging;
@@ -117,6 +119,39 @@ namespace Ralvenia.Tests.Communication
             manager.UnlinkRepository(linked);
             Assert.DoesNotContain(linked, manager.Repositories);
             Assert.True(manager.DoesProjectExist(fixedRepository, "Nothing") == false);
+        }
+
+        [Fact]
+        public void InsertedArrayElement_MarksTheFileAndReportsItsChanges()
+        {
+            GpoDataManager data = this.OpenDataFile(out GplProject project, out GplFile file);
+            var element = new LocationData(file.Name) { Name = "P", IsArray = true };
+            GplProjectData modified = null;
+            data.DataModified += (p, f, item, property) => modified = item;
+
+            data.InsertArrayData(project, file, 0, element);
+            Assert.True(file.IsModified);
+            element.Text = "Moved";
+            Assert.Same(element, modified);
+        }
+
+        /// <summary>A saved project with an empty data file, referenced by a GpoDataManager over the same ProjectManager.</summary>
+        private GpoDataManager OpenDataFile(out GplProject project, out GplFile file)
+        {
+            ProjectManager manager = this.CreateManager("Cache");
+            ProjectRepository repository = manager.LinkLocalRepository("Work", Path.Combine(this.root, "Repo"));
+            manager.CreateNewProject(repository, "Demo");
+            WaitIdle(manager);
+            project = repository.Projects.Single();
+            manager.AddProjectFile(project, "Data.gpo", Encoding.ASCII.GetBytes("Module Data\r\nEnd Module"));
+            manager.SaveProject(project);
+            WaitIdle(manager);
+            file = project.GetFile("Data.gpo");
+            Assert.False(file.IsModified);
+
+            var data = new GpoDataManager(new LanguageService(new LogService()), new LogService(), manager, manager.Controller);
+            data.ReferenceFile(project, file);
+            return data;
         }
 
         private ProjectManager CreateManager(string cacheName)

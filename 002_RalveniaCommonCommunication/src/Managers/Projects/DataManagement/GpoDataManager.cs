@@ -125,7 +125,10 @@ namespace Ralvenia.Common.Communication.Managers.Projects.DataManagement
             // e.g. three entries get Index 0, 1, 2.
             ReIndexArrayVariables(fileHandle, dataItem);
 
+            dataItem.PropertyChanged += Item_PropertyChanged;
             DataAdded?.Invoke(project, file, [dataItem]);
+
+            file.IsModified = true;
         }
 
         public void DeleteArrayData(GplProject project, GplFile file, GplProjectData dataItem)
