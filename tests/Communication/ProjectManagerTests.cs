@@ -135,6 +135,18 @@ namespace Ralvenia.Tests.Communication
             Assert.Same(element, modified);
         }
 
+        [Fact]
+        public void LocationDescriptionWithParenthesis_IsReadBackWhole()
+        {
+            GpoDataManager data = this.OpenDataFile(out GplProject project, out GplFile file);
+            data.AddData(project, file, new LocationData(file.Name) { Name = "Pick", Text = "Pick (left)" });
+            data.SaveFile(project, file);
+            data.DereferenceFile(project, file);
+
+            data.ReferenceFile(project, file);
+            Assert.Equal("Pick (left)", Assert.IsType<LocationData>(Assert.Single(data.GetProjectData(project, file))).Text);
+        }
+
         /// <summary>A saved project with an empty data file, referenced by a GpoDataManager over the same ProjectManager.</summary>
         private GpoDataManager OpenDataFile(out GplProject project, out GplFile file)
         {

@@ -231,7 +231,8 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables
 				if (varData.Length > 1)
 				{
 					// Splitting on both '=' and '(' means a value that contains '(' arrives in
-					// several parts. The refframe case below rejoins them.
+					// several parts. The refframe case below rejoins them; the text case splits on
+					// '=' only.
 					string[] name = varData[1].Split(['=', '(']);
 
 					int BeginPos;
@@ -307,7 +308,7 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables
 							location.Type = (LocationType)NumberUtils.ConvertToInteger(name[1]);
 							break;
 						case "text":
-							location.Text = name[1].Trim();
+							location.Text = varData[1].Split('=')[1].Trim();
 							// Only the leading and trailing quote runs are removed. Quotes inside
 							// the text are kept.
 							location.Text = location.Text.TrimStart('"');
