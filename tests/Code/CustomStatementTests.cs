@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Ralvenia.Common.Code.DataTypes.Sequence.Versioning;
 using Ralvenia.Common.Code.Statements.Custom;
 using Ralvenia.Common.Code.Statements.Custom.Definition;
 using Ralvenia.Common.Code.Statements.Registry;
@@ -38,6 +39,49 @@ namespace Ralvenia.Tests.Code
             reloaded.RemoveCustomStatementDefinition(loaded);
             Assert.Empty(registry.Statements);
             Assert.Empty(Directory.GetFiles(folder));
+        }
+
+        [Fact]
+        public void NewerDefinitionOfTheSameIdentifier_ReplacesTheListedOne()
+        {
+            var context = new CodeTestContext();
+            var manager = new CustomStatementDefinitionManager(context.Language, context.Log, context.Registry, CodeTestContext.TempFolder());
+            var definition = new CustomStatementDefinition(context.Language, context.Log) { Name = "Glue", Author = "A", Description = "D" };
+            manager.AddCustomStatementDefinition(definition);
+
+            var newer = Newer(context, definition);
+            manager.AddCustomStatementDefinition(newer);
+
+            Assert.Same(newer, Assert.Single(manager.Definitions));
+        }
+
+        [Fact]
+        public void SequenceUpdatedToAVersionWithoutAnOutput_LosesThatOutputAndKeepsItsInputs()
+        {
+            var context = new CodeTestContext();
+            var manager = new CustomStatementDefinitionManager(context.Language, context.Log, context.Registry, CodeTestContext.TempFolder());
+            var definition = new CustomStatementDefinition(context.Language, context.Log) { Name = "Glue", Author = "A", Description = "D" };
+            definition.AddInput("Result", "Previous result", CustomInputArgumentType.Double, "@RESULT@");
+            definition.AddOutput(new CustomStatementOutputDefinition { Identifier = "Result", Name = "Result", ArgumentType = CustomOutputArgumentType.Double });
+            definition.AddOutput(new CustomStatementOutputDefinition { Identifier = "Other", Name = "Other", ArgumentType = CustomOutputArgumentType.Double });
+            manager.AddCustomStatementDefinition(definition);
+            var instance = context.Add(definition.Identifier);
+
+            var newer = Newer(context, definition);
+            newer.RemoveOutput(newer.Outputs.Single(o => o.Identifier == "Result"));
+            manager.AddCustomStatementDefinition(newer);
+            new SequenceVersionManager(context.Registry, context.Sequence).Update();
+
+            Assert.Equal(new[] { "Other" }, instance.OutputArguments.Select(o => o.OutputIdentifier));
+            Assert.Equal(new[] { "Result" }, instance.InputArguments.Select(i => i.InputIdentifier));
+        }
+
+        /// <summary>A copy of the definition, as an imported archive brings it, one version on.</summary>
+        private static CustomStatementDefinition Newer(CodeTestContext context, CustomStatementDefinition definition)
+        {
+            var newer = CustomStatementDefinition.Deserialize(context.Language, context.Log, CustomStatementDefinition.Serialize(definition));
+            newer.VersionNumber = definition.VersionNumber + 1;
+            return newer;
         }
 
         [Fact]
