@@ -269,7 +269,7 @@ namespace Ralvenia.Common.Code.Processes
 			project = destination.Projects.FirstOrDefault(p => string.Compare(p.Name, projectName, true) == 0);
 			// Removes the template files that CreateNewProject puts in, so that only the three
 			// generated files remain.
-			foreach (GplFile projectFile in project.Files)
+			foreach (GplFile projectFile in project.Files.ToArray())
 			{
 				projectManager.DeleteProjectFile(project, projectFile);
 				Wait(() => projectManager.IsBackgroundExecuting == false, 10000);
