@@ -20,7 +20,7 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Compilation
     /// Keeps the parse trees of the code files of registered projects. Files are parsed on a
     /// background task with the GPL language's parser, from the cache file or, for a file being
     /// edited, from the snapshot the editor hands over. <see cref="ProjectUpdated"/> is raised
-    /// after each parse.
+    /// after each parse, and at once when a project without code files is registered.
     /// </summary>
     public class ProjectCompilationHelper : IProjectCompilationHelper
     {
@@ -80,6 +80,11 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Compilation
             foreach (GplFile file in project.Files.Where(f => f.Kind == GplFileType.Code))
             {
                 Add(project, file);
+            }
+
+            if (!project.Files.Any(f => f.Kind == GplFileType.Code))
+            {
+                ProjectUpdated?.Invoke(project);
             }
         }
 
