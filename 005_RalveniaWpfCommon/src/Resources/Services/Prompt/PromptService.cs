@@ -87,7 +87,7 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Prompt
         {
             return string.Join("|", filters.Select((filter, i) =>
             {
-                string pattern = "*." + filterExtensions[i].TrimStart('*', '.');
+                string pattern = filterExtensions[i] == "*" ? "*.*" : "*." + filterExtensions[i].TrimStart('*', '.');
                 return Translate(filter) + " (" + pattern + ")|" + pattern;
             }));
         }
