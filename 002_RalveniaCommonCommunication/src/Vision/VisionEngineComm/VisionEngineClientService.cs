@@ -18,7 +18,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
     /// "run", "load project", "getallresults" and "property get/set" on the server's objects
     /// ("system", "camera", tools, processes, "classifierengine", "objectfinderengine").
     /// Requests run one at a time on a background executor; <see cref="IsRunning"/> is true
-    /// meanwhile and failures are reported through <see cref="ErrorDetected"/>. After each
+    /// until it has run and failures are reported through <see cref="ErrorDetected"/>. After each
     /// request that changes the project, the listings are read again.
     /// </summary>
     public class VisionEngineClientService : NotifierBase, IVisionEngineClientService
@@ -43,7 +43,6 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
 
         private string connectedAddress = string.Empty;
         private bool isLive;
-        private bool isRunning;
         private string engineVersion = string.Empty;
         private string activeProjectName = string.Empty;
         private bool isActiveProjectModified;
@@ -74,7 +73,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         public bool IsConnected => this.connection != null;
         public string ConnectedAddress { get => this.connectedAddress; private set => this.UpdateValue(value, ref this.connectedAddress); }
         public bool IsLive { get => this.isLive; private set => this.UpdateValue(value, ref this.isLive); }
-        public bool IsRunning { get => this.isRunning; private set => this.UpdateValue(value, ref this.isRunning); }
+        public bool IsRunning => this.executor.IsRunning;
         public string EngineVersion { get => this.engineVersion; private set => this.UpdateValue(value, ref this.engineVersion); }
         public string ActiveProjectName { get => this.activeProjectName; private set => this.UpdateValue(value, ref this.activeProjectName); }
         public bool IsActiveProjectModified { get => this.isActiveProjectModified; private set => this.UpdateValue(value, ref this.isActiveProjectModified); }
@@ -100,8 +99,8 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
             this.resultConverterFactory = resultConverterFactory;
             this.executor = new BackgroundExecutor(logService);
             this.executor.EnableQueue = true;
-            this.executor.ExecutionStarted = () => this.IsRunning = true;
-            this.executor.ExecutionCompleted = () => this.IsRunning = false;
+            this.executor.ExecutionStarted = () => this.OnPropertyChanged(nameof(IsRunning));
+            this.executor.ExecutionCompleted = () => this.OnPropertyChanged(nameof(IsRunning));
             this.executor.ErrorDetected = this.OnErrorDetected;
         }
 

@@ -51,6 +51,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Commands
                     if (saveFirst)
                     {
                         this.communicationService.SaveProject();
+                        this.Wait(() => !this.communicationService.IsRunning, 10000);
                     }
                 }
 
