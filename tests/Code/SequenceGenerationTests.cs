@@ -1,12 +1,15 @@
 using System;
 using System.Linq;
+using Ralvenia.Common.Code.DataTypes;
 using Ralvenia.Common.Code.DataTypes.Conditions;
 using Ralvenia.Common.Code.DataTypes.Gpl;
 using Ralvenia.Common.Code.DataTypes.Sequence;
 using Ralvenia.Common.Code.DataTypes.Sequence.States;
+using Ralvenia.Common.Code.DataTypes.Sequence.Transitions;
 using Ralvenia.Common.Code.Generation;
 using Ralvenia.Common.Code.Processes.PickPlace;
 using Ralvenia.Common.Code.Statements.Standard.Conditionals;
+using Ralvenia.Common.Code.Statements.Standard.General;
 using Ralvenia.Common.Code.Statements.Standard.Motion;
 using Ralvenia.Common.Code.Statements.Standard.Vision;
 using Ralvenia.Common.Core.Naming;
@@ -140,6 +143,42 @@ namespace Ralvenia.Tests.Code
             Assert.Contains("Dim loopCount2 As Integer", lines);
             Assert.Contains("If (loopCount = 2) Then", lines);
             Assert.Equal(new[] { "End If", "Next", "Next" }, lines.Where(l => l == "End If" || l == "Next"));
+        }
+
+        [Fact]
+        public void ErrorTransition_SavedAndLoaded_KeepsItsKindAndGeneratesItsErrorCheck()
+        {
+            var context = new CodeTestContext();
+            context.Run.AddUserTransition(new UserTransition(context.Language, context.Log)
+            {
+                Configuration = UserTransitionConfiguration.Error, ErrorCodes = new[] { -1042 }, Target = context.Sequence.States[0]
+            });
+
+            var loaded = (GplSequence)DataTypeBase.Deserialize(context.Language, context.Log, context.Sequence.Save(""));
+            new GplSequenceGenerator(new GplNameService(), context.Registry).Generate(loaded, out var text, out _);
+
+            Assert.Equal(UserTransitionConfiguration.Error, loaded.States[1].UserTransitions.Single().Configuration);
+            var lines = text.Split(Environment.NewLine).Select(l => l.Trim()).ToArray();
+            var check = IndexOf(lines, "If Error_Code = -1042 Then");
+            Assert.True(check > IndexOf(lines, "Private Sub State_Run()"), text);
+            Assert.Equal("CurrentState = 0", lines[check + 1]);
+        }
+
+        [Fact]
+        public void ForcedVariableName_AfterAnUnforcedDefault_KeepsItsNameAndTheOtherIsRenamed()
+        {
+            var context = new CodeTestContext();
+            foreach (var (variable, force) in new[] { ("a", false), ("b", true) })
+            {
+                var capture = context.Add(CaptureNumericVariableStatement.Statement_Identifier);
+                capture.SetInputArgument(CaptureNumericVariableStatement.Argument_Variable, new GplNumericVariableLink(context.Language, context.Log) { Name = variable });
+                capture.SetInputArgument(CaptureNumericVariableStatement.Argument_ForceVariableName, force);
+                capture.SetInputArgument(CaptureNumericVariableStatement.Argument_LocalReferenceName, "num");
+            }
+
+            var lines = Generate(context, out _).Select(l => l.Trim()).ToArray();
+
+            Assert.Equal(new[] { "Dim num2 As Double", "num2 = a", "Dim num As Double", "num = b" }, lines.Where(l => l.Contains("num")));
         }
 
         /// <summary>

@@ -191,11 +191,12 @@ namespace Ralvenia.Common.Code.Generation
         /// <summary>
         /// Gives each declared variable a name unique in the state Sub (base name, then base name
         /// with 2, 3, ...) unless it keeps its name as typed, and writes the names over the tokens
-        /// of its segment. Returns the names of the ^{id}^ output references.
+        /// of its segment. Names kept as typed are reserved first, so the others avoid them.
+        /// Returns the names of the ^{id}^ output references.
         /// </summary>
         private Dictionary<string, string> ResolveVariables(IEnumerable<GplCodeSegment> segments)
         {
-            var used = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            var used = new HashSet<string>(segments.SelectMany(s => s.Variables).Where(v => !v.ResolveName).Select(v => v.Name), StringComparer.OrdinalIgnoreCase);
             var references = new Dictionary<string, string>();
             foreach (var segment in segments)
             {

@@ -146,8 +146,9 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.Transitions
         /// <exception cref="ArgumentNullException"><paramref name="container"/> is <c>null</c>.</exception>
         public override void OnSave(SerializationContainer container, string prefix = "")
         {
-            // The base data is written after the error codes and conditions; OnLoad reads them in
-            // the same order.
+            // The base data is written after the configuration, error codes and conditions; OnLoad
+            // reads them in the same order.
+            container.Add(prefix + "Configuration").Add("Value", this.configuration);
             this.SaveErrorInformation(container, prefix);
             this.SaveConditionalInformation(container, prefix);
 
@@ -158,6 +159,8 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.Transitions
         /// <exception cref="ArgumentNullException"><paramref name="container"/> is <c>null</c>.</exception>
         public override void OnLoad(SerializationContainer container, string prefix = "")
         {
+            // A file without a configuration loads as Conditional.
+            this.Configuration = container.GetProperty(prefix + "Configuration")?.GetAttribute<UserTransitionConfiguration>("Value") ?? UserTransitionConfiguration.Conditional;
             this.LoadErrorInformation(container, prefix);
             this.LoadConditionalInformation(container, prefix);
 

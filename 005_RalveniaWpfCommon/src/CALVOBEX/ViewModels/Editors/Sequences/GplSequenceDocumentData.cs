@@ -45,6 +45,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Sequences
         private readonly SequenceDataManager sequenceDataManager;
         private readonly Action<GplProject, GplFile, int> openLineNumberHandler;
         private readonly ICommand generateSequenceCommand;
+        private readonly ExecutionManager executionManager;
 
         private readonly BackgroundMonitor backgroundMonitor;
         private readonly SequenceGplFileMonitor sequenceGplFileMonitor;
@@ -152,6 +153,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Sequences
 
             this.openLineNumberHandler = openLineNumberHandler;
             this.generateSequenceCommand = generateSequenceCommand;
+            this.executionManager = executionManager;
 
             Errors = new ExtendedObservableCollection<ValidationError>();
 
@@ -488,7 +490,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Sequences
         private void BackgroundMonitor()
         {
             MonitorForDifferences();
-            States.RuntimeInformation.PollExecutionState(IsProjectRunning, sequenceGplFileMonitor.GplFileName);
+            States.RuntimeInformation.PollExecutionState(IsProjectRunning, sequenceGplFileMonitor.GplFileName, executionManager.ExecutionState);
             
             if (IsProjectRunning)
             {

@@ -81,12 +81,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Sequences
         #region - Private Methods -
 
         /// <summary>
-        /// The program is the sequence-kind file whose base name is the sequence name, ignoring
-        /// case.
+        /// The program is the code-kind file whose base name is the sequence name, ignoring case:
+        /// the generated <name>.gpl.
         /// </summary>
         private void UpdateGplFile()
         {
-            var found = project.ProjectFiles.FirstOrDefault(p => string.Compare(p.BaseName, sequence.Name, true) == 0 && p.Kind == GplFileType.Sequence);
+            var found = project.ProjectFiles.FirstOrDefault(p => string.Compare(p.BaseName, sequence.Name, true) == 0 && p.Kind == GplFileType.Code);
             if (found == gplFile)
             {
                 return;

@@ -19,7 +19,7 @@ namespace Ralvenia.Common.Code.DataTypes.Interpreter
     /// <summary>
     /// Runtime view of one sequence: which state the controller is executing (or paused in) and
     /// which statements carry a breakpoint. Statements and program lines are joined through the
-    /// sequence's segment map, which only holds while the generated program is in sync.
+    /// sequence's segment map, which is replaced only when the program is generated.
     /// </summary>
     public class SequenceRuntimeInformation : PropertyNotifierBase
     {
@@ -28,7 +28,6 @@ namespace Ralvenia.Common.Code.DataTypes.Interpreter
         private readonly GplProject project;
         private readonly GplSequence sequence;
         private readonly ExecutionState executionState;
-        private readonly Func<bool> isInSyncChecker;
 
         private string gplFileName;
         private ISequenceState runningState;
@@ -67,18 +66,12 @@ namespace Ralvenia.Common.Code.DataTypes.Interpreter
         }
 
         /// <summary>
-        /// Statements whose first program line holds a breakpoint; empty while the program is out
-        /// of sync, because the line map is then stale.
+        /// Statements whose first program line holds a breakpoint.
         /// </summary>
         public IEnumerable<StatementInstance> InstructionsWithBreakpoints
         {
             get
             {
-                if (!isInSyncChecker())
-                {
-                    return new StatementInstance[0];
-                }
-
                 var lines = executionState.Breakpoints
                     .Where(b => string.Compare(b.ProjectName, project.Name, true) == 0 && string.Compare(b.FileName, gplFileName, true) == 0)
                     .Select(b => b.FileLine).ToArray();
@@ -101,7 +94,6 @@ namespace Ralvenia.Common.Code.DataTypes.Interpreter
             this.project = project;
             this.sequence = sequence;
             this.executionState = executionState;
-            this.isInSyncChecker = isInSyncChecker;
 
             // The generated program is named after the sequence until the file monitor reports it.
             gplFileName = sequence.Name + ".gpl";
@@ -139,11 +131,11 @@ namespace Ralvenia.Common.Code.DataTypes.Interpreter
         }
 
         /// <summary>
-        /// Reads the controller threads: RunningState and IsPaused come from the first thread that
-        /// executes a line of this program, ErrorState from the first one stopped with an error.
+        /// Reads the controller threads: RunningState and IsPaused come from the first thread whose
+        /// stack holds a line of this program, ErrorState from the first one stopped with an error.
         /// Runs on the background monitor.
         /// </summary>
-        public void PollExecutionState(bool isRunning, string gplFileName)
+        public void PollExecutionState(bool isRunning, string gplFileName, ThreadExecutionState threads)
         {
             if (!string.IsNullOrEmpty(gplFileName))
             {
@@ -161,25 +153,31 @@ namespace Ralvenia.Common.Code.DataTypes.Interpreter
             var paused = false;
             var segmentStates = sequence.SegmentMap?.SegmentStates ?? new GplSegmentState[0];
 
-            foreach (var thread in executionState.AvailableThreads.ToArray())
+            foreach (var threadName in threads.ThreadNames)
             {
-                if (thread.ThreadState == GplThreadState.Idle
-                    || string.Compare(thread.Project, project.Name, true) != 0
-                    || string.Compare(thread.File, this.gplFileName, true) != 0)
+                var status = threads.GetThreadState(threadName);
+                var stack = threads.GetThreadStack(threadName);
+                // Frame 0 is the line being executed, deeper frames are return points of calls still
+                // in progress (a statement's routine in Resource.gpl): the first frame in this
+                // project and program gives the line.
+                var frame = Enumerable.Range(0, stack?.objProjectName?.Length ?? 0).FirstOrDefault(i => string.Compare(stack.objProjectName[i], project.Name, true) == 0
+                    && string.Compare(stack.objFileName[i], this.gplFileName, true) == 0, -1);
+                if (status == GplThreadState.Idle || frame < 0)
                 {
                     continue;
                 }
 
-                var segment = segmentStates.FirstOrDefault(s => thread.LineNumber >= s.StartLineNumber && thread.LineNumber <= s.EndLineNumber);
+                var lineNumber = stack.objFileLine[frame];
+                var segment = segmentStates.FirstOrDefault(s => lineNumber >= s.StartLineNumber && lineNumber <= s.EndLineNumber);
                 var threadState = segment == null ? null : sequence.States.FirstOrDefault(s => string.Compare(s.Name, segment.Name, true) == 0);
-                if (thread.ThreadState == GplThreadState.ThreadError)
+                if (status == GplThreadState.ThreadError)
                 {
                     error = error ?? threadState;
                 }
                 else if (state == null && threadState != null)
                 {
                     state = threadState;
-                    paused = thread.ThreadState == GplThreadState.Paused;
+                    paused = status == GplThreadState.Paused;
                 }
             }
 
@@ -199,8 +197,7 @@ namespace Ralvenia.Common.Code.DataTypes.Interpreter
         }
 
         /// <summary>
-        /// The sync state decides whether breakpoints map onto statements, so a change of it
-        /// refreshes the breakpoint display.
+        /// Refreshes the breakpoint display along with the command states.
         /// </summary>
         public void UpdateCommandStates()
         {
