@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
 using DeviceStandIn.Vision;
+using Ralvenia.Common.Code.Processes.Common;
 using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Protocols.PVComm;
 using Ralvenia.Common.Communication.Protocols.PVComm.VisionServer;
@@ -50,6 +51,8 @@ namespace Ralvenia.Tests.Devices
             helper.CreateAcquisitionTool(1, "Acquire1");
             helper.CreateFiducialLocatorTool(1, "Fiducial1");
             helper.SetToolProperty("Fiducial1", "xpos", 12.5);
+            helper.SetToolProperty("Fiducial1", "dictionaryconfiguration", FiducialType.Dict7X7_1000);
+            helper.SetToolProperty("Fiducial1", "markernumber", 5);
             helper.CreateProcess("Locate", "Acquire1", "Fiducial1");
             helper.SaveProject("LocateProject");
             helper.ClearActiveProject();
@@ -66,6 +69,7 @@ namespace Ralvenia.Tests.Devices
             Assert.Equal(12.5f, Assert.Single(results).Xpos);
             VisionExecutionResult shown = Assert.Single(this.service.VisionToolInstances.Single(t => t.InstanceName == "Fiducial1").Results);
             Assert.Equal(12.5, shown.XPosition);
+            Assert.Equal(new[] { 5f }, shown.sData);
             Assert.NotEmpty(shownCamera.CameraImage);
         }
 

@@ -148,7 +148,8 @@ namespace DeviceStandIn.Vision
 
 		/// <summary>
 		/// An acquisition tool takes an image at its brightness; a locating tool finds one object at
-		/// its region when its camera holds an image (a finder also needs its template trained).
+		/// its region when its camera holds an image (a finder also needs its template trained); a
+		/// fiducial locator gives the number of its marker (its markernumber setting) as the first data value.
 		/// </summary>
 		private void Run(VisionTool tool)
 		{
@@ -158,7 +159,8 @@ namespace DeviceStandIn.Vision
 			bool found = !VisionToolTypes.NonLocating.Contains(tool.Type) && camera?.Pixels != null
 				&& (tool.Type != "Finder" || this.objectFinder.Exists(tool.Properties["template1name"]));
 			tool.Results = found
-				? new[] { new PvResults { ObjectID = 1, Xpos = (float)tool.Number("xpos"), Ypos = (float)tool.Number("ypos"), Roll = (float)tool.Number("angle") } }
+				? new[] { new PvResults { ObjectID = 1, Xpos = (float)tool.Number("xpos"), Ypos = (float)tool.Number("ypos"), Roll = (float)tool.Number("angle"),
+					Info = tool.Type == "FiducialLocator" ? new[] { (float)tool.Number("markernumber") } : null } }
 				: new PvResults[0];
 		}
 

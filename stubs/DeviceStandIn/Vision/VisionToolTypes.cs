@@ -76,7 +76,9 @@ namespace DeviceStandIn.Vision
 			}).ToArray(),
 			["FiducialLocator"] = Region.Concat(new[]
 			{
-				new VisionPropertyDefinition("dictionaryconfiguration", "String", "Aruco4x4", "Operation", enumValues: new[] { "Aruco4x4", "Aruco5x5", "Aruco6x6", "AprilTag36h11" }),
+				new VisionPropertyDefinition("dictionaryconfiguration", "String", "Dict4X4_250", "Operation", enumValues: new[] { "Dict4X4_250", "Dict5X5_250", "Dict6X6_250", "Dict7X7_250", "Dict7X7_1000" }),
+				// The image holds no real marker: the number of the marker found is set here.
+				new VisionPropertyDefinition("markernumber", "Int32", "0", "Operation", 0, 999),
 			}).ToArray(),
 			["SharpnessDetector"] = Region,
 			["Blob"] = Region.Concat(new[]

@@ -14,8 +14,8 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         public double YPosition { get; private set; }
         public double ZPosition { get; private set; }
         public double ThetaPosition { get; private set; }
-        public float[] Info { get; private set; }
-        public string sData { get; private set; }
+        public float[] sData { get; private set; }
+        public string StringData { get; private set; }
 
         /// <summary>Whether the result is selected in a display.</summary>
         public bool IsSelected
@@ -33,8 +33,8 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
             this.YPosition = result.Ypos;
             this.ZPosition = result.Zpos;
             this.ThetaPosition = result.Roll;
-            this.Info = result.Info ?? new float[0];
-            this.sData = result.srtData;
+            this.sData = result.Info ?? new float[0];
+            this.StringData = result.srtData;
         }
     }
 }

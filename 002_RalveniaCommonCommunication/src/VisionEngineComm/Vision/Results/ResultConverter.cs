@@ -25,8 +25,8 @@ namespace Ralvenia.Common.Communication.VisionEngineComm.Vision.Results
             Column("Y", r => Format(r.YPosition), "Location"),
             Column("Z", r => Format(r.ZPosition), "Location"),
             Column("Theta", r => Format(r.ThetaPosition), "Location"),
-            Column("Info", r => string.Join(",", r.Info.Select(v => Format(v))), "Info"),
-            Column("Data", r => r.sData ?? string.Empty, "InfoString"),
+            Column("Info", r => string.Join(",", r.sData.Select(v => Format(v))), "Info"),
+            Column("Data", r => r.StringData ?? string.Empty, "InfoString"),
         };
 
         /// <summary>Columns shown until the user chooses others.</summary>
