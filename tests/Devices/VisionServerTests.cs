@@ -94,6 +94,22 @@ namespace Ralvenia.Tests.Devices
         }
 
         [Fact]
+        public void AutoSettingsLeaveFoundValuesOnTool()
+        {
+            this.service.Connect(VisionServer.Address.ToString());
+            var helper = new VisionProjectClientHelper(this.service);
+            helper.ClearActiveProject();
+            helper.CreateAcquisitionTool(1, "Acquire1");
+            double[] found = null;
+            this.service.AutoSettings(1, 120, 51, "Acquire1", (status, gain, exposure, brightness, contrast) => found = new[] { brightness, contrast });
+            WaitFor(() => found != null);
+
+            VisionToolInstance tool = this.service.VisionToolInstances.Single();
+            Assert.Equal(new double[] { 120, 20 }, found);
+            Assert.Equal(new[] { 120, 20 }, new[] { tool.GetProperty("brightness").CurrentValueAsInt32, tool.GetProperty("contrast").CurrentValueAsInt32 });
+        }
+
+        [Fact]
         public void LiveVideoBringsNewImagesUntilStopped()
         {
             int images = 0;

@@ -434,6 +434,11 @@ namespace DeviceStandIn.Vision
 					VisionTool tool = args.Length == 4 ? this.project.FindTool(args[3]) : null;
 					if (tool == null || tool.Type != "Acquire")
 						return ErrorCodes.Acquisition_AutoSet_NoFiducial;
+					// The image is uniform, its grey level the brightness: the brightness found brings it to the gain
+					// threshold; the contrast found is the contrast threshold as a percentage of the grey range.
+					tool.Properties["brightness"] = Kept(tool.Definition("brightness"), args[1]);
+					tool.Properties["contrast"] = Kept(tool.Definition("contrast"), (double.Parse(args[2], VisionProject.Invariant) * 100 / 255).ToString(VisionProject.Invariant));
+					this.project.Modified = true;
 					value = string.Join(" ", "0", tool.Properties["gain"], tool.Properties["exposure"], tool.Properties["brightness"], tool.Properties["contrast"]);
 					return ErrorCodes.Success;
 				default:

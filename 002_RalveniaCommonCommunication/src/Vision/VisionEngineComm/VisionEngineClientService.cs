@@ -202,8 +202,9 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         }
 
         /// <summary>
-        /// Finds the acquisition settings that reach the thresholds; the notifier gets the status
-        /// and the gain, exposure, brightness and contrast found.
+        /// Finds the acquisition settings that reach the thresholds; the tools are read again, so the
+        /// acquisition tool holds them, and the notifier gets the status and the gain, exposure,
+        /// brightness and contrast found.
         /// </summary>
         public void AutoSettings(int cameraNumber, int gainThreshold, int contrastThreshold, string acquisitionTool, Action<int, double, double, double, double> notifier)
         {
@@ -211,6 +212,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
             this.Request(() =>
             {
                 double[] v = this.GetList("camera.autosettings", Join(cameraNumber, gainThreshold, contrastThreshold, acquisitionTool)).Select(Dbl).ToArray();
+                this.ReadProjectState();
                 if (!this.cancelRequested)
                     notifier((int)v[0], v[1], v[2], v[3], v[4]);
             });
