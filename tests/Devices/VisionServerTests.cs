@@ -110,6 +110,23 @@ namespace Ralvenia.Tests.Devices
         }
 
         [Fact]
+        public void TemplatePictureIsOfTemplatesCamera()
+        {
+            RemoteCamera shownCamera = null;
+            this.service.ImageUpdated += (sender, e) => shownCamera = e.Camera;
+            this.service.Connect(VisionServer.Address.ToString());
+            this.service.SaveObjectFinderTemplate("Part");
+            this.service.SetObjectFinderTemplateSettings(new ObjectFinderTemplateInformation("Part") { CameraNumber = 2 });
+            this.service.SaveObjectFinderTemplate("Part");
+            this.service.TakeObjectFinderTemplatePicture("Part");
+            WaitFor(() => shownCamera != null);
+
+            Assert.Empty(this.errors);
+            Assert.Equal(2, shownCamera.CameraNumber);
+            Assert.NotEmpty(shownCamera.CameraImage);
+        }
+
+        [Fact]
         public void LiveVideoBringsNewImagesUntilStopped()
         {
             int images = 0;

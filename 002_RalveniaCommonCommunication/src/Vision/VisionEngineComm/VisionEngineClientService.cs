@@ -368,12 +368,12 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
 
         public void ShowObjectFinderTemplatePicture(string templateName)
         {
-            this.Request(() => { this.Set("objectfinderengine.showpicture", templateName); this.ReadImage(this.TemplateCamera(templateName)); });
+            this.Request(() => { this.Set("objectfinderengine.showpicture", templateName); this.ReadImage(this.TemplateCamera()); });
         }
 
         public void TakeObjectFinderTemplatePicture(string templateName)
         {
-            this.Request(() => { this.Set("objectfinderengine.takepicture", templateName); this.ReadImage(this.TemplateCamera(templateName)); });
+            this.Request(() => { this.Set("objectfinderengine.takepicture", templateName); this.ReadImage(this.TemplateCamera()); });
         }
 
         public void DeleteObjectFinderTemplate(string templateName) => this.Request(() => { this.Set("objectfinderengine.delete", templateName); this.ReadObjectFinderTemplates(); });
@@ -488,9 +488,10 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
             this.ImageUpdated?.Invoke(this, new ImageUpdatedArguments(camera));
         }
 
-        private int TemplateCamera(string templateName)
+        /// <summary>The camera of the template the engine holds: its picture commands load the named template.</summary>
+        private int TemplateCamera()
         {
-            return this.ObjectFinderTemplates.FirstOrDefault(t => t.Name == templateName)?.CameraNumber ?? 1;
+            return this.Get<int>("objectfinderengine.cameranumber");
         }
 
         private void RunAndReport(string runName, string toolName)
