@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
 using DeviceStandIn.Vision;
+using Ralvenia.Common.Code.Processes.Common;
 using Ralvenia.Common.Communication.Controllers;
 using Ralvenia.Common.Communication.Protocols.PVComm;
 using Ralvenia.Common.Communication.Protocols.PVComm.VisionServer;
@@ -50,6 +51,8 @@ namespace Ralvenia.Tests.Devices
             helper.CreateAcquisitionTool(1, "Acquire1");
             helper.CreateFiducialLocatorTool(1, "Fiducial1");
             helper.SetToolProperty("Fiducial1", "xpos", 12.5);
+            helper.SetToolProperty("Fiducial1", "dictionaryconfiguration", FiducialType.Dict7X7_1000);
+            helper.SetToolProperty("Fiducial1", "markernumber", 5);
             helper.CreateProcess("Locate", "Acquire1", "Fiducial1");
             helper.SaveProject("LocateProject");
             helper.ClearActiveProject();
@@ -66,6 +69,7 @@ namespace Ralvenia.Tests.Devices
             Assert.Equal(12.5f, Assert.Single(results).Xpos);
             VisionExecutionResult shown = Assert.Single(this.service.VisionToolInstances.Single(t => t.InstanceName == "Fiducial1").Results);
             Assert.Equal(12.5, shown.XPosition);
+            Assert.Equal(new[] { 5f }, shown.sData);
             Assert.NotEmpty(shownCamera.CameraImage);
         }
 
@@ -87,6 +91,39 @@ namespace Ralvenia.Tests.Devices
 
             Assert.Empty(this.errors);
             Assert.Equal(90, this.service.VisionToolInstances.Single().GetProperty("brightness").CurrentValueAsInt32);
+        }
+
+        [Fact]
+        public void AutoSettingsLeaveFoundValuesOnTool()
+        {
+            this.service.Connect(VisionServer.Address.ToString());
+            var helper = new VisionProjectClientHelper(this.service);
+            helper.ClearActiveProject();
+            helper.CreateAcquisitionTool(1, "Acquire1");
+            double[] found = null;
+            this.service.AutoSettings(1, 120, 51, "Acquire1", (status, gain, exposure, brightness, contrast) => found = new[] { brightness, contrast });
+            WaitFor(() => found != null);
+
+            VisionToolInstance tool = this.service.VisionToolInstances.Single();
+            Assert.Equal(new double[] { 120, 20 }, found);
+            Assert.Equal(new[] { 120, 20 }, new[] { tool.GetProperty("brightness").CurrentValueAsInt32, tool.GetProperty("contrast").CurrentValueAsInt32 });
+        }
+
+        [Fact]
+        public void TemplatePictureIsOfTemplatesCamera()
+        {
+            RemoteCamera shownCamera = null;
+            this.service.ImageUpdated += (sender, e) => shownCamera = e.Camera;
+            this.service.Connect(VisionServer.Address.ToString());
+            this.service.SaveObjectFinderTemplate("Part");
+            this.service.SetObjectFinderTemplateSettings(new ObjectFinderTemplateInformation("Part") { CameraNumber = 2 });
+            this.service.SaveObjectFinderTemplate("Part");
+            this.service.TakeObjectFinderTemplatePicture("Part");
+            WaitFor(() => shownCamera != null);
+
+            Assert.Empty(this.errors);
+            Assert.Equal(2, shownCamera.CameraNumber);
+            Assert.NotEmpty(shownCamera.CameraImage);
         }
 
         [Fact]

@@ -201,8 +201,9 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         }
 
         /// <summary>
-        /// Finds the acquisition settings that reach the thresholds; the notifier gets the status
-        /// and the gain, exposure, brightness and contrast found.
+        /// Finds the acquisition settings that reach the thresholds; the tools are read again, so the
+        /// acquisition tool holds them, and the notifier gets the status and the gain, exposure,
+        /// brightness and contrast found.
         /// </summary>
         public void AutoSettings(int cameraNumber, int gainThreshold, int contrastThreshold, string acquisitionTool, Action<int, double, double, double, double> notifier)
         {
@@ -210,6 +211,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
             this.Request(() =>
             {
                 double[] v = this.GetList("camera.autosettings", Join(cameraNumber, gainThreshold, contrastThreshold, acquisitionTool)).Select(Dbl).ToArray();
+                this.ReadProjectState();
                 if (!this.cancelRequested)
                     notifier((int)v[0], v[1], v[2], v[3], v[4]);
             });
@@ -365,12 +367,12 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
 
         public void ShowObjectFinderTemplatePicture(string templateName)
         {
-            this.Request(() => { this.Set("objectfinderengine.showpicture", templateName); this.ReadImage(this.TemplateCamera(templateName)); });
+            this.Request(() => { this.Set("objectfinderengine.showpicture", templateName); this.ReadImage(this.TemplateCamera()); });
         }
 
         public void TakeObjectFinderTemplatePicture(string templateName)
         {
-            this.Request(() => { this.Set("objectfinderengine.takepicture", templateName); this.ReadImage(this.TemplateCamera(templateName)); });
+            this.Request(() => { this.Set("objectfinderengine.takepicture", templateName); this.ReadImage(this.TemplateCamera()); });
         }
 
         public void DeleteObjectFinderTemplate(string templateName) => this.Request(() => { this.Set("objectfinderengine.delete", templateName); this.ReadObjectFinderTemplates(); });
@@ -485,9 +487,10 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
             this.ImageUpdated?.Invoke(this, new ImageUpdatedArguments(camera));
         }
 
-        private int TemplateCamera(string templateName)
+        /// <summary>The camera of the template the engine holds: its picture commands load the named template.</summary>
+        private int TemplateCamera()
         {
-            return this.ObjectFinderTemplates.FirstOrDefault(t => t.Name == templateName)?.CameraNumber ?? 1;
+            return this.Get<int>("objectfinderengine.cameranumber");
         }
 
         private void RunAndReport(string runName, string toolName)
