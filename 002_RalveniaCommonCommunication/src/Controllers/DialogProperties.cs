@@ -53,9 +53,15 @@ namespace Ralvenia.Common.Communication.Controllers
         public void Update(DialogMode mode, string title, string[] buttonLabels, string[] fieldLabels, string[] fieldValues)
         {
             this.Title = title;
-            SetArray(ref this.buttonLabels, buttonLabels, "ButtonLabels");
-            SetArray(ref this.fieldLabels, fieldLabels, "FieldLabels");
-            SetArray(ref this.fieldValues, fieldValues, "FieldValues");
+            if (SetArray(ref this.buttonLabels, buttonLabels))
+                this.OnPropertyChanged("ButtonLabels");
+            // Both field arrays are set before either change is raised, as the values are read for each label.
+            bool labelsChanged = SetArray(ref this.fieldLabels, fieldLabels);
+            bool valuesChanged = SetArray(ref this.fieldValues, fieldValues);
+            if (labelsChanged)
+                this.OnPropertyChanged("FieldLabels");
+            if (valuesChanged)
+                this.OnPropertyChanged("FieldValues");
             this.Mode = mode;
         }
 
@@ -65,12 +71,13 @@ namespace Ralvenia.Common.Communication.Controllers
             this.Update(DialogMode.None, string.Empty, new string[0], new string[0], new string[0]);
         }
 
-        private void SetArray(ref string[] field, string[] value, string propertyName)
+        /// <summary>Replaces the array when its content differs; returns whether it did.</summary>
+        private bool SetArray(ref string[] field, string[] value)
         {
             if (field.SequenceEqual(value))
-                return;
+                return false;
             field = value;
-            this.OnPropertyChanged(propertyName);
+            return true;
         }
     }
 }
