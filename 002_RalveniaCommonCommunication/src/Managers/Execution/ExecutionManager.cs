@@ -27,6 +27,16 @@ namespace Ralvenia.Common.Communication.Managers.Execution
 
         #endregion
 
+        #region Events
+
+        /// <summary>Raised after a compile with the project's name and the errors of the reply; none when it compiled.</summary>
+        public event Action<string, ProjectCompilationError[]> ProjectCompiled;
+
+        /// <summary>Raised when a read finds breakpoints added to (first) or removed from (second) the controller.</summary>
+        public event Action<BreakpointInfo[], BreakpointInfo[]> BreakpointsChanged;
+
+        #endregion
+
         #region Properties
 
         /// <summary>The threads and stacks of the last poll.</summary>
@@ -104,9 +114,20 @@ namespace Ralvenia.Common.Communication.Managers.Execution
             });
         }
 
+        /// <summary>
+        /// Compiles the project and hands on the errors its reply lists. A failed compile whose
+        /// reply lists none is one error holding the controller's status.
+        /// </summary>
         public void CompileProject(string projectName)
         {
-            this.BeginInvoke(() => this.Controller.CompileProject(projectName));
+            this.BeginInvoke(() =>
+            {
+                CmdStatus status = this.Controller.Handle.CompileProject(projectName);
+                ProjectCompilationError[] errors = ProjectCompilationError.ParseResults(projectName, status.objResults);
+                if (status.objStatusCode < 0 && errors.Length == 0)
+                    errors = new[] { new ProjectCompilationError(projectName, string.Empty, 0, status.objStatusCode, status.objStatusDesc) };
+                this.ProjectCompiled?.Invoke(projectName, errors);
+            });
         }
 
         public void PauseThread(string threadName) => this.BeginInvoke(() => this.Controller.Handle.ThreadBreak(threadName));
@@ -294,8 +315,13 @@ namespace Ralvenia.Common.Communication.Managers.Execution
                     HitCount = read.ObjHitCount[i],
                 });
             }
+            BreakpointInfo[] added = list.Where(b => this.FindBreakpoint(b.ProjectName, b.FileName, b.FileLine) == null).ToArray();
+            BreakpointInfo[] previous = this.breakpoints;
             this.breakpoints = list.ToArray();
+            BreakpointInfo[] removed = previous.Where(b => this.FindBreakpoint(b.ProjectName, b.FileName, b.FileLine) == null).ToArray();
             this.OnPropertyChanged(nameof(Breakpoints));
+            if (added.Length > 0 || removed.Length > 0)
+                this.BreakpointsChanged?.Invoke(added, removed);
         }
 
         #endregion

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Data;
 using Ralvenia.Common.Code.DataTypes.Sequence.DataManagement;
 using Ralvenia.Common.Code.Statements.Custom;
@@ -276,6 +277,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
                 connectionManager.PropertyChanged += Manager_PropertyChanged;
                 projectManager.PropertyChanged += Manager_PropertyChanged;
                 executionManager.PropertyChanged += ExecutionManager_PropertyChanged;
+                executionManager.ProjectCompiled += ExecutionManager_ProjectCompiled;
+                executionManager.BreakpointsChanged += ExecutionManager_BreakpointsChanged;
                 outputManager.PropertyChanged += OutputManager_PropertyChanged;
                 userConsoleManager.PropertyChanged += UserConsoleManager_PropertyChanged;
             }
@@ -285,6 +288,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
                 connectionManager.PropertyChanged -= Manager_PropertyChanged;
                 projectManager.PropertyChanged -= Manager_PropertyChanged;
                 executionManager.PropertyChanged -= ExecutionManager_PropertyChanged;
+                executionManager.ProjectCompiled -= ExecutionManager_ProjectCompiled;
+                executionManager.BreakpointsChanged -= ExecutionManager_BreakpointsChanged;
                 outputManager.PropertyChanged -= OutputManager_PropertyChanged;
                 userConsoleManager.PropertyChanged -= UserConsoleManager_PropertyChanged;
             }
@@ -310,6 +315,33 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
         {
             if (e.PropertyName == nameof(ExecutionManager.ExecutionState))
                 BeginInvoke(() => ExecutionState.UpdateExecutionState());
+            else if (e.PropertyName == nameof(ExecutionManager.BreakpointExecutionMode))
+                BeginInvoke(() => ExecutionState.UpdateBreakpointModeState());
+        }
+
+        private void ExecutionManager_ProjectCompiled(string projectName, ProjectCompilationError[] errors)
+        {
+            BeginInvoke(() =>
+            {
+                // The controller compiles the project in its memory; one not loaded there is
+                // listed under the project of that name from another source.
+                var project = projectManager.MemoryProjects.FirstOrDefault(p => string.Compare(p.Name, projectName, true) == 0)
+                    ?? projectManager.Projects.FirstOrDefault(p => string.Compare(p.Name, projectName, true) == 0);
+                CompilationStatus.UpdateControllerResults(project, errors);
+            });
+        }
+
+        private void ExecutionManager_BreakpointsChanged(BreakpointInfo[] added, BreakpointInfo[] removed)
+        {
+            BeginInvoke(() =>
+            {
+                ExecutionState.UpdateBreakpoints(true, added);
+                ExecutionState.UpdateBreakpoints(false, removed);
+                // The controller now holds the breakpoints of the projects it added them to, so
+                // their local ones go.
+                foreach (var projectName in added.Select(b => b.ProjectName).Distinct())
+                    ExecutionState.BreakpointsRefreshed(projectName);
+            });
         }
 
         private void OutputManager_PropertyChanged(object sender, PropertyChangedEventArgs e)
