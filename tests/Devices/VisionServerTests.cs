@@ -115,13 +115,15 @@ namespace Ralvenia.Tests.Devices
             RemoteCamera shownCamera = null;
             this.service.ImageUpdated += (sender, e) => shownCamera = e.Camera;
             this.service.Connect(VisionServer.Address.ToString());
-            this.service.SaveObjectFinderTemplate("Part");
-            this.service.SetObjectFinderTemplateSettings(new ObjectFinderTemplateInformation("Part") { CameraNumber = 2 });
-            this.service.SaveObjectFinderTemplate("Part");
-            this.service.TakeObjectFinderTemplatePicture("Part");
-            WaitFor(() => shownCamera != null);
+            int? trained = null;
+            this.service.DeleteObjectFinderTemplate("@Edit");
+            this.service.SetObjectFinderTemplateSettings(new ObjectFinderTemplateInformation("@Edit") { CameraNumber = 2 });
+            this.service.TakeObjectFinderTemplatePicture("@Edit");
+            this.service.TrainObjectFinderTemplate("@Edit", status => trained = status);
+            WaitFor(() => trained != null);
 
             Assert.Empty(this.errors);
+            Assert.True(trained >= 0);
             Assert.Equal(2, shownCamera.CameraNumber);
             Assert.NotEmpty(shownCamera.CameraImage);
         }

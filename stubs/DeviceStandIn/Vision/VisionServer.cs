@@ -378,6 +378,9 @@ namespace DeviceStandIn.Vision
 
 		private static bool ValidName(string name) => name.Length > 0 && name.All(c => char.IsLetterOrDigit(c) || c == '_');
 
+		/// <summary>A model or template name; the one being edited is "@Edit".</summary>
+		private static bool ValidEngineName(string name) => ValidName(name.StartsWith('@') ? name.Substring(1) : name);
+
 		private ErrorCodes CameraProperty(bool set, string member, ref string value)
 		{
 			string[] args = value.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -476,14 +479,16 @@ namespace DeviceStandIn.Vision
 				case "load":
 					return engine.Load(value) ? ErrorCodes.Success : ErrorCodes.InvalidArguments;
 				case "save":
-					if (!ValidName(value))
+					if (!ValidEngineName(value))
 						return ErrorCodes.InvalidArguments;
 					engine.Save(value);
 					return ErrorCodes.Success;
 				case "delete":
-					return engine.Delete(value) ? ErrorCodes.Success : ErrorCodes.InvalidArguments;
+					// Deleting an entry that is not there leaves nothing to do.
+					engine.Delete(value);
+					return ErrorCodes.Success;
 				case "copy":
-					if (args.Length != 2 || !ValidName(args[1]))
+					if (args.Length != 2 || !ValidEngineName(args[1]))
 						return ErrorCodes.InvalidArguments;
 					return engine.Copy(args[0], args[1]) ? ErrorCodes.Success : ErrorCodes.DuplicateModelName;
 				case "cancel":
@@ -493,14 +498,15 @@ namespace DeviceStandIn.Vision
 					VisionCamera camera = Camera(int.Parse(engine.Current["cameranumber"], VisionProject.Invariant));
 					if (camera?.Pixels == null)
 						return ErrorCodes.ObjectFinder_InvalidTrainingImage;
-					if (!ValidName(value))
+					if (!ValidEngineName(value))
 						return ErrorCodes.InvalidArguments;
 					engine.Current["origin"] = string.Join(" ", (camera.Width * camera.MMPerPixel / 2).ToString(VisionProject.Invariant), (camera.Height * camera.MMPerPixel / 2).ToString(VisionProject.Invariant), "0 0 0 0");
 					engine.Save(value);
 					return ErrorCodes.Success;
 				case "takepicture":
 				case "showpicture":
-					if (!engine.Load(value))
+					// A picture is taken for the settings being edited; showing one loads the named template.
+					if (member == "showpicture" && !engine.Load(value))
 						return ErrorCodes.InvalidArguments;
 					camera = Camera(int.Parse(engine.Current["cameranumber"], VisionProject.Invariant));
 					if (camera == null)

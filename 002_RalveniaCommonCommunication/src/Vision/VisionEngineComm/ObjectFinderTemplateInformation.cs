@@ -91,10 +91,9 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
             }
         }
 
-        /// <summary>Sends the settings of this template to the server.</summary>
+        /// <summary>Sends the settings of this template to the template the server is editing.</summary>
         public void WriteParameters(ClientConnectionRemote clientConnection)
         {
-            clientConnection.SetProperty("objectfinderengine.load", this.Name);
             clientConnection.SetProperty("objectfinderengine.cameranumber", this.CameraNumber);
             clientConnection.SetProperty("objectfinderengine.useoffset", this.UseOffset ? 1 : 0);
             clientConnection.SetProperty("objectfinderengine.offset", string.Join(" ", this.Offset.ToArray()));
