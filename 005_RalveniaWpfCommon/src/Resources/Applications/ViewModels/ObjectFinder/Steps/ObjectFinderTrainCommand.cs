@@ -87,13 +87,13 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.ObjectFinder.Ste
                 Wait(() => !visionEngineClientService.IsRunning, 10000);
 
                 // Refreshes the listing so that the new model shows up without reconnecting.
-                visionEngineClientService.RefreshClassifierModelListing();
+                visionEngineClientService.RefreshObjectFinderTemplates();
                 Wait(() => !visionEngineClientService.IsRunning, 10000);
             }
             finally
             {
                 // Runs even on failure, so the temporary model is removed whatever happened.
-                visionEngineClientService.DeleteClassifierModel(tempModel);
+                visionEngineClientService.DeleteObjectFinderTemplate(tempModel);
             }
         }
     }
