@@ -121,6 +121,8 @@ namespace Ralvenia.Tests.Devices
             this.service.TakeObjectFinderTemplatePicture("@Edit");
             this.service.TrainObjectFinderTemplate("@Edit", status => trained = status);
             WaitFor(() => trained != null);
+            this.service.CopyObjectFinderTemplate("@Edit", "Seam");
+            WaitFor(() => this.service.ObjectFinderTemplates.Any(t => t.Name == "Seam" && t.CameraNumber == 2));
 
             Assert.Empty(this.errors);
             Assert.True(trained >= 0);

@@ -470,11 +470,15 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         private void ReadClassifierModels()
         {
             this.ClassifierModels = this.GetList("classifierengine.models").Select(m => new ClassifierModelInformation(m)).ToArray();
+            foreach (ClassifierModelInformation model in this.ClassifierModels)
+                model.ReadParameters(this.Connection(), false);
         }
 
         private void ReadObjectFinderTemplates()
         {
             this.ObjectFinderTemplates = this.GetList("objectfinderengine.templates").Select(t => new ObjectFinderTemplateInformation(t)).ToArray();
+            foreach (ObjectFinderTemplateInformation template in this.ObjectFinderTemplates)
+                template.ReadParameters(this.Connection(), false);
         }
 
         /// <summary>The image is sent base64 encoded.</summary>
