@@ -469,16 +469,18 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
 
         private void ReadClassifierModels()
         {
-            this.ClassifierModels = this.GetList("classifierengine.models").Select(m => new ClassifierModelInformation(m)).ToArray();
-            foreach (ClassifierModelInformation model in this.ClassifierModels)
+            ClassifierModelInformation[] models = this.GetList("classifierengine.models").Select(m => new ClassifierModelInformation(m)).ToArray();
+            foreach (ClassifierModelInformation model in models)
                 model.ReadParameters(this.Connection(), false);
+            this.ClassifierModels = models;
         }
 
         private void ReadObjectFinderTemplates()
         {
-            this.ObjectFinderTemplates = this.GetList("objectfinderengine.templates").Select(t => new ObjectFinderTemplateInformation(t)).ToArray();
-            foreach (ObjectFinderTemplateInformation template in this.ObjectFinderTemplates)
+            ObjectFinderTemplateInformation[] templates = this.GetList("objectfinderengine.templates").Select(t => new ObjectFinderTemplateInformation(t)).ToArray();
+            foreach (ObjectFinderTemplateInformation template in templates)
                 template.ReadParameters(this.Connection(), false);
+            this.ObjectFinderTemplates = templates;
         }
 
         /// <summary>The image is sent base64 encoded.</summary>
