@@ -85,10 +85,26 @@ namespace Ralvenia.Common.Code.DataTypes
                 // TypeName must be a type name resolvable here, and the type needs a public
                 // constructor taking the language and log services in that order, or creation
                 // throws.
-                var type = System.Type.GetType(TypeName);
+                var type = ResolveType(TypeName);
                 Data = (LinkableType)Activator.CreateInstance(type, new object[] { languageService, logService });
                 Data.Name = CacheName;
             }
+        }
+
+        private static Type ResolveType(string typeName)
+        {
+            var type = System.Type.GetType(typeName);
+            if (type != null)
+                return type;
+
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                type = assembly.GetType(typeName);
+                if (type != null)
+                    return type;
+            }
+
+            return null;
         }
     }
 }
