@@ -168,9 +168,9 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.DataManagement
             sb.AppendLine("");
             if (resource.Mode == ResourceMode.ProjectReference)
             {
-                // Project references embed the resource data as ASCII text; other modes write only
+                // Project references embed the resource data as UTF-8 text; other modes write only
                 // the file name after an apostrophe.
-                string data = Encoding.ASCII.GetString(resource.Data);
+                string data = Encoding.UTF8.GetString(resource.Data);
                 sb.AppendLine(data);
             }
             else
