@@ -39,10 +39,13 @@ namespace Ralvenia.Common.Code.Processes.Common
         /// </summary>
         public PalletMode Mode
         {
-            // Changing Mode or any position raises no IsConfigured notification, so bound views
-            // can keep a stale state until another property notifies it.
+            // Changing Mode or any position also notifies IsConfigured, so bound views stay current.
             get => mode;
-            set => UpdateValue(value, ref mode, nameof(Mode));
+            set
+            {
+                if (UpdateValue(value, ref mode, nameof(Mode)))
+                    OnPropertyChanged(nameof(IsConfigured));
+            }
         }
 
         /// <summary>
@@ -51,7 +54,11 @@ namespace Ralvenia.Common.Code.Processes.Common
         public GplTransform OriginPosition
         {
             get => originPosition;
-            set => UpdateValue(value, ref originPosition, nameof(OriginPosition));
+            set
+            {
+                if (UpdateValue(value, ref originPosition, nameof(OriginPosition)))
+                    OnPropertyChanged(nameof(IsConfigured));
+            }
         }
 
         /// <summary>
@@ -60,7 +67,11 @@ namespace Ralvenia.Common.Code.Processes.Common
         public GplTransform XPosition
         {
             get => xPosition;
-            set => UpdateValue(value, ref xPosition, nameof(XPosition));
+            set
+            {
+                if (UpdateValue(value, ref xPosition, nameof(XPosition)))
+                    OnPropertyChanged(nameof(IsConfigured));
+            }
         }
 
         /// <summary>
@@ -69,7 +80,11 @@ namespace Ralvenia.Common.Code.Processes.Common
         public GplTransform YPosition
         {
             get => yPosition;
-            set => UpdateValue(value, ref yPosition, nameof(YPosition));
+            set
+            {
+                if (UpdateValue(value, ref yPosition, nameof(YPosition)))
+                    OnPropertyChanged(nameof(IsConfigured));
+            }
         }
 
         /// <summary>
@@ -78,7 +93,11 @@ namespace Ralvenia.Common.Code.Processes.Common
         public GplTransform ZPosition
         {
             get => zPosition;
-            set => UpdateValue(value, ref zPosition, nameof(ZPosition));
+            set
+            {
+                if (UpdateValue(value, ref zPosition, nameof(ZPosition)))
+                    OnPropertyChanged(nameof(IsConfigured));
+            }
         }
 
         /// <summary>
