@@ -45,7 +45,11 @@ namespace Ralvenia.Common.Code.Processes.Common
         public GplTransform PicturePosition
         {
             get => picturePosition;
-            set => UpdateValue(value, ref picturePosition, nameof(PicturePosition));
+            set
+            {
+                if (UpdateValue(value, ref picturePosition, nameof(PicturePosition)))
+                    OnPropertyChanged(nameof(IsConfigured));
+            }
         }
 
         /// <summary>
