@@ -282,8 +282,8 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
                 var pickStatement = statementRegistry.CreateStatement<PickStatement>();
 				pickStatement.SetInputArgument("Profile", CreateLinkableType<GplProfileLink>(settings.ProfileName));
 				pickStatement.SetInputArgument("Height", settings.ApproachProperties.ApproachHeight);
-				// Only the pick follows IsWorldApproach; the place statement below always uses
-				// WorldZ.
+				// The approach mode follows IsWorldApproach, as it does for the place statement
+				// below.
 				var approachMode = settings.ApproachProperties.IsWorldApproach ? MoveApproachMode.WorldZ : MoveApproachMode.ToolZ;
 				pickStatement.SetInputArgument("ApproachMode", approachMode);
 
@@ -321,7 +321,8 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
                 var placeStatement = statementRegistry.CreateStatement<PlaceStatement>();
 				placeStatement.SetInputArgument("Profile", CreateLinkableType<GplProfileLink>(settings.ProfileName));
 				placeStatement.SetInputArgument("Height", settings.ApproachProperties.ApproachHeight);
-				placeStatement.SetInputArgument("ApproachMode", MoveApproachMode.WorldZ);
+				var approachMode = settings.ApproachProperties.IsWorldApproach ? MoveApproachMode.WorldZ : MoveApproachMode.ToolZ;
+				placeStatement.SetInputArgument("ApproachMode", approachMode);
 
 				state.AddStatement(placeStatement);
 
