@@ -27,7 +27,13 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
         public PickPlaceMode Mode
         {
             get => mode;
-            set => UpdateValue(value, ref mode);
+            set
+            {
+                if (UpdateValue(value, ref mode))
+                {
+                    OnPropertyChanged(nameof(IsConfigured));
+                }
+            }
         }
 
         /// <summary>
@@ -51,7 +57,13 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
         public GplTransform Position
         {
             get => position;
-            set => UpdateValue(value, ref position);
+            set
+            {
+                if (UpdateValue(value, ref position))
+                {
+                    OnPropertyChanged(nameof(IsConfigured));
+                }
+            }
         }
 
         /// <summary>
