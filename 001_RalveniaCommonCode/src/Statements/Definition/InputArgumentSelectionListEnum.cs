@@ -36,7 +36,7 @@ namespace Ralvenia.Common.Code.Statements.Definition
         public override object GetDefaultValue()
         {
             Enum enumValue = (Enum)Activator.CreateInstance(DataType);
-            return languageService.GetLanguageText(enumValue);
+            return enumValue;
         }
         public override string[] GetDisplayList()
         {
