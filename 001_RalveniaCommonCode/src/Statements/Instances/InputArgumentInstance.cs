@@ -271,7 +271,7 @@ namespace Ralvenia.Common.Code.Statements.Instances
 				for (int i = 0; i < count; i++)
 				{
 					object elementData = data.GetValue(i);
-					string elementValue = TypeDescriptor.GetConverter(elementData).ConvertToInvariantString(elementData);
+					string elementValue = TypeDescriptor.GetConverter(dataType).ConvertToInvariantString(elementData);
 					property.Add("Value" + StringUtils.ToString(i), elementValue);
 				}
 			}
