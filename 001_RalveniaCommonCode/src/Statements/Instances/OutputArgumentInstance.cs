@@ -42,7 +42,7 @@ namespace Ralvenia.Common.Code.Statements.Instances
 			return new OutputArgumentInstance(languageService, logService)
 			{
 				OutputIdentifier = outputIdentifier,
-				Identifier = identifier
+				Identifier = string.IsNullOrEmpty(identifier) ? Guid.NewGuid().ToString() : identifier
 			};
 		}
 	}
