@@ -2,6 +2,7 @@ using Ralvenia.Common.Code.Generation;
 using Ralvenia.Common.Code.Statements.Definition;
 using Ralvenia.Common.Core.Language;
 using Ralvenia.Common.Code.Statements.Instances;
+using Ralvenia.Common.Core.Util;
 
 namespace Ralvenia.Common.Code.Statements.Standard.Motion.Generators
 {
@@ -28,7 +29,7 @@ namespace Ralvenia.Common.Code.Statements.Standard.Motion.Generators
             // Disabling sends signal 0, so no Signal argument needs to be set.
             var signal = (mode == MoveTriggerMode.Disable) ? "0" : GetArgumentValueType(instance, "Signal");
 
-            segment.Lines.Add($"Motion_ConfigureMoveTrigger({modeArg}, {point}, {signal})");
+            segment.Lines.Add($"Motion_ConfigureMoveTrigger({modeArg}, {StringUtils.ToString(point)}, {signal})");
         }
 
         /// <summary>
