@@ -13,6 +13,7 @@ namespace Ralvenia.Common.Communication.Controllers.Context
     public class SerializedRobotDescriptorContext : RobotDescriptorContext
     {
         private readonly ISettingsService settingsService;
+        private bool isLoading;
 
         public SerializedRobotDescriptorContext(ISettingsService settingsService, IKinematicService kinematicService)
             : base(kinematicService)
@@ -29,7 +30,8 @@ namespace Ralvenia.Common.Communication.Controllers.Context
         {
             // Every descriptor or tool change rewrites all keys, so the stored settings always
             // mirror the current context.
-            SaveDefaultRobotDescriptor();
+            if (!isLoading)
+                SaveDefaultRobotDescriptor();
 
         }
         private void InitializeDefaultRobotDescriptor()
@@ -58,8 +60,9 @@ namespace Ralvenia.Common.Communication.Controllers.Context
             int[] encoderTypeValues = defaultDescriptor.EncoderTypes.Select(et => (int)et).ToArray();
             EncoderType[] encoderTypes = GetSettingArray("EncoderTypes", encoderTypeValues).Select(v => (EncoderType)v).ToArray();
 
-            // Assigning through the property fires the change events and then saves, which
-            // immediately writes back every value just read.
+            // Assigning through the property fires the change events; saving waits until every
+            // value has been read.
+            isLoading = true;
             RobotDescriptor = new RobotDescriptor(0x00000001, robotName, robotModel, robotModelExtraInfo, kinematicModel, kinematicConstants,
                 optionFlags, axisMask, jointSoftMinimumLimits, jointSoftMaximumLimits, encoderTypes, jointMaxSpeeds, jointMaxAccelerations,
                 cartesianMaxSpeeds, cartesianMaxAccelerations, coupleAccelerationDecelerationToSpeedFactor);
@@ -67,13 +70,15 @@ namespace Ralvenia.Common.Communication.Controllers.Context
             // The default tool is taken from the descriptor just loaded, not from the one set by
             // the base constructor.
             GplTransform defaultTransform = GetDefaultToolOffset();
-            // Setting the tool after the descriptor matters: it triggers a second save that now
-            // includes the loaded tool transformation.
+            // Setting the tool after the descriptor matters: the default tool depends on the
+            // loaded descriptor.
             ToolTransformation = GetSetting("DefaultToolTransformation", defaultTransform);
 
             // A null default means no custom head or gripper resource unless one was saved.
             CustomHeadResourceIdentifier = GetSetting("CustomHeadResourceIdentifier", (string)null);
             CustomGripperResourceIdentifier = GetSetting("CustomGripperResourceIdentifier", (string)null);
+            isLoading = false;
+            SaveDefaultRobotDescriptor();
         }
         private void SaveDefaultRobotDescriptor()
         {
