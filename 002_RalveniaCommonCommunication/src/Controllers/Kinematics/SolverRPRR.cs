@@ -156,7 +156,7 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
         }
         /// <summary>
         /// Builds a C5 descriptor. Unlike the C10, a rail adds bit 64 and a profile entry, and that
-        /// entry comes before the head entries because rail profile items are appended first.
+        /// entry follows the head axis entry, matching the rail joint index.
         /// </summary>
         public static RobotDescriptor CreateC5RobotDescriptor(C5ZColumnLength columnLength,
                                                       C5TransverseLength transverseLength,
@@ -222,15 +222,11 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
                     lowerJointLimits[1] = 0.0;
                     break;
             }
-            // Rail lists are added before head lists. SolveDimensionalConstants puts the rail
-            // index after the head axis, so these list orders differ.
+            // Rail lists are added after the head axis entry, since SolveDimensionalConstants
+            // puts the rail index after the head axis.
             if (transverseLength != C5TransverseLength.None)
             {
                 axisMask += 64;
-                decelerationList.Add(750.0);
-                jerkList.Add(1000.0);
-                accelerationList.Add(750.0);
-                vMaxList.Add(1000.0);
                 if (transverseMount == C5TransverseMount.Rotated)
                 {
                     // A rotated rail stores 90° in CGPara, which sets the rail direction and is
@@ -239,22 +235,23 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
                 }
 
             }
+            int railJoint = (head == C5Head.Generic || head == C5Head.None) ? 4 : 5;
             switch (transverseLength)
             {
                 case C5TransverseLength.OneMeter:
-                    // The rail range is set at index 5, which matches the rail index only when bit
-                    // 32 is also set. GetC5DescriptorDetails reads the range at the computed rail
-                    // index.
-                    upperJointLimits[5] = 500.0;
-                    lowerJointLimits[5] = -500.0;
+                    // The rail range is set at the rail index, which is 5 when the head sets bit
+                    // 32 and 4 otherwise. GetC5DescriptorDetails reads the range at the computed
+                    // rail index.
+                    upperJointLimits[railJoint] = 500.0;
+                    lowerJointLimits[railJoint] = -500.0;
                     break;
                 case C5TransverseLength.OnePointFiveMeter:
-                    upperJointLimits[5] = 750.0;
-                    lowerJointLimits[5] = -750.0;
+                    upperJointLimits[railJoint] = 750.0;
+                    lowerJointLimits[railJoint] = -750.0;
                     break;
                 case C5TransverseLength.TwoMeter:
-                    upperJointLimits[5] = 1000.0;
-                    lowerJointLimits[5] = -1000.0;
+                    upperJointLimits[railJoint] = 1000.0;
+                    lowerJointLimits[railJoint] = -1000.0;
                     break;
             }
             switch (head)
@@ -295,6 +292,13 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
                     accelerationList.Add(400.0);
                     vMaxList.Add(10000);
                     break;
+            }
+            if (transverseLength != C5TransverseLength.None)
+            {
+                decelerationList.Add(750.0);
+                jerkList.Add(1000.0);
+                accelerationList.Add(750.0);
+                vMaxList.Add(1000.0);
             }
             if (head == C5Head.DualHead23N)
             {
