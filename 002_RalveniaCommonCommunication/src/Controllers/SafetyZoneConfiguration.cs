@@ -4,6 +4,7 @@ namespace Ralvenia.Common.Communication.Controllers
 
 	using System;
 	using System.Collections.Generic;
+	using System.Globalization;
 	using System.Linq;
 
 	public class SafetyZoneConfiguration : NotifierBase
@@ -14,7 +15,7 @@ namespace Ralvenia.Common.Communication.Controllers
 
 		/// <summary>
 		/// Needs exactly ten comma-separated numbers: zone type, X, Y, Z, yaw, pitch, roll, then
-		/// three dimensions. Parsing uses the current culture.
+		/// three dimensions. Parsing uses the invariant culture.
 		/// </summary>
 		public static bool TryParse(ParameterDatabase databaseID, string text, out SafetyZoneConfiguration config)
 		{
@@ -28,7 +29,7 @@ namespace Ralvenia.Common.Communication.Controllers
 			foreach (var part in parts)
 			{
 				double value;
-				if (!double.TryParse(part, out value))
+				if (!double.TryParse(part, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
 					return false;
 
 				values.Add(value);
