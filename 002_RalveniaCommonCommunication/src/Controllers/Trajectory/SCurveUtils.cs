@@ -429,8 +429,8 @@ namespace Ralvenia.Common.Communication.Controllers.Trajectory
 
         private static double cbrt(double value)
         {
-            // Math.Pow returns NaN for a negative base, so this only works for non-negative input.
-            return Math.Pow(value, 1.0 / 3.0);
+            // Math.Pow returns NaN for a negative base, so the sign is applied separately.
+            return value < 0.0 ? -Math.Pow(-value, 1.0 / 3.0) : Math.Pow(value, 1.0 / 3.0);
         }
 
         private static double dMAX(double A, double B)
