@@ -297,9 +297,7 @@ namespace Ralvenia.Common.Communication.Controllers.Trajectory
 				}
 				else
 				{
-					// For joint locations GetConfiguration uses parameters.ReferencePosition
-					// rather than this location's own joints, so the result depends on the
-					// reference position at the time of the call.
+					// For joint locations GetConfiguration uses this location's own joints.
 					previousConfiguration = GetConfiguration(parameters, currentLocation);
 				}
 			}
@@ -1126,9 +1124,8 @@ namespace Ralvenia.Common.Communication.Controllers.Trajectory
 
 			RobotDescriptor descriptor = parameters.Descriptor;
 			GplTransform toolTransform = parameters.ToolTransform;
-			// This is the reference position and not the location's own joints, so the result
-			// depends on what was last emitted or reset.
-			double[] jointAngles = parameters.ReferencePosition.ToArray();
+			// These are the location's own joints, so the result follows the location itself.
+			double[] jointAngles = location.JointPosition.ToArray();
 
 			return kinematicService.GetConfiguration(descriptor, toolTransform, jointAngles);
 		}
