@@ -259,10 +259,9 @@ public class VisualProjectDataLinkTrajectory : VisualProjectDataLinkBase
                     diff *= -1;
                     for (int i = 0; i < diff; i++)
                     {
-                        // Remove takes the first equal element, not necessarily the last slot.
-                        // With duplicate names an earlier entry may be dropped, though the count
-                        // still shrinks by one.
-                        projectDataNames.Remove(projectDataNames.Last());
+                        // RemoveAt drops the trailing slot, so earlier entries keep their index
+                        // even with duplicate names.
+                        projectDataNames.RemoveAt(projectDataNames.Count - 1);
                     }
                 }
                 
@@ -309,9 +308,9 @@ public class VisualProjectDataLinkTrajectory : VisualProjectDataLinkBase
                     diff *= -1;
                     for (int i = 0; i < diff; i++)
                     {
-                        // Remove matches by equality. Null entries are all equal, so the first
-                        // null is removed, not necessarily the trailing one.
-                        trajectoryLocations.Remove(trajectoryLocations.Last());
+                        // RemoveAt drops the trailing slot by index, so earlier null entries
+                        // keep their position.
+                        trajectoryLocations.RemoveAt(trajectoryLocations.Count - 1);
                     }
                 }
                 OnPropertyChanged(nameof(TrajectorySummary));
