@@ -167,9 +167,9 @@ public class VisualResourceLink : NotifierBase
             case VisualResourceRelativeConfiguration.ResourceLink:
             {
                 string parentKey = key + "_Parent";
-                // Only a live Parent is saved. A parentIdentifier read from text but not yet
-                // resolved to a Parent is written as empty.
-                string parentIdent = Parent != null ? Parent.Identifier : string.Empty;
+                // A live Parent's Identifier is saved; otherwise the parentIdentifier read from
+                // text, or empty when there is none.
+                string parentIdent = ParentIdentifier ?? string.Empty;
                 property.Add(parentKey, parentIdent);
                 break;
             }
