@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Ralvenia.Common.Core.Language;
@@ -326,7 +327,7 @@ namespace Ralvenia.Common.Communication.Managers.DataLogs
 
 		/// <summary>
 		/// Takes text up to the next comma and keeps only the first word. Example: "0.01 s, 5"
-		/// yields 0.01 and leaves "5". Parsing uses the current culture.
+		/// yields 0.01 and leaves "5". Parsing uses the invariant culture.
 		/// </summary>
 		private void ReadNumberField(ref string line, out double fieldValue)
 		{
@@ -348,7 +349,7 @@ namespace Ralvenia.Common.Communication.Managers.DataLogs
 			if (index >= 0)
 				strValue = strValue.Substring(0, index);
 
-			if (!double.TryParse(strValue, out fieldValue))
+			if (!double.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fieldValue))
 				GenerateException("Common_DataLogReader_InvalidLineFormat");
 		}
 
