@@ -363,7 +363,7 @@ namespace Ralvenia.Common.Communication.Managers.Files
             ValidateManifest(manifestType, manifestVersion);
             ValidateContentsFlag(details, DirectoryTag);
 
-            RestoreFiles(folder, "root", fileDictionary, archivePath);
+            RestoreFiles(details[FolderIdentifier], "root", fileDictionary, archivePath);
         }
 
         #endregion Backup/Restore
@@ -643,7 +643,7 @@ namespace Ralvenia.Common.Communication.Managers.Files
 
                 if (d.IsFile)
                 {
-                    client.RemoveFile(d.EntryName);
+                    client.RemoveFile(GetPath(path, d));
                 }
             }
 
