@@ -441,7 +441,7 @@ namespace Ralvenia.Common.Communication.Managers.JogControl
             backgroundMonitorAutoUpdate = new BackgroundMonitor( logService, PerformAutoUpdate );
             backgroundMonitorAutoUpdate.Interval = 500;
             // This monitor is started only by Jog for non-Free modes and stopped by JogStop, by an
-            // invalid selection, or indirectly when the manager is disabled.
+            // invalid selection, or when the manager is disabled.
             backgroundMonitorJog = new BackgroundMonitor( logService, PerformJogUpdate );
             backgroundMonitorJog.Interval = 200;
 
@@ -572,6 +572,9 @@ namespace Ralvenia.Common.Communication.Managers.JogControl
 
         protected override void OnDisable()
         {
+            backgroundMonitorJog.Stop();
+            if ( jogDriver.IsActive )
+                jogDriver.JogStop();
             jogDriver.Disable();
             backgroundMonitorAutoUpdate.Stop();
             // Empty lists raise change notifications so bound screens clear. SelectedRobotIndex =
