@@ -269,6 +269,7 @@ namespace Ralvenia.Common.Communication.Managers.JogControl
 
             if (int.TryParse(statusText, out int result))
             {
+                code = result;
                 if (TryGetLanguageText((ControllerError)result, out string statusTextTranslated))
                 {
                     statusTextToDisplay = statusTextTranslated;
