@@ -117,6 +117,9 @@ namespace Ralvenia.Common.Communication.Managers.JogControl
                 System.Threading.Thread.Sleep(10);
             }
 
+            if (IsJogging && plan.TrajectoryPoints.Count > 0 && lastPointTime != plan.TrajectoryPoints.Count - 1)
+                robotDescriptorContext.RepositionRobot(plan.TrajectoryPoints[plan.TrajectoryPoints.Count - 1].JointPosition);
+
             StatusMessage = "";
             IsJogActive = false;
         }
