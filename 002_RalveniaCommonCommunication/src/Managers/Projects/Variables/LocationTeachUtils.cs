@@ -317,11 +317,11 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables
             {
                 case FramePalletOrder.Row_Column_Layer:
                     {
-                        int palletSize = maxRows * maxColumns;
-                        layer = slotIndex / palletSize;
+                        int palletSize = maxColumns * maxLayers;
+                        row = slotIndex / palletSize;
                         int layerIndex = slotIndex % palletSize;
-                        column = layerIndex / maxRows;
-                        row = layerIndex % maxRows;
+                        column = layerIndex / maxLayers;
+                        layer = layerIndex % maxLayers;
                         break;
                     }
 
@@ -340,8 +340,8 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables
                         int palletSize = maxRows * maxLayers;
                         column = slotIndex / palletSize;
                         int layerIndex = slotIndex % palletSize;
-                        layer = layerIndex / maxRows;
-                        row = layerIndex % maxRows;
+                        row = layerIndex / maxLayers;
+                        layer = layerIndex % maxLayers;
                         break;
                     }
 
