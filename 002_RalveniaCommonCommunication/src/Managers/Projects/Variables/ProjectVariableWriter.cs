@@ -217,7 +217,7 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables {
             Add("    " + variableName + ".Type = " + StringUtils.ToString(((int)frame.FrameType)));
 
             if (!string.IsNullOrEmpty(frame.Text)) {
-                Add("    " + variableName + ".Text = \"" + frame.Text + "\"");
+                Add("    " + variableName + ".Text = \"" + frame.Text.Replace("\"", "\"\"") + "\"");
             }
 
             // RefFrame is written as a bare identifier, so it must name a frame declared in this
@@ -260,7 +260,7 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables {
             Add("    " + variableName + " = New Location ");
 
             if (!string.IsNullOrEmpty(location.Text)) {
-                Add("    " + variableName + ".Text = \"" + location.Text + "\"");
+                Add("    " + variableName + ".Text = \"" + location.Text.Replace("\"", "\"\"") + "\"");
             }
 
             // Joint values are converted to float and copied into a fixed 12-slot array. Unused
@@ -320,7 +320,7 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables {
             Add("    " + variableName + " = New Profile");
 
             if (!string.IsNullOrEmpty(profile.Text)) {
-                Add("    " + variableName + ".Text = \"" + profile.Text + "\"");
+                Add("    " + variableName + ".Text = \"" + profile.Text.Replace("\"", "\"\"") + "\"");
             }
 
             Add("    " + variableName + ".Speed = " + StringUtils.ToString(profile.Speed));
@@ -336,9 +336,8 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables {
         private void ProcessDoubleData(GplProjectData data) {
             var variable = (DoubleVariableData) data;
             string variableName = GetVariableName(data);
-            // Formatted with string.Format and the current culture, unlike the other numbers,
-            // which go through StringUtils.ToString.
-            Add(string.Format("    {0} = {1}", variableName, variable.Value));
+            // Formatted through StringUtils.ToString, like the other numbers.
+            Add(string.Format("    {0} = {1}", variableName, StringUtils.ToString(variable.Value)));
         }
 
         private void ProcessIntegerData(GplProjectData data) {
@@ -350,15 +349,14 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables {
         private void ProcessSingleData(GplProjectData data) {
             var variable = (SingleVariableData) data;
             string variableName = GetVariableName(data);
-            Add(string.Format("    {0} = {1}", variableName, variable.Value));
+            Add(string.Format("    {0} = {1}", variableName, StringUtils.ToString(variable.Value)));
         }
 
         private void ProcessStringData(GplProjectData data) {
             var variable = (StringVariableData) data;
             string variableName = GetVariableName(data);
-            // Value is put between quotes without escaping, so an embedded quote ends the string
-            // early.
-            Add("    " + variableName + " = \"" + variable.Value + "\"");
+            // Value is put between quotes, with each embedded quote doubled.
+            Add("    " + variableName + " = \"" + (variable.Value ?? "").Replace("\"", "\"\"") + "\"");
         }
 
         private string GetVariableName(GplProjectData projectData) {
