@@ -503,6 +503,8 @@ namespace Ralvenia.Common.Communication.Managers.TCS
 		/// </summary>
 		public void Connect()
 		{
+			this.wasAborted = false;
+
 			void action()
 			{
 				this.connection.Connect(this.Controller.Address);
