@@ -329,8 +329,8 @@ namespace Ralvenia.Common.Communication.Processes.Robot.ToolTeach
         {
             foreach (var value in center)
             {
-                // Only NaN is rejected. Infinite values from a zero pivot pass this check.
-                if (double.IsNaN(value))
+                // NaN and infinite values, such as those from a zero pivot, are rejected.
+                if (double.IsNaN(value) || double.IsInfinity(value))
                 {
                     throw new ArgumentException(Translate("Common_ToolTeachProcess_UnableToSolve"));
                 }
