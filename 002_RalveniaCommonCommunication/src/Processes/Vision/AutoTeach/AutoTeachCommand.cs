@@ -79,6 +79,11 @@ namespace Ralvenia.Common.Communication.Processes.Vision.AutoTeach
                 {
                     return;
                 }
+                if (updatedLocation == null)
+                {
+                    // A slot whose marker was not located cannot be recorded.
+                    throw new InvalidOperationException();
+                }
                 settings.AddLocation(updatedLocation);
             }
 
