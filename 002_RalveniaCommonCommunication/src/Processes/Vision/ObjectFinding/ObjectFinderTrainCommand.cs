@@ -89,6 +89,8 @@ namespace Ralvenia.Common.Communication.Processes.Vision.ObjectFinding
 
             // Setup the completion callback.
             int trainingStatus = 0; // Default to OK
+            // Records this run's success; SolutionGenerated may still hold an earlier run's.
+            bool solutionGenerated = false;
             // A status of 0 or more counts as success and sets SolutionGenerated, which copies the
             // edited template information back to its source. A negative status is kept and later
             // shown as an ErrorCodes message.
@@ -97,6 +99,7 @@ namespace Ralvenia.Common.Communication.Processes.Vision.ObjectFinding
                 // Update the solution generated flag
                 if (status >= 0)
                 {
+                    solutionGenerated = true;
                     settings.SolutionGenerated = true; 
                 }
 
@@ -133,7 +136,7 @@ namespace Ralvenia.Common.Communication.Processes.Vision.ObjectFinding
             IsTraining = false;
 
             // Only do these steps training was successful
-            if (settings.SolutionGenerated)
+            if (solutionGenerated)
             {
                 // Read the updated primary anchor location.
                 // Note: Don't use the PIM to Camera to pixel read command. For OF takeOver, we want the actual template phtoto
