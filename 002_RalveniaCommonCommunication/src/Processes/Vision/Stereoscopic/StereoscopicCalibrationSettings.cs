@@ -559,6 +559,7 @@ namespace Ralvenia.Common.Communication.Processes.Vision.Stereoscopic
             wristAxis = GetSetting(settingsService, "WristAxis", 4);
 
             cameraToBoardStartingDistance = GetSetting(settingsService, "CameraToBoardStartingDistance", 100);
+            stopProcessOnPoorFocus = GetSetting(settingsService, "StopProcessOnPoorFocus", true);
             minimumSharpness = GetSetting(settingsService, "MinimumSharpness", 20);
             useDefaultVisionProcess = GetSetting(settingsService, "UseDefaultVisionProcess", true);
         }
@@ -596,6 +597,7 @@ namespace Ralvenia.Common.Communication.Processes.Vision.Stereoscopic
             SetSetting(settingsService, "WristAxis", WristAxis);
 
             SetSetting(settingsService, "CameraToBoardStartingDistance", CameraToBoardStartingDistance);
+            SetSetting(settingsService, "StopProcessOnPoorFocus", StopProcessOnPoorFocus);
             SetSetting(settingsService, "MinimumSharpness", MinimumSharpness);
             SetSetting(settingsService, "UseDefaultVisionProcess", UseDefaultVisionProcess);
         }
