@@ -201,8 +201,8 @@ namespace Ralvenia.Common.Communication.Processes.Vision.TeachOffset
             {
                 GplTransform pickPosition = this.Settings.PickPosition;
                 GplTransform targetPosition = this.Settings.VisionTargetPosition;
-                // The target must already be located before the pick is recorded, or the offset is
-                // computed against a stale or default target.
+                // CanRecordPickPosition allows the pick in teach mode only once a target has been
+                // located, so the offset is taken against that target.
                 this.Settings.Offset = -targetPosition * pickPosition;
                 this.Settings.CachePosition = new GplLocation(this.Settings.PickPosition);
                 this.Settings.CachePosition.ZClearance = this.Settings.ApproachHeight;
@@ -326,7 +326,7 @@ namespace Ralvenia.Common.Communication.Processes.Vision.TeachOffset
         {
             // This checks the robot service connection, not IsControllerConnected as the J5
             // commands do.
-            return this.robotCommService.IsConnected;
+            return this.robotCommService.IsConnected && (!this.Settings.IsTeach || this.Settings.IsVisionTargetPositionDefined);
         }
 
         /// <summary>
