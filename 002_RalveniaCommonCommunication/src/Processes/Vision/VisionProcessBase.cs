@@ -273,7 +273,7 @@ namespace Ralvenia.Common.Communication.Processes.Vision
         {
             if (e.PropertyName == nameof(IRobotVisionCalibrationService.IsConnected))
             {
-                if (this.IsControllerConnected)
+                if (this.IsControllerConnected && this.Settings.Camera != null)
                 {
                     // A picture position that equals the identity counts as not yet set, so it is
                     // read from the robot. Otherwise the stored position is written to the robot.
