@@ -85,6 +85,11 @@ namespace Ralvenia.Common.Communication.Protocols.Ftp
             {
                 this.CheckConnection(true, false);
 
+                if (File.Exists(destinationFile))
+                {
+                    File.Delete(destinationFile);
+                }
+
                 Action action = ()=>
                 {
                     // Resume lets a retry continue a partial local file instead of restarting it.
@@ -145,7 +150,7 @@ namespace Ralvenia.Common.Communication.Protocols.Ftp
 
                 if (position >= 0)
                 {
-                    parentFolderName = folderName.Substring(0, position);
+                    parentFolderName = position == 0 ? folderName.Substring(0, 1) : folderName.Substring(0, position);
                     folderNameToCheck = folderName.Substring(position + 1);
                 }
                 
