@@ -476,9 +476,12 @@ namespace Ralvenia.Common.Communication.Protocols.GplComm
                 int iPos;
                 do
                 {
-                    // At end of stream ReadLine returns null, which concatenates as an empty line,
-                    // so a closed peer keeps this loop reading without end.
-                    strBuff = RdStrm.ReadLine() + "\r\n";
+                    // At end of stream ReadLine returns null; a closed peer is treated as a read
+                    // failure.
+                    string line = RdStrm.ReadLine();
+                    if (line == null)
+                        throw new IOException("Connection closed by controller");
+                    strBuff = line + "\r\n";
                     iPos = StringUtils.InStr(strBuff.ToLower(), "<data>");
                 }
                 while (iPos == 0);
@@ -487,7 +490,10 @@ namespace Ralvenia.Common.Communication.Protocols.GplComm
 
                 do
                 {
-                    strBuff = strBuff + RdStrm.ReadLine() + "\r\n";
+                    string nextLine = RdStrm.ReadLine();
+                    if (nextLine == null)
+                        throw new IOException("Connection closed by controller");
+                    strBuff = strBuff + nextLine + "\r\n";
                 }
                 while (StringUtils.InStr(strBuff.ToLower(), "</status>") == 0);
                 outObj.objRawMessage = strBuff;
