@@ -29,6 +29,7 @@ namespace Ralvenia.Common.Communication.Protocols.GplComm
         private Thread ClientThread;
         private DateTime eventListTime;
         private ArrayList eventList;
+        private readonly object eventListLock = new object();
 
         public EventClientClass(string ipArg)
         {
@@ -76,14 +77,17 @@ namespace Ralvenia.Common.Communication.Protocols.GplComm
         /// </summary>
         public void ClearOutput()
         {
-            if (eventList != null)
+            lock (eventListLock)
             {
-                for (int i = 0; i <= eventList.Count - 1; i++)
+                if (eventList != null)
                 {
-                    if (((GPLEventObj)eventList[i]).EventCode == GPLEventObj.GPLEvents.EventOutput)
+                    for (int i = 0; i <= eventList.Count - 1; i++)
                     {
-                        eventList.RemoveAt(i);
-                        break;
+                        if (((GPLEventObj)eventList[i]).EventCode == GPLEventObj.GPLEvents.EventOutput)
+                        {
+                            eventList.RemoveAt(i);
+                            break;
+                        }
                     }
                 }
             }
@@ -147,39 +151,47 @@ namespace Ralvenia.Common.Communication.Protocols.GplComm
         /// </summary>
         private void QueueEvent(GPLEventObj nMess)
         {
-            if ((eventList == null))
+            ArrayList toRaise = null;
+            lock (eventListLock)
             {
-                eventList = new ArrayList();
-            }
-            else
-            {
-                GPLEventObj.GPLEvents ecode = nMess.EventCode;
-                for (int i = eventList.Count - 1; i >= 0; i--)
+                if ((eventList == null))
                 {
-                    GPLEventObj tempEvent;
-                    tempEvent = (GPLEventObj)eventList[i];
-                    GPLEventObj.GPLEvents event_code = tempEvent.EventCode;
-                    if ((ecode == event_code))
+                    eventList = new ArrayList();
+                }
+                else
+                {
+                    GPLEventObj.GPLEvents ecode = nMess.EventCode;
+                    for (int i = eventList.Count - 1; i >= 0; i--)
                     {
-                        if ((ecode == GPLEventObj.GPLEvents.EventOutput))
+                        GPLEventObj tempEvent;
+                        tempEvent = (GPLEventObj)eventList[i];
+                        GPLEventObj.GPLEvents event_code = tempEvent.EventCode;
+                        if ((ecode == event_code))
                         {
-                            nMess.EventData = tempEvent.EventData + nMess.EventData;
+                            if ((ecode == GPLEventObj.GPLEvents.EventOutput))
+                            {
+                                nMess.EventData = tempEvent.EventData + nMess.EventData;
+                            }
+                            eventList.RemoveAt(i);
+                            break;
                         }
-                        eventList.RemoveAt(i);
-                        break;
                     }
                 }
+                eventList.Add(nMess);
+                // The first event after a quiet period is raised at once; later ones are batched for
+                // 100 ms, or flushed early once more than 1000 are pending.
+                if (((eventListTime == NullTime || (eventList.Count > 1000))))
+                {
+                    toRaise = eventList;
+                    // The list is handed to subscribers, so a fresh one is started rather than reusing
+                    // it.
+                    eventList = null;
+                    eventListTime = (DateTime.Now.AddMilliseconds((double)100));
+                }
             }
-            eventList.Add(nMess);
-            // The first event after a quiet period is raised at once; later ones are batched for
-            // 100 ms, or flushed early once more than 1000 are pending.
-            if (((eventListTime == NullTime || (eventList.Count > 1000))))
+            if (toRaise != null)
             {
-                RaiseMainEvent(eventList);
-                // The list is handed to subscribers, so a fresh one is started rather than reusing
-                // it.
-                eventList = null;
-                eventListTime = (DateTime.Now.AddMilliseconds((double)100));
+                RaiseMainEvent(toRaise);
             }
         }
 
@@ -194,10 +206,15 @@ namespace Ralvenia.Common.Communication.Protocols.GplComm
                 if ((DateTime.Compare(DateTime.Now, eventListTime) > 0))
                 {
                     eventListTime = NullTime;
-                    if ((eventList != null))
+                    ArrayList toRaise;
+                    lock (eventListLock)
                     {
-                        RaiseMainEvent(eventList);
+                        toRaise = eventList;
                         eventList = null;
+                    }
+                    if ((toRaise != null))
+                    {
+                        RaiseMainEvent(toRaise);
                     }
                 }
             }
@@ -310,7 +327,7 @@ namespace Ralvenia.Common.Communication.Protocols.GplComm
                     // Bytes left over from a broken connection are dropped so a half message can't
                     // join the new stream.
                     Array.Resize(ref rawData, 0);
-                    eventList = null;
+                    lock (eventListLock) { eventList = null; }
                     eventListTime = NullTime;
                     while (true)
                     {
