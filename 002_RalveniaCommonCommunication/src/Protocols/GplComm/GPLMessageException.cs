@@ -23,9 +23,9 @@ public class GPLMessageException : ApplicationException
             switch (messageType)
             {
                 case ExceptionType.CommunicationTimeout:
-                    return (ExceptionType)ToInteger("Communication Timeout");
+                    return ExceptionType.CommunicationTimeout;
                 case ExceptionType.MessageFormatError:
-                    return (ExceptionType)ToInteger("Message Format Error");
+                    return ExceptionType.MessageFormatError;
                 default:
                     break;
             }
