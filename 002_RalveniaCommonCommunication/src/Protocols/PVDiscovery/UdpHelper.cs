@@ -100,8 +100,28 @@ namespace Ralvenia.Common.Communication.Protocols.PVDiscovery
                 // ClearReceiveBuffer.
                 this.ResponseReceived?.Invoke(response);
 
-                // If anything above throws, this is skipped and no further datagrams are received.
+                // If anything above throws, this is skipped and the catch below starts the next
+                // receive unless the client has been closed.
                 this.udpClient.BeginReceive(this.ReceiveCallback, null);
+            }
+            catch (Exception e)
+            {
+                this.logSource.Log(e);
+                if (!(e is ObjectDisposedException))
+                {
+                    this.ContinueReceiving();
+                }
+            }
+        }
+
+        private void ContinueReceiving()
+        {
+            try
+            {
+                this.udpClient.BeginReceive(this.ReceiveCallback, null);
+            }
+            catch (ObjectDisposedException)
+            {
             }
             catch (Exception e)
             {
