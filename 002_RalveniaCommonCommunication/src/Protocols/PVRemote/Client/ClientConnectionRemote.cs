@@ -492,7 +492,17 @@ namespace Ralvenia.Common.Communication.Protocols.PVRemote.Client
 				data = "";
 				return;
 			}
-			data = inStream.ReadLine();
+			try
+			{
+				data = inStream.ReadLine();
+			}
+			catch (IOException)
+			{
+				// A failed read, such as a timeout, closes the connection, since a late reply would
+				// otherwise be read as the next command's reply.
+				Disconnect();
+				throw;
+			}
 		}
 
 		/// <summary>
