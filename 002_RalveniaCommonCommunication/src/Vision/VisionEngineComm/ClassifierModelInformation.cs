@@ -202,7 +202,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         {
             string editTrainingFolder = BaseFolder;
             int ind = editTrainingFolder.LastIndexOf(Name);
-            if (ind != 0)
+            if (ind > 0)
             {
                 editTrainingFolder = editTrainingFolder.Substring(0, ind);
                 editTrainingFolder = Path.Combine(editTrainingFolder, EditName);
