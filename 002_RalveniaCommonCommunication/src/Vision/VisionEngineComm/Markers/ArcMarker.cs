@@ -42,7 +42,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm.Markers
             ConvertToPixel(this.Origin, this.ImageOrigin);
 
             // Convert radius to pixel : average of vertical and horizontal scale
-            ImageRadius = Radius * ((MMPerPixelY + MMPerPixelX) / 2);
+            ImageRadius = Radius / ((MMPerPixelY + MMPerPixelX) / 2);
 
             // Adjust thickness
             LineThickness = 3 * Scale;
