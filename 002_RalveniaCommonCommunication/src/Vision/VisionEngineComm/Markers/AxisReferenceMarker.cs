@@ -64,9 +64,9 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm.Markers
 
             // Convert line 2 end point
             MarkerPoint line2End;
-            // The second axis is built from the pixel origin, while the first uses the vision
-            // origin; both end points then go through ConvertToPixel.
-            MarkerBase.CalculateEndPoint(ImageOrigin, Angle + 90, Length, out line2End);
+            // Both axes are built from the vision origin; both end points then go through
+            // ConvertToPixel.
+            MarkerBase.CalculateEndPoint(this.Origin, this.Angle + 90, this.Length, out line2End);
             ConvertToPixel(line2End, this.ImageLine2End);
 
             // This is the distance between the two line ends, not the length of either line; for
@@ -95,7 +95,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm.Markers
 
             // Convert line 2 end point
             MarkerPoint line2End;
-            MarkerBase.CalculateEndPoint(ImageOrigin, Angle + 90, Length, out line2End);
+            MarkerBase.CalculateEndPoint(Origin, Angle + 90, Length, out line2End);
             ConvertToPixel(line2End, ImageLine2End);
 
             this.ImageLength = MarkerPoint.DistanceBetween(this.ImageLine1End, this.ImageLine2End);
