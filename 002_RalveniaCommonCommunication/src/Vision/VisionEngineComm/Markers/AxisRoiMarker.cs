@@ -108,9 +108,8 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm.Markers
                     if (coordinateOrigin != null)
                     {
                         CoordinateOrigin = new MarkerPoint(coordinateOrigin.X, coordinateOrigin.Y);
-                        // First() throws when the relative tool has a world position but an empty
-                        // result list.
-                        CoordinateOriginAngle = relativeToVisionTool.Results.First().ThetaPosition;
+                        // An empty result list leaves the angle at 0.
+                        CoordinateOriginAngle = relativeToVisionTool.Results.Any() ? relativeToVisionTool.Results.First().ThetaPosition : 0.0;
                     }
                 }
             }
