@@ -1189,10 +1189,10 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm.Markers
             // The image angle has the opposite sign to the world angle.
             ImageAngle = -Angle;
             CalculateEndPoint(Origin, Angle, Length, out MarkerPoint end);
-            ImageLine1End = end;
+            ConvertToPixel(end, ImageLine1End);
             // The second line is perpendicular to the first, at Angle + 90, with the same length.
             CalculateEndPoint(Origin, Angle + 90, Length, out MarkerPoint end2);
-            ImageLine2End = end2;
+            ConvertToPixel(end2, ImageLine2End);
             // ImageLength is the distance between the two line ends, not the length of either
             // line.
             ImageLength = MarkerPoint.DistanceBetween(ImageLine1End, ImageLine2End);
