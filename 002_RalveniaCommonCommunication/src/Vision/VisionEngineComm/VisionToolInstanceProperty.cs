@@ -619,8 +619,7 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
         {
             // Same category, case-insensitive, sorts by display name, which is case-sensitive.
             // Listed categories keep the fixed order, and unlisted ones go last. Two different
-            // unlisted categories compare as 1 in both directions, so their relative order is not
-            // stable.
+            // unlisted categories are ordered by category name, case-insensitive.
             if (String.Compare(this.Category, other.Category, ignoreCase: true) == 0)
             {
                 return this.DisplayName.CompareTo(other.DisplayName);
@@ -632,6 +631,10 @@ namespace Ralvenia.Common.Communication.Vision.VisionEngineComm
             if (thisIndex != -1 && otherIndex != -1)
             {
                 return thisIndex < otherIndex ? -1 : 1;
+            }
+            else if (thisIndex == -1 && otherIndex == -1)
+            {
+                return String.Compare(this.Category, other.Category, ignoreCase: true);
             }
             else if (thisIndex == -1)
             {
