@@ -164,7 +164,7 @@ namespace Ralvenia.Common.Core.Language
                     {
                         this.logSource.Log(LogLevel.Warning, "Duplicate Key: " + duplicateKey, string.Empty);
                     }
-                    Dictionary<string, string> dictionary = xdocument.Root.Elements("Key").ToDictionary((XElement e) => e.Attribute("Name").Value, (XElement e) => e.Value);
+                    Dictionary<string, string> dictionary = xdocument.Root.Elements("Key").GroupBy((XElement e) => e.Attribute("Name").Value).ToDictionary((IGrouping<string, XElement> g) => g.Key, (IGrouping<string, XElement> g) => g.Last().Value);
                     foreach (KeyValuePair<string, string> keyValuePair in dictionary)
                     {
                         if (this.translationTable.ContainsKey(keyValuePair.Key))
