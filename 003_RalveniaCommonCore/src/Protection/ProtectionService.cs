@@ -59,7 +59,8 @@ namespace Ralvenia.Common.Core.Protection {
 					I32ToByte(version, ref head, version_inx);	//	version
 					I32ToByte(data_length, ref head, data_len_inx);	//	data length
 					I16ToByte(magic_number, ref head, magic_inx);	//	magic number	
-					Encoding.UTF8.GetBytes(password, 0, Math.Min(password.Length, password_len), head, password_inx);	//	clear pass 32
+					byte[] pass_bytes = Encoding.UTF8.GetBytes(password);
+					Array.Copy(pass_bytes, 0, head, password_inx, Math.Min(pass_bytes.Length, password_len));	//	clear pass 32
 					for (key = pad_inx; key <= 255; key++) {	//	sloshing fill 202,53
 						num = (num * 37) & 0xFFFF;
 						head[key] = (byte)(num & 0xFF);
@@ -163,7 +164,8 @@ namespace Ralvenia.Common.Core.Protection {
 					}
 					
 					var headPassword = Encoding.UTF8.GetString(head, password_inx, i - password_inx + 1);
-					if (headPassword != (password ?? ""))
+					byte[] pass_bytes = Encoding.UTF8.GetBytes(password ?? "");
+					if (headPassword != Encoding.UTF8.GetString(pass_bytes, 0, Math.Min(pass_bytes.Length, password_len)))
 					{
 						Thread.Sleep(Delay);
 						throw new ProtectionException(ProtectionFailureCode.PasswordDoesNotMatch);
