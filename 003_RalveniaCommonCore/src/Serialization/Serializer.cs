@@ -71,8 +71,7 @@ namespace Ralvenia.Common.Core.Serialization
 
             // Count the partitions in the container
             int partitionCount;
-            // A count line with another name reads no partitions, and the First() call below then
-            // throws InvalidOperationException.
+            // A count line with another name reads no partitions, so the container stays empty.
             if (DeserializeCount(ref index, strings, out partitionCount))
             {
                 for (int i = 0; i < partitionCount; i++)
@@ -129,8 +128,11 @@ namespace Ralvenia.Common.Core.Serialization
                 }
             }
 
-            // Makes the first partition active, as in a freshly built container.
-            container.SelectPartition(container.Partitions.First());
+            // Makes the first partition active, as in a freshly built container, when there is one.
+            if (container.Partitions.Length > 0)
+            {
+                container.SelectPartition(container.Partitions.First());
+            }
             return container;
         }
 
