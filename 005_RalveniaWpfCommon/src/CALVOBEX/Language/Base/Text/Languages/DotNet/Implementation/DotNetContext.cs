@@ -139,9 +139,9 @@ internal class DotNetContext : IDotNetContext
     public override bool Equals(object obj)
     {
         var other = obj as DotNetContext;
-        // Equality compares only InitializationSnapshotRange, while the hash uses SnapshotOffset,
-        // so equal contexts can hash differently.
-        return other != null && other.InitializationSnapshotRange == this.InitializationSnapshotRange;
+        // Equality compares SnapshotOffset and InitializationSnapshotRange, while the hash uses SnapshotOffset,
+        // so equal contexts hash alike.
+        return other != null && other.SnapshotOffset.Equals(this.SnapshotOffset) && other.InitializationSnapshotRange == this.InitializationSnapshotRange;
     }
 
     /// <summary>
