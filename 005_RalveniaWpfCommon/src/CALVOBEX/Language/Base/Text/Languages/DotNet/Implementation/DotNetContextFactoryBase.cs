@@ -94,7 +94,7 @@ public abstract class DotNetContextFactoryBase
                 // Scans forward from the caret to the node's end; whitespace is skipped, one of )
                 // ] , ; counts as a closing symbol, and any other character ends the scan by
                 // pushing i past the end.
-                for (int i = offset; i <= containingAstNode.EndOffset.Value; i++)
+                for (int i = offset; i <= containingAstNode.EndOffset.Value && i < parseData.Snapshot.Length; i++)
                     // Depending on the character ...
                     switch (parseData.Snapshot[i])
                     {
@@ -292,8 +292,8 @@ public abstract class DotNetContextFactoryBase
             context.TargetSnapshotOffset = translatedSnapshotOffset;
 
         // Offset the AST nodes for the target to the same offset as the snapshot of the context target.
-        if (expression != null && translatedSnapshotOffset != 0)
-            ApplyAstOffsetDelta(expression, translatedSnapshotOffset);
+        if (expression != null && translatedSnapshotOffset.Offset != 0)
+            ApplyAstOffsetDelta(expression, translatedSnapshotOffset.Offset);
     }
 
     /// <summary>
