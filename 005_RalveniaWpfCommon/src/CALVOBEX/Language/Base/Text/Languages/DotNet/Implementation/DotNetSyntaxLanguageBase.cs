@@ -25,7 +25,10 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Imple
     /// <summary>
     /// Initializes a new instance of the DotNetSyntaxLanguageBase class.
     /// </summary>
-    protected DotNetSyntaxLanguageBase(string key) : base(key) => RegisterService<ICodeDocumentPropertyChangeEventSink>(this);
+    protected DotNetSyntaxLanguageBase(string key) : base(key) {
+      RegisterService<ICodeDocumentLifecycleEventSink>(this);
+      RegisterService<ICodeDocumentPropertyChangeEventSink>(this);
+    }
 
     void ICodeDocumentLifecycleEventSink.NotifyDocumentAttached(ICodeDocument document) => OnDocumentAttached(document);
 
