@@ -189,7 +189,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
 			
 			//Only hash on name and location.  We don't want changes to newer versions to cause the hash to change otherwise
 			//additional orphaned reflection caches will be added into the cache directory.
-			int hash = (assemblyName.Name != null ? assemblyName.Name.GetHashCode() : 0) ^ (metadata.Location != null ? metadata.Location.GetHashCode() : 0);
+			int hash = GetStableHashCode(assemblyName.Name) ^ GetStableHashCode(metadata.Location);
 
 			// Only major.minor goes into the name. For example, version 4.0.30319.42000 of System
 			// gives "System-v4.0-<hash>.Reflection.dat".
@@ -200,6 +200,25 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
 				version = "0.0";
 
 			return String.Format(CultureInfo.InvariantCulture, "{0}-v{1}-{2}.{3}", assemblyName.Name, version, hash.ToString("x", CultureInfo.InvariantCulture), ReflectionFileSuffix);
+		}
+
+		/// <summary>
+		/// Gets a hash code for the specified string that is the same in every process.
+		/// </summary>
+		/// <param name="value">The string to hash.  This may be <see langword="null"/>.</param>
+		/// <returns>The hash code of <paramref name="value"/>, or zero when it is <see langword="null"/>.</returns>
+		private static int GetStableHashCode(string value)
+		{
+			if (value == null)
+				return 0;
+
+			unchecked
+			{
+				int hash = (int)2166136261;
+				foreach (char c in value)
+					hash = (hash ^ c) * 16777619;
+				return hash;
+			}
 		}
 
 		/// <summary>
