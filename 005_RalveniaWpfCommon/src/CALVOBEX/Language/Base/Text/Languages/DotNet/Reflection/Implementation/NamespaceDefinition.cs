@@ -57,6 +57,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
             // the first read of ExtensionMethods picks up every type anyway.
             if (extensionMethods == null)
                 return;
+            if (Object.ReferenceEquals(extensionMethods, TypeMemberDefinitionCollection.Empty))
+                extensionMethods = new TypeMemberDefinitionCollection() { IsReadOnlyCore = true };
 
             if ((type != null) && type.IsExtension)
             {
@@ -86,6 +88,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
             // Types when it is read.
             if (standardModules == null)
                 return;
+            if (Object.ReferenceEquals(standardModules, TypeDefinitionCollection.Empty))
+                standardModules = new TypeDefinitionCollection() { IsReadOnlyCore = true };
 
             if ((type != null) && type.IsStandardModule)
                 standardModules.AddInternal(type);
