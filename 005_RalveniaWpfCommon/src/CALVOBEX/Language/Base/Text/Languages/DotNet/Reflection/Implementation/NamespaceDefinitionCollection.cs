@@ -100,19 +100,19 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
             if (dictionary == null)
             {
                 dictionary = new Dictionary<string, INamespaceDefinition>();
-                // When the dictionary is built, the last item in list order wins for a shared key,
-                // which is the oldest added item. AddInternal instead lets the newest item win.
+                // When the dictionary is built, the first item in list order wins for a shared key,
+                // which is the newest added item, as in AddInternal.
                 foreach (var item in this)
                 {
                     // Add the namespace by name
                     if (useFullNames)
                     {
-                        if (item.FullName != null)
+                        if (item.FullName != null && !dictionary.ContainsKey((caseSensitive) ? item.FullName : item.FullName.ToUpperInvariant()))
                             dictionary[(caseSensitive) ? item.FullName : item.FullName.ToUpperInvariant()] = item;
                     }
                     else
                     {
-                        if (item.Name != null)
+                        if (item.Name != null && !dictionary.ContainsKey((caseSensitive) ? item.Name : item.Name.ToUpperInvariant()))
                             dictionary[(caseSensitive) ? item.Name : item.Name.ToUpperInvariant()] = item;
                     }
                 }
@@ -155,7 +155,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
                 IsReadOnlyCore = false;
 
                 // The dictionaries are touched only when the item was actually in the list. A
-                // removed key is not filled again from another item with the same name.
+                // removed key is filled again from the first remaining item with the same name.
                 if (base.Remove(item))
                 {
                     if (useFullNames)
@@ -178,6 +178,16 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
                                 caseSensitiveNames.Remove(item.Name);
                         }
                     }
+
+                    string removedKey = (useFullNames) ? item.FullName : item.Name;
+                    if (removedKey != null)
+                    {
+                        INamespaceDefinition other;
+                        if (caseInsensitiveNames != null && (other = FindFirstByKey(removedKey.ToUpperInvariant(), false)) != null)
+                            caseInsensitiveNames[removedKey.ToUpperInvariant()] = other;
+                        if (caseSensitiveNames != null && (other = FindFirstByKey(removedKey, true)) != null)
+                            caseSensitiveNames[removedKey] = other;
+                    }
                 }
 
                 IsReadOnlyCore = oldIsReadOnly;
@@ -185,6 +195,20 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
         }
 
         #endregion
+
+        /// <summary>
+        /// Returns the first item in list order whose key matches the specified key, or null.
+        /// </summary>
+        private INamespaceDefinition FindFirstByKey(string key, bool caseSensitive)
+        {
+            foreach (var other in this)
+            {
+                string otherKey = (useFullNames) ? other.FullName : other.Name;
+                if (otherKey != null && string.Equals((caseSensitive) ? otherKey : otherKey.ToUpperInvariant(), key, StringComparison.Ordinal))
+                    return other;
+            }
+            return null;
+        }
 
         #region IsReadOnly
 
