@@ -287,10 +287,10 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
 					ITypeDefinition existingTypeDef = typeDefs[typeDef.Name, this.isCaseSensitive];
 					if (existingTypeDef != null) {
 						// Check if it's a merged type
-						if (existingTypeDef.IsExtension)
-							namespaceDef.UnmergeExtensionMethods(existingTypeDef);
-						if (existingTypeDef.IsStandardModule)
-							namespaceDef.UnmergeStandardModule(existingTypeDef);
+						if (typeDef.IsExtension)
+							namespaceDef.UnmergeExtensionMethods(typeDef);
+						if (typeDef.IsStandardModule)
+							namespaceDef.UnmergeStandardModule(typeDef);
 
 						MergedTypeDefinition mergedTypeDef = existingTypeDef as MergedTypeDefinition;
 						if (mergedTypeDef != null) {
