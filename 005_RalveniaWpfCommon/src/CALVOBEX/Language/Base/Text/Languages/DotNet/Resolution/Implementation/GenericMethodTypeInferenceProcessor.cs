@@ -124,7 +124,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 										unconstructedGenericMethodParameters, scopeManager.ResolverData.Resolver.IsCaseSensitive);
 
 									// Set the derived type
-									unconstructedGenericMethodParameters[returnTypeParam.Name] =
+									unconstructedGenericMethodParameters[(IsCaseSensitive) ? returnTypeParam.Name : returnTypeParam.Name.ToUpperInvariant()] =
 										scopeManager.ResolverData.Resolver.ResolveToTypeDefinition(scopeManager, constructed.ReturnExpression);
 									return;
 								}
@@ -203,14 +203,13 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 													if (qn != null && qn.HasIdentifiers && qn.Identifiers.Count == 1)
 													{
 														var id = qn.Identifiers[0];
-														// This check uses the raw identifier text, so it
-														// matches case-insensitive keys only if the name is
-														// already upper case.
+														// This check normalizes the identifier text the same
+														// way as the dictionary keys.
 														if (id != null && !String.IsNullOrEmpty(id.Text) &&
-															unconstructedGenericMethodParameters.ContainsKey(id.Text))
+															unconstructedGenericMethodParameters.ContainsKey((IsCaseSensitive) ? id.Text : id.Text.ToUpperInvariant()))
 														{
 															// The type argument names a type parameter being inferred, use the matching base type's argument
-															unconstructedGenericMethodParameters[id.Text] = realTypeArg;
+															unconstructedGenericMethodParameters[(IsCaseSensitive) ? id.Text : id.Text.ToUpperInvariant()] = realTypeArg;
 														}
 													}
 												}
