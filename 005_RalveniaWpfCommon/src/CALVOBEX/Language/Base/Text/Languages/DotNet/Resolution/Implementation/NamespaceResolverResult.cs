@@ -71,8 +71,15 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 		{
 			get
 			{
-				// Any non-empty alias makes the result an alias directive, even when a namespace
-				// definition is also present.
+				// A non-empty alias makes the result an alias directive only when no namespace
+				// definition is present.
+				foreach (var definition in this.Definitions)
+				{
+					if (definition != null)
+					{
+						return ResolverResultKind.Namespace;
+					}
+				}
 				if (!String.IsNullOrEmpty(this.ExternalAlias))
 				{
 					return ResolverResultKind.ExternalAliasDirective;
