@@ -47,16 +47,25 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 				// If the reference has aliases, record them, otherwise leave the alias collection null
 				if (assemblyRef.Aliases != null && assemblyRef.Aliases.Count > 0)
 				{
+					var hasGlobalAlias = false;
 					foreach (var alias in assemblyRef.Aliases)
 					{
-						// "global" and empty aliases are skipped, so only a real extern alias
-						// clears isGlobal. For a reference with aliases "global" and "X", IsGlobal
-						// becomes false and Aliases holds just "X".
+						// "global" and empty aliases are not recorded. A real extern alias clears
+						// isGlobal unless "global" is listed too: for a reference with aliases
+						// "global" and "X", IsGlobal stays true and Aliases holds just "X".
+						if (alias == "global")
+						{
+							hasGlobalAlias = true;
+						}
 						if (!String.IsNullOrEmpty(alias) && alias != "global" && !this.Aliases.Contains(alias))
 						{
 							this.isGlobal = false;
 							this.Aliases.Add(alias);
 						}
+					}
+					if (hasGlobalAlias)
+					{
+						this.isGlobal = true;
 					}
 				}
 			}
@@ -118,8 +127,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 		/// <returns>The string that describes this instance.</returns>
 		public override String ToString()
 		{
-			// Throws when the reference did not resolve to an assembly.
-			return this.assembly.ToString();
+			// Falls back to the default description when the reference did not resolve to an assembly.
+			return this.assembly != null ? this.assembly.ToString() : base.ToString();
 		}
 
 		private HashSet<String> aliases;
