@@ -512,9 +512,9 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 			for (prevTypeDef = currentTypeDef; prevTypeDef != null; prevTypeDef = prevTypeDef.DeclaringType)
 			{
 				scopeManager.InitializeTypeScope(prevTypeDef, false);
-				// The scope is set to prevTypeDef, but the check is made against currentTypeDef,
-				// which lags one step behind, starting with the innermost type.
-				if (this.TryResolveNameInReflectionTypeDefinition(scopeManager, currentTypeDef, simpleName, allowMembers))
+				// The scope is set to prevTypeDef and the check is made against the same type,
+				// starting with the innermost type.
+				if (this.TryResolveNameInReflectionTypeDefinition(scopeManager, prevTypeDef, simpleName, allowMembers))
 					return true;
 				allowMembers = false;
 				currentTypeDef = prevTypeDef;
