@@ -327,7 +327,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Resol
 								for (int k = 0; k < argumentDataMappings.Length; k++)
 									if (resolver.AreStringsEqual(parameters[k].Name, argumentData.Argument.Name))
 									{
-										argumentDataMappings[j] = argumentData;
+										argumentDataMappings[k] = argumentData;
 										break;
 									}
 							}
