@@ -57,7 +57,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.Gpl.Implemen
                 // A missing, negative or past-the-end start falls back to the declaration's own
                 // start offset; the range check also keeps GetSubstring from reading outside the
                 // buffer.
-                if (start == null || start < 0 || start >= reader.Length)
+                if (start == null || start < 0 || reader == null || start >= reader.Length)
                     start = astNode.StartOffset;
                 else {
                     // Only one character past the header end is inspected: a single space or tab
@@ -133,7 +133,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.Gpl.Implemen
                         start = lastTypeConstraint.EndOffset + 1;
                 }
 
-                if (start == null || start < 0 || start >= reader.Length)
+                if (start == null || start < 0 || reader == null || start >= reader.Length)
                     start = astNode.StartOffset;
                 else {
                     char next = reader.GetSubstring(start.Value, 1)[0];
@@ -172,7 +172,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.Gpl.Implemen
                 // decides where the method region starts.
                 if (astNode.ReturnType?.EndOffset.HasValue == true) start = astNode.ReturnType.EndOffset;
 
-                if (start == null || start < 0 || start >= reader.Length)
+                if (start == null || start < 0 || reader == null || start >= reader.Length)
                     start = astNode.StartOffset;
                 else {
                     char next = reader.GetSubstring(start.Value, 1)[0];
@@ -223,7 +223,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.Gpl.Implemen
                 // and parameter ends.
                 if (astNode.Type?.EndOffset.HasValue == true) start = astNode.Type.EndOffset;
 
-                if (start == null || start < 0 || start >= reader.Length)
+                if (start == null || start < 0 || reader == null || start >= reader.Length)
                     start = astNode.StartOffset;
                 else {
                     char next = reader.GetSubstring(start.Value, 1)[0];
@@ -260,7 +260,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.Gpl.Implemen
                         start = lastTypeConstraint.EndOffset + 1;
                 }
 
-                if (start == null || start < 0 || start >= reader.Length)
+                if (start == null || start < 0 || reader == null || start >= reader.Length)
                     start = astNode.StartOffset;
                 else {
                     char next = reader.GetSubstring(start.Value, 1)[0];
@@ -325,8 +325,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.Gpl.Implemen
         /// <param name="parseData">The <see cref="IDotNetParseData"/> instance to process.</param>
         public virtual void AddNodesFromParseData(IDotNetParseData parseData) {
             if (parseData == null) throw new ArgumentNullException(nameof(parseData));
-            // A null snapshot yields a null reader; the using-section handler checks for that,
-            // while the handlers that read text guard their reads with reader.Length.
+            // A null snapshot yields a null reader; every handler that reads text checks for that
+            // and guards its reads with reader.Length.
             ITextBufferReader reader = (((IParseErrorProvider)parseData).Snapshot != null ? ((IParseErrorProvider)parseData).Snapshot.GetReader(0).BufferReader : null);
             AddNodesFromParseData(parseData, reader);
         }
