@@ -408,8 +408,9 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 				DotNet.Ast.Implementation.QualifiedName name = lastAstNodeMatch.Node as DotNet.Ast.Implementation.QualifiedName;
 				if ((name != null) && (name.HasIdentifiers))
 				{
-					// The name is reported when its last identifier carries type arguments.
-					if ((name.Identifiers.Count < 1) ||
+					// The name is reported when it has no member part after the interface name, or when
+					// its last identifier carries type arguments.
+					if ((name.Identifiers.Count < 2) ||
 						(name.Identifiers.Last().HasTypeArguments))
 					{
 						ReportError(state, ParseErrorLevel.Error, SR.GetString(SRName.VSExpectedToken, ResourceAdapter.GetString(ResourceAdapterKey.VBInterfaceMemberSpecifierErrorAlias)), name);
