@@ -650,7 +650,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 			public override IAstNode CreateNode(IAstNodeMatchCollection matches) {
 				TypeParameter typeParam = this.typeParameterNode.CreateNode(matches) as TypeParameter;
 
-				if (matches != null) {
+				if ((typeParam != null) && (matches != null)) {
 					// The last match labelled "constraints" is the one used.
 					IAstNodeMatch constraints = matches.LastOrDefault(m => m.Label == "constraints");
 					if ((constraints != null) && constraints.Node.HasChildren) {
