@@ -233,6 +233,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 							// token on the line only extends the end offset.
 							if (!currentDocumentationCommentTextRange.HasValue)
 								currentDocumentationCommentTextRange = token.TextRange;
+							currentDocumentationCommentText.Append(GetTokenText(token));
 							token = base.GetNextToken();
 							while ((token != null) && (token.Id != PGI.VBTokenId.LineTerminator) && (token.Id != EndOfDocumentId)) {
 								currentDocumentationCommentTextRange = new TextRange(currentDocumentationCommentTextRange.Value.StartOffset, token.EndOffset);
