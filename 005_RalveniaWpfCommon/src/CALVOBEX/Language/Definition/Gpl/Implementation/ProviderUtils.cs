@@ -496,8 +496,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
 
         /// <summary>
         /// Returns true only when the walk up from the declarator reaches a ClassDeclaration whose
-        /// parent is the tree root (a top-level class) before any MethodDeclaration. A
-        /// MethodDeclaration, or a nested ClassDeclaration, stops the walk with false. Despite the
+        /// parent is the tree root (a top-level class) before any method, constructor or property
+        /// declaration. Any of those, or a nested ClassDeclaration, stops the walk with false. Despite the
         /// local's name, true marks a class-level declaration, which callers treat as a field.
         /// </summary>
         private static bool GetParentType(VariableDeclarator variableDeclaration)
@@ -507,7 +507,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
             while (node != null)
             {
                 var nodeTypeMethod = node.GetType();
-                if (nodeTypeMethod == typeof(MethodDeclaration))
+                if (nodeTypeMethod == typeof(MethodDeclaration) || node.Id == AstNodeId.ConstructorDeclaration || node.Id == AstNodeId.PropertyDeclaration)
                 {
                     break;
                 }
