@@ -146,7 +146,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
 				// ----------------------------------------------------
 				// Wait For Completion
 				// ----------------------------------------------------
-				this.Wait(() => this.fileManager.IsBackgroundExecuting == false && timoutStopwatch.ElapsedMilliseconds < 60000, int.MaxValue);
+				this.Wait(() => this.fileManager.IsBackgroundExecuting == false || timoutStopwatch.ElapsedMilliseconds >= 60000, int.MaxValue);
 			}
 			finally
 			{
