@@ -339,6 +339,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                         break;
                 }
 
+                if (group == null)
+                {
+                    return
+                        list.ToArray();
+                }
+
                 // One child is added for each LocationItemMode value, under either kind of group.
                 var all = (LocationItemMode[])Enum.GetValues(typeof(LocationItemMode));
                 foreach (var mode in all)
