@@ -597,8 +597,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.DataLogs
             var displayedDataTypes = this.DataTypes.Where(d => d.IsDisplayed).ToArray();
             if (displayedDataTypes.Any())
             {
-                var minIndex = displayedDataTypes.Select(d => d.DataType.Minimum).Min();
-                var maxIndex = displayedDataTypes.Select(d => d.DataType.Maximum).Max();
+                var minIndex = this.IsDataNormalized ? 0 : displayedDataTypes.Select(d => d.DataType.Minimum).Min();
+                var maxIndex = this.IsDataNormalized ? 100 : displayedDataTypes.Select(d => d.DataType.Maximum).Max();
 
                 if (minIndex < maxIndex)
                 {
@@ -665,6 +665,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.DataLogs
                     }
                 }
 
+                this.UpdateYAxisLimits();
                 this.YAxis.Reset();
                 this.PlotModel.InvalidatePlot(true);
             }
@@ -864,10 +865,11 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.DataLogs
         /// </summary>
         private void UpdateInteractionMode()
         {
-            // Both track commands are unbound first so a switch between modes leaves no stale
-            // left-button binding.
+            // Both track commands and the left button are unbound first so a switch between modes
+            // leaves no stale left-button binding.
             this.PlotController.Unbind(PlotCommands.SnapTrack);
             this.PlotController.Unbind(this.allResultsTrack);
+            this.PlotController.UnbindMouseDown(OxyMouseButton.Left);
 
             switch (this.interactionMode)
             {
