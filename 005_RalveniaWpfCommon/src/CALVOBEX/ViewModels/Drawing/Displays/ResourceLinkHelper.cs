@@ -100,7 +100,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Displays
             // We need to create first, as the attachment could be off.
             foreach (var rl in resourceLinks)
             {
-                var vo = CreateVisual(rl);
+                var vo = GetVisual(rl) == null ? CreateVisual(rl) : null;
                 if (vo != null)
                 {
                     list.Add(vo);
@@ -206,14 +206,17 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Displays
         private VirtualResourceLink FromVisual(VisualObjectBase visualObjectBase)
         {
             VirtualResourceLink resourceLink = null;
-            // This lookup scans every pair and takes no lock, so its cost grows with the number of
+            // This lookup scans every pair under the lock, so its cost grows with the number of
             // tracked links.
-            foreach (var pair in resourceLinkVisualObjectMap)
+            lock (lockObject)
             {
-                if (pair.Value == visualObjectBase)
+                foreach (var pair in resourceLinkVisualObjectMap)
                 {
-                    resourceLink = pair.Key;
-                    break;
+                    if (pair.Value == visualObjectBase)
+                    {
+                        resourceLink = pair.Key;
+                        break;
+                    }
                 }
             }
             return resourceLink;
