@@ -147,8 +147,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Displays {
 
 			// Both helpers are refreshed before the check. Combining the results with || here
 			// would skip the resource refresh whenever locations changed.
-			bool didUpdateLocations = projectDataHelper.RefreshDisplayInternal(display.ProjectData);
-			bool didUpdateResources = resourceLinkHelper.RefreshDisplayInternal(display.Resources);
+			bool didUpdateLocations = projectDataHelper.RefreshDisplayInternal(display.ProjectData.ToArray());
+			bool didUpdateResources = resourceLinkHelper.RefreshDisplayInternal(display.Resources.ToArray());
 
 			if (didUpdateLocations || didUpdateResources) {
 				UpdateCommands();
