@@ -641,7 +641,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Displays
 
         private void selectedVirtualDisplay_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(VirtualDisplay.ProjectData) || e.PropertyName == nameof(VirtualDisplay.Resources))
+            if (e.PropertyName == nameof(VirtualDisplay.ProjectData) || e.PropertyName == nameof(VirtualDisplay.Resources)
+                || e.PropertyName == nameof(VirtualDisplay.SelectedProjectDataLink) || e.PropertyName == nameof(VirtualDisplay.SelectedResourceLink))
             {
                 BeginInvoke(new Action(UpdateCommands));
             }
