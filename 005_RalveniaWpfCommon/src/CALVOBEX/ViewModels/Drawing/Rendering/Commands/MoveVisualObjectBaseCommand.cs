@@ -29,7 +29,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Rendering.Commands
 		private VisualObjectBase selectedVisualObject;
 		/// <summary>
 		/// Visual-space pose that RevertDrawingLocation restores; set on activation and after each
-		/// accepted joint move.
+		/// accepted move.
 		/// </summary>
 		private GplTransform lastValidCartesianVisualizerLocation;
 		public MoveVisualObjectBaseCommand(ILogService logService, ILanguageService languageService, IKinematicService kinematicService,
@@ -176,6 +176,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Rendering.Commands
 				switch (new LocationTeachUtils(gpoDataManager.GetProjectData(gplProject, gplFile)).UpdatePosition(locationData, actualLocation))
 				{
 					case LocationTeachStatus.Successful:
+						CacheCurrentLocation();
 						gpoDataManager.SaveFile(gplProject, gplFile);
 						break;
 					default:
@@ -208,6 +209,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Rendering.Commands
 			switch (new LocationTeachUtils(gpoDataManager.GetProjectData(gplProject, gplFile)).UpdatePosition(frameData, actualCartesianLocation))
 			{
 				case LocationTeachStatus.Successful:
+					CacheCurrentLocation();
 					gpoDataManager.SaveFile(gplProject, gplFile);
 					break;
 				default:
@@ -273,12 +275,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Rendering.Commands
 		private void CacheCurrentVisualLocation(RobotFrameVisualObject robotFrameVisualObject)
 		{
 			VirtualProjectDataLink virtualProjectDataLink = robotFrameVisualObject.FrameLink;
-			// Frames whose data is not LocationData return early, leaving the cache unchanged.
-			if (!(virtualProjectDataLink.ProjectData is LocationData locationData &&
+			// Links whose data is not FrameData return early, leaving the cache unchanged.
+			if (!(virtualProjectDataLink.ProjectData is FrameData frameData &&
 				virtualProjectDataLink.Project is GplProject gplProject &&
 				virtualProjectDataLink.File is GplFile gplFile)) return;
 			RobotDescriptor robotDescriptor = robotDescriptorContext.RobotDescriptor;
-			if (new LocationTeachUtils(gpoDataManager.GetProjectData(gplProject, gplFile)).ResolvePosition(locationData, out var visualLocation) != LocationTeachStatus.Successful) return;
+			if (new LocationTeachUtils(gpoDataManager.GetProjectData(gplProject, gplFile)).ResolvePosition(frameData, out var visualLocation, out _) != LocationTeachStatus.Successful) return;
 			lastValidCartesianVisualizerLocation = kinematicService.RemoveKinematicCartesianOffset(robotDescriptor, visualLocation);
 		}
 		private void CacheCurrentVisualLocation(ResourceLinkVisualObject resourceLinkVisualObject)
