@@ -137,7 +137,10 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Rendering.Commands
             // with BeginInvoke so visual objects are only added and removed there.
             BeginInvoke(() =>
             {
-                UpdateForces(forceData);
+                if (ToggleState)
+                {
+                    UpdateForces(forceData);
+                }
             }, true);
         }
 
