@@ -119,6 +119,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Rendering.Managers
             if (defaultRobot != null) 
             {
                 VisualizerContext.VisualizerService.Scene.RemoveVisualObject(defaultRobot);
+                defaultRobot = null;
             }
         }
 
@@ -127,6 +128,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Rendering.Managers
             if (defaultGripper != null) 
             {
                 VisualizerContext.VisualizerService.Scene.RemoveVisualObject(defaultGripper);
+                defaultGripper = null;
+                defaultGripperResource = null;
             }
         }
 
