@@ -178,7 +178,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Drawing.Rendering
         public void RegisterAssociation<T>(Action<T> function)
         {
             var type = typeof(T);
-            if (!this.associationActions.ContainsKey(type))
+            if (this.associationActions.ContainsKey(type))
             {
                 this.associationActions[type] = function;
             }
