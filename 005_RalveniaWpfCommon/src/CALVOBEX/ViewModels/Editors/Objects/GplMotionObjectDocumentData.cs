@@ -269,7 +269,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Objects
         /// <summary>
         /// Called from many places, including the Properties callback. That callback can fire while
         /// InitializeCommands is still creating the commands, so the null-conditional calls are
-        /// needed. VisualizerAddCommand is not refreshed in this list.
+        /// needed.
         /// </summary>
         private void UpdateCommandStates()
         {
@@ -288,6 +288,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Objects
             FindGpoReferenceCommand?.RaiseCanExecuteChanged();
             RenameGpoAllReferenceCommand?.RaiseCanExecuteChanged();
             WatchWindowAddCommand?.RaiseCanExecuteChanged();
+            VisualizerAddCommand?.RaiseCanExecuteChanged();
             SetRobotToolCommand?.RaiseCanExecuteChanged();
             JogToCommand?.RaiseCanExecuteChanged();
             JogAboveCommand?.RaiseCanExecuteChanged();
