@@ -414,8 +414,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Scenes
       string group = languageService.GetLanguageText(visualResourceLinkItem.ResourceLink.RelativeConfiguration);
       bool isAdded = false;
 
-      // A relative link goes under its parent item when that item is found among the group's
-      // direct children. Otherwise it falls back to its configuration group.
+      // A relative link goes under its parent item when that item is found anywhere in the
+      // groups' trees. Otherwise it falls back to its configuration group.
       if (visualResourceLinkItem.ResourceLink.RelativeConfiguration == VisualResourceRelativeConfiguration.ResourceLink)
       {
         if (visualResourceLinkItem.ResourceLink.Parent != null)
@@ -423,6 +423,17 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Scenes
           var links = new List<VisualResourceLinkItem>();
           links.AddRange(ResourceLinkGroups.SelectMany(rg => rg.Children));
           var parent = links.FirstOrDefault(l => l.ResourceLink == visualResourceLinkItem.ResourceLink.Parent);
+          if (parent == null)
+          {
+            foreach (var rg in ResourceLinkGroups)
+            {
+              if (rg.FindChild(visualResourceLinkItem.ResourceLink.Parent, out var found))
+              {
+                parent = found;
+                break;
+              }
+            }
+          }
           if (parent != null)
           {
             parent.Children.Add(visualResourceLinkItem);
