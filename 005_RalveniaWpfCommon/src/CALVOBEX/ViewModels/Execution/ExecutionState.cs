@@ -695,6 +695,11 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Execution
                 ThreadInfo threadInfo = this.AvailableThreads.FirstOrDefault(t => t.ThreadName == threadToRemove);
                 if (threadInfo != null)
                 {
+                    if (threadInfo == this.selectedThread)
+                    {
+                        this.SelectedThread = null;
+                    }
+
                     this.AvailableThreads.Remove(threadInfo);
                 }
             }
