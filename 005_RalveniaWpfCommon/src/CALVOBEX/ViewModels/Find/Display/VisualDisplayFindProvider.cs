@@ -119,14 +119,10 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Display
 
             if (!matchCase)
             {
-                findText = findText.ToLower();
+                if (settings.SearchType != FindReplaceSearchType.RegularExpression)
+                    findText = findText.ToLower();
                 text = text.ToLower();
             }
-
-            // Padding with spaces means a data name equal to the word alone, with no surrounding
-            // spaces, is not matched.
-            if (matchWholeWord)
-                findText = " " + findText + " ";
 
             var pattern = string.Empty;
             switch (settings.SearchType)
@@ -146,8 +142,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Display
                     break;
             }
 
+            // Whole-word matching requires no word character directly before or after the match.
+            if (matchWholeWord)
+                pattern = @"(?<!\w)(?:" + pattern + @")(?!\w)";
+
             // An invalid regular expression pattern throws ArgumentException here.
-            var match = Regex.Match(text, pattern);
+            var match = Regex.Match(text, pattern, matchCase ? RegexOptions.None : RegexOptions.IgnoreCase);
 
             return match;
         }
