@@ -130,14 +130,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Gpl
 
             if (!matchCase)
             {
-                // Case-insensitive search lowers both sides; a regex pattern is lowered too, so
-                // escapes such as \D become \d.
-                findText = findText.ToLower();
+                // Case-insensitive search lowers the text and matches ignoring case; a regex
+                // pattern is kept as written, so escapes such as \D keep their meaning.
+                if (settings.SearchType != FindReplaceSearchType.RegularExpression)
+                    findText = findText.ToLower();
                 text = text.ToLower();
             }
-
-            if (matchWholeWord)
-                findText = " " + findText + " ";
 
             var pattern = string.Empty;
             switch (settings.SearchType)
@@ -157,8 +155,11 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Gpl
                     break;
             }
 
+            if (matchWholeWord)
+                pattern = @"(?<!\w)(?:" + pattern + @")(?!\w)";
+
             // A malformed regular expression throws ArgumentException from here.
-            var match = Regex.Match(text, pattern);
+            var match = Regex.Match(text, pattern, matchCase ? RegexOptions.None : RegexOptions.IgnoreCase);
 
             return match;
         }
