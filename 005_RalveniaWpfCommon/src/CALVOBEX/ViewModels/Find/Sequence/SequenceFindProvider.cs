@@ -145,15 +145,10 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Sequence
             bool wholeWord = settings.MatchWholeWord;
             if (!matchCase)
             {
-                findText = findText.ToLower();
-                // Both sides are lowered so the pattern itself runs case-sensitive.
+                if (settings.SearchType != FindReplaceSearchType.RegularExpression)
+                    findText = findText.ToLower();
+                // The text is lowered and the regex runs case-insensitive.
                 text = text.ToLower();
-            }
-            if (wholeWord)
-            {
-                // Whole word pads the search text with spaces, so a word at the very start or end
-                // of the line is not matched; for "go", the pattern is " go ".
-                findText = " " + findText + " ";
             }
 
             string expression = string.Empty;
@@ -171,9 +166,14 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Sequence
                     expression = "^" + Regex.Escape(findText).Replace("\\?", ".").Replace("\\*", ".*") + "$";
                     break;
             }
+            if (wholeWord)
+            {
+                // Whole word requires no word character directly before or after the match.
+                expression = @"(?<!\w)(?:" + expression + @")(?!\w)";
+            }
             // In regular expression mode the user text is passed through unescaped, so an invalid
             // pattern throws here.
-            var regex = new Regex(expression);
+            var regex = new Regex(expression, matchCase ? RegexOptions.None : RegexOptions.IgnoreCase);
             var match = regex.Match(text);
             return match;
         }
