@@ -827,6 +827,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels
 
             this.RenameAllReferencesCommand.RaiseCanExecuteChanged();
 
+            this.CompilationErrorGotoCommand.RaiseCanExecuteChanged();
+
             this.SaveProjectCommand.RaiseCanExecuteChanged();
 
             this.SaveAllProjectsCommand.RaiseCanExecuteChanged();
