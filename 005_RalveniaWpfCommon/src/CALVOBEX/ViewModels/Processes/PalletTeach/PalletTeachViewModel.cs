@@ -52,6 +52,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Processes.PalletTeach
 
         private PalletTeachMode? currentMode;
 
+        private bool calculatingPallet;
+
         public PalletTeachProcess Process => palletTeachProcess;
 
         public RobotVisualizerHelper VisualizerHelper
@@ -223,7 +225,15 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Processes.PalletTeach
             if (nextStep == ProcessSteps.Last())
             {
                 // If the next step is pallet completion refresh the pallet model
-                Process.CalculatePalletCommand.Execute();
+                calculatingPallet = true;
+                try
+                {
+                    Process.CalculatePalletCommand.Execute();
+                }
+                finally
+                {
+                    calculatingPallet = false;
+                }
                 if (!Process.IsComplete)
                 {
                     // Pallet calculation was unsuccessful, so stay in the current step
@@ -257,9 +267,9 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Processes.PalletTeach
                 // Mode has changed, so update the steps list
                 BeginInvoke(() => UpdateSteps());
             }
-            else if (e.PropertyName == "IsComplete")
+            else if (e.PropertyName == "IsComplete" && Process.IsComplete && !calculatingPallet)
             {
-                // Any IsComplete change moves the wizard forward, including one set by the
+                // A change of IsComplete to true moves the wizard forward, except one set by the
                 // calculation inside GetNextStep.
                 NextStepCommand.Execute();
             }
