@@ -120,8 +120,8 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers
             for (int i = 0; i <= num; i++)
             {
                 double num5 = num3 + (double)i * num4;
-                double num6 = radius * Math.Cos(num5);
-                double num7 = radius * Math.Sin(num5) - radius;
+                double num6 = 0.0 - radius * Math.Sin(num5);
+                double num7 = radius * Math.Cos(num5) - radius;
                 meshGeometry3D.Positions.Add(new Point3D(num6, 0.0, num7));
                 meshGeometry3D.Positions.Add(new Point3D(num6, height, num7));
                 // U runs from 1 down to 0 along the arc so the image is not mirrored; V is 1 at
