@@ -112,6 +112,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering
 
             if (visualizerContext != null)
             {
+                visualizerMeshGenerator?.RemoveAllFromScene();
                 visualizerMeshGenerator = new VisualizerMeshGenerator(
                     visualizerContext.LogService,
                     visualizerContext.VisualizerService.Scene,
@@ -255,11 +256,11 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering
                 return null;
             }
 
-            // Images are cached by source string, so one Image element is reused for every command
-            // that shares that icon.
+            // Images are cached by source string; a later call gets a new Image over the cached
+            // bitmap, because an element can be the icon of only one menu item.
             if (commandImages.ContainsKey(command.ImageSource))
             {
-                return commandImages[command.ImageSource];
+                return new System.Windows.Controls.Image() { Source = commandImages[command.ImageSource].Source, Width = 16, Height = 16 };
             }
 
             BitmapImage bitmapImage = new BitmapImage(new Uri(command.ImageSource, UriKind.RelativeOrAbsolute));
@@ -870,18 +871,23 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering
             this.originYAxis.Visible = false;
             this.originZAxis.Visible = false;
             
-            ExportToFile(fileName, backgroundColor);
+            try
+            {
+                ExportToFile(fileName, backgroundColor);
+            }
+            finally
+            {
+                AddManipulators(manipulatorsToAdd);
+                AddObjects(objectsToAdd);
 
-            AddManipulators(manipulatorsToAdd);
-            AddObjects(objectsToAdd);
-
-            // Floor and axes are forced visible afterwards, not returned to their earlier state,
-            // so a floor hidden by Scene.ShowFloor shows again until the next floor display
-            // update.
-            this.floor.Visible = true;
-            this.originXAxis.Visible = true;
-            this.originYAxis.Visible = true;
-            this.originZAxis.Visible = true;
+                // Floor and axes are forced visible afterwards, not returned to their earlier state,
+                // so a floor hidden by Scene.ShowFloor shows again until the next floor display
+                // update.
+                this.floor.Visible = true;
+                this.originXAxis.Visible = true;
+                this.originYAxis.Visible = true;
+                this.originZAxis.Visible = true;
+            }
         }
 
         private void ExportToFile(string fileName, System.Windows.Media.Color backgroundColor)
