@@ -353,7 +353,7 @@ public partial class GplProgramDocumentWindow : DocumentWindow, IGplDocumentWind
         document.IndicatorManager.CurrentStatement.Clear();
 
         // Discard further update activity, no active line
-        if (lineNumber < 0)
+        if (lineNumber < 1 || lineNumber > editor.ActiveView.CurrentSnapshot.Lines.Count)
             return;
 
         // Show the active line in this document, but only if we are positive.
