@@ -45,6 +45,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Editors.Sequences
             }
 
             viewModel = DataContext as GplSequenceDocumentData;
+            contextMenuInitialized = false;
 
             if (viewModel != null)
             {
