@@ -57,14 +57,14 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Pendant
             // Capturing the mouse keeps the release event on this button even if the pointer is
             // released elsewhere, so JogStop still runs.
             e.MouseDevice.Capture(button);
-            viewModel.JogManager.JogStart_PositiveDirection();
+            viewModel?.JogManager.JogStart_PositiveDirection();
         }
 
         private void JogNegativeButton_PreviewMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             Button button = (Button)sender;
             e.MouseDevice.Capture(button);
-            viewModel.JogManager.JogStart_NegativeDirection();
+            viewModel?.JogManager.JogStart_NegativeDirection();
         }
 
         /// <summary>
@@ -73,12 +73,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Pendant
         /// </summary>
         private void Button_MouseLeave(object sender, MouseEventArgs e)
         {
-            viewModel.JogManager.JogStop();
+            viewModel?.JogManager.JogStop();
         }
 
         private void Button_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            viewModel.JogManager.JogStop();
+            viewModel?.JogManager.JogStop();
         }
 
         private void SystemSpeedSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
