@@ -39,10 +39,14 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Processes.CadImport
         /// </summary>
         private void CadImportView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // When DataContext becomes null, ViewModel is null and this line throws. The previous
-            // view model is never unsubscribed, and setting the same one again adds a second
-            // handler, so one error is reported twice.
-            ViewModel.ErrorDetected += ViewModel_ErrorDetected;
+            // The previous view model is unsubscribed, and only a new value of the expected type
+            // is subscribed, so a null or other DataContext is ignored.
+            var oldViewModel = e.OldValue as CadImportViewModel;
+            if (oldViewModel != null)
+                oldViewModel.ErrorDetected -= ViewModel_ErrorDetected;
+            var newViewModel = e.NewValue as CadImportViewModel;
+            if (newViewModel != null)
+                newViewModel.ErrorDetected += ViewModel_ErrorDetected;
         }
 
         /// <summary>
