@@ -548,6 +548,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
         {
             var jointNumber = selectionToJointMap[currentDragMode];
             var target = targetObjects[currentDragMode];
+            if (target == null) return false;
 
             var robot = defaultRobotVisualizerManager.DefaultRobot;
             var currentJointPosition = robotDescriptorContext.RobotPosition;
