@@ -257,8 +257,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
                 {
                     variable.JointPosition = jPos;
 
-                    // Only a successful joint write refreshes the revert pose; Cartesian writes
-                    // keep the earlier one.
+                    // A successful write refreshes the revert pose.
                     CacheCurrentLocation();
 
                     this.gpoDataManager.SaveFile(project, file);
@@ -278,6 +277,8 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
                 //Write the position
                 if (utils.UpdatePosition(variable, updatedPosition) == LocationTeachStatus.Success)
                 {
+                    CacheCurrentLocation();
+
                     this.gpoDataManager.SaveFile(project, file);
                 }
                 else
@@ -335,6 +336,8 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
             //Write the position
             if (utils.UpdatePosition(frameData, updatedPosition) == LocationTeachStatus.Success)
             {
+                CacheCurrentLocation();
+
                 this.gpoDataManager.SaveFile(project, file);
             }
             else
