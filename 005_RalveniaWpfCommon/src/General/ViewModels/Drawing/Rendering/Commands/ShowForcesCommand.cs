@@ -187,8 +187,11 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
 
             BeginInvoke(() =>
             {
-                //update forces in UI thread
-                UpdateForces(forces);
+                //update forces in UI thread while the command is still checked
+                if (ToggleState)
+                {
+                    UpdateForces(forces);
+                }
             }, true);
         }
 
