@@ -99,7 +99,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
             var relativeLocation = -VisualizerUtils.GetParentPosition(obj) * position;
 
             // Assign the updated position, this will fire the 'location changed' on the visual
-            obj.Location = position;
+            obj.Location = relativeLocation;
         }
 
         protected override void OnVisualObjectLocationUpdated()
