@@ -212,9 +212,11 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
             VisualObjectBase gripperVisual = this.defaultGripper;
             if (gripperVisual != null)
             {
-                // defaultGripper is not cleared either, so CheckGripperConfiguration will not add
-                // a new gripper until a descriptor change calls AddDefaultGripper again.
+                // defaultGripper is cleared, so CheckGripperConfiguration can add a new gripper
+                // once a gripper resource is available again.
                 this.VisualizerContext.VisualizerProperties.Scene.RemoveVisualObject(gripperVisual);
+                this.defaultGripper = null;
+                this.defaultGripperResource = null;
             }
         }
 
