@@ -318,6 +318,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
             this.projectManager.ProjectFileDeleting -= this.ProjectManager_ProjectFileDeleting;
             this.visualDisplayDataManager.FileDiscarded -= this.VisualDisplayDataManager_FileDiscarded;
             this.visualResourceManager.ResourceRemoved -= this.VisualResourceManager_ResourceRemoved;
+            this.SelectProjectInternal(project: null, file: null);
             base.Dispose(disposing);
         }
 
