@@ -124,7 +124,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
                 // Every visual is created and tracked in this first pass, before any parent is
                 // looked up, so a child listed ahead of its parent still finds the parent's visual
                 // in the second pass.
-                VisualObjectBase visual = this.CreateVisual(resourceLink);
+                VisualObjectBase visual = this.GetVisual(resourceLink) == null ? this.CreateVisual(resourceLink) : null;
                 if (visual != null)
                 {
                     added.Add(visual);
@@ -140,12 +140,15 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
                 if (parentLink != null)
                 {
                     // If a link has a parent but no visual was created for it, thisVisual is null
-                    // and this assignment throws; a parent without a visual only yields a null
+                    // and the link is skipped; a parent without a visual only yields a null
                     // Parent.
                     VisualObjectBase thisVisual = this.GetVisual(resourceLink);
                     VisualObjectBase parentVisual = this.GetVisual(parentLink);
 
-                    thisVisual.Parent = parentVisual;
+                    if (thisVisual != null)
+                    {
+                        thisVisual.Parent = parentVisual;
+                    }
                 }
             }
 
@@ -297,8 +300,8 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Managers
                 }
             }
 
-            // The handler is attached even when the link was already tracked, so a duplicate add
-            // subscribes twice and each change then updates the visual twice.
+            // Callers create a visual only for a link that is not yet tracked, so the handler is
+            // attached once per link.
             resourceLink.PropertyChanged += this.ResourceLink_PropertyChanged;
         }
 
