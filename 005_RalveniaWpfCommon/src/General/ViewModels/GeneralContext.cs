@@ -392,8 +392,8 @@ namespace Ralvenia.Wpf.Common.General.ViewModels
             this.OnPropertyChanged(propertyName);
 
             // IsRunning and IsNotRunning are computed and have no setter to raise them. A change
-            // in IsBackgroundExecuting must therefore announce both here.
-            if (propertyName == nameof(FileManager.IsBackgroundExecuting))
+            // in IsBackgroundExecuting or in a command's IsRunning must therefore announce both here.
+            if (propertyName == nameof(FileManager.IsBackgroundExecuting) || propertyName == nameof(IsRunning))
             {
                 this.OnPropertyChanged(nameof(IsRunning));
                 this.OnPropertyChanged(nameof(IsNotRunning));
