@@ -307,6 +307,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Statements
 
             // Raised after re-attaching so the text view shows the new bytes.
             OnPropertyChanged(nameof(DataAsText));
+            AcceptCommand.RaiseCanExecuteChanged();
         }
 
         /// <summary>
@@ -380,6 +381,11 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Statements
         private bool IsDataEqual()
         {
             // Byte-by-byte comparison; a length difference alone means changed.
+            if ((statementResource.Data == null) || (editResource.Data == null))
+            {
+                return (statementResource.Data == editResource.Data);
+            }
+
             if (statementResource.Data.Length != editResource.Data.Length)
             {
                 return false;
