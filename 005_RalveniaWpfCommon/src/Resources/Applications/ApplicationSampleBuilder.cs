@@ -260,6 +260,7 @@ namespace Ralvenia.Wpf.Common.Resources.Applications
         public void PrepareObjectFinderPickAndPlace()
         {
             visionProjectClientHelper.DeleteProject(ApplicatonSample_VisionProjectName);
+            var originalProjectName = visionEngineClientService.ActiveProjectName;
             visionProjectClientHelper.SaveAndClearActiveProject();
             // Uses only the camera numbered 2. If no such camera exists, camera is null and the
             // next line throws before any tool is created.
@@ -279,9 +280,9 @@ namespace Ralvenia.Wpf.Common.Resources.Applications
             // instead of adding a second acquisition tool.
             visionProjectClientHelper.CreateProcess(objectFinderProcessName, new string[] { acquisitionToolName, objectFinderToolName });
 
-            // ActiveProjectName is read after SaveAndClearActiveProject here, unlike the dual
-            // stereo path, which reads it before the clear.
-            objectFinderVisionProjectInformation = new ObjectFinderVisionProjectInformation(visionEngineClientService.ActiveProjectName,
+            // ActiveProjectName was read before SaveAndClearActiveProject, as in the dual stereo
+            // path.
+            objectFinderVisionProjectInformation = new ObjectFinderVisionProjectInformation(originalProjectName,
                                                                                             ApplicatonSample_VisionProjectName,
                                                                                             camera,
                                                                                             acquisitionToolName,
