@@ -19,6 +19,7 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.Common
         private readonly UIProcess uiProcess;
         private readonly ProcessBase process;
         private readonly BackgroundCommandBase generateCommand;
+        private bool isAdvanceQueued;
 
         public StepGenerate(ILanguageService languageService, ILogService logService, UIProcess uiProcess,
             ProcessBase process, BackgroundCommandBase generateCommand) :
@@ -50,8 +51,9 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.Common
                 IsPreviousAvailable = !process.IsComplete;
                 IsNextAvailable = process.IsComplete;
 
-                if (process.IsComplete)
+                if (process.IsComplete && !isAdvanceQueued)
                 {
+                    isAdvanceQueued = true;
                     // Queued on the dispatcher because property changes may arrive off the UI
                     // thread; the step change then runs after the current notification unwinds.
                     Application.Current.Dispatcher.SafeBeginInvoke(AdvanceToNextStep);
@@ -73,6 +75,7 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.Common
         {
             // Handlers are attached only while the step is selected and removed in OnUnselected,
             // so a hidden step never auto-advances.
+            isAdvanceQueued = false;
             process.PropertyChanged += ProcessOrCommand_PropertyChanged;
             generateCommand.PropertyChanged += ProcessOrCommand_PropertyChanged;
 
