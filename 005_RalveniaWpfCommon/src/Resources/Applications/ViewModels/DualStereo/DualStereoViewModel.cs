@@ -444,12 +444,12 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.DualStereo
             this.stepPlaceAcquisitionSettingsAdjust = new StepAcquisitionSettingsAdjust(languageService, logService, visionEngineClientService,
                 () => visionProjectInformation.GetCamera(Process.Settings.PlaceProperties.VisionProperties.CameraNumber), () => visionProjectInformation.GetAcquisitionTool(Process.Settings.PlaceProperties.VisionProperties.CameraNumber),
                 p => OnAcquisitionSettingUpdated(Process.Settings.PlaceProperties.VisionProperties, p));
-            this.stepPlaceFiducialProperties = new StepDualStereoPickPlaceProperties(languageService, logService, true, Process.Settings.PlaceProperties.VisionProperties);
+            this.stepPlaceFiducialProperties = new StepDualStereoPickPlaceProperties(languageService, logService, false, Process.Settings.PlaceProperties.VisionProperties);
             this.stepPlaceExecuteFiducialTool = new StepDualStereoFiducialExecute(languageService, logService, notificationService, visionEngineClientService, Process.Settings.PlaceProperties,
                 () => visionProjectInformation.GetCamera(Process.Settings.PlaceProperties.VisionProperties.CameraNumber), () => visionProjectInformation.GetProcess(Process.Settings.PlaceProperties.VisionProperties.CameraNumber), () => visionProjectInformation.GetFiducialTool(Process.Settings.PlaceProperties.VisionProperties.CameraNumber));
             this.stepPlaceDualStereoLocate = new StepLocateDualStereoPickPlaceTarget(languageService, logService, notificationService, visionEngineClientService, robotVisionCalibrationService, controllerHelper, 1,
                 () => visionProjectInformation.GetCamera(Process.Settings.PlaceProperties.VisionProperties.CameraNumber), () => visionProjectInformation.GetFiducialTool(Process.Settings.PlaceProperties.VisionProperties.CameraNumber),
-                () => visionProjectInformation.GetProcess(Process.Settings.PlaceProperties.VisionProperties.CameraNumber), true, Process.Settings.PlaceProperties);
+                () => visionProjectInformation.GetProcess(Process.Settings.PlaceProperties.VisionProperties.CameraNumber), false, Process.Settings.PlaceProperties);
             this.stepPlaceConfiguration = new StepDualStereoPickPlaceConfiguration(languageService, logService, false, Process.Settings.PlaceProperties);
             this.stepPlaceApproachHeights = new StepAskApproachHeights(languageService, logService, Process.Settings.PlaceProperties.ApproachProperties);
             this.stepTeachStaticPlace = new StepStaticPositionTeach(languageService, logService, notificationService, robotProcessDriver, "CALVOBEX_Step_StaticPlacePosition_Title", "CALVOBEX_Step_StaticPlacePosition_TableOfContents_Title",
