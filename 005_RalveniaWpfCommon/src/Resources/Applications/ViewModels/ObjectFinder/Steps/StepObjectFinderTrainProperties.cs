@@ -115,7 +115,7 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.ObjectFinder.Ste
             // Only these two property names trigger a refresh; other engine changes are ignored to
             // avoid needless re-evaluation.
             if (e.PropertyName == "IsRunning" || 
-                e.PropertyName == "ClassifierModels")
+                e.PropertyName == nameof(IVisionEngineClientService.ObjectFinderTemplates))
             {
                 BeginInvoke(new Action(() => UpdateStates()));
             }
