@@ -29,8 +29,11 @@ namespace Ralvenia.Wpf.Common.Resources.Applications.Views.PickPlace
         private void PickPlaceView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // This handler runs on every DataContext change, including a change to null, which
-            // would throw in the cast. Handlers added to an earlier view model are never removed.
-            ViewModel.ErrorDetected += ViewModel_ErrorDetected;
+            // is skipped. Handlers added to an earlier view model are never removed.
+            if (ViewModel != null)
+            {
+                ViewModel.ErrorDetected += ViewModel_ErrorDetected;
+            }
         }
 
         private void ViewModel_ErrorDetected(Exception ex)
