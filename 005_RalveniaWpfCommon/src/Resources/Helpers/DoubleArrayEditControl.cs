@@ -22,9 +22,8 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
         private static void ValuePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             DoubleArrayEditControl control = (DoubleArrayEditControl)d;
-            // Expects a non-null double[]. FormatBack always produces one, and any other list type
-            // fails this cast.
-            control.Text = control.Format((double[])e.NewValue);
+            // Accepts any IList<double>; a null value is shown as an empty list.
+            control.Text = control.Format((IList<double>)e.NewValue);
         }
 
         /// <summary>
@@ -57,7 +56,7 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
             set
             {
                 SetValue(SeparatorProperty, value);
-                GetBindingExpression(SeparatorProperty).UpdateSource();
+                GetBindingExpression(SeparatorProperty)?.UpdateSource();
             }
         }
 
@@ -69,7 +68,7 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
             set
             {
                 SetValue(FormatStringProperty, value);
-                GetBindingExpression(FormatStringProperty).UpdateSource();
+                GetBindingExpression(FormatStringProperty)?.UpdateSource();
             }
         }
 
@@ -81,14 +80,14 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
             set
             {
                 SetValue(IntraElementSpacingProperty, value);
-                GetBindingExpression(IntraElementSpacingProperty).UpdateSource();
+                GetBindingExpression(IntraElementSpacingProperty)?.UpdateSource();
             }
         }
 
         private string Format(IList<double> items)
         {
             StringBuilder builder = new StringBuilder();
-            for (int i = 0; i < items.Count; i++)
+            for (int i = 0; i < (items?.Count ?? 0); i++)
             {
                 // FormatString is applied per element using the current culture. With the defaults
                 // "F3", "," and 3 spaces, and '.' as the decimal point, {1.5, -2} becomes "1.500,
@@ -125,7 +124,7 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
                 }
             }
 
-            // Returns a double[] so the cast in ValuePropertyChanged holds.
+            // Returns a double[].
             return list.ToArray();
         }
 
