@@ -45,7 +45,7 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
             set
             {
                 SetValue(IsReadOnlyProperty, value);
-                GetBindingExpression(IsReadOnlyProperty).UpdateSource();
+                GetBindingExpression(IsReadOnlyProperty)?.UpdateSource();
             }
         }
 
