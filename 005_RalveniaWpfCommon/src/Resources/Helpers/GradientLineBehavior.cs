@@ -33,6 +33,13 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
                 typeof(GradientLineBehavior),
                 new PropertyMetadata(false, OnIsEnabledChanged));
 
+        private static readonly DependencyProperty ValueChangedHandlerProperty =
+            DependencyProperty.RegisterAttached(
+                "ValueChangedHandler",
+                typeof(EventHandler),
+                typeof(GradientLineBehavior),
+                new PropertyMetadata(null));
+
         public static Color GetStartColor(DependencyObject obj) => (Color)obj.GetValue(StartColorProperty);
 
         public static void SetStartColor(DependencyObject obj, Color value) => obj.SetValue(StartColorProperty, value);
@@ -50,8 +57,7 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
             // Colour changes only repaint while the behaviour is enabled on a Line.
             if (d is Line line && GetIsEnabled(line))
             {
-                // Each call adds another set of value-changed handlers; descriptors do not remove
-                // duplicates, so one coordinate change can repaint several times.
+                // Each call replaces the line's existing set of value-changed handlers.
                 AttachPropertyChangeHandlers(line);
 
                 ApplyGradient(line);
@@ -64,6 +70,10 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
             {
                 if ((bool)e.NewValue)
                 {
+                    line.Loaded -= OnLineLoaded;
+                    line.Unloaded -= OnLineUnloaded;
+                    line.Loaded += OnLineLoaded;
+                    line.Unloaded += OnLineUnloaded;
                     AttachPropertyChangeHandlers(line);
 
                     ApplyGradient(line);
@@ -73,12 +83,50 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
                     // Disabling removes the stroke entirely rather than restoring an earlier
                     // brush.
                     line.Stroke = null;
+                    line.Loaded -= OnLineLoaded;
+                    line.Unloaded -= OnLineUnloaded;
+                    DetachPropertyChangeHandlers(line);
                 }
+            }
+        }
+
+        private static void OnLineLoaded(object sender, RoutedEventArgs e)
+        {
+            if (sender is Line line && GetIsEnabled(line))
+            {
+                AttachPropertyChangeHandlers(line);
+                ApplyGradient(line);
+            }
+        }
+
+        private static void OnLineUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (sender is Line line)
+            {
+                DetachPropertyChangeHandlers(line);
+            }
+        }
+
+        private static void DetachPropertyChangeHandlers(Line line)
+        {
+            if (line.GetValue(ValueChangedHandlerProperty) is EventHandler handler)
+            {
+                foreach (string name in new[] { "X1", "Y1", "X2", "Y2" })
+                {
+                    DependencyPropertyDescriptor.FromName(name, typeof(Line), typeof(Line))
+                        ?.RemoveValueChanged(line, handler);
+                }
+
+                line.ClearValue(ValueChangedHandlerProperty);
             }
         }
 
         private static void AttachPropertyChangeHandlers(Line line)
         {
+            DetachPropertyChangeHandlers(line);
+            EventHandler handler = (s, e) => { ApplyGradient(line); };
+            line.SetValue(ValueChangedHandlerProperty, handler);
+
             AddValueChanged("X1");
             AddValueChanged("Y1");
             AddValueChanged("X2");
@@ -91,7 +139,7 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
                                         propertyName, typeof(Line), typeof(Line));
 
                 // FromName returns null for an unknown name, hence the null check.
-                propertyDescriptor?.AddValueChanged(line, (s, e) => { ApplyGradient(line); });
+                propertyDescriptor?.AddValueChanged(line, handler);
             }
         }
 
