@@ -18,8 +18,8 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
         private static void ValuePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             In32ArrayEditControl control = (In32ArrayEditControl)d;
-            // Expects a non-null int[]. FormatBack always produces one.
-            control.Text = control.Format((int[])e.NewValue);
+            // Accepts any IList<int>; null is shown as empty text.
+            control.Text = control.Format((IList<int>)e.NewValue ?? new int[0]);
         }
 
         public IList<int> Value
