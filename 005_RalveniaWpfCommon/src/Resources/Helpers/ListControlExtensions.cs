@@ -56,6 +56,11 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
 
         private static void ListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (!ReferenceEquals(e.OriginalSource, sender))
+            {
+                return;
+            }
+
             if (sender is ListView listView)
             {
                 var list = GetSelectedItems(listView);
