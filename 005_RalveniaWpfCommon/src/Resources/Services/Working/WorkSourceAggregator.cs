@@ -23,10 +23,19 @@ namespace Ralvenia.Wpf.Common.Resources.Services.Working
 
         #region Public Properties
         /// <summary>
-        /// Reads the list without the lock, so an add or remove on another thread can overlap this
+        /// Reads the list under the lock, so an add or remove on another thread cannot overlap this
         /// enumeration.
         /// </summary>
-        public bool IsRunning => sources.Any(s => s.IsRunning == true);
+        public bool IsRunning
+        {
+            get
+            {
+                lock (lockObject)
+                {
+                    return sources.Any(s => s.IsRunning == true);
+                }
+            }
+        }
         public bool IsNotRunning => !IsRunning;
 
         #endregion Public Properties
