@@ -79,8 +79,10 @@ public abstract class CameraDirectionCommand : VisualizerViewPortCommandBase {
         Point3D target = viewPort.CameraController.CameraTarget;
         Vector3D direction = viewPort.Camera.Position - target;
         // Rotation angles are in degrees. Horizontal turns use the controller's up direction as
-        // the axis, while vertical turns use the fixed world Y axis.
-        RotateTransform3D rotateTransform = new RotateTransform3D(new AxisAngleRotation3D(xDirection ? viewPort.CameraController.CameraUpDirection : new Vector3D(0, 1, 0), -angle));
+        // the axis, while vertical turns use the camera's right direction.
+        Vector3D upDirection = viewPort.CameraController.CameraUpDirection;
+        Vector3D rotationAxis = xDirection ? upDirection : Vector3D.CrossProduct(viewPort.Camera.LookDirection, upDirection);
+        RotateTransform3D rotateTransform = new RotateTransform3D(new AxisAngleRotation3D(rotationAxis, -angle));
         Vector3D newDirection = rotateTransform.Transform(direction);
         viewPort.Camera.Position = target + newDirection;
         // The look direction is rebuilt from the new position so the camera keeps facing the
