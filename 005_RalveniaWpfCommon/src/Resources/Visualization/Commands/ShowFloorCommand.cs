@@ -25,15 +25,21 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.Commands
         }
 
         /// <summary>
-        /// Scene is used here without a null check, unlike in the constructor.
+        /// Scene is checked for null here, as in the constructor.
         /// </summary>
         protected override void OnExecute()
         {
+            var scene = VisualizerContext.VisualizerProperties.Scene;
+            if (scene == null)
+            {
+                return;
+            }
+
             // Flips the cached state rather than reading ShowFloor, so the command assumes only it
             // changes the floor.
             ToggleState = !ToggleState;
 
-            VisualizerContext.VisualizerProperties.Scene.ShowFloor = ToggleState;
+            scene.ShowFloor = ToggleState;
         }
     }
 }
