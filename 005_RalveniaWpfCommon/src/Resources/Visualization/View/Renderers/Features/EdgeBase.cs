@@ -1,6 +1,7 @@
 using Ralvenia.Common.Core.Util;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Media.Media3D;
 using System.Xml;
@@ -166,20 +167,20 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers.Features
             {
                 return false;
             }
-            // Double.Parse uses the current culture, so the decimal separator in the file must
-            // match it.
-            double x = Double.Parse(reader.GetAttribute("X"));
-            double y = Double.Parse(reader.GetAttribute("Y"));
-            double z = Double.Parse(reader.GetAttribute("Z"));
+            // Numbers are parsed with the invariant culture, so the file must use a dot as the
+            // decimal separator.
+            double x = Double.Parse(reader.GetAttribute("X"), CultureInfo.InvariantCulture);
+            double y = Double.Parse(reader.GetAttribute("Y"), CultureInfo.InvariantCulture);
+            double z = Double.Parse(reader.GetAttribute("Z"), CultureInfo.InvariantCulture);
             edge.Start = new GplVector(x, y, z);
 
             if (!Advance(reader, "end"))
             {
                 return false;
             }
-            x = Double.Parse(reader.GetAttribute("X"));
-            y = Double.Parse(reader.GetAttribute("Y"));
-            z = Double.Parse(reader.GetAttribute("Z"));
+            x = Double.Parse(reader.GetAttribute("X"), CultureInfo.InvariantCulture);
+            y = Double.Parse(reader.GetAttribute("Y"), CultureInfo.InvariantCulture);
+            z = Double.Parse(reader.GetAttribute("Z"), CultureInfo.InvariantCulture);
             edge.End = new GplVector(x, y, z);
 
             return true;
@@ -199,9 +200,9 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers.Features
             {
                 return false;
             }
-            double x = Double.Parse(reader.GetAttribute("X"));
-            double y = Double.Parse(reader.GetAttribute("Y"));
-            double z = Double.Parse(reader.GetAttribute("Z"));
+            double x = Double.Parse(reader.GetAttribute("X"), CultureInfo.InvariantCulture);
+            double y = Double.Parse(reader.GetAttribute("Y"), CultureInfo.InvariantCulture);
+            double z = Double.Parse(reader.GetAttribute("Z"), CultureInfo.InvariantCulture);
             edge.Center = new GplVector(x, y, z);
 
             if (!Advance(reader, "radius"))
@@ -209,13 +210,13 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers.Features
                 return false;
             }
             // Radius and length are read from a "Value" attribute, not X/Y/Z.
-            edge.Radius = Double.Parse(reader.GetAttribute("Value"));
+            edge.Radius = Double.Parse(reader.GetAttribute("Value"), CultureInfo.InvariantCulture);
 
             if (!Advance(reader, "length"))
             {
                 return false;
             }
-            edge.Length = Double.Parse(reader.GetAttribute("Value"));
+            edge.Length = Double.Parse(reader.GetAttribute("Value"), CultureInfo.InvariantCulture);
 
             GplVector[] points;
             if (!ReadInterpolatedPoints(reader, out points))
@@ -259,9 +260,9 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers.Features
             // loop has already been consumed.
             for (var advance = Advance(reader, "point"); advance; advance = Advance(reader, "point"))
             {
-                double x = Double.Parse(reader.GetAttribute("X"));
-                double y = Double.Parse(reader.GetAttribute("Y"));
-                double z = Double.Parse(reader.GetAttribute("Z"));
+                double x = Double.Parse(reader.GetAttribute("X"), CultureInfo.InvariantCulture);
+                double y = Double.Parse(reader.GetAttribute("Y"), CultureInfo.InvariantCulture);
+                double z = Double.Parse(reader.GetAttribute("Z"), CultureInfo.InvariantCulture);
                 GplVector point = new GplVector(x, y, z);
                 pts.Add(point);
             }
