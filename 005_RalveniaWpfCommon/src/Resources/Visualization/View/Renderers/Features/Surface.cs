@@ -2,6 +2,7 @@ using HelixToolkit.Wpf;
 using Ralvenia.Common.Core.Util;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Media.Media3D;
 using System.Xml;
@@ -46,11 +47,11 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers.Features
                                 break;
 
                             case "normal":
-                                // Parsed with the current culture, so a decimal separator that
-                                // differs from the file's makes Parse throw or misread the value.
-                                var normalX = double.Parse(xmlReader.GetAttribute("X"));
-                                var normalY = double.Parse(xmlReader.GetAttribute("Y"));
-                                var normalZ = double.Parse(xmlReader.GetAttribute("Z"));
+                                // Parsed with the invariant culture, so the file's decimal
+                                // separator is read the same on every machine.
+                                var normalX = double.Parse(xmlReader.GetAttribute("X"), CultureInfo.InvariantCulture);
+                                var normalY = double.Parse(xmlReader.GetAttribute("Y"), CultureInfo.InvariantCulture);
+                                var normalZ = double.Parse(xmlReader.GetAttribute("Z"), CultureInfo.InvariantCulture);
                                 var normal = new GplVector(normalX, normalY, normalZ);
                                 if (lastSurface != null)
                                 {
@@ -59,9 +60,9 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers.Features
                                 break;
 
                             case "vertex":
-                                var vertexX = double.Parse(xmlReader.GetAttribute("X"));
-                                var vertexY = double.Parse(xmlReader.GetAttribute("Y"));
-                                var vertexZ = double.Parse(xmlReader.GetAttribute("Z"));
+                                var vertexX = double.Parse(xmlReader.GetAttribute("X"), CultureInfo.InvariantCulture);
+                                var vertexY = double.Parse(xmlReader.GetAttribute("Y"), CultureInfo.InvariantCulture);
+                                var vertexZ = double.Parse(xmlReader.GetAttribute("Z"), CultureInfo.InvariantCulture);
                                 var vertex = new GplVector(vertexX, vertexY, vertexZ);
                                 lastSurface?.vertexes.Add(vertex);
                                 break;
@@ -79,7 +80,12 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers.Features
             }
 
             // The object centre is the middle of the bounding box of the surface centroids. With
-            // no surfaces Min throws on the empty sequence.
+            // no surfaces an empty array is returned.
+            if (surfaces.Count == 0)
+            {
+                return surfaces.ToArray();
+            }
+
             var objectCenter = CalculateAverageCenter(surfaces);
 
             foreach (var surface in surfaces)
