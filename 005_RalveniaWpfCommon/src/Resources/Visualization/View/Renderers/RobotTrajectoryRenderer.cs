@@ -153,7 +153,7 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers
 
                 EllipsoidVisual3D startVisual = new EllipsoidVisual3D
                 {
-                    Center = new Point3D(0, 0, 0),
+                    Center = new Point3D(firstPoint.Offset.X, firstPoint.Offset.Y, firstPoint.Offset.Z),
                     Material = material,
                     RadiusX = diameter / 2,
                     RadiusY = diameter / 2,
