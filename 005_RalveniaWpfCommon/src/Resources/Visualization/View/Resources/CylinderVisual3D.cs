@@ -13,6 +13,7 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Resources
         public CylinderVisual3D()
         {
             AddCaps = true;
+            Path = new Point3DCollection { new Point3D(0, 0, 0), new Point3D(0, 0, Length) };
         }
 
         protected static void LengthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
