@@ -240,7 +240,7 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization
         {
             // When alwaysDispatch is true the action is always queued on the application
             // dispatcher instead of running inline.
-            if (!alwaysDispatch && Dispatcher.CurrentDispatcher.Thread == System.Threading.Thread.CurrentThread)
+            if (!alwaysDispatch && Application.Current.Dispatcher.Thread == System.Threading.Thread.CurrentThread)
                 action();
             else
                 Application.Current.Dispatcher.SafeBeginInvoke(action);
