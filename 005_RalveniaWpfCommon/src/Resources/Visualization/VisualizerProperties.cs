@@ -147,8 +147,8 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization
             }
             else
             {
-                associationActions.Add(type, function);
-                associationPredicate.Add(type, predicate);
+                associationActions[type] = function;
+                associationPredicate[type] = predicate;
             }
         }
 
