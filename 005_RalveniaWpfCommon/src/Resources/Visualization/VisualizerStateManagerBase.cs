@@ -67,7 +67,7 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization
         {
             // With alwaysDispatch left true, the action is always queued through SafeBeginInvoke
             // on the application dispatcher rather than run inline.
-            if (!alwaysDispatch && Dispatcher.CurrentDispatcher.Thread == System.Threading.Thread.CurrentThread)
+            if (!alwaysDispatch && Application.Current.Dispatcher.Thread == System.Threading.Thread.CurrentThread)
                 action();
             else
                 Application.Current.Dispatcher.SafeBeginInvoke(action);
