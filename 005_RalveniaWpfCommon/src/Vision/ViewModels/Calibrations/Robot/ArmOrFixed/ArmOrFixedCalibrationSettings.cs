@@ -250,8 +250,8 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.ArmOrFixed
       // so a missing key behaves like a fresh instance.
       vacuumSignalNumber = GetSetting<int>("VacuumSignalNumber", 13);
       vacuumDelay = GetSetting<int>("VacuumDelay", 500);
-      // ExtendSignalNumber and PickPosition are not loaded here, so they keep whatever value they
-      // held before Initialize ran.
+      // PickPosition is not loaded here, so it keeps whatever value it held before Initialize ran.
+      extendSignalNumber = GetSetting<int>("ExtendSignalNumber", 0);
       extendDelay = GetSetting<int>("ExtendDelay", 500);
       approachHeight = GetSetting<double>("ApproachHeight", 50);
       servoOpenPosition = GetSetting<double>("ServoOpenPosition", 135);
@@ -269,10 +269,10 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.ArmOrFixed
 
       // Save settings
       SetSetting<ArmOrFixedCalibrationGripperMode>("GripperMode", gripperMode);
-      // ExtendSignalNumber and PickPosition are not written here, so changes to them are not kept
-      // by Record.
+      // PickPosition is not written here, so changes to it are not kept by Record.
       SetSetting<int>("VacuumSignalNumber", vacuumSignalNumber);
       SetSetting<int>("VacuumDelay", vacuumDelay);
+      SetSetting<int>("ExtendSignalNumber", extendSignalNumber);
       SetSetting<int>("ExtendDelay", extendDelay);
       SetSetting<double>("ApproachHeight", approachHeight);
       SetSetting<double>("ServoOpenPosition", servoOpenPosition);
