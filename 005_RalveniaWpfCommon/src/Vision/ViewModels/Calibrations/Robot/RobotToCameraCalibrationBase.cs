@@ -727,7 +727,11 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot
 
 		private void OnPictureLocationRead(GplLocation location, GplTransform tool)
 		{
-			Settings.PicturePosition = location;
+			BeginInvoke(() =>
+			{
+				Settings.PicturePosition = location;
+				MovePicturePositionCommand?.RaiseCanExecuteChanged();
+			});
 		}
 		#endregion
 	}
