@@ -35,6 +35,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Steps
 			// Next follows the service's IsConnected. The handler is detached in Dispose, because
 			// the service can outlive the step.
 			this.robotCommService.PropertyChanged += RobotCommService_PropertyChanged;
+			UpdateStates();
 		}
 
 		/// <summary>
@@ -51,8 +52,8 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Calibrations.Robot.Steps
 
 		private void UpdateStates()
 		{
-			// Next stays disabled until a change notification arrives. A connection that already
-			// exists when the step is built is only picked up by a later IsConnected change.
+			// Next follows the current connection state. This is called when the step is built
+			// and again on every IsConnected change.
 			IsNextAvailable = robotCommService.IsConnected;
 		}
 
