@@ -45,6 +45,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.Classifier
                 // The file is copied into memory first, and the bitmap is built from that buffer,
                 // not from the file stream.
                 stream.CopyTo(buffer);
+                buffer.Position = 0;
 
                 using (Bitmap original = new Bitmap(buffer))
                 {
