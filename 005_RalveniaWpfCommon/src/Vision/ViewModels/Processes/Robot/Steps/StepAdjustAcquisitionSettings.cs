@@ -20,6 +20,8 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.Steps
         private readonly IVisionEngineClientService visionEngineClientService;
         private readonly VisionSettings settings;
         private readonly BackgroundExecutor backgroundExecutor;
+        private readonly object liveVideoLock = new object();
+        private bool isSelected;
 
         public ExtendedObservableCollection<VideoProperty> SelectedAcquisitionToolProperties { get; set; }
 
@@ -54,13 +56,19 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.Steps
         {
             // Does not wait for the stop, so leaving the step stays responsive. The list is
             // cleared so the next OnSelected does not add duplicates.
-            this.DisableLiveVideo(false);
+            lock (this.liveVideoLock)
+            {
+                this.isSelected = false;
+                this.DisableLiveVideo(false);
+            }
             this.SelectedAcquisitionToolProperties.Clear();
             base.OnUnselected();
         }
 
         protected override void OnSelected()
         {
+            lock (this.liveVideoLock)
+                this.isSelected = true;
             if (this.settings.AcquisitionTool != null)
             {
                 this.EnableLiveVideo();
@@ -107,7 +115,11 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.Steps
                 }
 
                 this.UpdateImage();
-                this.EnableLiveVideo();
+                lock (this.liveVideoLock)
+                {
+                    if (this.isSelected)
+                        this.EnableLiveVideo();
+                }
             };
 
             this.backgroundExecutor.BeginInvoke(task);
