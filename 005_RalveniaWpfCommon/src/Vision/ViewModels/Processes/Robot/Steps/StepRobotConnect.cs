@@ -39,6 +39,7 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.Steps
             IsPreviousAvailable = false;
 
             this.process.PropertyChanged += Process_PropertyChanged;
+            BeginInvoke(new Action(UpdateStates));
         }
 
         private void Process_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
