@@ -416,7 +416,7 @@ namespace Ralvenia.Common.Code.Processes.ObjectFinder
 
             ObjectFinderPlaceProperties placeProperties = Settings.PlaceProperties;
             // Vertical carriers use a place with separate tool Z and world Z approach distances;
-            // everything else uses a plain world Z approach.
+            // everything else uses a plain place along world or tool Z.
             if (placeProperties.ApproachProperties.IsVerticalCarrier)
             {
                 UpdateRunState_CarrierPlace(state, placeProperties);
@@ -439,14 +439,15 @@ namespace Ralvenia.Common.Code.Processes.ObjectFinder
         }
 
         /// <summary>
-        /// Adds a place step with a world Z approach; the target depends on the place mode.
+        /// Adds a place step that approaches along world or tool Z as IsWorldApproach says; the
+        /// target depends on the place mode.
         /// </summary>
         private void UpdateRunState_Place(Ralvenia.Common.Code.DataTypes.Sequence.States.ISequenceState state, ObjectFinderPlaceProperties settings)
         {
             StatementInstance placeStatement = statementRegistry.CreateStatement<PlaceStatement>();
             placeStatement.SetInputArgument("Profile", this.CreateLinkableType<Ralvenia.Common.Code.DataTypes.Gpl.GplProfileLink>(settings.ProfileName));
             placeStatement.SetInputArgument("Height", settings.ApproachProperties.ApproachHeight);
-            placeStatement.SetInputArgument("ApproachMode", MoveApproachMode.WorldZ);
+            placeStatement.SetInputArgument("ApproachMode", settings.ApproachProperties.IsWorldApproach ? MoveApproachMode.WorldZ : MoveApproachMode.ToolZ);
 
             // The statement is added before its Location is set; the argument is set on the same
             // instance afterwards.
