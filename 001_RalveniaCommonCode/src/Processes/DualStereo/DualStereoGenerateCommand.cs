@@ -444,8 +444,6 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                 StatementInstance statement = this.statementRegistry.CreateStatement<PickStatement>();
                 statement.SetInputArgument("Profile", this.CreateLinkableType<GplProfileLink>(settings.ProfileName));
                 statement.SetInputArgument("Height", settings.ApproachProperties.ApproachHeight);
-                // Only pick lets the user choose world or tool Z approach. Place below always
-                // approaches along world Z.
                 MoveApproachMode approachMode = settings.ApproachProperties.IsWorldApproach ? MoveApproachMode.WorldZ : MoveApproachMode.ToolZ;
                 statement.SetInputArgument("ApproachMode", approachMode);
                 // The statement is added to the state before its Location argument is set. The
@@ -479,7 +477,8 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                 StatementInstance statement = this.statementRegistry.CreateStatement<PlaceStatement>();
                 statement.SetInputArgument("Profile", this.CreateLinkableType<GplProfileLink>(settings.ProfileName));
                 statement.SetInputArgument("Height", settings.ApproachProperties.ApproachHeight);
-                statement.SetInputArgument("ApproachMode", MoveApproachMode.WorldZ);
+                MoveApproachMode approachMode = settings.ApproachProperties.IsWorldApproach ? MoveApproachMode.WorldZ : MoveApproachMode.ToolZ;
+                statement.SetInputArgument("ApproachMode", approachMode);
                 state.AddStatement(statement);
                 switch (settings.Mode)
                 {
