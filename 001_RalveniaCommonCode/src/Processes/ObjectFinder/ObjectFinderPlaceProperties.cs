@@ -20,9 +20,13 @@ namespace Ralvenia.Common.Code.Processes.ObjectFinder
         {
             get => mode;
 
-            // Changing Mode does not raise IsConfigured, even though the result of IsConfigured
-            // depends on Mode.
-            set => UpdateValue(value, ref mode, nameof(Mode));
+            set
+            {
+                if (UpdateValue(value, ref mode, nameof(Mode)))
+                {
+                    OnPropertyChanged(nameof(IsConfigured));
+                }
+            }
         }
 
         #endregion
@@ -54,8 +58,7 @@ namespace Ralvenia.Common.Code.Processes.ObjectFinder
         {
             get => framePosition;
 
-            // Frame position and place position raise only their own change. Position still counts
-            // toward IsConfigured in Static mode.
+            // Frame position raises only its own change; IsConfigured does not read it.
             set => UpdateValue(value, ref framePosition, nameof(FramePosition));
         }
 
@@ -88,7 +91,13 @@ namespace Ralvenia.Common.Code.Processes.ObjectFinder
         {
             get => position;
 
-            set => UpdateValue(value, ref position, nameof(Position));
+            set
+            {
+                if (UpdateValue(value, ref position, nameof(Position)))
+                {
+                    OnPropertyChanged(nameof(IsConfigured));
+                }
+            }
         }
 
         #endregion
