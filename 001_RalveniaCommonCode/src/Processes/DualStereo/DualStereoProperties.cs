@@ -20,9 +20,13 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
         {
             get => mode;
 
-            // Mode changes do not re-announce IsConfigured, even though IsConfigured branches on
-            // Mode.
-            set => UpdateValue(value, ref mode, nameof(Mode));
+            set
+            {
+                if (UpdateValue(value, ref mode, nameof(Mode)))
+                {
+                    OnPropertyChanged(nameof(IsConfigured));
+                }
+            }
         }
 
         #endregion
@@ -88,7 +92,13 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
         {
             get => position; 
 
-            set => UpdateValue(value, ref position, nameof(Position));
+            set
+            {
+                if (UpdateValue(value, ref position, nameof(Position)))
+                {
+                    OnPropertyChanged(nameof(IsConfigured));
+                }
+            }
         }
 
         #endregion
