@@ -95,6 +95,19 @@ namespace Ralvenia.Tests.Core
         }
 
         [Fact]
+        public void ProtectedFileUnprotectsWithItsLongPassword()
+        {
+            string plain = Path.Combine(folder, "Main.gpl"), locked = Path.Combine(folder, "Main.gpp");
+            File.WriteAllText(plain, "Module Main\r\nEnd Module");
+            string password = "a pass phrase longer than thirty-two characters";
+            IProtectionService protection = new ProtectionService();
+            protection.Protect(plain, locked, password, "Cell program");
+
+            protection.Unprotect(locked, Path.Combine(folder, "out.gpl"), password);
+            Assert.Equal("Module Main\r\nEnd Module", File.ReadAllText(Path.Combine(folder, "out.gpl")));
+        }
+
+        [Fact]
         public void ServiceCollectionResolvesRegisteredServicesOnly()
         {
             IServiceCollection services = new ServiceCollection();
