@@ -125,6 +125,19 @@ namespace Ralvenia.Tests.Code
         }
 
         [Fact]
+        public void SampleWithToolApproachOnPlace_PlacesAlongToolZ()
+        {
+            var context = new CodeTestContext();
+            var settings = new PickPlaceApplicationSampleSettings(context.Language, context.Log, new GplNameService());
+            settings.PlaceProperties.ApproachProperties.IsWorldApproach = false;
+            new SampleCommand(context, settings).FillRunState(context.Run);
+
+            var lines = Generate(context, out _).Select(l => l.Trim()).ToArray();
+
+            Assert.Contains(lines, l => l.StartsWith("Motion_PickPlace(True, 50, 1, place_location, place_profile,"));
+        }
+
+        [Fact]
         public void Variables_GetUniqueNamesAndOutputReferencesUseThem()
         {
             var context = new CodeTestContext();
@@ -182,8 +195,8 @@ namespace Ralvenia.Tests.Code
         }
 
         /// <summary>
-        /// The pick-and-place sample's generate command, filling a start state on its own; the
-        /// steps that need the project and the managers are not run.
+        /// The pick-and-place sample's generate command, filling a start or run state on its own;
+        /// the steps that need the project and the managers are not run.
         /// </summary>
         private sealed class SampleCommand : PickPlaceGenerateCommand
         {
@@ -193,6 +206,8 @@ namespace Ralvenia.Tests.Code
             }
 
             public void FillInitialState(ISequenceState state) => UpdateInitialState(state);
+
+            public void FillRunState(ISequenceState state) => UpdateRunState(state);
         }
     }
 }
