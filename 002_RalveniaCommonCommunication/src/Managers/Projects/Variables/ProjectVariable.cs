@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using Ralvenia.Common.Core.Util;
@@ -309,10 +310,10 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables
 							break;
 						case "text":
 							location.Text = varData[1].Split('=')[1].Trim();
-							// Only the leading and trailing quote runs are removed. Quotes inside
-							// the text are kept.
+							// Only the leading and trailing quote runs are removed. Doubled quotes
+							// inside the text are read as one.
 							location.Text = location.Text.TrimStart('"');
-							location.Text = location.Text.TrimEnd('"');
+							location.Text = location.Text.TrimEnd('"').Replace("\"\"", "\"");
 							break;
 					}
 				}
@@ -419,7 +420,7 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables
 							case "text":
 								profile.Text = name[1].Trim();
 								profile.Text = profile.Text.TrimStart('"');
-								profile.Text = profile.Text.TrimEnd('"');
+								profile.Text = profile.Text.TrimEnd('"').Replace("\"\"", "\"");
 								break;
 							default:
 								break;
@@ -696,7 +697,7 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables
 							case "text":
 								frame.Text = name[1].Trim();
 								frame.Text = frame.Text.TrimStart('"');
-								frame.Text = frame.Text.TrimEnd('"');
+								frame.Text = frame.Text.TrimEnd('"').Replace("\"\"", "\"");
 								break;
 							default:
 								break;
@@ -764,8 +765,8 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables
 		public override void ParseValue(string value)
 		{
 			// This writes the field directly, so UpdateValue is bypassed. If parsing fails,
-			// TryParse leaves the value at 0. Parsing uses the current culture's number format.
-			float.TryParse(value, out variableValue);
+			// TryParse leaves the value at 0. Parsing uses the invariant culture.
+			float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out variableValue);
 		}
 
 	}
@@ -796,8 +797,8 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables
 		public override void ParseValue(string value)
 		{
 			// This writes the field directly, so UpdateValue is bypassed. If parsing fails,
-			// TryParse leaves the value at 0. Parsing uses the current culture's number format.
-			double.TryParse(value, out variableValue);
+			// TryParse leaves the value at 0. Parsing uses the invariant culture.
+			double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out variableValue);
 		}
 	}
 
@@ -857,9 +858,9 @@ namespace Ralvenia.Common.Communication.Managers.Projects.Variables
 		}
 		public override void ParseValue(string value)
 		{
-			// The value is stored as given, already trimmed and unquoted by the reader, and
-			// UpdateValue is not called.
-			variableValue = value;
+			// The value is already trimmed and unquoted by the reader; doubled quotes are read as
+			// one, and UpdateValue is not called.
+			variableValue = value.Replace("\"\"", "\"");
 		}
 	}
 
