@@ -72,5 +72,18 @@ namespace Ralvenia.Tests.Communication
             Assert.Equal((PF400ZColumnLength.Tall, PF400Size.Standard1266, PF400TransverseLength.TwoMeter, PF400TransverseMount.Rotated, PF400Head.SingleHead23N),
                 (column, size, rail, mount, head));
         }
+
+        /// <summary>Without a head axis the rail of a C5 is joint 4, and its range gives the length read back.</summary>
+        [Fact]
+        public void C5RailWithoutHeadAxisKeepsItsLength()
+        {
+            RobotDescriptor descriptor = SolverRPRR.CreateC5RobotDescriptor(
+                C5ZColumnLength.Medium, C5TransverseLength.TwoMeter, C5TransverseMount.Standard, C5Head.Generic);
+
+            SolverRPRR.GetC5DescriptorDetails(descriptor, out var column, out var rail, out var mount, out var head);
+
+            Assert.Equal((C5ZColumnLength.Medium, C5TransverseLength.TwoMeter, C5TransverseMount.Standard, C5Head.Generic), (column, rail, mount, head));
+            Assert.Equal(1000.0, descriptor.JointSoftMaximumLimits[4]);
+        }
     }
 }

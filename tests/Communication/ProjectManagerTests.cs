@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -145,6 +146,36 @@ namespace Ralvenia.Tests.Communication
 
             data.ReferenceFile(project, file);
             Assert.Equal("Pick (left)", Assert.IsType<LocationData>(Assert.Single(data.GetProjectData(project, file))).Text);
+        }
+
+        [Fact]
+        public void QuotedStringAndFractionUnderCommaCulture_AreWrittenForTheControllerAndReadBack()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                GpoDataManager data = this.OpenDataFile(out GplProject project, out GplFile file);
+                data.AddData(project, file, new StringVariableData(file.Name) { Name = "Greeting", Value = "Say \"hi\" twice" });
+                data.AddData(project, file, new DoubleVariableData(file.Name) { Name = "Gap", Value = 1.5 });
+                data.SaveFile(project, file);
+                data.DereferenceFile(project, file);
+
+                string text = File.ReadAllText(Path.Combine(project.CachePath, file.Name));
+                Assert.Contains("Greeting = \"Say \"\"hi\"\" twice\"", text);
+                Assert.Contains("Gap = 1.5", text);
+                data.ReferenceFile(project, file);
+                GplProjectData[] read = data.GetProjectData(project, file);
+                Assert.Equal("Say \"hi\" twice", read.OfType<StringVariableData>().Single().Value);
+                Assert.Equal(1.5, read.OfType<DoubleVariableData>().Single().Value);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         /// <summary>A saved project with an empty data file, referenced by a GpoDataManager over the same ProjectManager.</summary>

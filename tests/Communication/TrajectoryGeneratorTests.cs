@@ -34,6 +34,23 @@ namespace Ralvenia.Tests.Communication
             }
         }
 
+        /// <summary>A move too short for either ramp to finish, with a longer decel ramp than accel ramp.</summary>
+        [Fact]
+        public void ShortMoveWithUnequalRampsReachesItsEnd()
+        {
+            var start = new GplJointPosition(300.0, 0.0, 90.0, 0.0, 100.0);
+            var end = new GplJointPosition(300.01, 0.0, 90.0, 0.0, 100.0);
+            var parameters = new TrajectoryParameters(this.pf400, start, new TrajectoryLocation(start), new TrajectoryLocation(end));
+            parameters.Profile.AccelRamp = 0.02f;
+            parameters.Profile.DecelRamp = 0.1f;
+
+            TrajectoryPlan plan = new TrajectoryGenerator(this.kinematics).Generate(parameters);
+
+            Assert.True(plan.IsValid);
+            Assert.NotEmpty(plan.TrajectoryPoints);
+            Assert.Equal(end[0], plan.TrajectoryPoints.Last().JointPosition[0], 3);
+        }
+
         [Fact]
         public void LocationOutsideTheLimitsGivesNoPlan()
         {

@@ -126,6 +126,33 @@ namespace Ralvenia.Tests.Devices
         }
 
         [Fact]
+        public void DisablingTheJogManagerStopsARunningJog()
+        {
+            using (var session = new ControllerSession(fixture))
+            {
+                JogControlManager jog = session.Add(new JogControlManager(session.LanguageService, session.LogService,
+                    new JogControllerDriver(session.LanguageService, session.Controller), session.Controller));
+                ControllerSession.Wait(() => jog.AvailableRobots.Length == 1 && jog.JointPositions.Length == 1);
+                jog.EnablePower();
+                ControllerSession.Wait(() => jog.PowerStatus == PowerAutoExecStates.GPLReady);
+                jog.HomeRobot();
+                ControllerSession.Wait(() => jog.IsHomed);
+                jog.SetJointMode();
+                ControllerSession.Wait(() => jog.ActiveJogMode == JogMode.Joint);
+                jog.SelectedAxisIndex = 0;
+                double joint = jog.JointPosition[0];
+
+                jog.JogStart_PositiveDirection();
+                ControllerSession.Wait(() => jog.JointPosition[0] > joint + 1.0);
+                jog.Disable();
+                Assert.True(session.Controller.DataLoggingInfo.GetJointPosition(1, out GplJointPosition stopped));
+                System.Threading.Thread.Sleep(1000);
+                Assert.True(session.Controller.DataLoggingInfo.GetJointPosition(1, out GplJointPosition later));
+                Assert.Equal(stopped[0], later[0]);
+            }
+        }
+
+        [Fact]
         public void OutputSetIsReadBack()
         {
             using (var session = new ControllerSession(fixture))
