@@ -1,4 +1,8 @@
 using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Ralvenia.Common.Communication.Protocols.GplComm;
 using Xunit;
 
@@ -30,6 +34,32 @@ namespace Ralvenia.Tests.Communication
             Assert.Equal(string.Empty, error.objData);
             Assert.False(this.communications.DecodeMessage(string.Empty).objValid);
             Assert.Throws<Exception>(() => this.communications.DecodeMessage("<DATA>x</DATA>"));
+        }
+
+        [Fact]
+        public void ControllerClosingBeforeReplyEndsCommandWithTimeoutStatus()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                // The controller reads the command and closes the connection without replying.
+                Task.Run(() =>
+                {
+                    using (TcpClient client = listener.AcceptTcpClient())
+                        new StreamReader(client.GetStream()).ReadLine();
+                });
+                Assert.True(this.communications.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
+
+                Task<MessageObj> reply = Task.Run(() => this.communications.SendCmd("show"));
+                Assert.True(reply.Wait(10000));
+                Assert.False(reply.Result.objValid);
+                Assert.Equal(-999, reply.Result.objStatusCode);
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
     }
 }
