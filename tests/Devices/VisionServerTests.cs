@@ -7,6 +7,7 @@ using System.Threading;
 using DeviceStandIn.Vision;
 using Ralvenia.Common.Code.Processes.Common;
 using Ralvenia.Common.Communication.Controllers;
+using Ralvenia.Common.Communication.Processes.Vision.ObjectFinding;
 using Ralvenia.Common.Communication.Protocols.PVComm;
 using Ralvenia.Common.Communication.Protocols.PVComm.VisionServer;
 using Ralvenia.Common.Communication.Protocols.PVRemote.Client;
@@ -128,6 +129,28 @@ namespace Ralvenia.Tests.Devices
             Assert.True(trained >= 0);
             Assert.Equal(2, shownCamera.CameraNumber);
             Assert.NotEmpty(shownCamera.CameraImage);
+        }
+
+        [Fact]
+        public void FailedRetrainingOfTemplateIsReported()
+        {
+            this.service.Connect(VisionServer.Address.ToString());
+            var settings = new ObjectFinderTrainSettings(this.languageService, this.logService) { TemplateInformation = new ObjectFinderTemplateInformation("Seam") { CameraNumber = 1 } };
+            var train = new ObjectFinderTrainCommand(this.logService, this.languageService, this.service, settings);
+            var trainErrors = new List<Exception>();
+            train.ErrorDetected += (sender, ex) => trainErrors.Add(ex);
+            this.service.AcquireImage(1);
+            WaitFor(() => train.CanExecute());
+            train.Execute();
+            WaitFor(() => !train.IsRunning);
+            Assert.True(settings.SolutionGenerated);
+
+            // The server has no camera 9, so it has no image to train from.
+            settings.TemplateInformation.CameraNumber = 9;
+            train.Execute();
+            WaitFor(() => !train.IsRunning);
+
+            Assert.IsType<InvalidOperationException>(Assert.Single(trainErrors));
         }
 
         [Fact]
