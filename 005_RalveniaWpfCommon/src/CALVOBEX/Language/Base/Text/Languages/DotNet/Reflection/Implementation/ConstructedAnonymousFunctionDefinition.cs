@@ -39,7 +39,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
 					ITypeParameter typeParam = typeRef as ITypeParameter;
 						
 					ITypeReference mappedTypeRef;
-					if (typeParam != null && !String.IsNullOrEmpty(typeParam.Name) && mappings.TryGetValue(typeParam.Name, out mappedTypeRef) && mappedTypeRef != null)
+					if (typeParam != null && !String.IsNullOrEmpty(typeParam.Name) && mappings.TryGetValue(isCaseSensitive ? typeParam.Name : typeParam.Name.ToUpperInvariant(), out mappedTypeRef) && mappedTypeRef != null)
 					{
 						typeArguments.Add(mappedTypeRef);
 						continue;
