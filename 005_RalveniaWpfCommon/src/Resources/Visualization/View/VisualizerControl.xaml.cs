@@ -274,8 +274,8 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View
         }
 
         /// <summary>
-        /// Images are cached by source string, so commands with the same ImageSource share one
-        /// Image element.
+        /// Images are cached by source string; a later call gets a new Image over the cached
+        /// bitmap, because an element can be the icon of only one menu item.
         /// </summary>
         private Image GetCommandImage(VisualizerCommandBase command)
         {
@@ -286,7 +286,7 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View
 
             if (commandImages.ContainsKey(command.ImageSource))
             {
-                return commandImages[command.ImageSource];
+                return new Image { Source = commandImages[command.ImageSource].Source, Width = 16, Height = 16 };
             }
 
             // A relative ImageSource is resolved as a relative URI, so it must be a path WPF can
@@ -935,7 +935,7 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View
         /// <summary>
         /// For the export, everything except the given object is taken out: manipulators, other
         /// renderers, floor and axes. After the export they are put back and the floor and axes are
-        /// set to visible. If ExportToFile throws, none of this is restored.
+        /// set to visible, also when ExportToFile throws.
         /// </summary>
         public void RenderToFile(VisualObjectBase visualObjectBase, string fileName, Color backgroundColor)
         {
@@ -948,18 +948,23 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View
             originYAxis.Visible = false;
             originZAxis.Visible = false;
 
-            ExportToFile(fileName, backgroundColor);
+            try
+            {
+                ExportToFile(fileName, backgroundColor);
+            }
+            finally
+            {
+                AddManipulators(manipulatorsToRemove);
 
-            AddManipulators(manipulatorsToRemove);
+                AddObjects(objectsToRemove);
 
-            AddObjects(objectsToRemove);
-
-            // This sets the floor to visible without rechecking ShowFloor, so a hidden floor comes
-            // back until the next scene property change.
-            floor.Visible = true;
-            originXAxis.Visible = true;
-            originYAxis.Visible = true;
-            originZAxis.Visible = true;
+                // This sets the floor to visible without rechecking ShowFloor, so a hidden floor
+                // comes back until the next scene property change.
+                floor.Visible = true;
+                originXAxis.Visible = true;
+                originYAxis.Visible = true;
+                originZAxis.Visible = true;
+            }
         }
 
         private void ExportToFile(string fileName, Color backgroundColor)
