@@ -39,7 +39,8 @@ namespace Ralvenia.Wpf.Common.Vision.Views.Calibrations.Robot.ArmOrFixed
         {
             // Each DataContext change subscribes the incoming view model; a previously assigned
             // view model stays subscribed as well.
-            ViewModel.ErrorDetected += ViewModel_ErrorDetected;
+            if (ViewModel != null)
+                ViewModel.ErrorDetected += ViewModel_ErrorDetected;
         }
         #endregion
 
