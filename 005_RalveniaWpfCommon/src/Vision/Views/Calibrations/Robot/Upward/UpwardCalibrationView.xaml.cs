@@ -32,7 +32,8 @@ namespace Ralvenia.Wpf.Common.Vision.Views.Calibrations.Robot.Upward
 
         private void UpwardCalibrationView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            ViewModel.ErrorDetected += ViewModel_ErrorDetected;
+            if (ViewModel != null)
+                ViewModel.ErrorDetected += ViewModel_ErrorDetected;
         }
 
         /// <summary>
