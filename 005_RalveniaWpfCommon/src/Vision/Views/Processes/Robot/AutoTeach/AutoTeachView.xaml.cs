@@ -29,7 +29,8 @@ namespace Ralvenia.Wpf.Common.Vision.Views.Processes.Robot.AutoTeach
 
         private void AutoTeachView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            ViewModel.ErrorDetected += ViewModel_ErrorDetected;
+            if (ViewModel != null)
+                ViewModel.ErrorDetected += ViewModel_ErrorDetected;
         }
 
         /// <summary>
