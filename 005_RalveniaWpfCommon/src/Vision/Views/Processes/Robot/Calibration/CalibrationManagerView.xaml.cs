@@ -27,7 +27,8 @@ namespace Ralvenia.Wpf.Common.Vision.Views.Processes.Robot.Calibration
 
         private void CalibrationManagerView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            ViewModel.ErrorDetected += ViewModel_ErrorDetected;
+            if (ViewModel != null)
+                ViewModel.ErrorDetected += ViewModel_ErrorDetected;
         }
 
         /// <summary>
