@@ -24,7 +24,8 @@ namespace Ralvenia.Wpf.Common.Vision.Views.Processes.Robot.Classifier
             // DataContext that is not a ClassifierCalibrationViewModel throws on the cast.
             this.DataContextChanged += (sender, e) =>
             {
-                this.ViewModel.ErrorDetected += this.ViewModel_ErrorDetected;
+                if (this.ViewModel != null)
+                    this.ViewModel.ErrorDetected += this.ViewModel_ErrorDetected;
             };
         }
 
