@@ -32,7 +32,8 @@ namespace Ralvenia.Wpf.Common.Vision.Views.Processes.Robot.Stereoscopic
         /// </summary>
         private void StereoscopicCalibrationView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            ViewModel.ErrorDetected += ViewModel_ErrorDetected;
+            if (ViewModel != null)
+                ViewModel.ErrorDetected += ViewModel_ErrorDetected;
         }
 
         private void ViewModel_ErrorDetected(Exception ex)
