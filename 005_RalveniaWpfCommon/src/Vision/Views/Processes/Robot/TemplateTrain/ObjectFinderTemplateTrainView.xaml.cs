@@ -19,7 +19,8 @@ namespace Ralvenia.Wpf.Common.Vision.Views.Processes.Robot.TemplateTrain
             // Each DataContext change subscribes to the view model now set, so its errors are shown.
             this.DataContextChanged += (sender, e) =>
             {
-                this.ViewModel.ErrorDetected += this.ViewModel_ErrorDetected;
+                if (this.ViewModel != null)
+                    this.ViewModel.ErrorDetected += this.ViewModel_ErrorDetected;
             };
         }
 
