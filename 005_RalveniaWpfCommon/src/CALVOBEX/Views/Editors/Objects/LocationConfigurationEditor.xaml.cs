@@ -36,7 +36,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Editors.Objects
             set
             {
                 SetValue(ValueProperty, value);
-                GetBindingExpression(ValueProperty).UpdateSource();
+                GetBindingExpression(ValueProperty)?.UpdateSource();
             }
         }
 
