@@ -75,18 +75,18 @@ namespace DeviceStandIn.Vision
 			var project = new VisionProject { Name = Path.GetFileNameWithoutExtension(path) };
 			foreach (string line in File.ReadAllLines(path))
 			{
-				string[] f = line.Split(' ');
-				switch (f[0])
+				string[] fields = line.Split(' ');
+				switch (fields[0])
 				{
 					case "tool":
-						project.Tools.Add(new VisionTool(f[1], f[2], int.Parse(f[3], Invariant)));
+						project.Tools.Add(new VisionTool(fields[1], fields[2], int.Parse(fields[3], Invariant)));
 						break;
 					case "property":
-						project.FindTool(f[1]).Properties[f[2]] = string.Join(" ", f.Skip(3));
+						project.FindTool(fields[1]).Properties[fields[2]] = string.Join(" ", fields.Skip(3));
 						break;
 					case "process":
-						var process = new VisionProcessState(f[1]);
-						process.Tools.AddRange(f.Skip(2));
+						var process = new VisionProcessState(fields[1]);
+						process.Tools.AddRange(fields.Skip(2));
 						project.Processes.Add(process);
 						break;
 				}
