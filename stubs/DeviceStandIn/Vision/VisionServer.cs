@@ -395,11 +395,11 @@ namespace DeviceStandIn.Vision
 					return ErrorCodes.Success;
 				case "configure" when set:
 					// name|alias|number|resolution index
-					string[] f = value.Split('|');
-					camera = f.Length == 4 && int.TryParse(f[2], out number) ? Camera(number) : null;
-					if (camera == null || !int.TryParse(f[3], out int resolution) || resolution < 0 || resolution >= VisionCamera.Resolutions.Length)
+					string[] fields = value.Split('|');
+					camera = fields.Length == 4 && int.TryParse(fields[2], out number) ? Camera(number) : null;
+					if (camera == null || !int.TryParse(fields[3], out int resolution) || resolution < 0 || resolution >= VisionCamera.Resolutions.Length)
 						return ErrorCodes.InvalidCameraConfiguration;
-					camera.Alias = f[1];
+					camera.Alias = fields[1];
 					if (camera.ResolutionIndex != resolution)
 						camera.Pixels = null;
 					camera.ResolutionIndex = resolution;
