@@ -17,7 +17,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 
         private string DisplayName { get; }
         private string[] Extensions { get; }
-        public override string ToString() { var p = string.Join(";", Extensions.Select(e => "*." + e)); return DisplayName + " (" + p + ")|" + p; }
+        public override string ToString() { var patterns = string.Join(";", Extensions.Select(e => "*." + e)); return DisplayName + " (" + patterns + ")|" + patterns; }
     }
 
     public class CommonSaveFileDialog
