@@ -32,21 +32,21 @@ namespace Ralvenia.Tests.Code
         [Fact]
         public void PickPlaceGenerate_LeavesDataSequenceAndSceneFilesInTheRepository()
         {
-            var c = new CodeTestContext();
+            var context = new CodeTestContext();
             string root = CodeTestContext.TempFolder();
             var names = new GplNameService();
             var kinematics = new KinematicService();
             var robot = new RobotDescriptorContext(kinematics);
             var controller = new ControllerHelper(new Communications());
-            var projects = new ProjectManager(c.Language, c.Log, new ProtectionService(), new MainModuleGenerator(), controller, Path.Combine(root, "Cache"), CodeTestContext.TempFolder());
-            var sequences = new SequenceDataManager(c.Language, c.Log, names, c.Registry, new PlainFormatter(), new ModuleResourceFileHelper(),
-                new GplProgramFileManager(c.Language, c.Log, projects, controller), projects, controller);
-            var process = new PickPlaceApplicationSampleProcess(c.Language, c.Log, new RobotProcessVirtualDriver(robot), names, c.Registry,
-                new ApplicationSampleProjectFileGenerator(c.Language, c.Log, names, c.Registry, kinematics), controller,
-                new JogControlManager(c.Language, c.Log, new JogVirtualDriver(c.Log, c.Language, robot), controller),
-                new JogToManager(c.Language, c.Log, controller, new JogToVirtualDriver(c.Language, new TrajectoryGenerator(kinematics), robot, () => 25)),
-                projects, new GpoDataManager(c.Language, c.Log, projects, controller), sequences,
-                new VisualDisplayDataManager(c.Language, c.Log, kinematics, new VisualResourceManager(c.Language, c.Log, root), projects, controller), 1);
+            var projects = new ProjectManager(context.Language, context.Log, new ProtectionService(), new MainModuleGenerator(), controller, Path.Combine(root, "Cache"), CodeTestContext.TempFolder());
+            var sequences = new SequenceDataManager(context.Language, context.Log, names, context.Registry, new PlainFormatter(), new ModuleResourceFileHelper(),
+                new GplProgramFileManager(context.Language, context.Log, projects, controller), projects, controller);
+            var process = new PickPlaceApplicationSampleProcess(context.Language, context.Log, new RobotProcessVirtualDriver(robot), names, context.Registry,
+                new ApplicationSampleProjectFileGenerator(context.Language, context.Log, names, context.Registry, kinematics), controller,
+                new JogControlManager(context.Language, context.Log, new JogVirtualDriver(context.Log, context.Language, robot), controller),
+                new JogToManager(context.Language, context.Log, controller, new JogToVirtualDriver(context.Language, new TrajectoryGenerator(kinematics), robot, () => 25)),
+                projects, new GpoDataManager(context.Language, context.Log, projects, controller), sequences,
+                new VisualDisplayDataManager(context.Language, context.Log, kinematics, new VisualResourceManager(context.Language, context.Log, root), projects, controller), 1);
             Exception error = null;
             process.ErrorDetected += ex => error = ex;
             process.Initialize();
