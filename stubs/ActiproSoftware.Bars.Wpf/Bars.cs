@@ -1,4 +1,4 @@
-// Stand-in for the ActiproSoftware Bars for WPF library: written from this project's callers only; shows the ribbon on WPF's own Menu, TabControl, GroupBox, Button and ComboBox.
+// Stand-in for the ActiproSoftware Bars for WPF library: only the members this project's callers use; shows the ribbon on WPF's own Menu, TabControl, GroupBox, Button and ComboBox.
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

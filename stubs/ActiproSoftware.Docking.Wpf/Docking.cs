@@ -1,4 +1,4 @@
-// Stand-in for the ActiproSoftware Docking & MDI for WPF library: written from this project's callers only; lays its windows out on WPF's own Grid and TabControl, docks and floats nothing.
+// Stand-in for the ActiproSoftware Docking & MDI for WPF library: only the members this project's callers use; lays its windows out on WPF's own Grid and TabControl, docks and floats nothing.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

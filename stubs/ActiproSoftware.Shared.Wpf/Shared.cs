@@ -1,4 +1,4 @@
-// Stand-in for the ActiproSoftware shared WPF library: written from this project's callers only; holds no logic.
+// Stand-in for the ActiproSoftware shared WPF library: only the members this project's callers use; holds no logic.
 using System;
 using System.Windows;
 using System.Windows.Data;

@@ -1,4 +1,4 @@
-// Stand-in for the ActiproSoftware SyntaxEditor for WPF library (IntelliPrompt): written from this project's callers only; shows nothing.
+// Stand-in for the ActiproSoftware SyntaxEditor for WPF library (IntelliPrompt): only the members this project's callers use; shows nothing.
 using System;
 using System.Collections.Generic;
 using System.Net;

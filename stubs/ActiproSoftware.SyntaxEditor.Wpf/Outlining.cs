@@ -1,4 +1,4 @@
-// Stand-in for the ActiproSoftware SyntaxEditor for WPF library (outlining): written from this project's callers only; outlines nothing.
+// Stand-in for the ActiproSoftware SyntaxEditor for WPF library (outlining): only the members this project's callers use; outlines nothing.
 using System;
 using ActiproSoftware.Text;
 

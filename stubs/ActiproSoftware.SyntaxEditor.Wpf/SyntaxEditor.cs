@@ -1,4 +1,4 @@
-// Stand-in for the ActiproSoftware SyntaxEditor for WPF library: written from this project's callers only; shows and edits its document's text in a WPF TextBox, highlights, outlines and parses nothing.
+// Stand-in for the ActiproSoftware SyntaxEditor for WPF library: only the members this project's callers use; shows and edits its document's text in a WPF TextBox, highlights, outlines and parses nothing.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,4 +1,4 @@
-// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Products.Text.LLParser resources): written from this project's callers only.
+// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Products.Text.LLParser resources): only the members this project's callers use.
 using System;
 
 namespace ActiproSoftware.Products.Text.LLParser {

@@ -1,4 +1,4 @@
-// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Analysis): written from this project's callers only; analyses nothing.
+// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Analysis): only the members this project's callers use; analyses nothing.
 using System;
 using ActiproSoftware.Text.Lexing;
 

@@ -1,4 +1,4 @@
-// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Implementation): written from this project's callers only; keeps a document's text in snapshots and raises its change events, parses nothing.
+// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Implementation): only the members this project's callers use; keeps a document's text in snapshots and raises its change events, parses nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;

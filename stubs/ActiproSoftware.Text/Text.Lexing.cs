@@ -1,4 +1,4 @@
-// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Lexing): written from this project's callers only; lexes nothing.
+// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Lexing): only the members this project's callers use; lexes nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Parsing.LLParser): written from this project's callers only; parses nothing.
+// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Parsing.LLParser): only the members this project's callers use; parses nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Tagging): written from this project's callers only; tags nothing.
+// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Tagging): only the members this project's callers use; tags nothing.
 using System;
 using System.Collections.Generic;
 using ActiproSoftware.Text.Lexing;

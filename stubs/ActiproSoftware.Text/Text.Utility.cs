@@ -1,4 +1,4 @@
-// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Utility): written from this project's callers only; holds no logic.
+// Stand-in for the ActiproSoftware text/parsing framework (ActiproSoftware.Text.Utility): only the members this project's callers use; holds no logic.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
