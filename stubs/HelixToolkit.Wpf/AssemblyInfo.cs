@@ -1,2 +1,2 @@
-// Stand-in for HelixToolkit.Wpf, written from this product's callers (not the maker's code or docs).
+// Stand-in for HelixToolkit.Wpf, with only the members this product's callers use.
 [assembly: System.Windows.Markup.XmlnsDefinition("http://helix-toolkit.org/wpf", "HelixToolkit.Wpf")]

@@ -1,4 +1,4 @@
-// Stand-in for HelixToolkit.Wpf's helper classes and ModelImporter, written from this product's callers (not the maker's code or docs).
+// Stand-in for HelixToolkit.Wpf's helper classes and ModelImporter, with only the members this product's callers use.
 // Nothing is measured, rendered or parsed: bounds are empty, bitmaps blank and imported models empty.
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,4 @@
-// Stand-in for HelixToolkit.Wpf's manipulators, written from this product's callers (not the maker's code or docs).
+// Stand-in for HelixToolkit.Wpf's manipulators, with only the members this product's callers use.
 // They hold their settings only: no geometry is built, no drag is handled and the view ray meets no plane.
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,4 @@
-// Stand-in for HelixToolkit.Wpf's MeshBuilder, written from this product's callers (not the maker's code or docs): it builds no geometry and returns empty meshes.
+// Stand-in for HelixToolkit.Wpf's MeshBuilder, with only the members this product's callers use: it builds no geometry and returns empty meshes.
 using System.Windows.Media.Media3D;
 
 namespace HelixToolkit.Wpf

@@ -1,4 +1,4 @@
-// Stand-in for HelixToolkit.Wpf's selection commands, written from this product's callers (not the maker's code or docs): they hit-test nothing and report no selection.
+// Stand-in for HelixToolkit.Wpf's selection commands, with only the members this product's callers use: they hit-test nothing and report no selection.
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;

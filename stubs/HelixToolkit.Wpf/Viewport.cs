@@ -1,4 +1,4 @@
-// Stand-in for HelixToolkit.Wpf's HelixViewport3D and CameraController, written from this product's callers (not the maker's code or docs).
+// Stand-in for HelixToolkit.Wpf's HelixViewport3D and CameraController, with only the members this product's callers use.
 // The viewport holds a plain WPF Viewport3D and camera and never changes the camera: zoom, pan, rotate and zoom-to-fit do nothing, and Orthographic only keeps the flag.
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,4 @@
-// Stand-in for HelixToolkit.Wpf's mesh visuals, written from this product's callers (not the maker's code or docs): they hold their settings and build no mesh.
+// Stand-in for HelixToolkit.Wpf's mesh visuals, with only the members this product's callers use: they hold their settings and build no mesh.
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;

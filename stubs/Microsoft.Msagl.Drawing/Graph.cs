@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Msagl.Drawing (graph model), written from this product's callers (not the maker's code or docs).
+// Stand-in for Microsoft.Msagl.Drawing (graph model), with only the members this product's callers use.
 // It holds nodes, edges and their looks; it lays nothing out, and it neither writes nor reads a saved layout (a read gives an empty graph).
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Msagl.Drawing's viewer interfaces, written from this product's callers (not the maker's code or docs).
+// Stand-in for Microsoft.Msagl.Drawing's viewer interfaces, with only the members this product's callers use.
 using System;
 
 namespace Microsoft.Msagl.Drawing

@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Msagl.WpfGraphControl's GraphViewer, written from this product's callers (not the maker's code or docs).
+// Stand-in for Microsoft.Msagl.WpfGraphControl's GraphViewer, with only the members this product's callers use.
 // It holds the graph and an empty canvas and raises the canvas's mouse events; it lays out, draws and drags nothing, so no object is ever under the mouse.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.WindowsAPICodePack.Dialogs, written from this product's callers (not the maker's code or docs).
+// Stand-in for Microsoft.WindowsAPICodePack.Dialogs, with only the members this product's callers use.
 // The save dialog is WPF's own Microsoft.Win32.SaveFileDialog.
 using System.Collections.ObjectModel;
 using System.Linq;

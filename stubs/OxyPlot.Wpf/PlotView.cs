@@ -1,4 +1,4 @@
-// Stand-in for OxyPlot.Wpf's PlotView, written from this product's callers (not the maker's code or docs).
+// Stand-in for OxyPlot.Wpf's PlotView, with only the members this product's callers use.
 // It holds the plot model and controller; it draws nothing and passes no mouse input on.
 using System.Windows;
 using System.Windows.Controls;
