@@ -139,17 +139,9 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization
         public void RegisterAssociation<T>(Action<T> function, Func<T, bool> predicate)
         {
             var type = typeof(T);
-            // The first registration for a type adds it through the indexer.
-            if(!associationActions.ContainsKey(type))
-            {
-                associationActions[type] = function;
-                associationPredicate[type] = predicate;
-            }
-            else
-            {
-                associationActions[type] = function;
-                associationPredicate[type] = predicate;
-            }
+            // The indexer adds the first registration for a type and replaces any later one.
+            associationActions[type] = function;
+            associationPredicate[type] = predicate;
         }
 
         public void UpdateCommandAvailability()
