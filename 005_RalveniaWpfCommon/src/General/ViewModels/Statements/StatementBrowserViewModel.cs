@@ -123,14 +123,14 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Statements {
         if (group == null) {
           group = new StatementItemGroup(item.Category);
           var names = Groups.Select(g => g.Name).ToArray();
-          int sipa = FindInsertIndex(names, group.Name);
+          int groupIndex = FindInsertIndex(names, group.Name);
           // Inserts the new group at its sorted position so Groups stays ordered by name without a
           // full re-sort.
-          Groups.Insert(sipa, group);
+          Groups.Insert(groupIndex, group);
         }
         var statementNames = group.StatementDefinitions.Select(s => s.DisplayName).ToArray();
-        int ipa = FindInsertIndex(statementNames, item.DisplayName);
-        group.StatementDefinitions.Insert(ipa, item);
+        int statementIndex = FindInsertIndex(statementNames, item.DisplayName);
+        group.StatementDefinitions.Insert(statementIndex, item);
       }
     }
 
