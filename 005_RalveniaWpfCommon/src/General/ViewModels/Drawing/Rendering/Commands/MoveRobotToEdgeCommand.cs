@@ -64,12 +64,12 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
 
         private void OnExecuteInternal()
         {
-            if (GetSelectedEdges(out EdgeSelection[] surfaces) == false)
+            if (GetSelectedEdges(out EdgeSelection[] edges) == false)
                 return;
 
             // The target is the plain average of the edge centroids, e.g. centroids at X 0 and X
             // 100 give X 50; only position is averaged, never orientation.
-            GplTransform[] positions = surfaces.Select((s)=>s.CentroidPosition).ToArray();
+            GplTransform[] positions = edges.Select((s)=>s.CentroidPosition).ToArray();
             double        avgX      = positions.Average((s) => s.X);
             double        avgY      = positions.Average((s) => s.Y);
             double        avgZ      = positions.Average((s) => s.Z);
@@ -87,7 +87,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
 
             // The selection is cleared before the move is tried, so it is gone even when the move
             // then fails.
-            VisualizerContext.VisualizerProperties.Scene.RemoveSelection(surfaces);
+            VisualizerContext.VisualizerProperties.Scene.RemoveSelection(edges);
 
             if (rc)
             {
@@ -123,10 +123,10 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
         /// <summary>
         /// Any number of edges, from one upward, is accepted.
         /// </summary>
-        private bool GetSelectedEdges(out EdgeSelection[] surfaces)
+        private bool GetSelectedEdges(out EdgeSelection[] edges)
         {
-            surfaces = VisualizerContext.VisualizerProperties.Scene.Selections.OfType<EdgeSelection>().ToArray();
-            return surfaces.Length > 0;
+            edges = VisualizerContext.VisualizerProperties.Scene.Selections.OfType<EdgeSelection>().ToArray();
+            return edges.Length > 0;
         }
     }
 }
