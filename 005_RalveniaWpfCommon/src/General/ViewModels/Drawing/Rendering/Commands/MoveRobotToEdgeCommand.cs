@@ -75,10 +75,10 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
             double        avgZ      = positions.Average((s) => s.Z);
 
             // Get current tool tcp, we will need to maintain orientation...
-            GplTransform ou;
+            GplTransform currentCartesianPosition;
             // The current pose supplies yaw, pitch and roll so the tool keeps its orientation at
             // the new point.
-            bool rc = robotDescriptorContext.GetCurrentCartesianPosition(out ou);
+            bool rc = robotDescriptorContext.GetCurrentCartesianPosition(out currentCartesianPosition);
             // The current configuration is reused so the inverse kinematics solve on the same arm
             // configuration.
             int Cfg = robotDescriptorContext.RobotConfiguration;
@@ -91,7 +91,7 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
 
             if (rc)
             {
-                GplTransform centerT = new GplTransform(avgX, avgY, avgZ, ou.Yaw, ou.Pitch, ou.Roll);
+                GplTransform centerT = new GplTransform(avgX, avgY, avgZ, currentCartesianPosition.Yaw, currentCartesianPosition.Pitch, currentCartesianPosition.Roll);
                 // The averaged point is adjusted by the kinematic offset of the robot descriptor
                 // before being converted to joints.
                 GplTransform center  = kinematicService.AddKinematicCartesianOffset(robotDescriptorContext.RobotDescriptor, centerT); 
