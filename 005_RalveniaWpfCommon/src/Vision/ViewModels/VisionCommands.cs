@@ -903,9 +903,9 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels
 
             // The "as" cast yields null when the sender is not a VisionToolType. In that case null
             // is what gets passed to Execute.
-            var m = sender as VisionToolType;
+            var toolType = sender as VisionToolType;
 
-            CreateToolInstanceCommand.Execute(m);
+            CreateToolInstanceCommand.Execute(toolType);
         }
     }
 }
