@@ -54,8 +54,8 @@ namespace Ralvenia.Wpf.Common.Vision.ViewModels.Processes.Robot.Calibration
         private void InitializeSteps()
         {
             // Initialize all process steps here
-            StepViewCalibrations stepStepViewCalibrationss = new StepViewCalibrations(languageService, logService);
-            ProcessSteps.Add(stepStepViewCalibrationss);
+            StepViewCalibrations stepViewCalibrations = new StepViewCalibrations(languageService, logService);
+            ProcessSteps.Add(stepViewCalibrations);
 
             CurrentStep = ProcessSteps.First();
         }
