@@ -68,10 +68,10 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
 
             // Plain arithmetic mean, e.g. points at X 0 and X 10 give X 5. The mean may lie off
             // any selected geometry.
-            var surfacePositions = selections.Select(p => p.Position).ToArray();
-            var x = surfacePositions.Average(s => s.X);
-            var y = surfacePositions.Average(s => s.Y);
-            var z = surfacePositions.Average(s => s.Z);
+            var pointPositions = selections.Select(p => p.Position).ToArray();
+            var x = pointPositions.Average(s => s.X);
+            var y = pointPositions.Average(s => s.Y);
+            var z = pointPositions.Average(s => s.Z);
 
             var success = robotDescriptorContext.GetCurrentCartesianPosition(out var currentCartesianPosition);
             var configuration = robotDescriptorContext.RobotConfiguration;
@@ -106,10 +106,10 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
             return GetSelectedPoints(out _);
         }
 
-        private bool GetSelectedPoints(out PointSelection[] surfaces)
+        private bool GetSelectedPoints(out PointSelection[] points)
         {
-            surfaces = VisualizerContext.VisualizerProperties.Scene.Selections.OfType<PointSelection>().ToArray();
-            return surfaces.Length > 0;
+            points = VisualizerContext.VisualizerProperties.Scene.Selections.OfType<PointSelection>().ToArray();
+            return points.Length > 0;
         }
     }
 }
