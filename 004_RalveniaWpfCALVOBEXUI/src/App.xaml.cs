@@ -895,7 +895,7 @@ namespace Ralvenia.Wpf.CALVOBEX.UI
         private void InitializePromptService(IServiceCollection container)
         {
             //Create the general prompt service
-            GeneralPromptService gplService = new GeneralPromptService(
+            GeneralPromptService generalService = new GeneralPromptService(
                 container.Resolve<ILanguageService>(),
                 container.Resolve<ILogService>(),
                 container.Resolve<INotificationService>(),
@@ -912,7 +912,7 @@ namespace Ralvenia.Wpf.CALVOBEX.UI
                 container.Resolve<ICadImportService>(), 
                 container.Resolve<IVisualizerContext>());
 
-            container.Register<IGeneralPromptService>(gplService);
+            container.Register<IGeneralPromptService>(generalService);
 
             //Create a function to get a robot visualizer
             Func<VisualDisplay, RobotVisualizerHelper> getRobotVisualizer = visualDisplay =>
