@@ -867,7 +867,7 @@ namespace Ralvenia.Wpf.CALVOBEX.UI
             serviceCollection.Register<ISelectedRobotService>(selectedRobotService);
 
             //Register the visualizer state manager
-            DefaultRobotVisualizerStateManager defaultViewModel = new DefaultRobotVisualizerStateManager(
+            DefaultRobotVisualizerStateManager defaultRobotStateManager = new DefaultRobotVisualizerStateManager(
                 serviceCollection.Resolve<ILogService>(),
                 serviceCollection.Resolve<IKinematicService>(),
                 serviceCollection.Resolve<IRobotDescriptorContext>(),
@@ -875,9 +875,9 @@ namespace Ralvenia.Wpf.CALVOBEX.UI
                 serviceCollection.Resolve<ConnectionManager>(),
                 serviceCollection.Resolve<VisualResourceManager>());
 
-            serviceCollection.Register<IDefaultRobotVisualizerStateManager>(defaultViewModel);
+            serviceCollection.Register<IDefaultRobotVisualizerStateManager>(defaultRobotStateManager);
 
-            GplProjectVisualizerStateManager gplViewModel = new GplProjectVisualizerStateManager(
+            GplProjectVisualizerStateManager gplProjectStateManager = new GplProjectVisualizerStateManager(
                 serviceCollection.Resolve<ILanguageService>(),
                 serviceCollection.Resolve<ILogService>(),
                 serviceCollection.Resolve<IKinematicService>(),
@@ -889,7 +889,7 @@ namespace Ralvenia.Wpf.CALVOBEX.UI
                 serviceCollection.Resolve<GpoDataManager>(),
                 serviceCollection.Resolve<VisualDisplayDataManager>());
 
-            serviceCollection.Register<IGplProjectVisualizerStateManager>(gplViewModel);
+            serviceCollection.Register<IGplProjectVisualizerStateManager>(gplProjectStateManager);
         }
 
         private void InitializePromptService(IServiceCollection container)
