@@ -454,14 +454,14 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View
         {
             // Without a generator, or with empty bounds, the floor stays 1500 wide and sits at Z =
             // 0.
-            var visualizerService = visualizerMeshGenerator;
+            var meshGenerator = visualizerMeshGenerator;
 
             var floorLength = 1500d;
             var floorOffset = 0d;
 
-            if (visualizerService != null)
+            if (meshGenerator != null)
             {
-                var bounds = visualizerService.CalculateBounds();
+                var bounds = meshGenerator.CalculateBounds();
                 if (!bounds.IsEmpty)
                 {
                     // Calculate the floor dimensions. The floor needs to be large enough to contain
