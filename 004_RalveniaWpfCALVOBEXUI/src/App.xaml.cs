@@ -867,7 +867,7 @@ namespace Ralvenia.Wpf.CALVOBEX.UI
             serviceCollection.Register<ISelectedRobotService>(selectedRobotService);
 
             //Register the visualizer state manager
-            DefaultRobotVisualizerStateManager defaultViewModel = new DefaultRobotVisualizerStateManager(
+            DefaultRobotVisualizerStateManager defaultRobotStateManager = new DefaultRobotVisualizerStateManager(
                 serviceCollection.Resolve<ILogService>(),
                 serviceCollection.Resolve<IKinematicService>(),
                 serviceCollection.Resolve<IRobotDescriptorContext>(),
@@ -875,9 +875,9 @@ namespace Ralvenia.Wpf.CALVOBEX.UI
                 serviceCollection.Resolve<ConnectionManager>(),
                 serviceCollection.Resolve<VisualResourceManager>());
 
-            serviceCollection.Register<IDefaultRobotVisualizerStateManager>(defaultViewModel);
+            serviceCollection.Register<IDefaultRobotVisualizerStateManager>(defaultRobotStateManager);
 
-            GplProjectVisualizerStateManager gplViewModel = new GplProjectVisualizerStateManager(
+            GplProjectVisualizerStateManager gplProjectStateManager = new GplProjectVisualizerStateManager(
                 serviceCollection.Resolve<ILanguageService>(),
                 serviceCollection.Resolve<ILogService>(),
                 serviceCollection.Resolve<IKinematicService>(),
@@ -889,13 +889,13 @@ namespace Ralvenia.Wpf.CALVOBEX.UI
                 serviceCollection.Resolve<GpoDataManager>(),
                 serviceCollection.Resolve<VisualDisplayDataManager>());
 
-            serviceCollection.Register<IGplProjectVisualizerStateManager>(gplViewModel);
+            serviceCollection.Register<IGplProjectVisualizerStateManager>(gplProjectStateManager);
         }
 
         private void InitializePromptService(IServiceCollection container)
         {
             //Create the general prompt service
-            GeneralPromptService gplService = new GeneralPromptService(
+            GeneralPromptService generalService = new GeneralPromptService(
                 container.Resolve<ILanguageService>(),
                 container.Resolve<ILogService>(),
                 container.Resolve<INotificationService>(),
@@ -912,7 +912,7 @@ namespace Ralvenia.Wpf.CALVOBEX.UI
                 container.Resolve<ICadImportService>(), 
                 container.Resolve<IVisualizerContext>());
 
-            container.Register<IGeneralPromptService>(gplService);
+            container.Register<IGeneralPromptService>(generalService);
 
             //Create a function to get a robot visualizer
             Func<VisualDisplay, RobotVisualizerHelper> getRobotVisualizer = visualDisplay =>

@@ -64,21 +64,21 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
 
         private void OnExecuteInternal()
         {
-            if (GetSelectedEdges(out EdgeSelection[] surfaces) == false)
+            if (GetSelectedEdges(out EdgeSelection[] edges) == false)
                 return;
 
             // The target is the plain average of the edge centroids, e.g. centroids at X 0 and X
             // 100 give X 50; only position is averaged, never orientation.
-            GplTransform[] positions = surfaces.Select((s)=>s.CentroidPosition).ToArray();
+            GplTransform[] positions = edges.Select((s)=>s.CentroidPosition).ToArray();
             double        avgX      = positions.Average((s) => s.X);
             double        avgY      = positions.Average((s) => s.Y);
             double        avgZ      = positions.Average((s) => s.Z);
 
             // Get current tool tcp, we will need to maintain orientation...
-            GplTransform ou;
+            GplTransform currentCartesianPosition;
             // The current pose supplies yaw, pitch and roll so the tool keeps its orientation at
             // the new point.
-            bool rc = robotDescriptorContext.GetCurrentCartesianPosition(out ou);
+            bool rc = robotDescriptorContext.GetCurrentCartesianPosition(out currentCartesianPosition);
             // The current configuration is reused so the inverse kinematics solve on the same arm
             // configuration.
             int Cfg = robotDescriptorContext.RobotConfiguration;
@@ -87,11 +87,11 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
 
             // The selection is cleared before the move is tried, so it is gone even when the move
             // then fails.
-            VisualizerContext.VisualizerProperties.Scene.RemoveSelection(surfaces);
+            VisualizerContext.VisualizerProperties.Scene.RemoveSelection(edges);
 
             if (rc)
             {
-                GplTransform centerT = new GplTransform(avgX, avgY, avgZ, ou.Yaw, ou.Pitch, ou.Roll);
+                GplTransform centerT = new GplTransform(avgX, avgY, avgZ, currentCartesianPosition.Yaw, currentCartesianPosition.Pitch, currentCartesianPosition.Roll);
                 // The averaged point is adjusted by the kinematic offset of the robot descriptor
                 // before being converted to joints.
                 GplTransform center  = kinematicService.AddKinematicCartesianOffset(robotDescriptorContext.RobotDescriptor, centerT); 
@@ -123,10 +123,10 @@ namespace Ralvenia.Wpf.Common.General.ViewModels.Drawing.Rendering.Commands
         /// <summary>
         /// Any number of edges, from one upward, is accepted.
         /// </summary>
-        private bool GetSelectedEdges(out EdgeSelection[] surfaces)
+        private bool GetSelectedEdges(out EdgeSelection[] edges)
         {
-            surfaces = VisualizerContext.VisualizerProperties.Scene.Selections.OfType<EdgeSelection>().ToArray();
-            return surfaces.Length > 0;
+            edges = VisualizerContext.VisualizerProperties.Scene.Selections.OfType<EdgeSelection>().ToArray();
+            return edges.Length > 0;
         }
     }
 }
