@@ -254,42 +254,42 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
         {
             // Bit n of the result marks joint n; a joint outside its limits on joints 0 and 2
             // gives 1 + 4 = 5.
-            int num = 0;
-            int num2 = 0;
-            int num3 = 1;
+            int outOfRangeMask = 0;
+            int jointIndex = 0;
+            int jointBit = 1;
             // The loop runs over every joint value given, but joints whose bit is missing from the
             // axis mask are never flagged.
-            while (num2 < jointValues.Length)
+            while (jointIndex < jointValues.Length)
             {
-                if ((robotDescriptor.AxisMask & num3) == num3)
+                if ((robotDescriptor.AxisMask & jointBit) == jointBit)
                 {
                     // A joint with no soft-limit entry gets 0 for both limits, so any non-zero
                     // value for it is reported as out of range.
-                    double num4 = 0.0;
-                    if (num2 < robotDescriptor.JointSoftMinimumLimits.Length)
+                    double minimumLimit = 0.0;
+                    if (jointIndex < robotDescriptor.JointSoftMinimumLimits.Length)
                     {
-                        num4 = robotDescriptor.JointSoftMinimumLimits[num2];
+                        minimumLimit = robotDescriptor.JointSoftMinimumLimits[jointIndex];
                     }
 
-                    double num5 = 0.0;
-                    if (num2 < robotDescriptor.JointSoftMaximumLimits.Length)
+                    double maximumLimit = 0.0;
+                    if (jointIndex < robotDescriptor.JointSoftMaximumLimits.Length)
                     {
-                        num5 = robotDescriptor.JointSoftMaximumLimits[num2];
+                        maximumLimit = robotDescriptor.JointSoftMaximumLimits[jointIndex];
                     }
 
-                    if (jointValues[num2] < num4 || jointValues[num2] > num5)
+                    if (jointValues[jointIndex] < minimumLimit || jointValues[jointIndex] > maximumLimit)
                     {
-                        num += num3;
+                        outOfRangeMask += jointBit;
                     }
                 }
 
-                num2++;
+                jointIndex++;
                 // The bit doubles with each joint, so past 31 joints it overflows and later joints
                 // cannot be reported.
-                num3 *= 2;
+                jointBit *= 2;
             }
 
-            return num;
+            return outOfRangeMask;
         }
 
         /// <summary>
