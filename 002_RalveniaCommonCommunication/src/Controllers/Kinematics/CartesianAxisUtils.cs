@@ -18,15 +18,15 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
         {
             // All three outputs are written on every path, as out parameters require.
             numberOfIndependentCartesianAxes = 0;
-            int num = robotDescriptor.JointCount;
+            int jointCount = robotDescriptor.JointCount;
             if (bRotGen6)
             {
                 // For rotary gen 6 at least 4 cartesian axes are counted, so 5 joints give max(3,
                 // 4) = 4; otherwise at least 1, so 2 joints give max(0, 1) = 1.
-                numberOfCartesianAxes = iMAX(num - 2, 4);
+                numberOfCartesianAxes = iMAX(jointCount - 2, 4);
             } else
             {
-                numberOfCartesianAxes = iMAX(num - 2, 1);
+                numberOfCartesianAxes = iMAX(jointCount - 2, 1);
             }
 
             // Degrees of freedom are always two more than the cartesian axis count, so 4 axes give
@@ -35,13 +35,13 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
             numberOfIndependentCartesianAxes = 0;
             // Only axes that are both present on the robot and marked independent are counted; a
             // mask of 0b1010 against 0b0110 counts one bit.
-            int num2 = independentAxisMask & robotDescriptor.AxisMask;
+            int presentIndependentMask = independentAxisMask & robotDescriptor.AxisMask;
             // Shifting an int right keeps the sign bit, so a negative combined mask would never
             // reach 0 and this loop would not end.
-            while (num2 != 0)
+            while (presentIndependentMask != 0)
             {
-                numberOfIndependentCartesianAxes += num2 & 1;
-                num2 >>= 1;
+                numberOfIndependentCartesianAxes += presentIndependentMask & 1;
+                presentIndependentMask >>= 1;
             }
         }
         
@@ -59,20 +59,20 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
             numberOfIndependentCartesianAxes = 0;
             // Bit value 8 is the fourth axis; the loop tests the five bits 8, 16, 32, 64 and 128,
             // adding each present axis to the base count of 1.
-            int num = 8;
+            int axisBit = 8;
             for (int i = 0; i < 5; i++)
             {
-                if ((robotDescriptor.AxisMask & num) == num)
+                if ((robotDescriptor.AxisMask & axisBit) == axisBit)
                 {
                     numberOfCartesianAxes++;
                     // An axis counts as independent only when it is also present on the robot.
-                    if ((independentAxisMask & num) == num)
+                    if ((independentAxisMask & axisBit) == axisBit)
                     {
                         numberOfIndependentCartesianAxes++;
                     }
                 }
 
-                num *= 2;
+                axisBit *= 2;
             }
 
             numberOfCartesianDegreesOfFreedom = numberOfCartesianAxes + 2;
