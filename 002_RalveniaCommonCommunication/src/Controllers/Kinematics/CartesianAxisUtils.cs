@@ -59,7 +59,7 @@ namespace Ralvenia.Common.Communication.Controllers.Kinematics
             numberOfIndependentCartesianAxes = 0;
             // Bit value 8 is the fourth axis; the loop tests the five bits 8, 16, 32, 64 and 128,
             // adding each present axis to the base count of 1.
-            int axisBit = 8;
+            int axisBit = SolverBase.JT4MSK;
             for (int i = 0; i < 5; i++)
             {
                 if ((robotDescriptor.AxisMask & axisBit) == axisBit)
