@@ -212,8 +212,8 @@ namespace Ralvenia.Common.Communication.Controllers.Trajectory
             // as IsRotaryGen6.
             if (!kinematicService.IsRotaryGen6(descriptor))
             {
-                int num = Math.Min(6, parameters.NumberOfCartesianDegreesOfFreedom);
-                for (int i = 0; i < num; i++)
+                int axisCount = Math.Min(6, parameters.NumberOfCartesianDegreesOfFreedom);
+                for (int i = 0; i < axisCount; i++)
                 {
                     ctSetPoints[i] = nextCtBPOrigin[i] + nextCtDifferential[i] * AFact + ctDifferential[i] * DFact;
                 }
