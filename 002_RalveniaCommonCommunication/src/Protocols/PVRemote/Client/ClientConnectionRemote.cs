@@ -203,8 +203,8 @@ namespace Ralvenia.Common.Communication.Protocols.PVRemote.Client
 		{
 			int response;
 			value = default(T);
-			string value2;
-			response = GetProperty(name, out value2);
+			string text;
+			response = GetProperty(name, out text);
 			if (response < 0)
 			{
 				return response;
@@ -215,7 +215,7 @@ namespace Ralvenia.Common.Communication.Protocols.PVRemote.Client
 			{
 				// The string is parsed with the invariant culture, so "1.5" parses the same on
 				// every machine locale.
-				value = (T)convert.ConvertFromInvariantString(value2);
+				value = (T)convert.ConvertFromInvariantString(text);
 			}
 			else
 			{
@@ -224,7 +224,7 @@ namespace Ralvenia.Common.Communication.Protocols.PVRemote.Client
 				if (null == parseMethod)
 					throw new InvalidOperationException("Unable to convert to specified type");
 
-				value = (T)parseMethod.Invoke(null, new object[] { value2 });
+				value = (T)parseMethod.Invoke(null, new object[] { text });
 			}
 			return response;
 		}
