@@ -11,14 +11,14 @@ namespace System.Runtime.CompilerServices
         /// A Compiler trick that lets the compiler know what the current
         /// ref safety rule is.
         /// </summary>
-        /// <param name="a">The version number.</param>
+        /// <param name="version">The version number.</param>
         public int Version { get; }
 
-        public RefSafetyRulesAttribute(int a)
+        public RefSafetyRulesAttribute(int version)
         {
             // Keeps the ref safety rule version passed in, so code reading this attribute from the
             // module sees the same number the compiler recorded.
-            Version = a;
+            Version = version;
         }
     }
 }
