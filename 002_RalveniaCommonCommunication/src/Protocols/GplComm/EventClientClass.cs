@@ -186,7 +186,7 @@ namespace Ralvenia.Common.Communication.Protocols.GplComm
                     // The list is handed to subscribers, so a fresh one is started rather than reusing
                     // it.
                     eventList = null;
-                    eventListTime = (DateTime.Now.AddMilliseconds((double)100));
+                    eventListTime = (DateTime.Now.AddMilliseconds(100));
                 }
             }
             if (toRaise != null)
