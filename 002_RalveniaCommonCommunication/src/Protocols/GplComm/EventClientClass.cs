@@ -315,7 +315,7 @@ namespace Ralvenia.Common.Communication.Protocols.GplComm
         private void ClientEventThread()
         {
             byte[] rawData = null;
-            byte[] nData = new byte[4096 + 1];
+            byte[] nData = new byte[bufferSize + 1];
             int numbytes = 0;
             int msgStt = 0;
             try
