@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Ralvenia.Common.Communication.Protocols.Logging.Network.Server;
 
 namespace Ralvenia.Common.Communication.Protocols.Logging.Network.Client
 {
@@ -17,7 +18,7 @@ namespace Ralvenia.Common.Communication.Protocols.Logging.Network.Client
 
         public event EventHandler<string> MessageLogged;
 
-        public NetworkLogClient(int port = 20001)
+        public NetworkLogClient(int port = NetworkLogServer.DefaultPort)
         {
             this.port = port;
         }
