@@ -365,7 +365,7 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence
                                     }
                                 }
 
-                                // SEL-331 to only validate instructions when the select value statement is not disabled
+                                // Instructions are only validated when the select value statement is not disabled.
                                 if (errors.Any() == false && valueInstance.Disabled == false)
                                 {
                                     // Any statement sitting directly under the select value,
