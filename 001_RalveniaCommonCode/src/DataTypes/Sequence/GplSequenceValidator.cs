@@ -382,14 +382,14 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence
                                     // Cases are walked in order until the first enabled one;
                                     // enabled statements inside the disabled cases before it are
                                     // errors, because they fall directly under the select.
-                                    foreach (var caseInstance1 in statements)
+                                    foreach (var caseStatement in statements)
                                     {
-                                        if (caseInstance1.Disabled == false)
+                                        if (caseStatement.Disabled == false)
                                         {
                                             break;
                                         }
 
-                                        foreach (var countStatement in countStatments[caseInstance1])
+                                        foreach (var countStatement in countStatments[caseStatement])
                                         {
                                             if (countStatement.Disabled == false)
                                             {
