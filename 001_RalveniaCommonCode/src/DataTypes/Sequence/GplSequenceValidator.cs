@@ -439,8 +439,8 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence
             if (conditionalInstances.Count == 0)
                 return false;
 
-            var statementInstance = conditionalInstances.Peek().StatementIdentifier;
-            return expectedTypes.Contains(statementInstance);
+            var statementIdentifier = conditionalInstances.Peek().StatementIdentifier;
+            return expectedTypes.Contains(statementIdentifier);
         }
 
         private bool AreTypesCompatible(Type type1, Type type2)
