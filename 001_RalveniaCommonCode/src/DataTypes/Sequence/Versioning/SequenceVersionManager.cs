@@ -93,10 +93,10 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.Versioning
             var statementArgumentNames = statement.InputArguments.Select(ia => ia.Identifier).ToArray();
             var instanceArgumentNames = instruction.InputArguments.Select(ia => ia.InputIdentifier).ToArray();
 
-            var intersection = instanceArgumentNames.Where(ia => !statementArgumentNames.Contains(ia)).ToArray();
-            var difference = statementArgumentNames.Where(ia => !instanceArgumentNames.Contains(ia)).ToArray();
+            var removedArgumentNames = instanceArgumentNames.Where(ia => !statementArgumentNames.Contains(ia)).ToArray();
+            var addedArgumentNames = statementArgumentNames.Where(ia => !instanceArgumentNames.Contains(ia)).ToArray();
 
-            foreach (var argument in intersection)
+            foreach (var argument in removedArgumentNames)
             {
                 var arg = instruction.InputArguments.FirstOrDefault(ia => ia.InputIdentifier == argument);
                 if (arg != null)
@@ -105,7 +105,7 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.Versioning
                 }
             }
 
-            foreach (var argument in difference)
+            foreach (var argument in addedArgumentNames)
             {
                 var arg = statement.InputArguments.FirstOrDefault(ia => ia.Identifier == argument);
                 if (arg != null)
@@ -149,10 +149,10 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.Versioning
             var statementArgumentNames = statement.OutputArguments.Select(ia => ia.Identifier).ToArray();
             var instanceArgumentNames = instruction.OutputArguments.Select(oa => oa.OutputIdentifier).ToArray();
 
-            var intersection = instanceArgumentNames.Where(oa => !statementArgumentNames.Contains(oa)).ToArray();
-            var difference = statementArgumentNames.Where(oa => !instanceArgumentNames.Contains(oa)).ToArray();
+            var removedArgumentNames = instanceArgumentNames.Where(oa => !statementArgumentNames.Contains(oa)).ToArray();
+            var addedArgumentNames = statementArgumentNames.Where(oa => !instanceArgumentNames.Contains(oa)).ToArray();
 
-            foreach (var argument in intersection)
+            foreach (var argument in removedArgumentNames)
             {
                 var arg = instruction.OutputArguments.FirstOrDefault(oa => oa.OutputIdentifier == argument);
                 if (arg != null)
@@ -161,7 +161,7 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.Versioning
                 }
             }
 
-            foreach (var argument in difference)
+            foreach (var argument in addedArgumentNames)
             {
                 var arg = statement.OutputArguments.FirstOrDefault(oa => oa.Identifier == argument);
                 if (arg != null)
