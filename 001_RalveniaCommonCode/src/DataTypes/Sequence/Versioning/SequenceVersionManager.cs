@@ -124,12 +124,12 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.Versioning
         {
             foreach (var statementInputArgument in statement.InputArguments)
             {
-                var instruction2 = instruction.InputArguments.FirstOrDefault(ia => ia.InputIdentifier == statementInputArgument.Identifier);
-                if (instruction2 != null)
+                var instanceArgument = instruction.InputArguments.FirstOrDefault(ia => ia.InputIdentifier == statementInputArgument.Identifier);
+                if (instanceArgument != null)
                 {
-                    if (!instruction2.IsOfType(statementInputArgument.DataType))
+                    if (!instanceArgument.IsOfType(statementInputArgument.DataType))
                     {
-                        instruction2.Reset(statementInputArgument.DataType);
+                        instanceArgument.Reset(statementInputArgument.DataType);
                     }
                 }
             }
