@@ -232,9 +232,9 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.DataManagement
 
             PerformLockedOperation(() =>
                 {
-                    GplSequenceValidator operator_ = fileInformation.SequenceValidator;
-                    operator_.Validate();
-                    errors = operator_.Errors;
+                    GplSequenceValidator validator = fileInformation.SequenceValidator;
+                    validator.Validate();
+                    errors = validator.Errors;
                 });
 
             return errors;
