@@ -206,11 +206,11 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.States
             lock (this.lockObject)
             {
                 // Move the transition
-                var statement = this.userTransitions[oldIndex];
+                var transition = this.userTransitions[oldIndex];
                 // As with instructions, newIndex counts in the list after the item has been taken
                 // out.
-                this.userTransitions.Remove(statement);
-                this.userTransitions.Insert(newIndex, statement);
+                this.userTransitions.Remove(transition);
+                this.userTransitions.Insert(newIndex, transition);
             }
 
             this.OnPropertyChanged("UserTransitions");
