@@ -202,7 +202,7 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence
             {
                 var id = $"{prefix}State_{StringUtils.ToString(i)}";
 
-                var state = (ISequenceState)(object)Deserialize(languageService, logService, container, id);
+                var state = (ISequenceState)Deserialize(languageService, logService, container, id);
                 // Transitions are not resolved here. The targets are set by Initialize after
                 // loading.
                 state.PropertyChanged += State_PropertyChanged;
