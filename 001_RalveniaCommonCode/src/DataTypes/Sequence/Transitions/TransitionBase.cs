@@ -121,9 +121,8 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence.Transitions
             this.targetName = nameProperty.GetAttribute<string>("Value");
 
             var display = container.GetProperty(prefix + "_Display");
-            // The display group may be absent; then both positions keep their current values. The
-            // object cast compares by reference and skips any overloaded operator.
-            if ((object)display != null)
+            // The display group may be absent; then both positions keep their current values.
+            if (display != null)
             {
                 // Goes through the setters so UpdateValue sees the change.
                 this.DisplaySource = display.GetAttribute<int>("Source");
