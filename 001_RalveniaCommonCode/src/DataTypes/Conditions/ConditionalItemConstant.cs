@@ -22,9 +22,8 @@ namespace Ralvenia.Common.Code.DataTypes.Conditions
 
         public override void Save(string key, SerializationProperty property)
         {
-            // Cast to Enum to use the general enum formatter. Load reads it back as
-            // ConditionalConstant under the same suffix.
-            property.Add(key + "Constant", StringUtils.ToString((Enum)Constant));
+            // Load reads it back as ConditionalConstant under the same suffix.
+            property.Add(key + "Constant", StringUtils.ToString(Constant));
         }
 
         public override void Load(string key, SerializationProperty property)
