@@ -22,9 +22,9 @@ namespace Ralvenia.Common.Code.Statements.Standard.Motion.Generators
 
             var mode = instance.GetInputArgument<MoveTriggerMode>("Mode");
             var channel = instance.GetInputArgument<MoveTriggerChannel>("Channel");
-            var snap = instance.GetInputArgument<bool>("CurrentMotion");
+            var currentMotion = instance.GetInputArgument<bool>("CurrentMotion");
 
-            var modeArg = GetModeArgument(mode, channel, snap);
+            var modeArg = GetModeArgument(mode, channel, currentMotion);
             var point = GetTriggerPoint(mode, instance);
             // Disabling sends signal 0, so no Signal argument needs to be set.
             var signal = (mode == MoveTriggerMode.Disable) ? "0" : GetArgumentValueType(instance, "Signal");
