@@ -23,8 +23,8 @@ namespace Ralvenia.Common.Code.Statements.Standard.Conditionals
             Category = Translate("Code_StatementCategory_Conditional");
             IndentAfter = 1;
             // Both bounds are required ints and have no range constraint here.
-            AddInputArgument<int>(Argument_StartIndex, "Code_ForStatement_Argument_StartIndex", "Code_InputArgumentCategory_Configuration", true, null as IInputArgumentConstraint);
-            AddInputArgument<int>(Argument_Count, "Code_ForStatement_Argument_Count", "Code_InputArgumentCategory_Configuration", true, null as IInputArgumentConstraint);
+            AddInputArgument<int>(Argument_StartIndex, "Code_ForStatement_Argument_StartIndex", "Code_InputArgumentCategory_Configuration", true, null);
+            AddInputArgument<int>(Argument_Count, "Code_ForStatement_Argument_Count", "Code_InputArgumentCategory_Configuration", true, null);
             // ForGenerator binds this output's identifier to the generated loop variable.
             AddOutputArgument<int>(Output_Iterator, "Code_ForStatement_Output_Iterator");
         }
