@@ -17,7 +17,7 @@ namespace Ralvenia.Common.Code.Statements.Standard.Conditionals
             IndentAfter = 1;
             // Required condition with no constraint; IfValidator checks each side of every
             // expression.
-            AddInputArgument<ConditionalCollection>(Argument_Condition, "Code_IfStatement_Argument_Condition", "Code_InputArgumentCategory_Configuration", true, null as IInputArgumentConstraint);
+            AddInputArgument<ConditionalCollection>(Argument_Condition, "Code_IfStatement_Argument_Condition", "Code_InputArgumentCategory_Configuration", true, null);
         }
     }
 }
