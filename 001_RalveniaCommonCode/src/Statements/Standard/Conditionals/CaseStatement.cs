@@ -19,7 +19,7 @@ namespace Ralvenia.Common.Code.Statements.Standard.Conditionals
             IndentAfter = 1;
             // The condition is a required ConditionalCollection with no constraint; CaseValidator
             // checks its items.
-            AddInputArgument<ConditionalCollection>(Argument_Condition, "Code_CaseStatement_Argument_Condition", "Code_InputArgumentCategory_Configuration", true, null as IInputArgumentConstraint);
+            AddInputArgument<ConditionalCollection>(Argument_Condition, "Code_CaseStatement_Argument_Condition", "Code_InputArgumentCategory_Configuration", true, null);
         }
     }
 }
