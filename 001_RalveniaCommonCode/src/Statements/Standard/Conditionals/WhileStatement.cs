@@ -16,7 +16,7 @@ namespace Ralvenia.Common.Code.Statements.Standard.Conditionals
             Category = Translate("Code_StatementCategory_Conditional");
             IndentAfter = 1;
             // Required condition with no constraint; WhileValidator checks it.
-            AddInputArgument<ConditionalCollection>(Argument_Condition, "Code_WhileStatement_Argument_Condition", "Code_InputArgumentCategory_Configuration", true, null as IInputArgumentConstraint);
+            AddInputArgument<ConditionalCollection>(Argument_Condition, "Code_WhileStatement_Argument_Condition", "Code_InputArgumentCategory_Configuration", true, null);
         }
     }
 }
