@@ -79,10 +79,9 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
         /// </summary>
         protected override void InitializeCommands()
         {
-            // The cast assumes the generate command derives from BackgroundCommandBase. Errors it reports
-            // are passed on to this process's error event.
+            // Errors the generate command reports are passed on to this process's error event.
             GenerateCommand = new DualStereoGenerateCommand(languageService, logService, statementRegistry, visionEngineClientService, applicationSampleProjectFileGenerator, this, jogControlManager, projectManager, gpoDataManager, sequenceDataManager, visualDisplayDataManager, Settings);
-            ((BackgroundCommandBase)GenerateCommand).ErrorDetected += (sender, ex) => { OnErrorDetected(ex); };
+            GenerateCommand.ErrorDetected += (sender, ex) => { OnErrorDetected(ex); };
             // Called last so the base works with the command assigned above.
             base.InitializeCommands();
         }
