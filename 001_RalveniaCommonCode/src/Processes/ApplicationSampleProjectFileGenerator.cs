@@ -75,13 +75,13 @@ namespace Ralvenia.Common.Code.Processes
 
                     // The generator picks the companion file name itself, so the path is built
                     // from the name it returns rather than from fileName.
-                    sequenceGenerator.GenerateToFile(sequence, directory, out var sequenceName);
+                    sequenceGenerator.GenerateToFile(sequence, directory, out var codeFileName);
 
-                    var dlx = Path.Combine(directory, sequenceName);
+                    var codeFilePath = Path.Combine(directory, codeFileName);
                     
                     // The sequence file is listed before the generated companion file.
                     files.Add(destinationSequencePath);
-                    files.Add(dlx);
+                    files.Add(codeFilePath);
                     break;
                 case GplFileType.VisualDisplay:
                     var visual = VisualDisplay.Serialize(new VisualDisplay(kinematicService));
