@@ -462,9 +462,9 @@ namespace Ralvenia.Common.Code.Processes.ObjectFinder
                     string palletName = settings.PalletProperties.PalletName;
                     // Only the first name from the pallet naming rule is used here, and it is used
                     // as the place target.
-                    PalletTeachProcess.GetFrameLocationNames(palletName, out string originName, out _, out _, out _, out _);
+                    PalletTeachProcess.GetFrameLocationNames(palletName, out string homeName, out _, out _, out _, out _);
 
-                    placeStatement.SetInputArgument("Location", this.CreateLinkableType<Ralvenia.Common.Code.DataTypes.Gpl.GplLocationLink>(originName));
+                    placeStatement.SetInputArgument("Location", this.CreateLinkableType<Ralvenia.Common.Code.DataTypes.Gpl.GplLocationLink>(homeName));
 
                     // The pallet index is advanced after each place, so the next part goes to the
                     // next slot.
@@ -497,9 +497,9 @@ namespace Ralvenia.Common.Code.Processes.ObjectFinder
                     break;
                 case ObjectFinderPlaceMode.StaticPallet:
                     string palletName = settings.PalletProperties.PalletName;
-                    PalletTeachProcess.GetFrameLocationNames(palletName, out string originName, out _, out _, out _, out _);
+                    PalletTeachProcess.GetFrameLocationNames(palletName, out string homeName, out _, out _, out _, out _);
 
-                    carrierPlaceStatement.SetInputArgument("Location", this.CreateLinkableType<Ralvenia.Common.Code.DataTypes.Gpl.GplLocationLink>(originName));
+                    carrierPlaceStatement.SetInputArgument("Location", this.CreateLinkableType<Ralvenia.Common.Code.DataTypes.Gpl.GplLocationLink>(homeName));
 
                     StatementInstance palletIndexStatement = statementRegistry.CreateStatement<PalletIndexStatement>();
                     palletIndexStatement.SetInputArgument("Pallet", this.CreateLinkableType<Ralvenia.Common.Code.DataTypes.Gpl.GplPalletLink>(palletName));
