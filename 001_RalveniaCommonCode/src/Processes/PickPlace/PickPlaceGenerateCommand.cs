@@ -102,9 +102,9 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					var palletName = properties.PalletProperties.PalletName;
 
 					//Create Frame
+					GplVector origin = null;
 					GplVector x = null;
 					GplVector y = null;
-					GplVector z = null;
 
 					// OriginXYZ builds its frame from the same three points as OriginXY; the Z
 					// point is used only for the layer spacing and the extra taught location
@@ -113,20 +113,20 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					{
 						case PalletMode.OriginX:
 						{
-							PalletTeachProcess.Calculate1DPallet(properties.PalletProperties.OriginPosition, properties.PalletProperties.XPosition, out x, out y, out z);
+							PalletTeachProcess.Calculate1DPallet(properties.PalletProperties.OriginPosition, properties.PalletProperties.XPosition, out origin, out x, out y);
 							break;
 						}
 						case PalletMode.OriginXY:
 						case PalletMode.OriginXYZ:
 						{
-							PalletTeachProcess.Calculate2DPallet(properties.PalletProperties.OriginPosition, properties.PalletProperties.XPosition, properties.PalletProperties.YPosition, out x, out y, out z);
+							PalletTeachProcess.Calculate2DPallet(properties.PalletProperties.OriginPosition, properties.PalletProperties.XPosition, properties.PalletProperties.YPosition, out origin, out x, out y);
 							break;
 						}
 					}
 
-					// If the pallet mode matches no case above, x, y and z stay null when the
+					// If the pallet mode matches no case above, origin, x and y stay null when the
 					// transform is built.
-					var transform = new GplTransform(x, y, z);
+					var transform = new GplTransform(origin, x, y);
 
 					var frameData = new Projects.Variables.FrameData(gpoFileName)
 					{
