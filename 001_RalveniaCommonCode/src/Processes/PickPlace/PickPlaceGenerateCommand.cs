@@ -164,68 +164,64 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					}
 
 					//Create locations
-					PalletTeachProcess.GetFrameLocationNames(palletName, out var originName, out var xName, out var yName, out var zName, out var zInsertName);
+					PalletTeachProcess.GetFrameLocationNames(palletName, out var homeName, out var originName, out var xName, out var yName, out var zName);
 
 					// Expresses the origin relative to the pallet frame through the inverted frame
 					// transform, which is why this location also sets RefFrame to the frame's
 					// name.
 					var originTransform = -transform * properties.PalletProperties.OriginPosition;
-					var originLocationData = new Projects.Variables.LocationData(gpoFileName)
+					var homeLocationData = new Projects.Variables.LocationData(gpoFileName)
 					{
-						Name = originName,
+						Name = homeName,
 						Type = Projects.Variables.LocationType.Cartesian,
 						CartesianLocation = originTransform,
 						Config = properties.Configuration,
 						RefFrame = frameData.Name
 					};
-					list.Add(originLocationData);
-					AddToScene(originLocationData);
+					list.Add(homeLocationData);
+					AddToScene(homeLocationData);
 
-					// The names are shifted one step from the points they store: xName holds
-					// OriginPosition, yName holds XPosition, zName holds YPosition and zInsertName
-					// holds ZPosition.
-					var xLocationData = new Projects.Variables.LocationData(gpoFileName)
+					var originLocationData = new Projects.Variables.LocationData(gpoFileName)
 					{
-						Name = xName,
+						Name = originName,
 						Type = Projects.Variables.LocationType.Cartesian,
 						CartesianLocation = properties.PalletProperties.OriginPosition,
 						Config = properties.Configuration,
 					};
-					list.Add(xLocationData);
+					list.Add(originLocationData);
 
-					var yLocationData = new Projects.Variables.LocationData(gpoFileName)
+					var xLocationData = new Projects.Variables.LocationData(gpoFileName)
 					{
-						Name = yName,
+						Name = xName,
 						Type = Projects.Variables.LocationType.Cartesian,
 						CartesianLocation = properties.PalletProperties.XPosition,
 						Config = properties.Configuration,
 					};
-					list.Add(yLocationData);
+					list.Add(xLocationData);
 
-					// The location under zName holds the Y point, so it is only written for the
-					// modes that teach one.
+					// The Y point is only written for the modes that teach one.
 					if (properties.PalletProperties.Mode == PalletMode.OriginXY || properties.PalletProperties.Mode == PalletMode.OriginXYZ)
+					{
+						var yLocationData = new Projects.Variables.LocationData(gpoFileName)
+						{
+							Name = yName,
+							Type = Projects.Variables.LocationType.Cartesian,
+							CartesianLocation = properties.PalletProperties.YPosition,
+							Config = properties.Configuration,
+						};
+						list.Add(yLocationData);
+					}
+
+					if (properties.PalletProperties.Mode == PalletMode.OriginXYZ)
 					{
 						var zLocationData = new Projects.Variables.LocationData(gpoFileName)
 						{
 							Name = zName,
 							Type = Projects.Variables.LocationType.Cartesian,
-							CartesianLocation = properties.PalletProperties.YPosition,
-							Config = properties.Configuration,
-						};
-						list.Add(zLocationData);
-					}
-
-					if (properties.PalletProperties.Mode == PalletMode.OriginXYZ)
-					{
-						var zInsertLocationData = new Projects.Variables.LocationData(gpoFileName)
-						{
-							Name = zInsertName,
-							Type = Projects.Variables.LocationType.Cartesian,
 							CartesianLocation = properties.PalletProperties.ZPosition,
 							Config = properties.Configuration,
 						};
-						list.Add(zInsertLocationData);
+						list.Add(zLocationData);
 					}
 
 					break;
