@@ -295,11 +295,11 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					case PickPlaceMode.StaticPallet:
 						//Pick
 						var palletName = settings.PalletProperties.PalletName;
-						PalletTeachProcess.GetFrameLocationNames(palletName, out var originLocation, out var xLocation, out var yLocation, out var zLocation, out var zInsertLocation);
+						PalletTeachProcess.GetFrameLocationNames(palletName, out var homeLocation, out var originLocation, out var xLocation, out var yLocation, out var zLocation);
 
-						// Every pallet slot goes through the one origin location; the following
+						// Every pallet slot goes through the one home location; the following
 						// pallet-index step moves the frame to its next index after each pick.
-						pickStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(originLocation));
+						pickStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(homeLocation));
 
 						//PalletIndex
 						var palletIndexStatement1 = statementRegistry.CreateStatement<PalletIndexStatement>();
@@ -330,9 +330,9 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					case PickPlaceMode.StaticPallet:
 						//Place
 						var palletName = settings.PalletProperties.PalletName;
-						PalletTeachProcess.GetFrameLocationNames(palletName, out var originLocation, out var xLocation, out var yLocation, out var zLocation, out var zInsertLocation);
+						PalletTeachProcess.GetFrameLocationNames(palletName, out var homeLocation, out var originLocation, out var xLocation, out var yLocation, out var zLocation);
 
-						placeStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(originLocation));
+						placeStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(homeLocation));
 
 						//PalletIndex
 						var palletIndexStatement1 = statementRegistry.CreateStatement<PalletIndexStatement>();
@@ -370,9 +370,9 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					case PickPlaceMode.StaticPallet:
 						//Pick
 						var palletName = settings.PalletProperties.PalletName;
-						PalletTeachProcess.GetFrameLocationNames(palletName, out var originLocation, out var xLocation, out var yLocation, out var zLocation, out var zInsertLocation);
+						PalletTeachProcess.GetFrameLocationNames(palletName, out var homeLocation, out var originLocation, out var xLocation, out var yLocation, out var zLocation);
 
-						pickStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(originLocation));
+						pickStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(homeLocation));
 
 						//PalletIndex
 						var palletIndexStatement1 = statementRegistry.CreateStatement<PalletIndexStatement>();
@@ -402,9 +402,9 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					case PickPlaceMode.StaticPallet:
 						//Place
 						var palletName = settings.PalletProperties.PalletName;
-						PalletTeachProcess.GetFrameLocationNames(palletName, out var originLocation, out var xLocation, out var yLocation, out var zLocation, out var zInsertLocation);
+						PalletTeachProcess.GetFrameLocationNames(palletName, out var homeLocation, out var originLocation, out var xLocation, out var yLocation, out var zLocation);
 
-						placeStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(originLocation));
+						placeStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(homeLocation));
 
 						//PalletIndex
 						var palletIndexStatement1 = statementRegistry.CreateStatement<PalletIndexStatement>();
