@@ -302,11 +302,11 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 						pickStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(homeLocation));
 
 						//PalletIndex
-						var palletIndexStatement1 = statementRegistry.CreateStatement<PalletIndexStatement>();
-						palletIndexStatement1.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
-						palletIndexStatement1.SetInputArgument("Mode", PalletIndexMode.NextIndex);
+						var palletIndexStatement = statementRegistry.CreateStatement<PalletIndexStatement>();
+						palletIndexStatement.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
+						palletIndexStatement.SetInputArgument("Mode", PalletIndexMode.NextIndex);
 
-						state.AddStatement(palletIndexStatement1);
+						state.AddStatement(palletIndexStatement);
 
 						break;
 				}
@@ -335,11 +335,11 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 						placeStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(homeLocation));
 
 						//PalletIndex
-						var palletIndexStatement1 = statementRegistry.CreateStatement<PalletIndexStatement>();
-						palletIndexStatement1.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
-						palletIndexStatement1.SetInputArgument("Mode", PalletIndexMode.NextIndex);
+						var palletIndexStatement = statementRegistry.CreateStatement<PalletIndexStatement>();
+						palletIndexStatement.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
+						palletIndexStatement.SetInputArgument("Mode", PalletIndexMode.NextIndex);
 
-						state.AddStatement(palletIndexStatement1);
+						state.AddStatement(palletIndexStatement);
 
 						break;
 				}
@@ -375,11 +375,11 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 						pickStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(homeLocation));
 
 						//PalletIndex
-						var palletIndexStatement1 = statementRegistry.CreateStatement<PalletIndexStatement>();
-						palletIndexStatement1.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
-						palletIndexStatement1.SetInputArgument("Mode", PalletIndexMode.NextIndex);
+						var palletIndexStatement = statementRegistry.CreateStatement<PalletIndexStatement>();
+						palletIndexStatement.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
+						palletIndexStatement.SetInputArgument("Mode", PalletIndexMode.NextIndex);
 
-						state.AddStatement(palletIndexStatement1);
+						state.AddStatement(palletIndexStatement);
 
 						break;
 				}
@@ -407,11 +407,11 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 						placeStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(homeLocation));
 
 						//PalletIndex
-						var palletIndexStatement1 = statementRegistry.CreateStatement<PalletIndexStatement>();
-						palletIndexStatement1.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
-						palletIndexStatement1.SetInputArgument("Mode", PalletIndexMode.NextIndex);
+						var palletIndexStatement = statementRegistry.CreateStatement<PalletIndexStatement>();
+						palletIndexStatement.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
+						palletIndexStatement.SetInputArgument("Mode", PalletIndexMode.NextIndex);
 
-						state.AddStatement(palletIndexStatement1);
+						state.AddStatement(palletIndexStatement);
 
 						break;
 				}
