@@ -191,16 +191,12 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
 
                     // Create pallet.
                     string frameRefFrame = string.Empty;
-                    // The variable names are shifted against the pallet properties. xPosition
-                    // holds the origin, yPosition the X point, zPosition the Y point and
-                    // finalZPosition the Z point. The calculations below depend on this mapping,
-                    // so keep it when editing.
-                    GplTransform xPosition = properties.PalletProperties.OriginPosition;
-                    GplTransform yPosition = properties.PalletProperties.XPosition;
+                    GplTransform originPosition = properties.PalletProperties.OriginPosition;
+                    GplTransform xPosition = properties.PalletProperties.XPosition;
                     // Y and Z points are optional for smaller pallet modes. Identity stands in for
                     // them, so the frame inversion below always has a transform to multiply.
-                    GplTransform zPosition = properties.PalletProperties.YPosition ?? GplTransform.Identity;
-                    GplTransform finalZPosition = properties.PalletProperties.ZPosition ?? GplTransform.Identity;
+                    GplTransform yPosition = properties.PalletProperties.YPosition ?? GplTransform.Identity;
+                    GplTransform zPosition = properties.PalletProperties.ZPosition ?? GplTransform.Identity;
 
                     // For the dual stereo pallet every taught world point is converted into the
                     // measured frame's coordinates. The pallet frame then refers to that frame and
@@ -209,10 +205,10 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                     {
                         frameRefFrame = properties.FrameName;
                         GplTransform frameInvert = -properties.FramePosition;
+                        originPosition = frameInvert * originPosition;
                         xPosition = frameInvert * xPosition;
                         yPosition = frameInvert * yPosition;
                         zPosition = frameInvert * zPosition;
-                        finalZPosition = frameInvert * finalZPosition;
                     }
 
                     string palletName = properties.PalletProperties.PalletName;
@@ -226,12 +222,12 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                     switch (properties.PalletProperties.Mode)
                     {
                         case PalletMode.OriginX:
-                            PalletTeachProcess.Calculate1DPallet(xPosition, yPosition, out column0, out column1, out column2);
+                            PalletTeachProcess.Calculate1DPallet(originPosition, xPosition, out column0, out column1, out column2);
                             break;
 
                         case PalletMode.OriginXY:
                         case PalletMode.OriginXYZ:
-                            PalletTeachProcess.Calculate2DPallet(xPosition, yPosition, zPosition, out column0, out column1, out column2);
+                            PalletTeachProcess.Calculate2DPallet(originPosition, xPosition, yPosition, out column0, out column1, out column2);
                             break;
                     }
 
@@ -262,8 +258,8 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                             frameData.PalletMaxRows = properties.PalletProperties.XNumberOfSlots;
                             frameData.PalletPitchRow =
                                 (float)PalletTeachProcess.CalculateSpacing(
+                                    originPosition,
                                     xPosition,
-                                    yPosition,
                                     properties.PalletProperties.XNumberOfSlots);
 
                             break;
@@ -272,14 +268,14 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                             frameData.PalletMaxRows = properties.PalletProperties.XNumberOfSlots;
                             frameData.PalletPitchRow =
                                 (float)PalletTeachProcess.CalculateSpacing(
+                                    originPosition,
                                     xPosition,
-                                    yPosition,
                                     properties.PalletProperties.XNumberOfSlots);
                             frameData.PalletMaxColumns = properties.PalletProperties.YNumberOfSlots;
                             frameData.PalletPitchColumn =
                                 (float)PalletTeachProcess.CalculateSpacing(
-                                    xPosition,
-                                    zPosition,
+                                    originPosition,
+                                    yPosition,
                                     properties.PalletProperties.YNumberOfSlots);
 
                             break;
@@ -288,20 +284,20 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                             frameData.PalletMaxRows = properties.PalletProperties.XNumberOfSlots;
                             frameData.PalletPitchRow =
                                 (float)PalletTeachProcess.CalculateSpacing(
+                                    originPosition,
                                     xPosition,
-                                    yPosition,
                                     properties.PalletProperties.XNumberOfSlots);
                             frameData.PalletMaxColumns = properties.PalletProperties.YNumberOfSlots;
                             frameData.PalletPitchColumn =
                                 (float)PalletTeachProcess.CalculateSpacing(
-                                    xPosition,
-                                    zPosition,
+                                    originPosition,
+                                    yPosition,
                                     properties.PalletProperties.YNumberOfSlots);
                             frameData.PalletMaxLayers = properties.PalletProperties.ZNumberOfSlots;
                             frameData.PalletPitchLayer =
                                 (float)PalletTeachProcess.CalculateSpacing(
-                                    xPosition,
-                                    finalZPosition,
+                                    originPosition,
+                                    zPosition,
                                     properties.PalletProperties.ZNumberOfSlots);
 
                             break;
@@ -317,7 +313,7 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                     // The pallet location is the origin point expressed in the pallet frame, with
                     // RefFrame set to the pallet. Picks and places therefore use the pallet frame,
                     // and the pallet index steps it through the slots.
-                    var measured2D = palletFrameInvert * xPosition;
+                    var measured2D = palletFrameInvert * originPosition;
                     LocationData locationData1 = new LocationData(gpoFileName)
                     {
                         Name = pName,
