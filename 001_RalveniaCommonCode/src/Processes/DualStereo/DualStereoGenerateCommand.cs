@@ -212,29 +212,29 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                     }
 
                     string palletName = properties.PalletProperties.PalletName;
-                    GplVector column0 = null;
-                    GplVector column1 = null;
-                    GplVector column2 = null;
+                    GplVector palletOrigin = null;
+                    GplVector palletX = null;
+                    GplVector palletY = null;
 
                     // OriginX builds the frame from the origin and the X point alone. OriginXY and
                     // OriginXYZ both build the frame from origin, X and Y points, and the Z point
-                    // only sets the layer pitch. Any other pallet mode leaves the columns null.
+                    // only sets the layer pitch. Any other pallet mode leaves the vectors null.
                     switch (properties.PalletProperties.Mode)
                     {
                         case PalletMode.OriginX:
-                            PalletTeachProcess.Calculate1DPallet(originPosition, xPosition, out column0, out column1, out column2);
+                            PalletTeachProcess.Calculate1DPallet(originPosition, xPosition, out palletOrigin, out palletX, out palletY);
                             break;
 
                         case PalletMode.OriginXY:
                         case PalletMode.OriginXYZ:
-                            PalletTeachProcess.Calculate2DPallet(originPosition, xPosition, yPosition, out column0, out column1, out column2);
+                            PalletTeachProcess.Calculate2DPallet(originPosition, xPosition, yPosition, out palletOrigin, out palletX, out palletY);
                             break;
                     }
 
-                    // The three column vectors from the pallet calculation make up the pallet
+                    // The three vectors from the pallet calculation make up the pallet
                     // frame's transform. It is expressed in the same coordinates as the points it
                     // came from, world or measured frame.
-                    var origin = new GplTransform(column0, column1, column2);
+                    var origin = new GplTransform(palletOrigin, palletX, palletY);
 
                     FrameData frameData = new FrameData(gpoFileName)
                     {
