@@ -314,7 +314,7 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                     // RefFrame set to the pallet. Picks and places therefore use the pallet frame,
                     // and the pallet index steps it through the slots.
                     var measured2D = palletFrameInvert * originPosition;
-                    LocationData locationData1 = new LocationData(gpoFileName)
+                    LocationData homeLocationData = new LocationData(gpoFileName)
                     {
                         Name = pName,
                         Type = LocationType.Cartesian,
@@ -323,13 +323,13 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                         RefFrame = frameData.Name
                     };
 
-                    list.Add(locationData1);
-                    this.AddToScene(locationData1);
+                    list.Add(homeLocationData);
+                    this.AddToScene(homeLocationData);
 
                     // The teach points are stored as the raw world values from the properties,
                     // with no reference frame. The frame-converted copies are used only for the
                     // calculations above.
-                    LocationData locationData2 = new LocationData(gpoFileName)
+                    LocationData originLocationData = new LocationData(gpoFileName)
                     {
                         Name = p1Name,
                         Type = LocationType.Cartesian,
@@ -337,9 +337,9 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                         Config = properties.Configuration
                     };
 
-                    list.Add(locationData2);
+                    list.Add(originLocationData);
 
-                    LocationData locationData3 = new LocationData(gpoFileName)
+                    LocationData xLocationData = new LocationData(gpoFileName)
                     {
                         Name = p2Name,
                         Type = LocationType.Cartesian,
@@ -347,14 +347,14 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                         Config = properties.Configuration
                     };
 
-                    list.Add(locationData3);
+                    list.Add(xLocationData);
 
                     // A Y teach point is only written in modes that use one, so OriginX projects
                     // never get a p3 location.
                     if (properties.PalletProperties.Mode == PalletMode.OriginXY ||
                         properties.PalletProperties.Mode == PalletMode.OriginXYZ)
                     {
-                        LocationData locationData4 = new LocationData(gpoFileName)
+                        LocationData yLocationData = new LocationData(gpoFileName)
                         {
                             Name = p3Name,
                             Type = LocationType.Cartesian,
@@ -362,13 +362,13 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                             Config = properties.Configuration
                         };
 
-                        list.Add(locationData4);
+                        list.Add(yLocationData);
                     }
 
                     // The Z teach point only exists for three-axis pallets.
                     if (properties.PalletProperties.Mode == PalletMode.OriginXYZ)
                     {
-                        LocationData locationData5 = new LocationData(gpoFileName)
+                        LocationData zLocationData = new LocationData(gpoFileName)
                         {
                             Name = p4Name,
                             Type = LocationType.Cartesian,
@@ -376,7 +376,7 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                             Config = properties.Configuration
                         };
 
-                        list.Add(locationData5);
+                        list.Add(zLocationData);
                     }
 
                     break;
