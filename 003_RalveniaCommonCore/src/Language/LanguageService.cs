@@ -157,10 +157,10 @@ namespace Ralvenia.Common.Core.Language
                 try
                 {
                     XDocument xdocument = XDocument.Load(languageFile);
-                    List<string> list = (from y in (from s in (from e in xdocument.Root.Elements("Key")
+                    List<string> duplicateKeys = (from y in (from s in (from e in xdocument.Root.Elements("Key")
                                                                select e.Attribute("Name").Value) group s by s into g where g.Count<string>() > 1 select g).ToList<IGrouping<string, string>>()
                                          select y.Key).ToList<string>();
-                    foreach (string duplicateKey in list)
+                    foreach (string duplicateKey in duplicateKeys)
                     {
                         this.logSource.Log(LogLevel.Warning, "Duplicate Key: " + duplicateKey, string.Empty);
                     }
