@@ -158,13 +158,13 @@ namespace Ralvenia.Common.Core.Language
                 {
                     XDocument xdocument = XDocument.Load(languageFile);
                     List<string> duplicateKeys = (from y in (from s in (from e in xdocument.Root.Elements("Key")
-                                                               select e.Attribute("Name").Value) group s by s into g where g.Count<string>() > 1 select g).ToList<IGrouping<string, string>>()
-                                         select y.Key).ToList<string>();
+                                                               select e.Attribute("Name").Value) group s by s into g where g.Count() > 1 select g).ToList()
+                                         select y.Key).ToList();
                     foreach (string duplicateKey in duplicateKeys)
                     {
                         this.logSource.Log(LogLevel.Warning, "Duplicate Key: " + duplicateKey, string.Empty);
                     }
-                    Dictionary<string, string> dictionary = xdocument.Root.Elements("Key").GroupBy((XElement e) => e.Attribute("Name").Value).ToDictionary((IGrouping<string, XElement> g) => g.Key, (IGrouping<string, XElement> g) => g.Last().Value);
+                    Dictionary<string, string> dictionary = xdocument.Root.Elements("Key").GroupBy(e => e.Attribute("Name").Value).ToDictionary(g => g.Key, g => g.Last().Value);
                     foreach (KeyValuePair<string, string> keyValuePair in dictionary)
                     {
                         if (this.translationTable.ContainsKey(keyValuePair.Key))
