@@ -70,7 +70,7 @@ namespace Ralvenia.Common.Core.Protection {
 					reader = null;
 					key = crc_16_sub_array(head, 142, 255, 0);	//	crc header fields
 					key = crc_16_sub_array(data, 0, data.Length - 1, key);//	+ crc data
-					I16ToByte(key, ref head, 140);	//	crc
+					I16ToByte(key, ref head, pass1_crc_inx);	//	crc
 					key = EncDec(key, false, head, 142, 114, rd);//	encode header
 					key = EncDec(key, false, data, 0, data.Length, rd);	//	encode data
 					writer = new BinaryWriter(new FileStream(protectedFileName, FileMode.CreateNew, FileAccess.Write));
@@ -133,7 +133,7 @@ namespace Ralvenia.Common.Core.Protection {
 				data = reader.ReadBytes(data_length);
 				reader.Close();
 				reader = null;
-				key = ByteToI16(ref head, 140);	//	crc
+				key = ByteToI16(ref head, pass1_crc_inx);	//	crc
 				key = EncDec(key, true, head, 142, 114, rd);//	decode header
 				key = EncDec(key, true, data, 0, data_length, rd);	//	decode data	
 				if (Encoding.UTF8.GetString(head, 0, head_tag.Length) != head_tag) {
@@ -150,14 +150,14 @@ namespace Ralvenia.Common.Core.Protection {
 				if ((key == ByteToI16(ref head, 142)) && (magic_number == ByteToI16(ref head, magic_inx))) {
 					key = crc_16_sub_array(head, 142, 255, 0);	//	crc header field 
 					key = crc_16_sub_array(data, 0, data.Length - 1, key);	//	+ crc data
-					if (key != ByteToI16(ref head, 140)) {
+					if (key != ByteToI16(ref head, pass1_crc_inx)) {
 						throw new ProtectionException(ProtectionFailureCode.CorruptedFile);
 					}
 					key = ByteToI32(ref head, version_inx);
 					if (version != key) {
 						throw new ProtectionException(ProtectionFailureCode.UnsupportedVersion);
 					}
-					for (i = 170 + 31; i >= 170; i--) {
+					for (i = password_inx + 31; i >= password_inx; i--) {
 						if (head[i] != 0) {
 							break;
 						}
