@@ -36,7 +36,7 @@ namespace Ralvenia.Common.Core.Protection {
 			BinaryReader reader = null;
 			BinaryWriter writer = null;
 			int key;
-			int num;
+			int rand16;
 			byte[] rd = null;
 			string header_desc;
 			int data_length;
@@ -54,16 +54,16 @@ namespace Ralvenia.Common.Core.Protection {
 					}
 					key = crc_16_sub_array(head, 0, 139, 0);	//	crc desc. field 
 					I16ToByte(key, ref head, 142);		//	crc desc. in header
-					num = (int)(DateTime.Now.Ticks & 0xFFFF);
-					I16ToByte(num, ref head, rand16_inx);		//	16-bit random number
+					rand16 = (int)(DateTime.Now.Ticks & 0xFFFF);
+					I16ToByte(rand16, ref head, rand16_inx);		//	16-bit random number
 					I32ToByte(version, ref head, version_inx);	//	version
 					I32ToByte(data_length, ref head, data_len_inx);	//	data length
 					I16ToByte(magic_number, ref head, magic_inx);	//	magic number	
 					byte[] pass_bytes = Encoding.UTF8.GetBytes(password);
 					Array.Copy(pass_bytes, 0, head, password_inx, Math.Min(pass_bytes.Length, password_len));	//	clear pass 32
 					for (key = pad_inx; key <= 255; key++) {	//	sloshing fill 202,53
-						num = (num * 37) & 0xFFFF;
-						head[key] = (byte)(num & 0xFF);
+						rand16 = (rand16 * 37) & 0xFFFF;
+						head[key] = (byte)(rand16 & 0xFF);
 					}
 					data = reader.ReadBytes(data_length);	//	original input data
 					reader.Close();
