@@ -203,13 +203,11 @@ namespace Ralvenia.Common.Core.Protection {
 		private static int crc_16_sub_array(byte[] Data, int First, int Last, int Accum) {
 			int i;
 			if (First <= Last) {
-				int cv = Last;
-				for (i = First; i <= cv; i++)
+				for (i = First; i <= Last; i++)
 					Accum = crc_16_1(Data[i], Accum);
 			}
 			else {
-				int cv = Last;
-				for (i = First; i >= cv; i--)
+				for (i = First; i >= Last; i--)
 					Accum = crc_16_1(Data[i], Accum);
 			}
 			return Accum;
@@ -228,8 +226,7 @@ namespace Ralvenia.Common.Core.Protection {
 				inc = -1;
 			}
 			int key;
-			int cv = end;
-			for (index = i; inc >= 0 ? index <= cv : index >= cv; index += inc) {
+			for (index = i; inc >= 0 ? index <= end : index >= end; index += inc) {
 				c = Data[index];
 				key = 0;
 				if (key_len > 0) {
