@@ -201,8 +201,7 @@ namespace Ralvenia.Common.Code.Statements.Instances
 			}
 
 			var converter = TypeDescriptor.GetConverter(value.GetType());
-			string output = converter.ConvertToInvariantString(value);
-			return output;
+			return converter.ConvertToInvariantString(value);
 		}
 		
 		/// <summary>
