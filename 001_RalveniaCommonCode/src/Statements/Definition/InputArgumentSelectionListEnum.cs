@@ -35,8 +35,7 @@ namespace Ralvenia.Common.Code.Statements.Definition
         /// </summary>
         public override object GetDefaultValue()
         {
-            Enum enumValue = (Enum)Activator.CreateInstance(DataType);
-            return enumValue;
+            return (Enum)Activator.CreateInstance(DataType);
         }
         public override string[] GetDisplayList()
         {
