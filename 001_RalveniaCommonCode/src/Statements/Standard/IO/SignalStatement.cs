@@ -46,9 +46,7 @@ namespace Ralvenia.Common.Code.Statements.Standard.IO
                 return true;
             }
 
-            bool checkForSignal = instance.GetInputArgument<bool>(Argument_CheckForSignal);
-            
-            return checkForSignal;
+            return instance.GetInputArgument<bool>(Argument_CheckForSignal);
         }
 
         public override string StatementArgumentText(IStatementRegistry statementRegistry, ISequenceState state, StatementInstance instance)
