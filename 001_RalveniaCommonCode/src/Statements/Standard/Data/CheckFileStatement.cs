@@ -63,9 +63,7 @@ namespace Ralvenia.Common.Code.Statements.Standard.Data
 
       // The display text is the raw file name with no placeholder, so an unset name can give null
       // or empty text.
-      string fileName = instance.GetInputArgument<string>(Argument_FileName);
-
-      return fileName;
+      return instance.GetInputArgument<string>(Argument_FileName);
 
     }
 
