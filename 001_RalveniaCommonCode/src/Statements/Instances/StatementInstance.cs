@@ -62,10 +62,10 @@ namespace Ralvenia.Common.Code.Statements.Instances
                 {
                     if (ia.IsReference)
                     {
-                        var locationType = ia.GetReference<LinkableType>();
-                        if (locationType != null)
+                        var reference = ia.GetReference<LinkableType>();
+                        if (reference != null)
                         {
-                            references.Add(locationType);
+                            references.Add(reference);
                         }
                     }
                 }
