@@ -37,10 +37,10 @@ namespace Ralvenia.Common.Code.Statements.Standard.Gripper.Generators
                     string openInputSignal = this.GetArgumentValueType(
                         statementInstance,
                         DefineGripperStatement.Argument_OpenInputSignal);
-                    string closeOuputInputSignal = this.GetArgumentValueType(
+                    string closeOutputSignal = this.GetArgumentValueType(
                         statementInstance,
                         DefineGripperStatement.Argument_CloseOutputSignal);
-                    string closeInputSiganl = this.GetArgumentValueType(
+                    string closeInputSignal = this.GetArgumentValueType(
                         statementInstance,
                         DefineGripperStatement.Argument_CloseInputSignal);
                     string timeout = this.GetArgumentValueType(
@@ -52,7 +52,7 @@ namespace Ralvenia.Common.Code.Statements.Standard.Gripper.Generators
                     // Order: open out, open in, close out, close in, timeout, error code, then the
                     // open and close dwells.
                     segment.Lines.Add(
-                        $"Gripper_DefineDigitalIO({openOutputSignal}, {openInputSignal}, {closeOuputInputSignal}, {closeInputSiganl}, {timeout}, {errorCode}, {openDwell}, {closeDwell})");
+                        $"Gripper_DefineDigitalIO({openOutputSignal}, {openInputSignal}, {closeOutputSignal}, {closeInputSignal}, {timeout}, {errorCode}, {openDwell}, {closeDwell})");
                     break;
                 }
 
