@@ -11,7 +11,7 @@ namespace Ralvenia.Common.Code.Statements.Standard.Motion.Resources
     public class HorizontalComplianceResource : EmbeddedStatementResource
     {
         /// <summary>
-        /// The identifier is what statements list from GetResources and what SequenceUitls looks up
+        /// The identifier is what statements list from GetResources and what SequenceUtils looks up
         /// in the registry, so changing it detaches this resource from every statement that asks
         /// for it.
         /// </summary>
