@@ -163,11 +163,11 @@ namespace Ralvenia.Common.Core.Drawing
         {
             get
             {
-                Func<string> func = this.DescriptionProvider;
+                Func<string> descriptionProvider = this.DescriptionProvider;
                 string result;
-                if (func != null)
+                if (descriptionProvider != null)
                 {
-                    result = func();
+                    result = descriptionProvider();
                 }
                 else
                 {
