@@ -36,7 +36,7 @@ namespace Ralvenia.Common.Core.Protection {
 			BinaryReader reader = null;
 			BinaryWriter writer = null;
 			int key;
-			int num;
+			int rand16;
 			byte[] rd = null;
 			string header_desc;
 			int data_length;
@@ -54,23 +54,23 @@ namespace Ralvenia.Common.Core.Protection {
 					}
 					key = crc_16_sub_array(head, 0, 139, 0);	//	crc desc. field 
 					I16ToByte(key, ref head, 142);		//	crc desc. in header
-					num = (int)(DateTime.Now.Ticks & 0xFFFF);
-					I16ToByte(num, ref head, rand16_inx);		//	16-bit random number
+					rand16 = (int)(DateTime.Now.Ticks & 0xFFFF);
+					I16ToByte(rand16, ref head, rand16_inx);		//	16-bit random number
 					I32ToByte(version, ref head, version_inx);	//	version
 					I32ToByte(data_length, ref head, data_len_inx);	//	data length
 					I16ToByte(magic_number, ref head, magic_inx);	//	magic number	
 					byte[] pass_bytes = Encoding.UTF8.GetBytes(password);
 					Array.Copy(pass_bytes, 0, head, password_inx, Math.Min(pass_bytes.Length, password_len));	//	clear pass 32
 					for (key = pad_inx; key <= 255; key++) {	//	sloshing fill 202,53
-						num = (num * 37) & 0xFFFF;
-						head[key] = (byte)(num & 0xFF);
+						rand16 = (rand16 * 37) & 0xFFFF;
+						head[key] = (byte)(rand16 & 0xFF);
 					}
 					data = reader.ReadBytes(data_length);	//	original input data
 					reader.Close();
 					reader = null;
 					key = crc_16_sub_array(head, 142, 255, 0);	//	crc header fields
 					key = crc_16_sub_array(data, 0, data.Length - 1, key);//	+ crc data
-					I16ToByte(key, ref head, 140);	//	crc
+					I16ToByte(key, ref head, pass1_crc_inx);	//	crc
 					key = EncDec(key, false, head, 142, 114, rd);//	encode header
 					key = EncDec(key, false, data, 0, data.Length, rd);	//	encode data
 					writer = new BinaryWriter(new FileStream(protectedFileName, FileMode.CreateNew, FileAccess.Write));
@@ -133,7 +133,7 @@ namespace Ralvenia.Common.Core.Protection {
 				data = reader.ReadBytes(data_length);
 				reader.Close();
 				reader = null;
-				key = ByteToI16(ref head, 140);	//	crc
+				key = ByteToI16(ref head, pass1_crc_inx);	//	crc
 				key = EncDec(key, true, head, 142, 114, rd);//	decode header
 				key = EncDec(key, true, data, 0, data_length, rd);	//	decode data	
 				if (Encoding.UTF8.GetString(head, 0, head_tag.Length) != head_tag) {
@@ -150,14 +150,14 @@ namespace Ralvenia.Common.Core.Protection {
 				if ((key == ByteToI16(ref head, 142)) && (magic_number == ByteToI16(ref head, magic_inx))) {
 					key = crc_16_sub_array(head, 142, 255, 0);	//	crc header field 
 					key = crc_16_sub_array(data, 0, data.Length - 1, key);	//	+ crc data
-					if (key != ByteToI16(ref head, 140)) {
+					if (key != ByteToI16(ref head, pass1_crc_inx)) {
 						throw new ProtectionException(ProtectionFailureCode.CorruptedFile);
 					}
 					key = ByteToI32(ref head, version_inx);
 					if (version != key) {
 						throw new ProtectionException(ProtectionFailureCode.UnsupportedVersion);
 					}
-					for (i = 170 + 31; i >= 170; i--) {
+					for (i = password_inx + 31; i >= password_inx; i--) {
 						if (head[i] != 0) {
 							break;
 						}
@@ -203,13 +203,11 @@ namespace Ralvenia.Common.Core.Protection {
 		private static int crc_16_sub_array(byte[] Data, int First, int Last, int Accum) {
 			int i;
 			if (First <= Last) {
-				int cv = Last;
-				for (i = First; i <= cv; i++)
+				for (i = First; i <= Last; i++)
 					Accum = crc_16_1(Data[i], Accum);
 			}
 			else {
-				int cv = Last;
-				for (i = First; i >= cv; i--)
+				for (i = First; i >= Last; i--)
 					Accum = crc_16_1(Data[i], Accum);
 			}
 			return Accum;
@@ -228,8 +226,7 @@ namespace Ralvenia.Common.Core.Protection {
 				inc = -1;
 			}
 			int key;
-			int cv = end;
-			for (index = i; inc >= 0 ? index <= cv : index >= cv; index += inc) {
+			for (index = i; inc >= 0 ? index <= end : index >= end; index += inc) {
 				c = Data[index];
 				key = 0;
 				if (key_len > 0) {

@@ -365,7 +365,7 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence
                                     }
                                 }
 
-                                // SEL-331 to only validate instructions when the select value statement is not disabled
+                                // Instructions are only validated when the select value statement is not disabled.
                                 if (errors.Any() == false && valueInstance.Disabled == false)
                                 {
                                     // Any statement sitting directly under the select value,
@@ -382,14 +382,14 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence
                                     // Cases are walked in order until the first enabled one;
                                     // enabled statements inside the disabled cases before it are
                                     // errors, because they fall directly under the select.
-                                    foreach (var caseInstance1 in statements)
+                                    foreach (var caseStatement in statements)
                                     {
-                                        if (caseInstance1.Disabled == false)
+                                        if (caseStatement.Disabled == false)
                                         {
                                             break;
                                         }
 
-                                        foreach (var countStatement in countStatments[caseInstance1])
+                                        foreach (var countStatement in countStatments[caseStatement])
                                         {
                                             if (countStatement.Disabled == false)
                                             {
@@ -439,8 +439,8 @@ namespace Ralvenia.Common.Code.DataTypes.Sequence
             if (conditionalInstances.Count == 0)
                 return false;
 
-            var statementInstance = conditionalInstances.Peek().StatementIdentifier;
-            return expectedTypes.Contains(statementInstance);
+            var statementIdentifier = conditionalInstances.Peek().StatementIdentifier;
+            return expectedTypes.Contains(statementIdentifier);
         }
 
         private bool AreTypesCompatible(Type type1, Type type2)

@@ -191,16 +191,12 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
 
                     // Create pallet.
                     string frameRefFrame = string.Empty;
-                    // The variable names are shifted against the pallet properties. xPosition
-                    // holds the origin, yPosition the X point, zPosition the Y point and
-                    // finalZPosition the Z point. The calculations below depend on this mapping,
-                    // so keep it when editing.
-                    GplTransform xPosition = properties.PalletProperties.OriginPosition;
-                    GplTransform yPosition = properties.PalletProperties.XPosition;
+                    GplTransform originPosition = properties.PalletProperties.OriginPosition;
+                    GplTransform xPosition = properties.PalletProperties.XPosition;
                     // Y and Z points are optional for smaller pallet modes. Identity stands in for
                     // them, so the frame inversion below always has a transform to multiply.
-                    GplTransform zPosition = properties.PalletProperties.YPosition ?? GplTransform.Identity;
-                    GplTransform finalZPosition = properties.PalletProperties.ZPosition ?? GplTransform.Identity;
+                    GplTransform yPosition = properties.PalletProperties.YPosition ?? GplTransform.Identity;
+                    GplTransform zPosition = properties.PalletProperties.ZPosition ?? GplTransform.Identity;
 
                     // For the dual stereo pallet every taught world point is converted into the
                     // measured frame's coordinates. The pallet frame then refers to that frame and
@@ -209,36 +205,36 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                     {
                         frameRefFrame = properties.FrameName;
                         GplTransform frameInvert = -properties.FramePosition;
+                        originPosition = frameInvert * originPosition;
                         xPosition = frameInvert * xPosition;
                         yPosition = frameInvert * yPosition;
                         zPosition = frameInvert * zPosition;
-                        finalZPosition = frameInvert * finalZPosition;
                     }
 
                     string palletName = properties.PalletProperties.PalletName;
-                    GplVector column0 = null;
-                    GplVector column1 = null;
-                    GplVector column2 = null;
+                    GplVector palletOrigin = null;
+                    GplVector palletX = null;
+                    GplVector palletY = null;
 
                     // OriginX builds the frame from the origin and the X point alone. OriginXY and
                     // OriginXYZ both build the frame from origin, X and Y points, and the Z point
-                    // only sets the layer pitch. Any other pallet mode leaves the columns null.
+                    // only sets the layer pitch. Any other pallet mode leaves the vectors null.
                     switch (properties.PalletProperties.Mode)
                     {
                         case PalletMode.OriginX:
-                            PalletTeachProcess.Calculate1DPallet(xPosition, yPosition, out column0, out column1, out column2);
+                            PalletTeachProcess.Calculate1DPallet(originPosition, xPosition, out palletOrigin, out palletX, out palletY);
                             break;
 
                         case PalletMode.OriginXY:
                         case PalletMode.OriginXYZ:
-                            PalletTeachProcess.Calculate2DPallet(xPosition, yPosition, zPosition, out column0, out column1, out column2);
+                            PalletTeachProcess.Calculate2DPallet(originPosition, xPosition, yPosition, out palletOrigin, out palletX, out palletY);
                             break;
                     }
 
-                    // The three column vectors from the pallet calculation make up the pallet
+                    // The three vectors from the pallet calculation make up the pallet
                     // frame's transform. It is expressed in the same coordinates as the points it
                     // came from, world or measured frame.
-                    var origin = new GplTransform(column0, column1, column2);
+                    var origin = new GplTransform(palletOrigin, palletX, palletY);
 
                     FrameData frameData = new FrameData(gpoFileName)
                     {
@@ -262,8 +258,8 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                             frameData.PalletMaxRows = properties.PalletProperties.XNumberOfSlots;
                             frameData.PalletPitchRow =
                                 (float)PalletTeachProcess.CalculateSpacing(
+                                    originPosition,
                                     xPosition,
-                                    yPosition,
                                     properties.PalletProperties.XNumberOfSlots);
 
                             break;
@@ -272,14 +268,14 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                             frameData.PalletMaxRows = properties.PalletProperties.XNumberOfSlots;
                             frameData.PalletPitchRow =
                                 (float)PalletTeachProcess.CalculateSpacing(
+                                    originPosition,
                                     xPosition,
-                                    yPosition,
                                     properties.PalletProperties.XNumberOfSlots);
                             frameData.PalletMaxColumns = properties.PalletProperties.YNumberOfSlots;
                             frameData.PalletPitchColumn =
                                 (float)PalletTeachProcess.CalculateSpacing(
-                                    xPosition,
-                                    zPosition,
+                                    originPosition,
+                                    yPosition,
                                     properties.PalletProperties.YNumberOfSlots);
 
                             break;
@@ -288,20 +284,20 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                             frameData.PalletMaxRows = properties.PalletProperties.XNumberOfSlots;
                             frameData.PalletPitchRow =
                                 (float)PalletTeachProcess.CalculateSpacing(
+                                    originPosition,
                                     xPosition,
-                                    yPosition,
                                     properties.PalletProperties.XNumberOfSlots);
                             frameData.PalletMaxColumns = properties.PalletProperties.YNumberOfSlots;
                             frameData.PalletPitchColumn =
                                 (float)PalletTeachProcess.CalculateSpacing(
-                                    xPosition,
-                                    zPosition,
+                                    originPosition,
+                                    yPosition,
                                     properties.PalletProperties.YNumberOfSlots);
                             frameData.PalletMaxLayers = properties.PalletProperties.ZNumberOfSlots;
                             frameData.PalletPitchLayer =
                                 (float)PalletTeachProcess.CalculateSpacing(
-                                    xPosition,
-                                    finalZPosition,
+                                    originPosition,
+                                    zPosition,
                                     properties.PalletProperties.ZNumberOfSlots);
 
                             break;
@@ -317,8 +313,8 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                     // The pallet location is the origin point expressed in the pallet frame, with
                     // RefFrame set to the pallet. Picks and places therefore use the pallet frame,
                     // and the pallet index steps it through the slots.
-                    var measured2D = palletFrameInvert * xPosition;
-                    LocationData locationData1 = new LocationData(gpoFileName)
+                    var measured2D = palletFrameInvert * originPosition;
+                    LocationData homeLocationData = new LocationData(gpoFileName)
                     {
                         Name = pName,
                         Type = LocationType.Cartesian,
@@ -327,13 +323,13 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                         RefFrame = frameData.Name
                     };
 
-                    list.Add(locationData1);
-                    this.AddToScene(locationData1);
+                    list.Add(homeLocationData);
+                    this.AddToScene(homeLocationData);
 
                     // The teach points are stored as the raw world values from the properties,
                     // with no reference frame. The frame-converted copies are used only for the
                     // calculations above.
-                    LocationData locationData2 = new LocationData(gpoFileName)
+                    LocationData originLocationData = new LocationData(gpoFileName)
                     {
                         Name = p1Name,
                         Type = LocationType.Cartesian,
@@ -341,9 +337,9 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                         Config = properties.Configuration
                     };
 
-                    list.Add(locationData2);
+                    list.Add(originLocationData);
 
-                    LocationData locationData3 = new LocationData(gpoFileName)
+                    LocationData xLocationData = new LocationData(gpoFileName)
                     {
                         Name = p2Name,
                         Type = LocationType.Cartesian,
@@ -351,14 +347,14 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                         Config = properties.Configuration
                     };
 
-                    list.Add(locationData3);
+                    list.Add(xLocationData);
 
                     // A Y teach point is only written in modes that use one, so OriginX projects
                     // never get a p3 location.
                     if (properties.PalletProperties.Mode == PalletMode.OriginXY ||
                         properties.PalletProperties.Mode == PalletMode.OriginXYZ)
                     {
-                        LocationData locationData4 = new LocationData(gpoFileName)
+                        LocationData yLocationData = new LocationData(gpoFileName)
                         {
                             Name = p3Name,
                             Type = LocationType.Cartesian,
@@ -366,13 +362,13 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                             Config = properties.Configuration
                         };
 
-                        list.Add(locationData4);
+                        list.Add(yLocationData);
                     }
 
                     // The Z teach point only exists for three-axis pallets.
                     if (properties.PalletProperties.Mode == PalletMode.OriginXYZ)
                     {
-                        LocationData locationData5 = new LocationData(gpoFileName)
+                        LocationData zLocationData = new LocationData(gpoFileName)
                         {
                             Name = p4Name,
                             Type = LocationType.Cartesian,
@@ -380,7 +376,7 @@ namespace Ralvenia.Common.Code.Processes.DualStereo
                             Config = properties.Configuration
                         };
 
-                        list.Add(locationData5);
+                        list.Add(zLocationData);
                     }
 
                     break;

@@ -102,9 +102,9 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					var palletName = properties.PalletProperties.PalletName;
 
 					//Create Frame
+					GplVector origin = null;
 					GplVector x = null;
 					GplVector y = null;
-					GplVector z = null;
 
 					// OriginXYZ builds its frame from the same three points as OriginXY; the Z
 					// point is used only for the layer spacing and the extra taught location
@@ -113,20 +113,20 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					{
 						case PalletMode.OriginX:
 						{
-							PalletTeachProcess.Calculate1DPallet(properties.PalletProperties.OriginPosition, properties.PalletProperties.XPosition, out x, out y, out z);
+							PalletTeachProcess.Calculate1DPallet(properties.PalletProperties.OriginPosition, properties.PalletProperties.XPosition, out origin, out x, out y);
 							break;
 						}
 						case PalletMode.OriginXY:
 						case PalletMode.OriginXYZ:
 						{
-							PalletTeachProcess.Calculate2DPallet(properties.PalletProperties.OriginPosition, properties.PalletProperties.XPosition, properties.PalletProperties.YPosition, out x, out y, out z);
+							PalletTeachProcess.Calculate2DPallet(properties.PalletProperties.OriginPosition, properties.PalletProperties.XPosition, properties.PalletProperties.YPosition, out origin, out x, out y);
 							break;
 						}
 					}
 
-					// If the pallet mode matches no case above, x, y and z stay null when the
+					// If the pallet mode matches no case above, origin, x and y stay null when the
 					// transform is built.
-					var transform = new GplTransform(x, y, z);
+					var transform = new GplTransform(origin, x, y);
 
 					var frameData = new Projects.Variables.FrameData(gpoFileName)
 					{
@@ -164,68 +164,64 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					}
 
 					//Create locations
-					PalletTeachProcess.GetFrameLocationNames(palletName, out var originName, out var xName, out var yName, out var zName, out var zInsertName);
+					PalletTeachProcess.GetFrameLocationNames(palletName, out var homeName, out var originName, out var xName, out var yName, out var zName);
 
 					// Expresses the origin relative to the pallet frame through the inverted frame
 					// transform, which is why this location also sets RefFrame to the frame's
 					// name.
 					var originTransform = -transform * properties.PalletProperties.OriginPosition;
-					var originLocationData = new Projects.Variables.LocationData(gpoFileName)
+					var homeLocationData = new Projects.Variables.LocationData(gpoFileName)
 					{
-						Name = originName,
+						Name = homeName,
 						Type = Projects.Variables.LocationType.Cartesian,
 						CartesianLocation = originTransform,
 						Config = properties.Configuration,
 						RefFrame = frameData.Name
 					};
-					list.Add(originLocationData);
-					AddToScene(originLocationData);
+					list.Add(homeLocationData);
+					AddToScene(homeLocationData);
 
-					// The names are shifted one step from the points they store: xName holds
-					// OriginPosition, yName holds XPosition, zName holds YPosition and zInsertName
-					// holds ZPosition.
-					var xLocationData = new Projects.Variables.LocationData(gpoFileName)
+					var originLocationData = new Projects.Variables.LocationData(gpoFileName)
 					{
-						Name = xName,
+						Name = originName,
 						Type = Projects.Variables.LocationType.Cartesian,
 						CartesianLocation = properties.PalletProperties.OriginPosition,
 						Config = properties.Configuration,
 					};
-					list.Add(xLocationData);
+					list.Add(originLocationData);
 
-					var yLocationData = new Projects.Variables.LocationData(gpoFileName)
+					var xLocationData = new Projects.Variables.LocationData(gpoFileName)
 					{
-						Name = yName,
+						Name = xName,
 						Type = Projects.Variables.LocationType.Cartesian,
 						CartesianLocation = properties.PalletProperties.XPosition,
 						Config = properties.Configuration,
 					};
-					list.Add(yLocationData);
+					list.Add(xLocationData);
 
-					// The location under zName holds the Y point, so it is only written for the
-					// modes that teach one.
+					// The Y point is only written for the modes that teach one.
 					if (properties.PalletProperties.Mode == PalletMode.OriginXY || properties.PalletProperties.Mode == PalletMode.OriginXYZ)
+					{
+						var yLocationData = new Projects.Variables.LocationData(gpoFileName)
+						{
+							Name = yName,
+							Type = Projects.Variables.LocationType.Cartesian,
+							CartesianLocation = properties.PalletProperties.YPosition,
+							Config = properties.Configuration,
+						};
+						list.Add(yLocationData);
+					}
+
+					if (properties.PalletProperties.Mode == PalletMode.OriginXYZ)
 					{
 						var zLocationData = new Projects.Variables.LocationData(gpoFileName)
 						{
 							Name = zName,
 							Type = Projects.Variables.LocationType.Cartesian,
-							CartesianLocation = properties.PalletProperties.YPosition,
-							Config = properties.Configuration,
-						};
-						list.Add(zLocationData);
-					}
-
-					if (properties.PalletProperties.Mode == PalletMode.OriginXYZ)
-					{
-						var zInsertLocationData = new Projects.Variables.LocationData(gpoFileName)
-						{
-							Name = zInsertName,
-							Type = Projects.Variables.LocationType.Cartesian,
 							CartesianLocation = properties.PalletProperties.ZPosition,
 							Config = properties.Configuration,
 						};
-						list.Add(zInsertLocationData);
+						list.Add(zLocationData);
 					}
 
 					break;
@@ -299,18 +295,18 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					case PickPlaceMode.StaticPallet:
 						//Pick
 						var palletName = settings.PalletProperties.PalletName;
-						PalletTeachProcess.GetFrameLocationNames(palletName, out var originLocation, out var xLocation, out var yLocation, out var zLocation, out var zInsertLocation);
+						PalletTeachProcess.GetFrameLocationNames(palletName, out var homeLocation, out var originLocation, out var xLocation, out var yLocation, out var zLocation);
 
-						// Every pallet slot goes through the one origin location; the following
+						// Every pallet slot goes through the one home location; the following
 						// pallet-index step moves the frame to its next index after each pick.
-						pickStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(originLocation));
+						pickStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(homeLocation));
 
 						//PalletIndex
-						var palletIndexStatement1 = statementRegistry.CreateStatement<PalletIndexStatement>();
-						palletIndexStatement1.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
-						palletIndexStatement1.SetInputArgument("Mode", PalletIndexMode.NextIndex);
+						var palletIndexStatement = statementRegistry.CreateStatement<PalletIndexStatement>();
+						palletIndexStatement.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
+						palletIndexStatement.SetInputArgument("Mode", PalletIndexMode.NextIndex);
 
-						state.AddStatement(palletIndexStatement1);
+						state.AddStatement(palletIndexStatement);
 
 						break;
 				}
@@ -334,16 +330,16 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					case PickPlaceMode.StaticPallet:
 						//Place
 						var palletName = settings.PalletProperties.PalletName;
-						PalletTeachProcess.GetFrameLocationNames(palletName, out var originLocation, out var xLocation, out var yLocation, out var zLocation, out var zInsertLocation);
+						PalletTeachProcess.GetFrameLocationNames(palletName, out var homeLocation, out var originLocation, out var xLocation, out var yLocation, out var zLocation);
 
-						placeStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(originLocation));
+						placeStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(homeLocation));
 
 						//PalletIndex
-						var palletIndexStatement1 = statementRegistry.CreateStatement<PalletIndexStatement>();
-						palletIndexStatement1.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
-						palletIndexStatement1.SetInputArgument("Mode", PalletIndexMode.NextIndex);
+						var palletIndexStatement = statementRegistry.CreateStatement<PalletIndexStatement>();
+						palletIndexStatement.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
+						palletIndexStatement.SetInputArgument("Mode", PalletIndexMode.NextIndex);
 
-						state.AddStatement(palletIndexStatement1);
+						state.AddStatement(palletIndexStatement);
 
 						break;
 				}
@@ -374,16 +370,16 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					case PickPlaceMode.StaticPallet:
 						//Pick
 						var palletName = settings.PalletProperties.PalletName;
-						PalletTeachProcess.GetFrameLocationNames(palletName, out var originLocation, out var xLocation, out var yLocation, out var zLocation, out var zInsertLocation);
+						PalletTeachProcess.GetFrameLocationNames(palletName, out var homeLocation, out var originLocation, out var xLocation, out var yLocation, out var zLocation);
 
-						pickStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(originLocation));
+						pickStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(homeLocation));
 
 						//PalletIndex
-						var palletIndexStatement1 = statementRegistry.CreateStatement<PalletIndexStatement>();
-						palletIndexStatement1.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
-						palletIndexStatement1.SetInputArgument("Mode", PalletIndexMode.NextIndex);
+						var palletIndexStatement = statementRegistry.CreateStatement<PalletIndexStatement>();
+						palletIndexStatement.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
+						palletIndexStatement.SetInputArgument("Mode", PalletIndexMode.NextIndex);
 
-						state.AddStatement(palletIndexStatement1);
+						state.AddStatement(palletIndexStatement);
 
 						break;
 				}
@@ -406,16 +402,16 @@ namespace Ralvenia.Common.Code.Processes.PickPlace
 					case PickPlaceMode.StaticPallet:
 						//Place
 						var palletName = settings.PalletProperties.PalletName;
-						PalletTeachProcess.GetFrameLocationNames(palletName, out var originLocation, out var xLocation, out var yLocation, out var zLocation, out var zInsertLocation);
+						PalletTeachProcess.GetFrameLocationNames(palletName, out var homeLocation, out var originLocation, out var xLocation, out var yLocation, out var zLocation);
 
-						placeStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(originLocation));
+						placeStatement.SetInputArgument("Location", CreateLinkableType<GplLocationLink>(homeLocation));
 
 						//PalletIndex
-						var palletIndexStatement1 = statementRegistry.CreateStatement<PalletIndexStatement>();
-						palletIndexStatement1.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
-						palletIndexStatement1.SetInputArgument("Mode", PalletIndexMode.NextIndex);
+						var palletIndexStatement = statementRegistry.CreateStatement<PalletIndexStatement>();
+						palletIndexStatement.SetInputArgument("Pallet", CreateLinkableType<GplPalletLink>(palletName));
+						palletIndexStatement.SetInputArgument("Mode", PalletIndexMode.NextIndex);
 
-						state.AddStatement(palletIndexStatement1);
+						state.AddStatement(palletIndexStatement);
 
 						break;
 				}
