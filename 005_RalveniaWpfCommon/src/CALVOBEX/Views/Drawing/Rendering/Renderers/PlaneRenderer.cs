@@ -90,29 +90,29 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers
         /// </summary>
         private void AddAxes(ModelVisual3D parent)
         {
-            int num = 32;
-            int num2 = 6;
-            int num3 = 2;
-            Arrow2Visual3D arrow2Visual3D = new Arrow2Visual3D();
-            arrow2Visual3D.HeadLength = num2;
-            arrow2Visual3D.Diameter = num3;
-            arrow2Visual3D.TotalLength = num;
-            arrow2Visual3D.Fill = new SolidColorBrush(System.Windows.Media.Colors.Red);
-            Arrow2Visual3D arrow2Visual3D2 = new Arrow2Visual3D();
-            arrow2Visual3D2.HeadLength = num2;
-            arrow2Visual3D2.Diameter = num3;
-            arrow2Visual3D2.TotalLength = num;
-            arrow2Visual3D2.Fill = new SolidColorBrush(System.Windows.Media.Colors.Green);
-            arrow2Visual3D2.Transform = new RotateTransform3D(new AxisAngleRotation3D(new Vector3D(0.0, 0.0, 1.0), 90.0));
-            Arrow2Visual3D arrow2Visual3D3 = new Arrow2Visual3D();
-            arrow2Visual3D3.HeadLength = num2;
-            arrow2Visual3D3.Diameter = num3;
-            arrow2Visual3D3.TotalLength = num;
-            arrow2Visual3D3.Fill = new SolidColorBrush(System.Windows.Media.Colors.Blue);
-            arrow2Visual3D3.Transform = new RotateTransform3D(new AxisAngleRotation3D(new Vector3D(0.0, 1.0, 0.0), -90.0));
-            parent.Children.Add(arrow2Visual3D);
-            parent.Children.Add(arrow2Visual3D2);
-            parent.Children.Add(arrow2Visual3D3);
+            int totalLength = 32;
+            int headLength = 6;
+            int diameter = 2;
+            Arrow2Visual3D xAxis = new Arrow2Visual3D();
+            xAxis.HeadLength = headLength;
+            xAxis.Diameter = diameter;
+            xAxis.TotalLength = totalLength;
+            xAxis.Fill = new SolidColorBrush(System.Windows.Media.Colors.Red);
+            Arrow2Visual3D yAxis = new Arrow2Visual3D();
+            yAxis.HeadLength = headLength;
+            yAxis.Diameter = diameter;
+            yAxis.TotalLength = totalLength;
+            yAxis.Fill = new SolidColorBrush(System.Windows.Media.Colors.Green);
+            yAxis.Transform = new RotateTransform3D(new AxisAngleRotation3D(new Vector3D(0.0, 0.0, 1.0), 90.0));
+            Arrow2Visual3D zAxis = new Arrow2Visual3D();
+            zAxis.HeadLength = headLength;
+            zAxis.Diameter = diameter;
+            zAxis.TotalLength = totalLength;
+            zAxis.Fill = new SolidColorBrush(System.Windows.Media.Colors.Blue);
+            zAxis.Transform = new RotateTransform3D(new AxisAngleRotation3D(new Vector3D(0.0, 1.0, 0.0), -90.0));
+            parent.Children.Add(xAxis);
+            parent.Children.Add(yAxis);
+            parent.Children.Add(zAxis);
         }
 
         /// <summary>
