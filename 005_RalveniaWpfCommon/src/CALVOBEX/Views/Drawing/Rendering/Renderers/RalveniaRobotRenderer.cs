@@ -66,31 +66,31 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers
         private void InitializeJointLogos(RalveniaRobotBase ralveniaRobotVisualObject, ModelVisual3D jointVisual, int jointIndex)
         {
             // Logos match a joint by its zero-based index in Joints.
-            LogoDetails[] array = (from l in ralveniaRobotVisualObject.Logos
+            LogoDetails[] jointLogos = (from l in ralveniaRobotVisualObject.Logos
                                    where l.JointNUmber == jointIndex
                                    select l).ToArray();
-            if (!array.Any())
+            if (!jointLogos.Any())
             {
                 return;
             }
-            LogoDetails[] array2 = array;
+            LogoDetails[] array2 = jointLogos;
             foreach (LogoDetails logoDetails in array2)
             {
                 // Curved logos wrap around a cylinder of the logo's radius; others are flat
                 // rectangles centered on their position.
                 MeshGeometry3D geometry = (logoDetails.IsCurve ? GetCurvedMeshForLogo(logoDetails) : GetRectangularMeshForLogo(logoDetails));
                 ImageBrush imageBrush = new ImageBrush(new BitmapImage(new Uri(logoDetails.LogoFile, UriKind.RelativeOrAbsolute)));
-                DiffuseMaterial diffuseMaterial = new DiffuseMaterial(imageBrush);
+                DiffuseMaterial frontMaterial = new DiffuseMaterial(imageBrush);
                 // The same image is used for back and front so the logo shows from both sides.
-                DiffuseMaterial diffuseMaterial2 = new DiffuseMaterial(imageBrush);
+                DiffuseMaterial backMaterial = new DiffuseMaterial(imageBrush);
                 MaterialGroup materialGroup = new MaterialGroup();
-                materialGroup.Children.Add(diffuseMaterial);
-                materialGroup.Children.Add(diffuseMaterial2);
+                materialGroup.Children.Add(frontMaterial);
+                materialGroup.Children.Add(backMaterial);
                 GeometryModel3D geometryModel3D = new GeometryModel3D
                 {
                     Geometry = geometry,
-                    BackMaterial = diffuseMaterial2,
-                    Material = diffuseMaterial
+                    BackMaterial = backMaterial,
+                    Material = frontMaterial
                 };
                 ModelVisual3D modelVisual3D = new ModelVisual3D
                 {
@@ -110,56 +110,56 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers
         {
             double height = logo.Height;
             double width = logo.Width;
-            int num = 20;
+            int segmentCount = 20;
             double radius = logo.Radius;
             // A zero radius yields an infinite angle and an unusable mesh.
-            double num2 = width / radius;
-            double num3 = (0.0 - num2) / 2.0 + GplVector.ToRadians(logo.Position.Roll);
-            double num4 = num2 / num;
+            double arcAngle = width / radius;
+            double startAngle = (0.0 - arcAngle) / 2.0 + GplVector.ToRadians(logo.Position.Roll);
+            double segmentAngle = arcAngle / segmentCount;
             MeshGeometry3D meshGeometry3D = new MeshGeometry3D();
-            for (int i = 0; i <= num; i++)
+            for (int i = 0; i <= segmentCount; i++)
             {
-                double num5 = num3 + (double)i * num4;
-                double num6 = 0.0 - radius * Math.Sin(num5);
-                double num7 = radius * Math.Cos(num5) - radius;
-                meshGeometry3D.Positions.Add(new Point3D(num6, 0.0, num7));
-                meshGeometry3D.Positions.Add(new Point3D(num6, height, num7));
+                double angle = startAngle + (double)i * segmentAngle;
+                double x = 0.0 - radius * Math.Sin(angle);
+                double z = radius * Math.Cos(angle) - radius;
+                meshGeometry3D.Positions.Add(new Point3D(x, 0.0, z));
+                meshGeometry3D.Positions.Add(new Point3D(x, height, z));
                 // U runs from 1 down to 0 along the arc so the image is not mirrored; V is 1 at
                 // the bottom edge and 0 at the top.
-                double num8 = 1.0 - (double)i / (double)num;
-                meshGeometry3D.TextureCoordinates.Add(new System.Windows.Point(num8, 1.0));
-                meshGeometry3D.TextureCoordinates.Add(new System.Windows.Point(num8, 0.0));
+                double u = 1.0 - (double)i / (double)segmentCount;
+                meshGeometry3D.TextureCoordinates.Add(new System.Windows.Point(u, 1.0));
+                meshGeometry3D.TextureCoordinates.Add(new System.Windows.Point(u, 0.0));
             }
             // Each segment joins vertices 2j to 2j+3 into two triangles; with 20 segments there
             // are 42 vertices and 40 triangles.
-            for (int j = 0; j < num; j++)
+            for (int j = 0; j < segmentCount; j++)
             {
-                int item = j * 2;
-                int item2 = item + 1;
-                int item3 = item + 2;
-                int item4 = item + 3;
-                meshGeometry3D.TriangleIndices.Add(item2);
-                meshGeometry3D.TriangleIndices.Add(item);
-                meshGeometry3D.TriangleIndices.Add(item4);
-                meshGeometry3D.TriangleIndices.Add(item);
-                meshGeometry3D.TriangleIndices.Add(item3);
-                meshGeometry3D.TriangleIndices.Add(item4);
+                int bottom = j * 2;
+                int top = bottom + 1;
+                int nextBottom = bottom + 2;
+                int nextTop = bottom + 3;
+                meshGeometry3D.TriangleIndices.Add(top);
+                meshGeometry3D.TriangleIndices.Add(bottom);
+                meshGeometry3D.TriangleIndices.Add(nextTop);
+                meshGeometry3D.TriangleIndices.Add(bottom);
+                meshGeometry3D.TriangleIndices.Add(nextBottom);
+                meshGeometry3D.TriangleIndices.Add(nextTop);
             }
             return meshGeometry3D;
         }
 
         private MeshGeometry3D GetRectangularMeshForLogo(LogoDetails logo)
         {
-            double num = logo.Width / 2.0;
-            double num2 = logo.Height / 2.0;
+            double halfWidth = logo.Width / 2.0;
+            double halfHeight = logo.Height / 2.0;
             return new MeshGeometry3D
             {
                 Positions = new Point3DCollection
                 {
-                    new Point3D(0.0 - num, 0.0 - num2, 0.0),
-                    new Point3D(num, 0.0 - num2, 0.0),
-                    new Point3D(num, num2, 0.0),
-                    new Point3D(0.0 - num, num2, 0.0)
+                    new Point3D(0.0 - halfWidth, 0.0 - halfHeight, 0.0),
+                    new Point3D(halfWidth, 0.0 - halfHeight, 0.0),
+                    new Point3D(halfWidth, halfHeight, 0.0),
+                    new Point3D(0.0 - halfWidth, halfHeight, 0.0)
                 },
                 TriangleIndices = new System.Windows.Media.Int32Collection
                 {
