@@ -73,8 +73,7 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers
             {
                 return;
             }
-            LogoDetails[] array2 = jointLogos;
-            foreach (LogoDetails logoDetails in array2)
+            foreach (LogoDetails logoDetails in jointLogos)
             {
                 // Curved logos wrap around a cylinder of the logo's radius; others are flat
                 // rectangles centered on their position.
