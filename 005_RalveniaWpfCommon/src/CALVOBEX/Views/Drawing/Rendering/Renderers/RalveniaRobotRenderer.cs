@@ -118,14 +118,14 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers
             MeshGeometry3D meshGeometry3D = new MeshGeometry3D();
             for (int i = 0; i <= segmentCount; i++)
             {
-                double angle = startAngle + (double)i * segmentAngle;
+                double angle = startAngle + i * segmentAngle;
                 double x = 0.0 - radius * Math.Sin(angle);
                 double z = radius * Math.Cos(angle) - radius;
                 meshGeometry3D.Positions.Add(new Point3D(x, 0.0, z));
                 meshGeometry3D.Positions.Add(new Point3D(x, height, z));
                 // U runs from 1 down to 0 along the arc so the image is not mirrored; V is 1 at
                 // the bottom edge and 0 at the top.
-                double u = 1.0 - (double)i / (double)segmentCount;
+                double u = 1.0 - (double)i / segmentCount;
                 meshGeometry3D.TextureCoordinates.Add(new System.Windows.Point(u, 1.0));
                 meshGeometry3D.TextureCoordinates.Add(new System.Windows.Point(u, 0.0));
             }
