@@ -26,14 +26,14 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering.Renderers
             {
                 // The radius from the handle is taken as a magnitude of at least 1, so dragging
                 // below zero still gives a positive sphere.
-                double num = Math.Max(Math.Abs(value), 1.0);
+                double radius = Math.Max(Math.Abs(value), 1.0);
                 // Only a real change writes back, which stops the loop between the handle binding,
                 // the sphere's Radius and the property change handler.
-                if (UpdateValue(num, ref manipulatorRadius, "ManipulatorRadius"))
+                if (UpdateValue(radius, ref manipulatorRadius, "ManipulatorRadius"))
                 {
                     SphereVisualObject sphereVisualObject = (SphereVisualObject)base.VisualObject;
-                    sphereVisualObject.Radius = num;
-                    radiusManipulator.Value = num;
+                    sphereVisualObject.Radius = radius;
+                    radiusManipulator.Value = radius;
                     UpdateManipulatorPositions(sphereVisualObject);
                 }
             }
