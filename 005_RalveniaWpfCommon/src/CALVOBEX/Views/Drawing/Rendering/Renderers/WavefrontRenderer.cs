@@ -55,9 +55,9 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering.Renderers
                 double[] source = new double[3] { rect3D.SizeX, rect3D.SizeY, rect3D.SizeZ };
                 // The turn ring's inner diameter is twice the largest box side, and its outer one
                 // is 50 more; a 300 wide model gives 600 and 650.
-                double num = 2.0 * source.Max((double d) => d);
-                wavefrontVisualObject.RotationAxisInnerDiameter = num;
-                wavefrontVisualObject.RotationAxisOuterDiameter = num + 50.0;
+                double innerDiameter = 2.0 * source.Max((double d) => d);
+                wavefrontVisualObject.RotationAxisInnerDiameter = innerDiameter;
+                wavefrontVisualObject.RotationAxisOuterDiameter = innerDiameter + 50.0;
             }
             base.Visual = modelVisual3D;
         }
