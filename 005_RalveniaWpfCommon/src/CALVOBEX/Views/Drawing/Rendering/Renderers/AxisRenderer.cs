@@ -23,28 +23,28 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering.Renderers
             // triad.
             double totalLength = visualObject.TotalLength;
             double headLength = visualObject.HeadLength;
-            Arrow2Visual3D arrow2Visual3D = new Arrow2Visual3D();
-            arrow2Visual3D.HeadLength = headLength;
-            arrow2Visual3D.Diameter = visualObject.Diameter;
-            arrow2Visual3D.TotalLength = totalLength;
-            arrow2Visual3D.Fill = new SolidColorBrush(System.Windows.Media.Colors.Red);
-            Arrow2Visual3D arrow2Visual3D2 = new Arrow2Visual3D();
-            arrow2Visual3D2.HeadLength = headLength;
-            arrow2Visual3D2.Diameter = visualObject.Diameter;
-            arrow2Visual3D2.TotalLength = totalLength;
-            arrow2Visual3D2.Fill = new SolidColorBrush(System.Windows.Media.Colors.Green);
+            Arrow2Visual3D xAxis = new Arrow2Visual3D();
+            xAxis.HeadLength = headLength;
+            xAxis.Diameter = visualObject.Diameter;
+            xAxis.TotalLength = totalLength;
+            xAxis.Fill = new SolidColorBrush(System.Windows.Media.Colors.Red);
+            Arrow2Visual3D yAxis = new Arrow2Visual3D();
+            yAxis.HeadLength = headLength;
+            yAxis.Diameter = visualObject.Diameter;
+            yAxis.TotalLength = totalLength;
+            yAxis.Fill = new SolidColorBrush(System.Windows.Media.Colors.Green);
             // Arrows point along X by default; turning 90 degrees about Z gives Y.
-            arrow2Visual3D2.Transform = new RotateTransform3D(new AxisAngleRotation3D(new Vector3D(0.0, 0.0, 1.0), 90.0));
-            Arrow2Visual3D arrow2Visual3D3 = new Arrow2Visual3D();
-            arrow2Visual3D3.HeadLength = headLength;
-            arrow2Visual3D3.Diameter = visualObject.Diameter;
-            arrow2Visual3D3.TotalLength = totalLength;
-            arrow2Visual3D3.Fill = new SolidColorBrush(System.Windows.Media.Colors.Blue);
+            yAxis.Transform = new RotateTransform3D(new AxisAngleRotation3D(new Vector3D(0.0, 0.0, 1.0), 90.0));
+            Arrow2Visual3D zAxis = new Arrow2Visual3D();
+            zAxis.HeadLength = headLength;
+            zAxis.Diameter = visualObject.Diameter;
+            zAxis.TotalLength = totalLength;
+            zAxis.Fill = new SolidColorBrush(System.Windows.Media.Colors.Blue);
             // Turning -90 degrees about Y brings the X arrow onto Z.
-            arrow2Visual3D3.Transform = new RotateTransform3D(new AxisAngleRotation3D(new Vector3D(0.0, 1.0, 0.0), -90.0));
-            modelVisual3D.Children.Add(arrow2Visual3D);
-            modelVisual3D.Children.Add(arrow2Visual3D2);
-            modelVisual3D.Children.Add(arrow2Visual3D3);
+            zAxis.Transform = new RotateTransform3D(new AxisAngleRotation3D(new Vector3D(0.0, 1.0, 0.0), -90.0));
+            modelVisual3D.Children.Add(xAxis);
+            modelVisual3D.Children.Add(yAxis);
+            modelVisual3D.Children.Add(zAxis);
             base.Visual = modelVisual3D;
         }
     }
