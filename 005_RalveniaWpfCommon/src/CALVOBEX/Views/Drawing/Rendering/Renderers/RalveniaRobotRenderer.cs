@@ -47,17 +47,17 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers
                 // The model comes from the shared cache and is not cloned, so joints using the
                 // same file share one frozen model.
                 Model3DGroup model = wavefrontFileManager.GetModel(wavefrontVisualObject.Data);
-                ModelVisual3D modelVisual3D2 = new ModelVisual3D
+                ModelVisual3D jointVisual = new ModelVisual3D
                 {
                     Content = model,
                     Transform = VisualizerUtils.CreateTransformGroup(wavefrontVisualObject.Location)
                 };
-                modelVisual3D.Children.Add(modelVisual3D2);
+                modelVisual3D.Children.Add(jointVisual);
                 // Kept so each joint visual follows its joint's location, and disposed with the
                 // renderer.
-                PositionBindingHelper item = new PositionBindingHelper(wavefrontVisualObject, modelVisual3D2);
+                PositionBindingHelper item = new PositionBindingHelper(wavefrontVisualObject, jointVisual);
                 jointPositionBinders.Add(item);
-                InitializeJointLogos(ralveniaRobotBase, modelVisual3D2, i);
+                InitializeJointLogos(ralveniaRobotBase, jointVisual, i);
             }
             IndexGeometryModelForSelection(modelVisual3D);
             base.Visual = modelVisual3D;
