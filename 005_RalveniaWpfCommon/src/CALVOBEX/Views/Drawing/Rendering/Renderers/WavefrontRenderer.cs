@@ -35,12 +35,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering.Renderers
             ModelVisual3D modelVisual3D = new ModelVisual3D();
             modelVisual3D.Transform = VisualizerUtils.CreateTransformGroup(location);
             Model3DGroup model = wavefrontFileManager.GetModel(wavefrontVisualObject.Data);
-            ModelVisual3D modelVisual3D2 = new ModelVisual3D
+            ModelVisual3D offsetVisual = new ModelVisual3D
             {
                 Content = model.Clone(),
                 Transform = VisualizerUtils.CreateTransformGroup(drawingOffset)
             };
-            modelVisual3D.Children.Add(modelVisual3D2);
+            modelVisual3D.Children.Add(offsetVisual);
             IndexGeometryModelForSelection(modelVisual3D);
             // Sizes the object's move and turn handles from the model bounds, measured in the
             // location frame including the drawing offset.
