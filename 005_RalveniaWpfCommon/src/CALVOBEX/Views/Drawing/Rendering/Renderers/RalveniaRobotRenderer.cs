@@ -55,8 +55,7 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.View.Renderers
                 modelVisual3D.Children.Add(jointVisual);
                 // Kept so each joint visual follows its joint's location, and disposed with the
                 // renderer.
-                PositionBindingHelper item = new PositionBindingHelper(wavefrontVisualObject, jointVisual);
-                jointPositionBinders.Add(item);
+                jointPositionBinders.Add(new PositionBindingHelper(wavefrontVisualObject, jointVisual));
                 InitializeJointLogos(ralveniaRobotBase, jointVisual, i);
             }
             IndexGeometryModelForSelection(modelVisual3D);
