@@ -36,13 +36,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
 			byte[] data = new byte[1024];
 			int count = stream.Read(data, 0, 1024);
 			int bufferOffset = 0;
-			byte[] array = data;
 			int index = -1;
 			bool pendingCarriageReturn = false;
 			while (true) {
 				// Finds the next CR or LF in the current buffer; -1 means this buffer is
 				// exhausted.
-				index = FindIndex<byte>(array, index + 1, count, ch => (ch == 13) || (ch == 10));
+				index = FindIndex<byte>(data, index + 1, count, ch => (ch == 13) || (ch == 10));
 				if (index == -1) {
 					bufferOffset += count;
 					count = stream.Read(data, 0, 1024);
@@ -63,11 +62,11 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
 					}
 				}
 				else {
-					if (array[index] == 13) {
+					if (data[index] == 13) {
 						// CRLF counts as one break: for bytes "a\r\nb" at offset 0 the next line
 						// starts at 3, not 2.
 						if (index < (count - 1)) {
-							if (array[index + 1] == 10)
+							if (data[index + 1] == 10)
 								lineOffsets.Add((offset + bufferOffset) + ++index + 1);
 							else
 								lineOffsets.Add((offset + bufferOffset) + index + 1);
