@@ -69,7 +69,7 @@ public class VBContextFactory : DotNetContextFactoryBase
   {
     int startOffset = reader.Offset;
     IToken token = reader.ReadTokenReverse();
-    int num = 0;
+    int keywordCount = 0;
     for (; token != null; token = reader.ReadTokenReverse())
     {
       // The distance limit applies only while no argument index has been set. Once a comma or the
@@ -134,7 +134,7 @@ public class VBContextFactory : DotNetContextFactoryBase
             break;
           // Exactly one keyword that is not otherwise allowed is tolerated. A second one is taken
           // to mean the walk has left the argument list and reached a statement keyword.
-          if (VBTokenId.IsKeywordClassificationType(token.Id) && ++num <= 1)
+          if (VBTokenId.IsKeywordClassificationType(token.Id) && ++keywordCount <= 1)
             break;
           return false;
       }
@@ -226,7 +226,7 @@ public class VBContextFactory : DotNetContextFactoryBase
       // kind of list the loop keeps walking back.
       if (openToken.Id != 11003)
         continue;
-      bool flag = false;
+      bool opensExpression = false;
       switch (token.Id)
       {
         case 11001:
@@ -235,16 +235,16 @@ public class VBContextFactory : DotNetContextFactoryBase
         case 11007:
         case 11009:
         case 11012:
-          flag = true;
+          opensExpression = true;
           break;
         default:
           if (token.Id >= 11230 && token.Id <= 11253)
-            flag = true;
+            opensExpression = true;
           break;
       }
       // When the parenthesis opens at the start of an expression, it is a parenthesised owner such
       // as (x).Member, so the opening parenthesis itself becomes the owner.
-      if (flag)
+      if (opensExpression)
         return openToken;
     }
     return token;
@@ -363,8 +363,8 @@ public class VBContextFactory : DotNetContextFactoryBase
   private static bool ScanBackwardOverArgumentList(ITextSnapshotReader reader, bool advancePastOpen)
   {
     IToken token = reader.Token;
-    int num1 = 0;
-    int num2 = 0;
+    int curlyDepth = 0;
+    int parenthesisDepth = 0;
     reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
     token = reader.Token;
     for (int index = 0; token != null; token = reader.Token)
@@ -374,7 +374,7 @@ public class VBContextFactory : DotNetContextFactoryBase
         case 11003:
           // The counter starts at zero because the starting closing parenthesis is not counted.
           // The opener that takes the count below zero is the matching one.
-          if (--num2 < 0)
+          if (--parenthesisDepth < 0)
           {
             if (advancePastOpen)
               reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
@@ -382,14 +382,14 @@ public class VBContextFactory : DotNetContextFactoryBase
           }
           break;
         case 11004:
-          ++num2;
+          ++parenthesisDepth;
           break;
         case 11005:
-          if (--num1 < 0)
+          if (--curlyDepth < 0)
             return false;
           break;
         case 11006:
-          ++num1;
+          ++curlyDepth;
           break;
       }
       if (reader.IsAtSnapshotStart)
@@ -410,8 +410,8 @@ public class VBContextFactory : DotNetContextFactoryBase
   private static bool ScanForwardOverArgumentList(ITextSnapshotReader reader)
   {
     IToken token = reader.Token;
-    int num1 = 0;
-    int num2 = 0;
+    int curlyDepth = 0;
+    int parenthesisDepth = 0;
     int offset = token.EndOffset;
     reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
     token = reader.Token;
@@ -420,27 +420,27 @@ public class VBContextFactory : DotNetContextFactoryBase
       switch (token.Id)
       {
         case 11003:
-          ++num2;
+          ++parenthesisDepth;
           break;
         case 11004:
-          if (--num2 < 0)
+          if (--parenthesisDepth < 0)
           {
             reader.GoToNextToken((Predicate<IToken>) (t => !VBContextFactory.IsWhitespaceToken(t)));
             return true;
           }
           break;
         case 11005:
-          ++num1;
+          ++curlyDepth;
           break;
         case 11006:
-          if (--num1 < 0)
+          if (--curlyDepth < 0)
           {
             reader.Offset = offset;
             return false;
           }
           break;
         case 11009:
-          if (num2 == 0)
+          if (parenthesisDepth == 0)
           {
             offset = token.EndOffset;
             break;
@@ -448,14 +448,14 @@ public class VBContextFactory : DotNetContextFactoryBase
           break;
         // At top level this token stops the scan as a failure, like a disallowed token.
         case 11109:
-          if (num2 == 0)
+          if (parenthesisDepth == 0)
           {
             reader.Offset = offset;
             return false;
           }
           break;
         default:
-          if (num2 == 0 && !VBContextFactory.IsTokenAllowedInInvocation(token.Id))
+          if (parenthesisDepth == 0 && !VBContextFactory.IsTokenAllowedInInvocation(token.Id))
           {
             reader.Offset = offset;
             return false;
@@ -479,19 +479,19 @@ public class VBContextFactory : DotNetContextFactoryBase
   private static bool ScanForwardOverTypeArgumentList(ITextSnapshotReader reader)
   {
     IToken token = reader.Token;
-    int num1 = 0;
+    int parenthesisDepth = 0;
     reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
     token = reader.Token;
-    int num2 = 0;
+    int tokenCount = 0;
     while (token != null && !reader.IsAtSnapshotEnd)
     {
       switch (token.Id)
       {
         case 11003:
-          ++num1;
+          ++parenthesisDepth;
           break;
         case 11004:
-          if (--num1 < 0)
+          if (--parenthesisDepth < 0)
           {
             reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
             return true;
@@ -507,7 +507,7 @@ public class VBContextFactory : DotNetContextFactoryBase
             return false;
           break;
       }
-      if (++num2 > MaxArgumentListTokensToScan)
+      if (++tokenCount > MaxArgumentListTokensToScan)
         return false;
       reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
       token = reader.Token;
@@ -526,12 +526,12 @@ public class VBContextFactory : DotNetContextFactoryBase
     ITextSnapshotReader reader,
     IToken token)
   {
-    bool flag = false;
+    bool replaceWholeToken = false;
     if (token.Id == 11033)
-      flag = true;
+      replaceWholeToken = true;
     else if (VBTokenId.IsKeywordClassificationType(token.Id) || VBTokenId.IsNumberClassificationType(token.Id))
-      flag = true;
-    context.InitializationSnapshotRange = new TextSnapshotRange?(new TextSnapshotRange(reader.Snapshot, flag ? token.TextRange : new TextRange(reader.Offset)));
+      replaceWholeToken = true;
+    context.InitializationSnapshotRange = new TextSnapshotRange?(new TextSnapshotRange(reader.Snapshot, replaceWholeToken ? token.TextRange : new TextRange(reader.Offset)));
     context.TargetSnapshotOffset = new TextSnapshotOffset?(new TextSnapshotOffset(reader.Snapshot, context.InitializationSnapshotRange.Value.StartOffset));
     if (!(reader.Snapshot.Document is ICodeDocument document) || !(document.ParseData is IDotNetParseData parseData))
       return;
@@ -606,7 +606,7 @@ public class VBContextFactory : DotNetContextFactoryBase
       case 11153:
         if (context.SnapshotOffset.Offset > token.EndOffset)
         {
-          bool flag2 = false;
+          bool nothingFollows = false;
           // Looks for the next non-whitespace token after the keyword. If that token is a line
           // continuation, no expression follows on this line, so the location is left as it is.
           while (token != null && token.EndOffset < context.SnapshotOffset.Offset)
@@ -617,11 +617,11 @@ public class VBContextFactory : DotNetContextFactoryBase
               break;
             if (token.Id != 11000)
             {
-              flag2 = token.Id == 11001;
+              nothingFollows = token.Id == 11001;
               break;
             }
           }
-          if (!flag2)
+          if (!nothingFollows)
             context.Location = VBContextLocations.ExpressionStart;
         }
         break;
@@ -634,11 +634,11 @@ public class VBContextFactory : DotNetContextFactoryBase
         {
           // This keyword takes a select-style list, and the others take an expression. Either is
           // ignored when preceded by the same keyword whose top-level use ends argument scans.
-          bool flag3 = token.Id == 11183;
+          bool isSelect = token.Id == 11183;
           reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
           token = reader.Token;
           if (token == null || token.Id != 11109)
-            context.Location = flag3 ? VBContextLocations.Select : VBContextLocations.ExpressionStart;
+            context.Location = isSelect ? VBContextLocations.Select : VBContextLocations.ExpressionStart;
         }
         break;
       case 11068:
@@ -776,7 +776,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     IToken token = reader.Token;
     if (token == null)
       return;
-    bool flag = false;
+    bool usesPreviousToken = false;
     if (reader.IsAtTokenStart && !VBContextFactory.IsTokenContextuallySignificant(token.Id))
     {
       IToken idToken = reader.PeekTokenReverse();
@@ -786,7 +786,7 @@ public class VBContextFactory : DotNetContextFactoryBase
         // Moving back one character makes later reads treat the reader as inside the previous
         // token, so that offsets stay consistent with the swapped token.
         reader.ReadCharacterReverse();
-        flag = true;
+        usesPreviousToken = true;
       }
     }
     switch (token.LexicalStateId)
@@ -796,7 +796,7 @@ public class VBContextFactory : DotNetContextFactoryBase
         {
           case -1:
           case 11001:
-            if (!flag)
+            if (!usesPreviousToken)
             {
               IToken idToken = reader.PeekTokenReverse();
               // At a line end the caret may be just past a comment that ends the line. That still
@@ -847,7 +847,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     // For sibling lookups, a caret placed immediately after an identifier, keyword, native type or
     // literal takes that token as the target, even when the token under the caret is a dot, space
     // or other non-subject.
-    if ((context.Kind == DotNetContextKind.SelfAndSiblings || context.Kind == DotNetContextKind.NullConditionalSelfAndSiblings) && reader.IsAtTokenStart && !flag)
+    if ((context.Kind == DotNetContextKind.SelfAndSiblings || context.Kind == DotNetContextKind.NullConditionalSelfAndSiblings) && reader.IsAtTokenStart && !usesPreviousToken)
     {
       bool lookBehind = token.Id == 11001 || token.Id == 11017 || token.Id == 11018 || token.Id == 11019 || token.Id == 11032 || !VBContextFactory.IsTokenContextuallySignificant(token.Id) || VBHelper.IsLiteral(token.Id);
       if (lookBehind)
@@ -975,69 +975,69 @@ public class VBContextFactory : DotNetContextFactoryBase
     if (idToken == null)
       return;
     TextRange textRange = idToken.TextRange;
-    int startOffset1 = idToken.StartOffset;
+    int expressionStartOffset = idToken.StartOffset;
     reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
     IToken token = reader.Token;
-    bool flag = false;
-    int? nullable1 = new int?();
+    bool includesCall = false;
+    int? argumentListOffset = new int?();
     string scanForwardEditText = string.Empty;
     // Only with scanForFullContext is a following call included. The parenthesis offset is kept so
     // that a failed parse can be retried with "()".
     if (token != null && scanForFullContext && token.Id == 11003)
     {
-      int startOffset2 = token.StartOffset;
+      int parenthesisOffset = token.StartOffset;
       reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
-      reader.Offset = startOffset2;
-      nullable1 = new int?(startOffset2);
+      reader.Offset = parenthesisOffset;
+      argumentListOffset = new int?(parenthesisOffset);
       if (!VBContextFactory.ScanForwardOverArgumentList(reader))
         scanForwardEditText = "()";
       expressionEndOffset = Math.Max(expressionEndOffset, reader.Offset);
-      flag = true;
+      includesCall = true;
     }
     reader.Offset = textRange.StartOffset;
     while (!reader.IsAtSnapshotStart)
     {
       reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
-      IToken token1 = reader.Token;
-      if (token1 == null)
+      IToken chainToken = reader.Token;
+      if (chainToken == null)
         break;
-      switch (token1.Id)
+      switch (chainToken.Id)
       {
         case 11001:
           reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
-          token1 = reader.Token;
+          chainToken = reader.Token;
           break;
         case 11152:
           // When a call was included, a preceding New keyword belongs to the expression, so that
           // the creation parses as a whole.
-          if (flag)
-            startOffset1 = token1.StartOffset;
+          if (includesCall)
+            expressionStartOffset = chainToken.StartOffset;
           break;
       }
-      // The chain ends at the first token that is not a dot. Everything from startOffset1 on forms
-      // the expression.
-      if (token1 == null || token1.Id != 11010)
+      // The chain ends at the first token that is not a dot. Everything from expressionStartOffset
+      // on forms the expression.
+      if (chainToken == null || chainToken.Id != 11010)
         break;
-      startOffset1 = token1.StartOffset;
+      expressionStartOffset = chainToken.StartOffset;
       reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
-      token1 = reader.Token;
-      if (token1 != null && token1.Id == 11014)
+      chainToken = reader.Token;
+      if (chainToken != null && chainToken.Id == 11014)
       {
         reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
-        token1 = reader.Token;
+        chainToken = reader.Token;
       }
-      if (token1 == null)
+      if (chainToken == null)
         break;
-      if (token1.Id != 11033)
+      if (chainToken.Id != 11033)
       {
-        while (token1.Id == 11004)
+        while (chainToken.Id == 11004)
         {
           if (!VBContextFactory.ScanBackwardOverArgumentList(reader, true))
             break;
-          token1 = reader.Token;
-          if (token1 == null)
+          chainToken = reader.Token;
+          if (chainToken == null)
             break;
-          switch (token1.Id)
+          switch (chainToken.Id)
           {
             case 11001:
             case 11003:
@@ -1071,7 +1071,7 @@ public class VBContextFactory : DotNetContextFactoryBase
             case 11253:
               // These tokens before a parenthesised list mean the list is itself a parenthesised
               // expression at the start of the chain, so the chain starts just after that token.
-              startOffset1 = token1.EndOffset;
+              expressionStartOffset = chainToken.EndOffset;
               break;
             case 11028:
             case 11029:
@@ -1094,29 +1094,29 @@ public class VBContextFactory : DotNetContextFactoryBase
             case 11226:
             case 11228:
             case 11229:
-              startOffset1 = token1.StartOffset;
+              expressionStartOffset = chainToken.StartOffset;
               break;
             case 11033:
-              startOffset1 = token1.StartOffset;
-              flag = true;
+              expressionStartOffset = chainToken.StartOffset;
+              includesCall = true;
               break;
           }
         }
-        if (token1 == null)
+        if (chainToken == null)
           break;
-        if (token1.Id == 11033)
+        if (chainToken.Id == 11033)
         {
-          startOffset1 = token1.StartOffset;
+          expressionStartOffset = chainToken.StartOffset;
           continue;
         }
-        if (token1.Id == 11142 || VBHelper.IsNativeType(token1.Id) || VBHelper.IsLiteral(token1.Id))
-          startOffset1 = token1.StartOffset;
+        if (chainToken.Id == 11142 || VBHelper.IsNativeType(chainToken.Id) || VBHelper.IsLiteral(chainToken.Id))
+          expressionStartOffset = chainToken.StartOffset;
         break;
       }
-      startOffset1 = token1.StartOffset;
+      expressionStartOffset = chainToken.StartOffset;
     }
-    string s = reader.Snapshot.GetSubstring(new TextRange(startOffset1, expressionEndOffset)).Trim();
-    string editText = s;
+    string expressionText = reader.Snapshot.GetSubstring(new TextRange(expressionStartOffset, expressionEndOffset)).Trim();
+    string editText = expressionText;
     if (scanForwardEditText == "()")
     {
       if (editText.EndsWith(",", StringComparison.Ordinal))
@@ -1124,18 +1124,18 @@ public class VBContextFactory : DotNetContextFactoryBase
       else if (!editText.EndsWith(")", StringComparison.Ordinal))
         editText += ")";
     }
-    Expression expression1 = VBContextFactory.ParseExpression(editText);
+    Expression expression = VBContextFactory.ParseExpression(editText);
     // Fallback: cut the text back to the call's opening parenthesis and add "()". For example, a
     // failed "obj.M(x" is retried as "obj.M()".
-    if (expression1 == null && nullable1.HasValue && !string.IsNullOrEmpty(scanForwardEditText))
+    if (expression == null && argumentListOffset.HasValue && !string.IsNullOrEmpty(scanForwardEditText))
     {
-      s = s.Substring(0, Math.Max(0, nullable1.Value - startOffset1)) + scanForwardEditText;
-      expression1 = VBContextFactory.ParseExpression(s);
+      expressionText = expressionText.Substring(0, Math.Max(0, argumentListOffset.Value - expressionStartOffset)) + scanForwardEditText;
+      expression = VBContextFactory.ParseExpression(expressionText);
     }
-    this.SetTargetExpression(context, expression1, new TextSnapshotOffset(reader.Snapshot, startOffset1));
+    this.SetTargetExpression(context, expression, new TextSnapshotOffset(reader.Snapshot, expressionStartOffset));
     // An identifier chain that parses as an attribute application puts the caret in attribute
     // context.
-    if (!DotNetContextFactoryBase.IsAttributeInvocation(expression1))
+    if (!DotNetContextFactoryBase.IsAttributeInvocation(expression))
       return;
     context.Location = VBContextLocations.Attribute;
   }
