@@ -6,7 +6,6 @@ using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Implement
 using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection;
 using ActiproSoftware.Text;
 using ActiproSoftware.Text.Lexing;
-using ActiproSoftware.Text.Parsing.LLParser;
 using ActiproSoftware.Text.Utility;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implementation;
@@ -53,10 +52,10 @@ public class VBContextFactory : DotNetContextFactoryBase
         };
         targetExpression.Name = new SimpleName(keywordTypeName.Substring(index + 1));
 
-        return (Expression) targetExpression;
+        return targetExpression;
       }
     }
-    return (Expression) null;
+    return null;
   }
 
   /// <summary>
@@ -87,7 +86,7 @@ public class VBContextFactory : DotNetContextFactoryBase
             context.ArgumentIndex = new int?(0);
             context.ArgumentSnapshotOffset = context.ArgumentListSnapshotOffset;
           }
-          reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+          reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
           token = reader.Token;
           // Handles a call whose target is itself a parenthesised list, such as a generic "Of"
           // list or a chained call like f(x)(y). The walk steps back over that list to reach the
@@ -153,21 +152,21 @@ public class VBContextFactory : DotNetContextFactoryBase
     out int endOffset)
   {
     endOffset = reader.Offset;
-    reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+    reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
     IToken token = reader.Token;
     // Skips one line-continuation token so that a member access split over lines still finds its
     // dot.
     if (token != null && token.Id == 11001)
     {
-      reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+      reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
       token = reader.Token;
     }
     // Without a dot directly before the caret there is no owner at all.
     if (token == null || token.Id != 11010)
-      return (IToken) null;
+      return null;
     IToken ownerToken = token;
     endOffset = token.StartOffset;
-    reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+    reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
     token = reader.Token;
     if (token != null)
     {
@@ -197,12 +196,12 @@ public class VBContextFactory : DotNetContextFactoryBase
         case 11001:
           // A dot at the start of a continued line belongs to a With target, unless the line
           // before ends in a token that continues the expression.
-          return reader.PeekTokenReverse()?.Id == 11002 ? (IToken) null : ownerToken;
+          return reader.PeekTokenReverse()?.Id == 11002 ? null : ownerToken;
         // "?." is recognised by stepping back over the question mark. A plain sibling lookup then
         // becomes a null-conditional one.
         case 11014:
           endOffset = token.StartOffset;
-          reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+          reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
           token = reader.Token;
           if (context.Kind == DotNetContextKind.SelfAndSiblings)
             context.Kind = DotNetContextKind.NullConditionalSelfAndSiblings;
@@ -218,9 +217,9 @@ public class VBContextFactory : DotNetContextFactoryBase
     while (token != null && token.Id == 11004)
     {
       if (!VBContextFactory.ScanBackwardOverArgumentList(reader, false))
-        return (IToken) null;
+        return null;
       IToken openToken = reader.Token;
-      reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+      reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
       token = reader.Token;
       // Only a round-parenthesis list can be a leading parenthesised expression. For any other
       // kind of list the loop keeps walking back.
@@ -348,10 +347,10 @@ public class VBContextFactory : DotNetContextFactoryBase
 
       expression.IsBaseReference = true;
       expression.EndOffset = new int?(text.Length);
-      return (Expression) expression;
+      return expression;
     }
     IDotNetParseData expressionData = VBParser.ParseExpression(text);
-    return expressionData != null && ((ILLParseData) expressionData).Ast is Expression ast && ast.EndOffset == text.Length ? ast : (Expression) null;
+    return expressionData != null && expressionData.Ast is Expression ast && ast.EndOffset == text.Length ? ast : null;
   }
 
   /// <summary>
@@ -365,7 +364,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     IToken token = reader.Token;
     int curlyDepth = 0;
     int parenthesisDepth = 0;
-    reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+    reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
     token = reader.Token;
     for (int index = 0; token != null; token = reader.Token)
     {
@@ -377,7 +376,7 @@ public class VBContextFactory : DotNetContextFactoryBase
           if (--parenthesisDepth < 0)
           {
             if (advancePastOpen)
-              reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+              reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
             return true;
           }
           break;
@@ -396,7 +395,7 @@ public class VBContextFactory : DotNetContextFactoryBase
         break;
       if (++index > MaxArgumentListTokensToScan)
         return false;
-      reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+      reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
     }
     return false;
   }
@@ -413,7 +412,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     int curlyDepth = 0;
     int parenthesisDepth = 0;
     int offset = token.EndOffset;
-    reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+    reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
     token = reader.Token;
     for (int index = 0; token != null && !reader.IsAtSnapshotEnd; token = reader.Token)
     {
@@ -425,7 +424,7 @@ public class VBContextFactory : DotNetContextFactoryBase
         case 11004:
           if (--parenthesisDepth < 0)
           {
-            reader.GoToNextToken((Predicate<IToken>) (t => !VBContextFactory.IsWhitespaceToken(t)));
+            reader.GoToNextToken(t => !VBContextFactory.IsWhitespaceToken(t));
             return true;
           }
           break;
@@ -463,7 +462,7 @@ public class VBContextFactory : DotNetContextFactoryBase
           break;
       }
       if (++index <= MaxArgumentListTokensToScan)
-        reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+        reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
       else
         break;
     }
@@ -480,7 +479,7 @@ public class VBContextFactory : DotNetContextFactoryBase
   {
     IToken token = reader.Token;
     int parenthesisDepth = 0;
-    reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+    reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
     token = reader.Token;
     int tokenCount = 0;
     while (token != null && !reader.IsAtSnapshotEnd)
@@ -493,7 +492,7 @@ public class VBContextFactory : DotNetContextFactoryBase
         case 11004:
           if (--parenthesisDepth < 0)
           {
-            reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+            reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
             return true;
           }
           break;
@@ -509,7 +508,7 @@ public class VBContextFactory : DotNetContextFactoryBase
       }
       if (++tokenCount > MaxArgumentListTokensToScan)
         return false;
-      reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+      reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
       token = reader.Token;
     }
     return false;
@@ -635,7 +634,7 @@ public class VBContextFactory : DotNetContextFactoryBase
           // This keyword takes a select-style list, and the others take an expression. Either is
           // ignored when preceded by the same keyword whose top-level use ends argument scans.
           bool isSelect = token.Id == 11183;
-          reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+          reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
           token = reader.Token;
           if (token == null || token.Id != 11109)
             context.Location = isSelect ? VBContextLocations.Select : VBContextLocations.ExpressionStart;
@@ -647,7 +646,7 @@ public class VBContextFactory : DotNetContextFactoryBase
       case 11074:
         if (context.SnapshotOffset.Offset > token.EndOffset)
         {
-          reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+          reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
           token = reader.Token;
           if (token != null && token.Id == 11183)
             context.Location = VBContextLocations.ExpressionStart;
@@ -660,7 +659,7 @@ public class VBContextFactory : DotNetContextFactoryBase
           context.Location = VBContextLocations.ObjectCreationExpressionType;
         break;
       case 11001:
-        reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+        reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
         token = reader.Token;
         if (token != null)
         {
@@ -701,7 +700,7 @@ public class VBContextFactory : DotNetContextFactoryBase
         }
         break;
       case 11003:
-        reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+        reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
         token = reader.Token;
         if (token != null)
         {
@@ -731,10 +730,10 @@ public class VBContextFactory : DotNetContextFactoryBase
         }
         break;
       case 11238:
-        reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+        reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
         token = reader.Token;
         if (token != null && token.Id == 11033)
-          reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+          reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
         context.Location = VBContextLocations.ExpressionStart;
         break;
       default:
@@ -889,14 +888,14 @@ public class VBContextFactory : DotNetContextFactoryBase
           // stands for the implicit object.
           if (context.Kind != DotNetContextKind.SelfAndSiblings)
             break;
-          this.SetTargetExpression(context, (Expression) new WithTargetExpression()
+          this.SetTargetExpression(context, new WithTargetExpression()
           {
             StartOffset = new int?(offset),
             EndOffset = new int?(offset)
           }, new TextSnapshotOffset(reader.Snapshot, token.StartOffset));
           break;
         case 11213:
-          this.SetTargetExpression(context, (Expression) new WithTargetExpression()
+          this.SetTargetExpression(context, new WithTargetExpression()
           {
             StartOffset = new int?(offset),
             EndOffset = new int?(offset)
@@ -976,7 +975,7 @@ public class VBContextFactory : DotNetContextFactoryBase
       return;
     TextRange textRange = idToken.TextRange;
     int expressionStartOffset = idToken.StartOffset;
-    reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+    reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
     IToken token = reader.Token;
     bool includesCall = false;
     int? argumentListOffset = new int?();
@@ -986,7 +985,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     if (token != null && scanForFullContext && token.Id == 11003)
     {
       int parenthesisOffset = token.StartOffset;
-      reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+      reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
       reader.Offset = parenthesisOffset;
       argumentListOffset = new int?(parenthesisOffset);
       if (!VBContextFactory.ScanForwardOverArgumentList(reader))
@@ -997,14 +996,14 @@ public class VBContextFactory : DotNetContextFactoryBase
     reader.Offset = textRange.StartOffset;
     while (!reader.IsAtSnapshotStart)
     {
-      reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+      reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
       IToken chainToken = reader.Token;
       if (chainToken == null)
         break;
       switch (chainToken.Id)
       {
         case 11001:
-          reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+          reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
           chainToken = reader.Token;
           break;
         case 11152:
@@ -1019,11 +1018,11 @@ public class VBContextFactory : DotNetContextFactoryBase
       if (chainToken == null || chainToken.Id != 11010)
         break;
       expressionStartOffset = chainToken.StartOffset;
-      reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+      reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
       chainToken = reader.Token;
       if (chainToken != null && chainToken.Id == 11014)
       {
-        reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+        reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
         chainToken = reader.Token;
       }
       if (chainToken == null)
@@ -1158,14 +1157,14 @@ public class VBContextFactory : DotNetContextFactoryBase
     bool scanForFullContext)
   {
     if (!(snapshotOffset.Snapshot.Document is ICodeDocument document) || !(snapshotOffset.Snapshot.GetReader(snapshotOffset.Offset) is ITextSnapshotReader reader))
-      return (IDotNetContext) null;
+      return null;
     DotNetContext context = new DotNetContext(snapshotOffset, kind);
     if (document.Language != null)
       context.ProjectAssembly = ((IServiceLocator) document.Language).GetService<IProjectAssembly>();
     // Argument positions are found first. Otherwise UpdateTargetExpression would move the reader
     // off the caret before the backward walk starts.
     if (kind == DotNetContextKind.ContainingInvocation && !VBContextFactory.FindContainingInvocation(context, reader))
-      return (IDotNetContext) context;
+      return context;
     this.UpdateTargetExpression(context, reader, scanForFullContext);
     // Without any target or containing node, an empty target is still recorded at the caret, so
     // that the context has a position to resolve against.
@@ -1175,6 +1174,6 @@ public class VBContextFactory : DotNetContextFactoryBase
       this.UpdateLocation(context, reader);
     if (kind == DotNetContextKind.ContainingInvocation && context.TargetExpression != null)
       DotNetContextFactoryBase.ValidateContainingInvocationByAst(context);
-    return (IDotNetContext) context;
+    return context;
   }
 }
