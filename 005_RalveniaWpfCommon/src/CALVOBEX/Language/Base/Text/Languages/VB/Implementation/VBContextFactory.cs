@@ -77,7 +77,7 @@ public class VBContextFactory : DotNetContextFactoryBase
         return false;
       switch (token.Id)
       {
-        case 11003:
+        case VBTokenId.OpenParenthesis:
           context.ArgumentListSnapshotOffset = new TextSnapshotOffset?(new TextSnapshotOffset(reader.Snapshot, token.EndOffset));
           // If no comma was seen, the caret is in the first argument, which starts right after the
           // opening parenthesis.
@@ -91,7 +91,7 @@ public class VBContextFactory : DotNetContextFactoryBase
           // Handles a call whose target is itself a parenthesised list, such as a generic "Of"
           // list or a chained call like f(x)(y). The walk steps back over that list to reach the
           // real callee token.
-          if (token != null && token.Id == 11004)
+          if (token != null && token.Id == VBTokenId.CloseParenthesis)
           {
             if (!VBContextFactory.ScanBackwardOverArgumentList(reader, true))
               return false;
@@ -100,26 +100,26 @@ public class VBContextFactory : DotNetContextFactoryBase
           // Only these token kinds, or a native type keyword, count as a callee. Anything else
           // means the parenthesis was grouping or belongs to a construct that is not an
           // invocation.
-          return token != null && (token.Id == 11028 || token.Id == 11029 || token.Id == 11033 || token.Id == 11142 || VBHelper.IsNativeType(token.Id));
+          return token != null && (token.Id == VBTokenId.StringDoubleQuoted || token.Id == VBTokenId.InterpolatedStringDoubleQuoted || token.Id == VBTokenId.Identifier || token.Id == 11142 || VBHelper.IsNativeType(token.Id));
         // Closing brackets found on the way back belong to nested expressions. The walk jumps to
         // their matching opener so that commas inside them do not change the argument index. An
         // unmatched bracket aborts the search.
-        case 11004:
-          if (!reader.GoToPreviousMatchingTokenById(11004, 11003))
+        case VBTokenId.CloseParenthesis:
+          if (!reader.GoToPreviousMatchingTokenById(VBTokenId.CloseParenthesis, VBTokenId.OpenParenthesis))
             return false;
           break;
-        case 11006:
-          if (!reader.GoToPreviousMatchingTokenById(11006, 11005))
+        case VBTokenId.CloseCurlyBrace:
+          if (!reader.GoToPreviousMatchingTokenById(VBTokenId.CloseCurlyBrace, VBTokenId.OpenCurlyBrace))
             return false;
           break;
-        case 11008:
-          if (!reader.GoToPreviousMatchingTokenById(11008, 11007))
+        case VBTokenId.XmlEmbeddedExpressionEndDelimiter:
+          if (!reader.GoToPreviousMatchingTokenById(VBTokenId.XmlEmbeddedExpressionEndDelimiter, VBTokenId.XmlEmbeddedExpressionStartDelimiter))
             return false;
           break;
         // The first comma found is the one nearest the caret, so the current argument starts after
         // it. Each further comma adds one to the index. The first comma sets the index to 1
         // because the caret lies after at least one argument.
-        case 11009:
+        case VBTokenId.Comma:
           if (context.ArgumentIndex.HasValue)
           {
             context.ArgumentIndex = context.ArgumentIndex + 1;
@@ -162,7 +162,7 @@ public class VBContextFactory : DotNetContextFactoryBase
       token = reader.Token;
     }
     // Without a dot directly before the caret there is no owner at all.
-    if (token == null || token.Id != 11010)
+    if (token == null || token.Id != VBTokenId.Dot)
       return null;
     IToken ownerToken = token;
     endOffset = token.StartOffset;
@@ -172,10 +172,10 @@ public class VBContextFactory : DotNetContextFactoryBase
     {
       switch (token.Id)
       {
-        case 11003:
-        case 11005:
-        case 11007:
-        case 11009:
+        case VBTokenId.OpenParenthesis:
+        case VBTokenId.OpenCurlyBrace:
+        case VBTokenId.XmlEmbeddedExpressionStartDelimiter:
+        case VBTokenId.Comma:
         case 11011:
         case 11066:
         case 11067:
@@ -199,7 +199,7 @@ public class VBContextFactory : DotNetContextFactoryBase
           return reader.PeekTokenReverse()?.Id == 11002 ? null : ownerToken;
         // "?." is recognised by stepping back over the question mark. A plain sibling lookup then
         // becomes a null-conditional one.
-        case 11014:
+        case VBTokenId.QuestionMark:
           endOffset = token.StartOffset;
           reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
           token = reader.Token;
@@ -214,7 +214,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     }
     // Steps back over each trailing parenthesised list so that calls and indexers such as a(1)(2).
     // still resolve to their head token.
-    while (token != null && token.Id == 11004)
+    while (token != null && token.Id == VBTokenId.CloseParenthesis)
     {
       if (!VBContextFactory.ScanBackwardOverArgumentList(reader, false))
         return null;
@@ -223,16 +223,16 @@ public class VBContextFactory : DotNetContextFactoryBase
       token = reader.Token;
       // Only a round-parenthesis list can be a leading parenthesised expression. For any other
       // kind of list the loop keeps walking back.
-      if (openToken.Id != 11003)
+      if (openToken.Id != VBTokenId.OpenParenthesis)
         continue;
       bool opensExpression = false;
       switch (token.Id)
       {
         case 11001:
-        case 11003:
-        case 11005:
-        case 11007:
-        case 11009:
+        case VBTokenId.OpenParenthesis:
+        case VBTokenId.OpenCurlyBrace:
+        case VBTokenId.XmlEmbeddedExpressionStartDelimiter:
+        case VBTokenId.Comma:
         case 11012:
           opensExpression = true;
           break;
@@ -257,8 +257,8 @@ public class VBContextFactory : DotNetContextFactoryBase
   {
     switch (tokenId)
     {
-      case 11005:
-      case 11007:
+      case VBTokenId.OpenCurlyBrace:
+      case VBTokenId.XmlEmbeddedExpressionStartDelimiter:
       case 11019:
       case 11020:
       case 11021:
@@ -314,7 +314,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     if (token != null)
     {
       int id = token.Id;
-      if (id == 11017 || id == 11018 || VBHelper.IsWhitespace(token.Id))
+      if (id == VBTokenId.SingleLineComment || id == VBTokenId.Remark || VBHelper.IsWhitespace(token.Id))
         return false;
     }
     return true;
@@ -370,7 +370,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     {
       switch (token.Id)
       {
-        case 11003:
+        case VBTokenId.OpenParenthesis:
           // The counter starts at zero because the starting closing parenthesis is not counted.
           // The opener that takes the count below zero is the matching one.
           if (--parenthesisDepth < 0)
@@ -380,14 +380,14 @@ public class VBContextFactory : DotNetContextFactoryBase
             return true;
           }
           break;
-        case 11004:
+        case VBTokenId.CloseParenthesis:
           ++parenthesisDepth;
           break;
-        case 11005:
+        case VBTokenId.OpenCurlyBrace:
           if (--curlyDepth < 0)
             return false;
           break;
-        case 11006:
+        case VBTokenId.CloseCurlyBrace:
           ++curlyDepth;
           break;
       }
@@ -418,27 +418,27 @@ public class VBContextFactory : DotNetContextFactoryBase
     {
       switch (token.Id)
       {
-        case 11003:
+        case VBTokenId.OpenParenthesis:
           ++parenthesisDepth;
           break;
-        case 11004:
+        case VBTokenId.CloseParenthesis:
           if (--parenthesisDepth < 0)
           {
             reader.GoToNextToken(t => !VBContextFactory.IsWhitespaceToken(t));
             return true;
           }
           break;
-        case 11005:
+        case VBTokenId.OpenCurlyBrace:
           ++curlyDepth;
           break;
-        case 11006:
+        case VBTokenId.CloseCurlyBrace:
           if (--curlyDepth < 0)
           {
             reader.Offset = offset;
             return false;
           }
           break;
-        case 11009:
+        case VBTokenId.Comma:
           if (parenthesisDepth == 0)
           {
             offset = token.EndOffset;
@@ -486,20 +486,20 @@ public class VBContextFactory : DotNetContextFactoryBase
     {
       switch (token.Id)
       {
-        case 11003:
+        case VBTokenId.OpenParenthesis:
           ++parenthesisDepth;
           break;
-        case 11004:
+        case VBTokenId.CloseParenthesis:
           if (--parenthesisDepth < 0)
           {
             reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
             return true;
           }
           break;
-        case 11009:
-        case 11010:
-        case 11014:
-        case 11033:
+        case VBTokenId.Comma:
+        case VBTokenId.Dot:
+        case VBTokenId.QuestionMark:
+        case VBTokenId.Identifier:
           break;
         default:
           if (!VBHelper.IsNativeType(token.Id))
@@ -526,7 +526,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     IToken token)
   {
     bool replaceWholeToken = false;
-    if (token.Id == 11033)
+    if (token.Id == VBTokenId.Identifier)
       replaceWholeToken = true;
     else if (VBTokenId.IsKeywordClassificationType(token.Id) || VBTokenId.IsNumberClassificationType(token.Id))
       replaceWholeToken = true;
@@ -575,7 +575,7 @@ public class VBContextFactory : DotNetContextFactoryBase
       case 11253:
         // One operator-like token directly inside an attribute node means an attribute argument,
         // not a general expression.
-        if (token.Id == 11237 && context.Location == null && context.ContainingAstNode != null && context.ContainingAstNode.Id == 10012)
+        if (token.Id == 11237 && context.Location == null && context.ContainingAstNode != null && context.ContainingAstNode.Id == DotNetAstNodeId.AttributeSection)
         {
           context.Location = VBContextLocations.Attribute;
           break;
@@ -614,7 +614,7 @@ public class VBContextFactory : DotNetContextFactoryBase
             token = reader.ReadToken();
             if (token == null)
               break;
-            if (token.Id != 11000)
+            if (token.Id != VBTokenId.Whitespace)
             {
               nothingFollows = token.Id == 11001;
               break;
@@ -699,7 +699,7 @@ public class VBContextFactory : DotNetContextFactoryBase
           }
         }
         break;
-      case 11003:
+      case VBTokenId.OpenParenthesis:
         reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
         token = reader.Token;
         if (token != null)
@@ -732,7 +732,7 @@ public class VBContextFactory : DotNetContextFactoryBase
       case 11238:
         reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
         token = reader.Token;
-        if (token != null && token.Id == 11033)
+        if (token != null && token.Id == VBTokenId.Identifier)
           reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
         context.Location = VBContextLocations.ExpressionStart;
         break;
@@ -742,17 +742,17 @@ public class VBContextFactory : DotNetContextFactoryBase
           int id = context.ContainingAstNode.Id;
           switch (id)
           {
-            case 10012:
+            case DotNetAstNodeId.AttributeSection:
               context.Location = VBContextLocations.Attribute;
               break;
-            case 10061:
+            case DotNetAstNodeId.InitializerExpression:
               // Inside an object initializer of a non-array creation, the containing node moves up
               // to the creation expression. A member-name location applies only right after the
               // opening brace or a comma.
               if (!(context.ContainingAstNode.Parent is ObjectCreationExpression parent) || token == null || parent.Type == null || parent.Type.ArrayRankSpecifiers?.Count != 0)
                 break;
               context.ContainingAstNode = parent;
-              if (token.Id != 11005 && token.Id != 11009)
+              if (token.Id != VBTokenId.OpenCurlyBrace && token.Id != VBTokenId.Comma)
                 break;
               context.Location = VBContextLocations.ObjectCreationExpressionMemberName;
               break;
@@ -800,15 +800,15 @@ public class VBContextFactory : DotNetContextFactoryBase
               IToken idToken = reader.PeekTokenReverse();
               // At a line end the caret may be just past a comment that ends the line. That still
               // counts as inside the comment.
-              if (idToken != null && (idToken.Id == 11017 || idToken.Id == 11018))
+              if (idToken != null && (idToken.Id == VBTokenId.SingleLineComment || idToken.Id == VBTokenId.Remark))
               {
                 context.Location = VBContextLocations.Comment;
                 return;
               }
             }
             break;
-          case 11017:
-          case 11018:
+          case VBTokenId.SingleLineComment:
+          case VBTokenId.Remark:
             // At the first character of a comment, string or character literal, the caret is still
             // before it, so these locations apply only strictly inside.
             if (!reader.IsAtTokenStart)
@@ -825,8 +825,8 @@ public class VBContextFactory : DotNetContextFactoryBase
               return;
             }
             break;
-          case 11028:
-          case 11029:
+          case VBTokenId.StringDoubleQuoted:
+          case VBTokenId.InterpolatedStringDoubleQuoted:
             if (!reader.IsAtTokenStart)
             {
               context.Location = VBContextLocations.LiteralString;
@@ -848,7 +848,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     // or other non-subject.
     if ((context.Kind == DotNetContextKind.SelfAndSiblings || context.Kind == DotNetContextKind.NullConditionalSelfAndSiblings) && reader.IsAtTokenStart && !usesPreviousToken)
     {
-      bool lookBehind = token.Id == 11001 || token.Id == 11017 || token.Id == 11018 || token.Id == 11019 || token.Id == 11032 || !VBContextFactory.IsTokenContextuallySignificant(token.Id) || VBHelper.IsLiteral(token.Id);
+      bool lookBehind = token.Id == 11001 || token.Id == VBTokenId.SingleLineComment || token.Id == VBTokenId.Remark || token.Id == 11019 || token.Id == 11032 || !VBContextFactory.IsTokenContextuallySignificant(token.Id) || VBHelper.IsLiteral(token.Id);
       if (lookBehind)
       {
         IToken idToken = reader.PeekTokenReverse();
@@ -856,7 +856,7 @@ public class VBContextFactory : DotNetContextFactoryBase
         {
           switch (idToken.Id)
           {
-            case 11033:
+            case VBTokenId.Identifier:
             case 11142:
               token = idToken;
               reader.ReadCharacterReverse();
@@ -883,7 +883,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     {
       switch (token.Id)
       {
-        case 11010:
+        case VBTokenId.Dot:
           // A leading dot with no owner is a With-block access. An empty With target at the dot
           // stands for the implicit object.
           if (context.Kind != DotNetContextKind.SelfAndSiblings)
@@ -901,7 +901,7 @@ public class VBContextFactory : DotNetContextFactoryBase
             EndOffset = new int?(offset)
           }, new TextSnapshotOffset(reader.Snapshot, token.EndOffset));
           break;
-        case 11033:
+        case VBTokenId.Identifier:
           this.UpdateTargetExpressionForIdentifier(context, reader, offset, scanForFullContext);
           break;
         case 11054:
@@ -937,7 +937,7 @@ public class VBContextFactory : DotNetContextFactoryBase
           context.ContainingAstNode = declaratorExpression;
           context.Location = VBContextLocations.ImplicitLocalVariableType;
           break;
-        case 11003:
+        case VBTokenId.OpenParenthesis:
           if (context.Kind != DotNetContextKind.SelfAndSiblings && context.Kind != DotNetContextKind.NullConditionalSelfAndSiblings)
             break;
           this.SetTargetExpression(context, VBContextFactory.ParseExpression(reader.Snapshot.GetSubstring(new TextRange(token.StartOffset, offset))), new TextSnapshotOffset(reader.Snapshot, token.StartOffset));
@@ -982,7 +982,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     string scanForwardEditText = string.Empty;
     // Only with scanForFullContext is a following call included. The parenthesis offset is kept so
     // that a failed parse can be retried with "()".
-    if (token != null && scanForFullContext && token.Id == 11003)
+    if (token != null && scanForFullContext && token.Id == VBTokenId.OpenParenthesis)
     {
       int parenthesisOffset = token.StartOffset;
       reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
@@ -1015,21 +1015,21 @@ public class VBContextFactory : DotNetContextFactoryBase
       }
       // The chain ends at the first token that is not a dot. Everything from expressionStartOffset
       // on forms the expression.
-      if (chainToken == null || chainToken.Id != 11010)
+      if (chainToken == null || chainToken.Id != VBTokenId.Dot)
         break;
       expressionStartOffset = chainToken.StartOffset;
       reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
       chainToken = reader.Token;
-      if (chainToken != null && chainToken.Id == 11014)
+      if (chainToken != null && chainToken.Id == VBTokenId.QuestionMark)
       {
         reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
         chainToken = reader.Token;
       }
       if (chainToken == null)
         break;
-      if (chainToken.Id != 11033)
+      if (chainToken.Id != VBTokenId.Identifier)
       {
-        while (chainToken.Id == 11004)
+        while (chainToken.Id == VBTokenId.CloseParenthesis)
         {
           if (!VBContextFactory.ScanBackwardOverArgumentList(reader, true))
             break;
@@ -1039,10 +1039,10 @@ public class VBContextFactory : DotNetContextFactoryBase
           switch (chainToken.Id)
           {
             case 11001:
-            case 11003:
-            case 11005:
-            case 11007:
-            case 11009:
+            case VBTokenId.OpenParenthesis:
+            case VBTokenId.OpenCurlyBrace:
+            case VBTokenId.XmlEmbeddedExpressionStartDelimiter:
+            case VBTokenId.Comma:
             case 11012:
             case 11230:
             case 11231:
@@ -1072,8 +1072,8 @@ public class VBContextFactory : DotNetContextFactoryBase
               // expression at the start of the chain, so the chain starts just after that token.
               expressionStartOffset = chainToken.EndOffset;
               break;
-            case 11028:
-            case 11029:
+            case VBTokenId.StringDoubleQuoted:
+            case VBTokenId.InterpolatedStringDoubleQuoted:
             case 11054:
             case 11076:
             case 11077:
@@ -1095,7 +1095,7 @@ public class VBContextFactory : DotNetContextFactoryBase
             case 11229:
               expressionStartOffset = chainToken.StartOffset;
               break;
-            case 11033:
+            case VBTokenId.Identifier:
               expressionStartOffset = chainToken.StartOffset;
               includesCall = true;
               break;
@@ -1103,7 +1103,7 @@ public class VBContextFactory : DotNetContextFactoryBase
         }
         if (chainToken == null)
           break;
-        if (chainToken.Id == 11033)
+        if (chainToken.Id == VBTokenId.Identifier)
         {
           expressionStartOffset = chainToken.StartOffset;
           continue;
