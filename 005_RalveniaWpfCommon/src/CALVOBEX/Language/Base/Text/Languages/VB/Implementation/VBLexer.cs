@@ -510,10 +510,10 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 										// Check the keyword
 										int keywordId;
 										string tempString = reader.GetSubstring(tokenEndOffset, tokenStartOffset - tokenEndOffset);
-										// Only keywords with ids from Import through Zero can
+										// Only keywords with ids from FirstKeyword through LastKeyword can
 										// precede a literal. An identifier before '<' makes it a
 										// comparison.
-										if ((keywordsCaseInsensitive.TryGetValue(tempString.ToUpperInvariant(), out keywordId)) && (keywordId >= VBTokenId.Import) && (keywordId <= VBTokenId.Zero))
+										if ((keywordsCaseInsensitive.TryGetValue(tempString.ToUpperInvariant(), out keywordId)) && (keywordId >= VBTokenId.FirstKeyword) && (keywordId <= VBTokenId.LastKeyword))
 										{
 
 											// Handle the AS keyword separately, as it precedes an Xml literal in some areas but is within an XmlAttribute in others
@@ -2370,9 +2370,9 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 
 			// Check for a keyword
 			int keywordId;
-			// Only ids from Import through Zero count, so keyword-classified ids outside that
+			// Only ids from FirstKeyword through LastKeyword count, so keyword-classified ids outside that
 			// range give false. Case is ignored.
-			if ((keywordsCaseInsensitive.TryGetValue(identifier.ToUpperInvariant(), out keywordId)) && (keywordId >= VBTokenId.Import) && (keywordId <= VBTokenId.Zero)) 
+			if ((keywordsCaseInsensitive.TryGetValue(identifier.ToUpperInvariant(), out keywordId)) && (keywordId >= VBTokenId.FirstKeyword) && (keywordId <= VBTokenId.LastKeyword)) 
 			{
 				return true;
 			}

@@ -114,7 +114,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 		/// <summary>The <c>!</c> dictionary access and the <c>?</c> print shorthand / null-conditional.</summary>
 		public const int Not = Exclamation, Input = QuestionMark;
 		/// <summary>The first and last reserved keyword ids; only keywords in this range may precede an XML literal.</summary>
-		public const int Import = 11063, Zero = 11216;
+		public const int FirstKeyword = 11063, LastKeyword = 11216;
 
 		public const int As = 11068;	// As
 		public const int IntCase = 11074;	// Case
@@ -164,9 +164,9 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 		public int MaxId => 11260;
 
 		/// <summary>Returns the keyword text for a keyword id, otherwise the name of the token id; <c>null</c> for an unknown id.</summary>
-		public string GetDescription(int id) => IsKeywordClassificationType(id) ? keywords[id - Import] : (names.TryGetValue(id, out string name) ? name : null);
+		public string GetDescription(int id) => IsKeywordClassificationType(id) ? keywords[id - FirstKeyword] : (names.TryGetValue(id, out string name) ? name : null);
 
-		public static bool IsKeywordClassificationType(int id) => (id >= Import) && (id <= Zero);
+		public static bool IsKeywordClassificationType(int id) => (id >= FirstKeyword) && (id <= LastKeyword);
 		public static bool IsIdentifierClassificationType(int id) => id == Identifier;
 		public static bool IsCommentClassificationType(int id) => (id == SingleLineComment) || (id == Remark) || (id == RemarkXmlStatement) || (id == RemarkExtendedXmlStatement)
 			|| (id == BlockCommentStart) || (id == CommentStartDelimiter) || (id == CommentText);
