@@ -2233,12 +2233,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 							}
 							case '!': 
 							{
-								tokenId = VBTokenId.Not;
+								tokenId = VBTokenId.Exclamation;
 								break;
 							}
 							case '?': 
 							{
-								tokenId = VBTokenId.Input;
+								tokenId = VBTokenId.QuestionMark;
 								break;
 							}
 							case '$':

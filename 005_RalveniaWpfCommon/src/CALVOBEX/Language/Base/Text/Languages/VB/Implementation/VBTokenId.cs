@@ -111,8 +111,6 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 		public const int LeftParenthesis = OpenParenthesis, RightParenthesis = CloseParenthesis, LeftCurlyBrace = OpenCurlyBrace, RightCurlyBrace = CloseCurlyBrace;
 		/// <summary>Whitespace inside a directive or documentation comment.</summary>
 		public const int Default = Whitespace;
-		/// <summary>The <c>!</c> dictionary access and the <c>?</c> print shorthand / null-conditional.</summary>
-		public const int Not = Exclamation, Input = QuestionMark;
 		/// <summary>The first and last reserved keyword ids; only keywords in this range may precede an XML literal.</summary>
 		public const int FirstKeyword = 11063, LastKeyword = 11216;
 
