@@ -142,9 +142,9 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
         /// </returns>
         public static bool IsLiteral(int tokenId)
         {
-            // The literal ids cover the contiguous range 11022 to 11031 inclusive, plus two
+            // The literal ids cover the contiguous range Date to XmlLiteral inclusive, plus two
             // separate ids outside that range.
-            if ((tokenId >= 11022 && tokenId <= 11031) || tokenId == 11116 || tokenId == 11199)
+            if ((tokenId >= VBTokenId.Date && tokenId <= VBTokenId.XmlLiteral) || tokenId == 11116 || tokenId == 11199)
             {
                 return true;
             }
@@ -186,8 +186,9 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
         /// </returns>
         public static bool IsSymbolicOperatorOrPunctuation(int tokenId)
         {
-            // Two inclusive ranges are tested: 11002 to 11016 and 11230 to 11253.
-            if ((tokenId >= 11002 && tokenId <= 11016) || (tokenId >= 11230 && tokenId <= 11253))
+            // Two inclusive ranges are tested: LineContinuation to TripleDot and Ampersand to
+            // RightShiftAssign.
+            if ((tokenId >= VBTokenId.LineContinuation && tokenId <= VBTokenId.TripleDot) || (tokenId >= VBTokenId.Ampersand && tokenId <= VBTokenId.RightShiftAssign))
             {
                 return true;
             }
@@ -204,12 +205,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
         /// </returns>
         public static bool IsWhitespace(int tokenId)
         {
-            // 11002 also falls inside the operator range checked above, so a token with that id is
-            // reported by both methods.
+            // LineContinuation also falls inside the operator range checked above, so a token with
+            // that id is reported by both methods.
             switch (tokenId)
             {
-                case 11000:
-                case 11002:
+                case VBTokenId.Whitespace:
+                case VBTokenId.LineContinuation:
                     return true;
             }
 
