@@ -1062,7 +1062,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 							break;
 						reader.Read();
 					}
-					return 11018;
+					return VBTokenId.Remark;
 				}
 			}
 
@@ -1884,7 +1884,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 									if (reader.Peek() == '.') 
 									{
 										reader.Read();
-										tokenId = 11016;
+										tokenId = VBTokenId.TripleDot;
 									}
 									else 
 									{
@@ -1894,7 +1894,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 								else if (chNext == '@') 
 								{
 									reader.Read();
-									tokenId = 11015;
+									tokenId = VBTokenId.DotAt;
 								}
 								else if (chNext == '\n') 
 								{
@@ -1903,7 +1903,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 									if (reader.Peek() == '@') 
 									{
 										reader.Read();
-										tokenId = 11015;
+										tokenId = VBTokenId.DotAt;
 									}
 									else
 									{
