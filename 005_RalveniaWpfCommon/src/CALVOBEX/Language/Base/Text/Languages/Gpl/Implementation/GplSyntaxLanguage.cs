@@ -97,10 +97,10 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.Gpl.Implemen
             this.RegisterStructureMatcher(new StructureMatcher()
             {
                 CanMatchSquareBraces = false,
-                CloseCurlyBraceTokenId = 11006,
-                CloseParenthesisTokenId = 11004,
-                OpenCurlyBraceTokenId = 11005,
-                OpenParenthesisTokenId = 11003
+                CloseCurlyBraceTokenId = VBTokenId.CloseCurlyBrace,
+                CloseParenthesisTokenId = VBTokenId.CloseParenthesis,
+                OpenCurlyBraceTokenId = VBTokenId.OpenCurlyBrace,
+                OpenParenthesisTokenId = VBTokenId.OpenParenthesis
             });
 
             // Register TextViewTagger for brace highlighting support
