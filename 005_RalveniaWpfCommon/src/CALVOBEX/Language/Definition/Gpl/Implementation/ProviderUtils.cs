@@ -23,8 +23,6 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
     /// <summary>Provides utility methods for standard parsing tools.</summary>
     internal static class ProviderUtils
     {
-        private const int EndOfFileTokenId = 11001;
-
         /// <summary>
         /// Type-member keyword definitions take priority. The plain keyword provider is used only
         /// when no member matches and the language service knows the token text.
@@ -82,12 +80,11 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
             }
 
             // Only reached when inspectPreviousTokens is true. The loop walks backwards until a
-            // keyword token is found, or it stops at the snapshot start or at a token with id
-            // EndOfFileTokenId.
+            // keyword token is found, or it stops at the snapshot start or at a line terminator.
             while (!isBeforeKeyword)
             {
                 snapshotReader.GoToPreviousToken();
-                if (snapshotReader == null || snapshotReader.Token.Id == EndOfFileTokenId || snapshotReader.IsAtSnapshotStart)
+                if (snapshotReader == null || snapshotReader.Token.Id == VBTokenId.LineTerminator || snapshotReader.IsAtSnapshotStart)
                 {
                     break;
                 }
