@@ -271,7 +271,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 								return true;
 							}
 						}
-						else if (state.TokenReader.LookAheadToken.Id == 11109)
+						else if (state.TokenReader.LookAheadToken.Id == VBTokenId.IntEnd)
 						{
 							// The first entry is not matched here, but an end keyword with a
 							// different follower still closes some other construct. Skipping both
@@ -287,34 +287,34 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
             {
               // A bare end keyword ends the search only when the caller is waiting for exactly
               // that keyword with no stack in use.
-              case 11109:
-                if (!endBlockTokenId1.HasValue || endBlockTokenId1.Value != 11109)
+              case VBTokenId.IntEnd:
+                if (!endBlockTokenId1.HasValue || endBlockTokenId1.Value != VBTokenId.IntEnd)
                   break;
                 return true;
               // These tokens end the current statement, so from here on non-terminals may be
               // tested even if a terminator was required.
-              case 11001:
-              case 11011:
+              case VBTokenId.LineTerminator:
+              case VBTokenId.Colon:
                 requiresStatementTerminator = false;
                 break;
-              case 11084:
-              case 11120:
-              case 11121:
-              case 11128:
-              case 11144:
-              case 11172:
-              case 11183:
-              case 11184:
-              case 11194:
-              case 11200:
-              case 11211:
-              case 11213:
+              case VBTokenId.IntClass:
+              case VBTokenId.IntFunction:
+              case VBTokenId.IntGet:
+              case VBTokenId.IntIf:
+              case VBTokenId.IntModule:
+              case VBTokenId.IntProperty:
+              case VBTokenId.IntSelect:
+              case VBTokenId.IntSet:
+              case VBTokenId.IntSub:
+              case VBTokenId.IntTry:
+              case VBTokenId.IntWhile:
+              case VBTokenId.IntWith:
                 // Each opener pushes an end keyword paired with its own id, so a nested block has
                 // to close before the outer end can match. The stack is null when no end token was
                 // passed, so these openers must only be reached with an end token supplied.
                 endBlockStack.Insert(0, new int[2]
                 {
-                  11109,
+                  VBTokenId.IntEnd,
                   state.TokenReader.LookAheadToken.Id
                 });
                 break;
@@ -351,10 +351,10 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 
     private bool CanMatchNamedArgument(IParserState state)
     {
-      // A named argument is an identifier or keyword followed by a token with id 11012. The second
+      // A named argument is an identifier or keyword followed by a ColonAssign token. The second
       // lookahead token is checked without consuming anything.
       if (this.identifierOrKeyword.CanMatch(state))
-        return state.TokenReader.GetLookAheadToken(2).Id == 11012;
+        return state.TokenReader.GetLookAheadToken(2).Id == VBTokenId.ColonAssign;
       return false;
     }
 
@@ -362,25 +362,25 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
     /// These predicates let a list of statements or members continue only while the next token is
     /// not one of the listed terminators. The bool selects statement or member matching.
     /// </summary>
-    private bool CanMatchStatementBeforeEnd(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, 11109);
+    private bool CanMatchStatementBeforeEnd(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, VBTokenId.IntEnd);
 
-    private bool CanMatchStatementBeforeEndOrElse(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, 11109, 11108, 11107);
+    private bool CanMatchStatementBeforeEndOrElse(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, VBTokenId.IntEnd, VBTokenId.IntElseIf, VBTokenId.IntElse);
 
-    private bool CanMatchStatementBeforeEndOrCase(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, 11109, 11074);
+    private bool CanMatchStatementBeforeEndOrCase(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, VBTokenId.IntEnd, VBTokenId.IntCase);
 
-    private bool CanMatchMemberBeforeEnd(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, false, 11109);
+    private bool CanMatchMemberBeforeEnd(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, false, VBTokenId.IntEnd);
 
-    private bool CanMatchStatementBeforeBlockClose(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, 11141);
+    private bool CanMatchStatementBeforeBlockClose(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, VBTokenId.IntLoop);
 
-    private bool CanMatchTypeMemberBeforeEnd(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, false, 11109);
+    private bool CanMatchTypeMemberBeforeEnd(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, false, VBTokenId.IntEnd);
 
-    private bool CanMatchStatementBeforeLoop(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, 11153);
+    private bool CanMatchStatementBeforeLoop(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, VBTokenId.IntNext);
 
     private bool CanMatchIdentifierOrContextualKeyword(IParserState state) => this.identifierOrContextualKeyword.CanMatch(state);
 
-    private bool CanMatchNamespaceMemberBeforeEnd(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, false, 11109);
+    private bool CanMatchNamespaceMemberBeforeEnd(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, false, VBTokenId.IntEnd);
 
-    private bool CanMatchStatementBeforeEndCatchOrFinally(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, 11109, 11075, 11117);
+    private bool CanMatchStatementBeforeEndCatchOrFinally(IParserState state) => VBGrammar.CanMatchIfNotEnd(state, true, VBTokenId.IntEnd, VBTokenId.IntCatch, VBTokenId.IntFinally);
 
     private readonly NonTerminal identifierOrKeyword = new NonTerminal("IdentifierOrKeyword");
 
@@ -415,7 +415,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
     private bool CanMatchNamedFieldInitializer(IParserState state)
     {
       if (this.identifierOrKeyword.CanMatch(state))
-        return state.TokenReader.GetLookAheadToken(2).Id == 11012;
+        return state.TokenReader.GetLookAheadToken(2).Id == VBTokenId.ColonAssign;
       return false;
     }
 
