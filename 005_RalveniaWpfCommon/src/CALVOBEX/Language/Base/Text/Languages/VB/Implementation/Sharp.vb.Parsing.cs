@@ -122,76 +122,76 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 		}
 		private IParserErrorResult ErrorBlockDo(IParserState state)
 		{
-			AdvanceToNonTerminals(state, 11141, null, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, VBTokenId.IntLoop, null, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockClass(IParserState state)
 		{
 			// Class, Module and Property recovery pass false, unlike the statement blocks that
 			// pass true.
-			AdvanceToNonTerminals(state, 11109, 11084, false, new string[] { "ClassMemberDeclaration" });
+			AdvanceToNonTerminals(state, VBTokenId.IntEnd, VBTokenId.IntClass, false, new string[] { "ClassMemberDeclaration" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockFor(IParserState state)
 		{
-			AdvanceToNonTerminals(state, 11153, null, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, VBTokenId.IntNext, null, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockFunction(IParserState state)
 		{
-			AdvanceToNonTerminals(state, 11109, 11120, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, VBTokenId.IntEnd, VBTokenId.IntFunction, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockGet(IParserState state)
 		{
-			AdvanceToNonTerminals(state, 11109, 11121, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, VBTokenId.IntEnd, VBTokenId.IntGet, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockIf(IParserState state)
 		{
 			// Recovery also resumes at ElseIf, so a bad line in one branch does not swallow the
 			// following branches.
-			AdvanceToNonTerminals(state, 11109, 11128, true, new string[] { "Statement", "ElseIfStatement" });
+			AdvanceToNonTerminals(state, VBTokenId.IntEnd, VBTokenId.IntIf, true, new string[] { "Statement", "ElseIfStatement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockModule(IParserState state)
 		{
-			AdvanceToNonTerminals(state, 11109, 11144, false, new string[] { "ModuleMemberDeclaration" });
+			AdvanceToNonTerminals(state, VBTokenId.IntEnd, VBTokenId.IntModule, false, new string[] { "ModuleMemberDeclaration" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockProperty(IParserState state)
 		{
-			AdvanceToNonTerminals(state, 11109, 11172, false, new string[] { "PropertyAccessorDeclaration" });
+			AdvanceToNonTerminals(state, VBTokenId.IntEnd, VBTokenId.IntProperty, false, new string[] { "PropertyAccessorDeclaration" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockSelect(IParserState state)
 		{
-			AdvanceToNonTerminals(state, 11109, 11183, true, new string[] { "Statement", "CaseStatement" });
+			AdvanceToNonTerminals(state, VBTokenId.IntEnd, VBTokenId.IntSelect, true, new string[] { "Statement", "CaseStatement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockSet(IParserState state)
 		{
-			AdvanceToNonTerminals(state, 11109, 11184, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, VBTokenId.IntEnd, VBTokenId.IntSet, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockSub(IParserState state)
 		{
-			AdvanceToNonTerminals(state, 11109, 11194, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, VBTokenId.IntEnd, VBTokenId.IntSub, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockTry(IParserState state)
 		{
-			AdvanceToNonTerminals(state, 11109, 11200, true, new string[] { "Statement", "CatchStatement", "FinallyStatement" });
+			AdvanceToNonTerminals(state, VBTokenId.IntEnd, VBTokenId.IntTry, true, new string[] { "Statement", "CatchStatement", "FinallyStatement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockWhile(IParserState state)
 		{
-			AdvanceToNonTerminals(state, 11109, 11211, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, VBTokenId.IntEnd, VBTokenId.IntWhile, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorBlockWith(IParserState state)
 		{
-			AdvanceToNonTerminals(state, 11109, 11213, true, new string[] { "Statement" });
+			AdvanceToNonTerminals(state, VBTokenId.IntEnd, VBTokenId.IntWith, true, new string[] { "Statement" });
 			return ParserErrorResults.Continue;
 		}
 		private IParserErrorResult ErrorCompilationUnit(IParserState state)
@@ -460,11 +460,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
 			IToken token = state.TokenReader.Token;
 			if (token != null)
 			{
-				if ((token.Id == 11028) || (token.Id == 11029))
+				if ((token.Id == VBTokenId.StringDoubleQuoted) || (token.Id == VBTokenId.InterpolatedStringDoubleQuoted))
 				{
-					// A token of id 11028 no longer than 1 character, or of id 11029 no longer
-					// than 2, is treated as having no closing quote without looking at its text.
-					bool isMissingQuote = (token.Length <= (token.Id == 11028 ? 1 : 2));
+					// A StringDoubleQuoted token no longer than 1 character, or an
+					// InterpolatedStringDoubleQuoted one no longer than 2, is treated as having no
+					// closing quote without looking at its text.
+					bool isMissingQuote = (token.Length <= (token.Id == VBTokenId.StringDoubleQuoted ? 1 : 2));
 					if (!isMissingQuote)
 					{
 						IToken lookAheadToken = state.TokenReader.LookAheadToken;
