@@ -887,7 +887,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Objects
         // Event Handlers
         //-----------------------------------------------------------------
 
-        private void ControllerHelper_ConnectionStateChanged(bool obj)
+        private void ControllerHelper_ConnectionStateChanged(bool isConnected)
         {
             BeginInvoke(UpdateCommandStates, true);
         }
