@@ -52,10 +52,10 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering.Renderers
                 wavefrontVisualObject.TranslationXAxesLength = rect3D.SizeX + rect3D.X + 100.0;
                 wavefrontVisualObject.TranslationYAxesLength = rect3D.SizeY + rect3D.Y + 100.0;
                 wavefrontVisualObject.TranslationZAxesLength = rect3D.SizeZ + rect3D.Z + 100.0;
-                double[] source = new double[3] { rect3D.SizeX, rect3D.SizeY, rect3D.SizeZ };
+                double[] sides = new double[3] { rect3D.SizeX, rect3D.SizeY, rect3D.SizeZ };
                 // The turn ring's inner diameter is twice the largest box side, and its outer one
                 // is 50 more; a 300 wide model gives 600 and 650.
-                double innerDiameter = 2.0 * source.Max((double d) => d);
+                double innerDiameter = 2.0 * sides.Max((double d) => d);
                 wavefrontVisualObject.RotationAxisInnerDiameter = innerDiameter;
                 wavefrontVisualObject.RotationAxisOuterDiameter = innerDiameter + 50.0;
             }
