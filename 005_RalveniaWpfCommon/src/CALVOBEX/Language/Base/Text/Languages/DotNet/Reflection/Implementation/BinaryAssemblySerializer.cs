@@ -65,8 +65,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
         }
 
         // Add to the data set
-        var result = this.AddType(typeRef);
-        return result;
+        return this.AddType(typeRef);
       }
 
       /// <summary>
