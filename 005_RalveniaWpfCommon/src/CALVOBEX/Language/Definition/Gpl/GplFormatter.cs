@@ -23,8 +23,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl
             // the result.
             formatter.Format(document.CurrentSnapshot, ActiproSoftware.Text.TextPositionRange.CreateCollection(range, false), ActiproSoftware.Text.TextFormatMode.Document);
 
-            var formatted = document.CurrentSnapshot.Text;
-            return formatted;
+            return document.CurrentSnapshot.Text;
         }
     }
 }
