@@ -53,8 +53,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
             // isBeforeKeyword is always true here, since the method returned earlier otherwise.
             if (isBeforeKeyword && keywordExists)
             {
-                var languageProvider = new GplKeywordContentProvider(languageService, highlightingStyleRegistry, snapshotReader.TokenText);
-                return languageProvider;
+                return new GplKeywordContentProvider(languageService, highlightingStyleRegistry, snapshotReader.TokenText);
             }
 
             return null;
@@ -148,8 +147,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
             }
 
             var variable = new VariableDefinition(typeDefinition, simpleName.Text, typeMemberDefinition, simpleName, false, false);
-            var variableResult = new VariableResolverResult(variable);
-            return variableResult;
+            return new VariableResolverResult(variable);
         }
 
         public static ITypeMemberResolverResult GetTypeMemberResolverResult(this IDotNetContext context)
@@ -173,8 +171,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
                 name = simpleName.Text,
                 sourceFileLocation = new SourceFileLocation(simpleName.Parent.GetSourceLocation().Key, new TextRange(simpleName.Parent.StartOffset.Value, simpleName.Parent.EndOffset.Value), simpleName.Parent.GetSourceLocation().NavigationOffset)
             };
-            var fieldResult = new TypeMemberResolverResult(field);
-            return fieldResult;
+            return new TypeMemberResolverResult(field);
         }
 
         /// <summary>
@@ -256,8 +253,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
                 return null;
             }
 
-            var languageProvider = new GplVariableContentProvider(highlightingStyleRegistry, context.ProjectAssembly, variableInfo, true);
-            return languageProvider;
+            return new GplVariableContentProvider(highlightingStyleRegistry, context.ProjectAssembly, variableInfo, true);
            
         }
 
@@ -269,8 +265,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
                 return null;
             }
 
-            var contentProvider = new GplParameterContentProvider(highlightingStyleRegistry, context.ProjectAssembly, parameterInfo, true);
-            return contentProvider;
+            return new GplParameterContentProvider(highlightingStyleRegistry, context.ProjectAssembly, parameterInfo, true);
 
         }
 
@@ -324,8 +319,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
             var typeRange = new TextRange(simpleName.StartOffset.Value, simpleName.EndOffset.Value);
             parameter.sourceFileLocation = new SourceFileLocation(typeMemberDefinition.SourceFileLocation.Key, typeRange, typeRange.StartOffset);
 
-            var parameterInfo = new ParameterResolverResult(parameter);
-            return parameterInfo;
+            return new ParameterResolverResult(parameter);
         }
 
 
