@@ -283,8 +283,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             }
 
             // An invalid user regular expression makes Regex.Match throw ArgumentException.
-            var result = System.Text.RegularExpressions.Regex.Match(text, pattern);
-            return result;
+            return System.Text.RegularExpressions.Regex.Match(text, pattern);
         }
     }
 }
