@@ -28,8 +28,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
 
         protected override bool OnCanExecute()
         {
-            var any = this.monitoringManager.Items.Length != 0;
-            return any;
+            return this.monitoringManager.Items.Length != 0;
         }
 
         /// <summary>
@@ -135,8 +134,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             }
 
             var hasCommandParameter = this.CommandParameter != null;
-            var canExecute = isProject && hasCommandParameter;
-            return canExecute;
+            return isProject && hasCommandParameter;
         }
 
         protected override void OnExecute()
