@@ -73,8 +73,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Sequence
             var context = BuildFindContext(settings);
             // Offset is passed as the state index; the line number is incremented so the search
             // starts after the current step.
-            var result = (SequenceFindResult)context.FindNext(currentPosition.Project, currentPosition.File, currentPosition.Offset, currentPosition.LineNumber + 1);
-            return result;
+            return (SequenceFindResult)context.FindNext(currentPosition.Project, currentPosition.File, currentPosition.Offset, currentPosition.LineNumber + 1);
         }
 
         /// <summary>
@@ -174,8 +173,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Find.Sequence
             // In regular expression mode the user text is passed through unescaped, so an invalid
             // pattern throws here.
             var regex = new Regex(expression, matchCase ? RegexOptions.None : RegexOptions.IgnoreCase);
-            var match = regex.Match(text);
-            return match;
+            return regex.Match(text);
         }
 
         #endregion
