@@ -260,8 +260,7 @@ public class ReferenceSettings : NotifierBase
             return default;
         }
 
-        var reference = new SourceReference(project, typeDefinition.Name, typeDefinition.SourceFileLocations[0], typeResolverResult);
-        return reference;
+        return new SourceReference(project, typeDefinition.Name, typeDefinition.SourceFileLocations[0], typeResolverResult);
     }
 
     /// <summary>
