@@ -44,8 +44,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Editors.Sequences.Configure
                 return null;
             }
 
-            InputArgumentInstanceItemCore item = element.DataContext as InputArgumentInstanceItemCore;
-            return item;
+            return element.DataContext as InputArgumentInstanceItemCore;
         }
     }
 }
