@@ -353,8 +353,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Project
         private bool IsProjectZipFile(string fileOrDirectoryName)
         {
             // Only the extension is checked here; the archive's contents are not looked at.
-            bool isProjectZip = Path.GetExtension(fileOrDirectoryName).ToLower() == ".zip";
-            return isProjectZip;
+            return Path.GetExtension(fileOrDirectoryName).ToLower() == ".zip";
         }
         private bool IsProjectFile(string fileOrDirectoryName)
         {
