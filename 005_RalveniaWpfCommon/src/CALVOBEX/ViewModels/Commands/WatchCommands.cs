@@ -129,8 +129,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             var isProject = project != null;
             if (isProject)
             {
-                var isProjectFile = project.Source == ProjectSource.RemoteMemory;
-                isProject = isProjectFile;
+                isProject = project.Source == ProjectSource.RemoteMemory;
             }
 
             var hasCommandParameter = this.CommandParameter != null;
