@@ -126,14 +126,14 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
         protected override bool OnCanExecute()
         {
             var project = this.getSelectedProject();
-            var isProject = project != null;
-            if (isProject)
+            var isLiveProject = project != null;
+            if (isLiveProject)
             {
-                isProject = project.Source == ProjectSource.RemoteMemory;
+                isLiveProject = project.Source == ProjectSource.RemoteMemory;
             }
 
             var hasCommandParameter = this.CommandParameter != null;
-            return isProject && hasCommandParameter;
+            return isLiveProject && hasCommandParameter;
         }
 
         protected override void OnExecute()
