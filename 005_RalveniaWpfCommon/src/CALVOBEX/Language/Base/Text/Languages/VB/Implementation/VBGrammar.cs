@@ -21,10 +21,10 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
     /// </summary>
     private void ValidateTypeOrMemberDeclarationModifiers(IParserState state)
     {
-      IAstNodeMatch modifiersMatch = ((IEnumerable<IAstNodeMatch>) state.AstNodeBuilder.Matches).FirstOrDefault<IAstNodeMatch>((Func<IAstNodeMatch, bool>) (m => m.Label == "modifiers"));
+      IAstNodeMatch modifiersMatch = state.AstNodeBuilder.Matches.FirstOrDefault<IAstNodeMatch>(m => m.Label == "modifiers");
       if (modifiersMatch != null && modifiersMatch.Node != null && modifiersMatch.Node.HasChildren)
       {
-        IAstNodeMatch declMatch = ((IEnumerable<IAstNodeMatch>) state.AstNodeBuilder.Matches).LastOrDefault<IAstNodeMatch>((Func<IAstNodeMatch, bool>) (m => m.Label == "decl"));
+        IAstNodeMatch declMatch = state.AstNodeBuilder.Matches.LastOrDefault<IAstNodeMatch>(m => m.Label == "decl");
         if (declMatch != null && declMatch.Node != null)
         {
           foreach (IAstNode child in modifiersMatch.Node.Children)
@@ -473,7 +473,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
           else
             eventDeclaration.DelegateDeclaration = new DelegateDeclaration();
         }
-        return (IAstNode) eventDeclaration;
+        return eventDeclaration;
       }
 		}
 
@@ -506,18 +506,18 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
         {
           if (expressionStatement.Expression is AssignmentExpression assignment)
             assignment.LeftExpression = this.expressionNode.CreateNode(matches) as Expression;
-          return (IAstNode) expressionStatement;
+          return expressionStatement;
         }
         if (!(this.expressionNode.CreateNode(matches) is InvocationExpression invocation) || matches == null)
-          return (IAstNode) null;
+          return null;
         // The statement takes the span of the whole match rather than the invocation's own span.
         int? startOffset = new int?(matches.StartOffset);
         int? endOffset = new int?(matches.EndOffset);
-        return (IAstNode) new ExpressionStatement()
+        return new ExpressionStatement()
         {
           StartOffset = startOffset,
           EndOffset = endOffset,
-          Expression = ((Expression) invocation)
+          Expression = invocation
         };
       }
 		}
@@ -550,7 +550,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
           AttributeArgument charSetArgument = this.charSetNode.CreateNode(matches) as AttributeArgument;
           if (charSetArgument != null)
           {
-            AttributeSection attributeSection = ((IEnumerable<AttributeSection>) methodDeclaration.AttributeSections).FirstOrDefault<AttributeSection>();
+            AttributeSection attributeSection = methodDeclaration.AttributeSections.FirstOrDefault<AttributeSection>();
             if (attributeSection != null)
             {
               var attribute = attributeSection.Attributes.FirstOrDefault();
@@ -559,7 +559,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
             }
           }
         }
-        return (IAstNode) methodDeclaration;
+        return methodDeclaration;
       }
 		}
 
@@ -609,7 +609,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
         // Widens the start to the whole match so the If statement includes its leading tokens.
         if (node != null && matches != null)
           node.StartOffset = new int?(matches.StartOffset);
-        return (IAstNode) node;
+        return node;
       }
 
 			ITreeConstructionNode ifStatementNode;
@@ -632,20 +632,20 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
       /// </summary>
       public override IAstNode CreateNode(IAstNodeMatchCollection matches)
       {
-        JoinQueryOperator joinNode = (JoinQueryOperator) null;
+        JoinQueryOperator joinNode = null;
         if (matches != null && this.Children.First<ITreeConstructionNode>().CreateNode(matches) is JoinQueryOperator joinQueryOperator)
         {
           joinNode = joinQueryOperator;
-          IAstNodeMatch astNodeMatch = ((IEnumerable<IAstNodeMatch>) matches).LastOrDefault<IAstNodeMatch>((Func<IAstNodeMatch, bool>) (m => m.Label == "conditions"));
+          IAstNodeMatch astNodeMatch = matches.LastOrDefault<IAstNodeMatch>(m => m.Label == "conditions");
           if (astNodeMatch != null)
           {
             InitializerExpression leftInitializer = new InitializerExpression();
             InitializerExpression rightInitializer = new InitializerExpression();
-            joinNode.LeftKeyExpression = (Expression) new ObjectCreationExpression()
+            joinNode.LeftKeyExpression = new ObjectCreationExpression()
             {
               Initializer = leftInitializer
             };
-            joinNode.RightKeyExpression = (Expression) new ObjectCreationExpression()
+            joinNode.RightKeyExpression = new ObjectCreationExpression()
             {
               Initializer = rightInitializer
             };
@@ -697,7 +697,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implement
         // declarator merge logic.
         if (node != null)
           VBGrammar.VariableDeclaratorTreeConstructionNode.Merge(node, null, this.modifierNode.CreateNode(matches) as ObjectCreationExpression);
-        return (IAstNode) node;
+        return node;
       }
 		}
 
