@@ -1169,7 +1169,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     // Without any target or containing node, an empty target is still recorded at the caret, so
     // that the context has a position to resolve against.
     if (context.TargetExpression == null && context.ContainingAstNode == null)
-      this.SetTargetExpression(context, (Expression) null, new TextSnapshotOffset(reader.Snapshot, (int) snapshotOffset));
+      this.SetTargetExpression(context, null, new TextSnapshotOffset(reader.Snapshot, (int) snapshotOffset));
     if (context.Kind == DotNetContextKind.SelfAndSiblings || context.Kind == DotNetContextKind.NullConditionalSelfAndSiblings)
       this.UpdateLocation(context, reader);
     if (kind == DotNetContextKind.ContainingInvocation && context.TargetExpression != null)
