@@ -759,11 +759,11 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Editors.Objects
 
         private void OnLocateVisionTarget()
         {
-            var temp = GetVisionTarget();
-            if (temp == null) return;
+            var visionTarget = GetVisionTarget();
+            if (visionTarget == null) return;
             // A null joint position is passed on purpose, so a Joints location keeps its joints.
             // Only Cartesian locations and frames take the located pose.
-            OnRecordPosition(temp, null);
+            OnRecordPosition(visionTarget, null);
         }
 
         //================================================================//
