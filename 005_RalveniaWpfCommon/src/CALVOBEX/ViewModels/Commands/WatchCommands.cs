@@ -28,8 +28,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
 
         protected override bool OnCanExecute()
         {
-            var any = this.monitoringManager.Items.Length != 0;
-            return any;
+            return this.monitoringManager.Items.Length != 0;
         }
 
         /// <summary>
@@ -127,16 +126,14 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
         protected override bool OnCanExecute()
         {
             var project = this.getSelectedProject();
-            var isProject = project != null;
-            if (isProject)
+            var isLiveProject = project != null;
+            if (isLiveProject)
             {
-                var isProjectFile = project.Source == ProjectSource.RemoteMemory;
-                isProject = isProjectFile;
+                isLiveProject = project.Source == ProjectSource.RemoteMemory;
             }
 
             var hasCommandParameter = this.CommandParameter != null;
-            var canExecute = isProject && hasCommandParameter;
-            return canExecute;
+            return isLiveProject && hasCommandParameter;
         }
 
         protected override void OnExecute()

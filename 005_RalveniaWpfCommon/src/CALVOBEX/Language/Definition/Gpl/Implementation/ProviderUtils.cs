@@ -23,8 +23,6 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
     /// <summary>Provides utility methods for standard parsing tools.</summary>
     internal static class ProviderUtils
     {
-        private const int EndOfFileTokenId = 11001;
-
         /// <summary>
         /// Type-member keyword definitions take priority. The plain keyword provider is used only
         /// when no member matches and the language service knows the token text.
@@ -55,8 +53,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
             // isBeforeKeyword is always true here, since the method returned earlier otherwise.
             if (isBeforeKeyword && keywordExists)
             {
-                var languageProvider = new GplKeywordContentProvider(languageService, highlightingStyleRegistry, snapshotReader.TokenText);
-                return languageProvider;
+                return new GplKeywordContentProvider(languageService, highlightingStyleRegistry, snapshotReader.TokenText);
             }
 
             return null;
@@ -82,12 +79,11 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
             }
 
             // Only reached when inspectPreviousTokens is true. The loop walks backwards until a
-            // keyword token is found, or it stops at the snapshot start or at a token with id
-            // EndOfFileTokenId.
+            // keyword token is found, or it stops at the snapshot start or at a line terminator.
             while (!isBeforeKeyword)
             {
                 snapshotReader.GoToPreviousToken();
-                if (snapshotReader == null || snapshotReader.Token.Id == EndOfFileTokenId || snapshotReader.IsAtSnapshotStart)
+                if (snapshotReader == null || snapshotReader.Token.Id == VBTokenId.LineTerminator || snapshotReader.IsAtSnapshotStart)
                 {
                     break;
                 }
@@ -151,8 +147,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
             }
 
             var variable = new VariableDefinition(typeDefinition, simpleName.Text, typeMemberDefinition, simpleName, false, false);
-            var variableResult = new VariableResolverResult(variable);
-            return variableResult;
+            return new VariableResolverResult(variable);
         }
 
         public static ITypeMemberResolverResult GetTypeMemberResolverResult(this IDotNetContext context)
@@ -176,8 +171,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
                 name = simpleName.Text,
                 sourceFileLocation = new SourceFileLocation(simpleName.Parent.GetSourceLocation().Key, new TextRange(simpleName.Parent.StartOffset.Value, simpleName.Parent.EndOffset.Value), simpleName.Parent.GetSourceLocation().NavigationOffset)
             };
-            var fieldResult = new TypeMemberResolverResult(field);
-            return fieldResult;
+            return new TypeMemberResolverResult(field);
         }
 
         /// <summary>
@@ -259,8 +253,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
                 return null;
             }
 
-            var languageProvider = new GplVariableContentProvider(highlightingStyleRegistry, context.ProjectAssembly, variableInfo, true);
-            return languageProvider;
+            return new GplVariableContentProvider(highlightingStyleRegistry, context.ProjectAssembly, variableInfo, true);
            
         }
 
@@ -272,8 +265,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
                 return null;
             }
 
-            var contentProvider = new GplParameterContentProvider(highlightingStyleRegistry, context.ProjectAssembly, parameterInfo, true);
-            return contentProvider;
+            return new GplParameterContentProvider(highlightingStyleRegistry, context.ProjectAssembly, parameterInfo, true);
 
         }
 
@@ -327,8 +319,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Definition.Gpl.Implementation
             var typeRange = new TextRange(simpleName.StartOffset.Value, simpleName.EndOffset.Value);
             parameter.sourceFileLocation = new SourceFileLocation(typeMemberDefinition.SourceFileLocation.Key, typeRange, typeRange.StartOffset);
 
-            var parameterInfo = new ParameterResolverResult(parameter);
-            return parameterInfo;
+            return new ParameterResolverResult(parameter);
         }
 
 

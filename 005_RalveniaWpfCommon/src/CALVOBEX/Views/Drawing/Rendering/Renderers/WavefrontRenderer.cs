@@ -35,12 +35,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering.Renderers
             ModelVisual3D modelVisual3D = new ModelVisual3D();
             modelVisual3D.Transform = VisualizerUtils.CreateTransformGroup(location);
             Model3DGroup model = wavefrontFileManager.GetModel(wavefrontVisualObject.Data);
-            ModelVisual3D modelVisual3D2 = new ModelVisual3D
+            ModelVisual3D offsetVisual = new ModelVisual3D
             {
                 Content = model.Clone(),
                 Transform = VisualizerUtils.CreateTransformGroup(drawingOffset)
             };
-            modelVisual3D.Children.Add(modelVisual3D2);
+            modelVisual3D.Children.Add(offsetVisual);
             IndexGeometryModelForSelection(modelVisual3D);
             // Sizes the object's move and turn handles from the model bounds, measured in the
             // location frame including the drawing offset.
@@ -52,12 +52,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Views.Drawing.Rendering.Renderers
                 wavefrontVisualObject.TranslationXAxesLength = rect3D.SizeX + rect3D.X + 100.0;
                 wavefrontVisualObject.TranslationYAxesLength = rect3D.SizeY + rect3D.Y + 100.0;
                 wavefrontVisualObject.TranslationZAxesLength = rect3D.SizeZ + rect3D.Z + 100.0;
-                double[] source = new double[3] { rect3D.SizeX, rect3D.SizeY, rect3D.SizeZ };
+                double[] sides = new double[3] { rect3D.SizeX, rect3D.SizeY, rect3D.SizeZ };
                 // The turn ring's inner diameter is twice the largest box side, and its outer one
                 // is 50 more; a 300 wide model gives 600 and 650.
-                double num = 2.0 * source.Max((double d) => d);
-                wavefrontVisualObject.RotationAxisInnerDiameter = num;
-                wavefrontVisualObject.RotationAxisOuterDiameter = num + 50.0;
+                double innerDiameter = 2.0 * sides.Max((double d) => d);
+                wavefrontVisualObject.RotationAxisInnerDiameter = innerDiameter;
+                wavefrontVisualObject.RotationAxisOuterDiameter = innerDiameter + 50.0;
             }
             base.Visual = modelVisual3D;
         }

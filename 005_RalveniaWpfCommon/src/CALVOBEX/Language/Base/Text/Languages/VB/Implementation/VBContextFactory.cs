@@ -6,7 +6,6 @@ using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Implement
 using Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Reflection;
 using ActiproSoftware.Text;
 using ActiproSoftware.Text.Lexing;
-using ActiproSoftware.Text.Parsing.LLParser;
 using ActiproSoftware.Text.Utility;
 
 namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.VB.Implementation;
@@ -53,10 +52,10 @@ public class VBContextFactory : DotNetContextFactoryBase
         };
         targetExpression.Name = new SimpleName(keywordTypeName.Substring(index + 1));
 
-        return (Expression) targetExpression;
+        return targetExpression;
       }
     }
-    return (Expression) null;
+    return null;
   }
 
   /// <summary>
@@ -69,7 +68,7 @@ public class VBContextFactory : DotNetContextFactoryBase
   {
     int startOffset = reader.Offset;
     IToken token = reader.ReadTokenReverse();
-    int num = 0;
+    int keywordCount = 0;
     for (; token != null; token = reader.ReadTokenReverse())
     {
       // The distance limit applies only while no argument index has been set. Once a comma or the
@@ -78,7 +77,7 @@ public class VBContextFactory : DotNetContextFactoryBase
         return false;
       switch (token.Id)
       {
-        case 11003:
+        case VBTokenId.OpenParenthesis:
           context.ArgumentListSnapshotOffset = new TextSnapshotOffset?(new TextSnapshotOffset(reader.Snapshot, token.EndOffset));
           // If no comma was seen, the caret is in the first argument, which starts right after the
           // opening parenthesis.
@@ -87,12 +86,12 @@ public class VBContextFactory : DotNetContextFactoryBase
             context.ArgumentIndex = new int?(0);
             context.ArgumentSnapshotOffset = context.ArgumentListSnapshotOffset;
           }
-          reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+          reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
           token = reader.Token;
           // Handles a call whose target is itself a parenthesised list, such as a generic "Of"
           // list or a chained call like f(x)(y). The walk steps back over that list to reach the
           // real callee token.
-          if (token != null && token.Id == 11004)
+          if (token != null && token.Id == VBTokenId.CloseParenthesis)
           {
             if (!VBContextFactory.ScanBackwardOverArgumentList(reader, true))
               return false;
@@ -101,26 +100,26 @@ public class VBContextFactory : DotNetContextFactoryBase
           // Only these token kinds, or a native type keyword, count as a callee. Anything else
           // means the parenthesis was grouping or belongs to a construct that is not an
           // invocation.
-          return token != null && (token.Id == 11028 || token.Id == 11029 || token.Id == 11033 || token.Id == 11142 || VBHelper.IsNativeType(token.Id));
+          return token != null && (token.Id == VBTokenId.StringDoubleQuoted || token.Id == VBTokenId.InterpolatedStringDoubleQuoted || token.Id == VBTokenId.Identifier || token.Id == 11142 || VBHelper.IsNativeType(token.Id));
         // Closing brackets found on the way back belong to nested expressions. The walk jumps to
         // their matching opener so that commas inside them do not change the argument index. An
         // unmatched bracket aborts the search.
-        case 11004:
-          if (!reader.GoToPreviousMatchingTokenById(11004, 11003))
+        case VBTokenId.CloseParenthesis:
+          if (!reader.GoToPreviousMatchingTokenById(VBTokenId.CloseParenthesis, VBTokenId.OpenParenthesis))
             return false;
           break;
-        case 11006:
-          if (!reader.GoToPreviousMatchingTokenById(11006, 11005))
+        case VBTokenId.CloseCurlyBrace:
+          if (!reader.GoToPreviousMatchingTokenById(VBTokenId.CloseCurlyBrace, VBTokenId.OpenCurlyBrace))
             return false;
           break;
-        case 11008:
-          if (!reader.GoToPreviousMatchingTokenById(11008, 11007))
+        case VBTokenId.XmlEmbeddedExpressionEndDelimiter:
+          if (!reader.GoToPreviousMatchingTokenById(VBTokenId.XmlEmbeddedExpressionEndDelimiter, VBTokenId.XmlEmbeddedExpressionStartDelimiter))
             return false;
           break;
         // The first comma found is the one nearest the caret, so the current argument starts after
         // it. Each further comma adds one to the index. The first comma sets the index to 1
         // because the caret lies after at least one argument.
-        case 11009:
+        case VBTokenId.Comma:
           if (context.ArgumentIndex.HasValue)
           {
             context.ArgumentIndex = context.ArgumentIndex + 1;
@@ -134,7 +133,7 @@ public class VBContextFactory : DotNetContextFactoryBase
             break;
           // Exactly one keyword that is not otherwise allowed is tolerated. A second one is taken
           // to mean the walk has left the argument list and reached a statement keyword.
-          if (VBTokenId.IsKeywordClassificationType(token.Id) && ++num <= 1)
+          if (VBTokenId.IsKeywordClassificationType(token.Id) && ++keywordCount <= 1)
             break;
           return false;
       }
@@ -153,30 +152,30 @@ public class VBContextFactory : DotNetContextFactoryBase
     out int endOffset)
   {
     endOffset = reader.Offset;
-    reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+    reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
     IToken token = reader.Token;
     // Skips one line-continuation token so that a member access split over lines still finds its
     // dot.
     if (token != null && token.Id == 11001)
     {
-      reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+      reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
       token = reader.Token;
     }
     // Without a dot directly before the caret there is no owner at all.
-    if (token == null || token.Id != 11010)
-      return (IToken) null;
+    if (token == null || token.Id != VBTokenId.Dot)
+      return null;
     IToken ownerToken = token;
     endOffset = token.StartOffset;
-    reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+    reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
     token = reader.Token;
     if (token != null)
     {
       switch (token.Id)
       {
-        case 11003:
-        case 11005:
-        case 11007:
-        case 11009:
+        case VBTokenId.OpenParenthesis:
+        case VBTokenId.OpenCurlyBrace:
+        case VBTokenId.XmlEmbeddedExpressionStartDelimiter:
+        case VBTokenId.Comma:
         case 11011:
         case 11066:
         case 11067:
@@ -197,12 +196,12 @@ public class VBContextFactory : DotNetContextFactoryBase
         case 11001:
           // A dot at the start of a continued line belongs to a With target, unless the line
           // before ends in a token that continues the expression.
-          return reader.PeekTokenReverse()?.Id == 11002 ? (IToken) null : ownerToken;
+          return reader.PeekTokenReverse()?.Id == 11002 ? null : ownerToken;
         // "?." is recognised by stepping back over the question mark. A plain sibling lookup then
         // becomes a null-conditional one.
-        case 11014:
+        case VBTokenId.QuestionMark:
           endOffset = token.StartOffset;
-          reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+          reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
           token = reader.Token;
           if (context.Kind == DotNetContextKind.SelfAndSiblings)
             context.Kind = DotNetContextKind.NullConditionalSelfAndSiblings;
@@ -215,36 +214,36 @@ public class VBContextFactory : DotNetContextFactoryBase
     }
     // Steps back over each trailing parenthesised list so that calls and indexers such as a(1)(2).
     // still resolve to their head token.
-    while (token != null && token.Id == 11004)
+    while (token != null && token.Id == VBTokenId.CloseParenthesis)
     {
       if (!VBContextFactory.ScanBackwardOverArgumentList(reader, false))
-        return (IToken) null;
+        return null;
       IToken openToken = reader.Token;
-      reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+      reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
       token = reader.Token;
       // Only a round-parenthesis list can be a leading parenthesised expression. For any other
       // kind of list the loop keeps walking back.
-      if (openToken.Id != 11003)
+      if (openToken.Id != VBTokenId.OpenParenthesis)
         continue;
-      bool flag = false;
+      bool opensExpression = false;
       switch (token.Id)
       {
         case 11001:
-        case 11003:
-        case 11005:
-        case 11007:
-        case 11009:
+        case VBTokenId.OpenParenthesis:
+        case VBTokenId.OpenCurlyBrace:
+        case VBTokenId.XmlEmbeddedExpressionStartDelimiter:
+        case VBTokenId.Comma:
         case 11012:
-          flag = true;
+          opensExpression = true;
           break;
         default:
           if (token.Id >= 11230 && token.Id <= 11253)
-            flag = true;
+            opensExpression = true;
           break;
       }
       // When the parenthesis opens at the start of an expression, it is a parenthesised owner such
       // as (x).Member, so the opening parenthesis itself becomes the owner.
-      if (flag)
+      if (opensExpression)
         return openToken;
     }
     return token;
@@ -258,8 +257,8 @@ public class VBContextFactory : DotNetContextFactoryBase
   {
     switch (tokenId)
     {
-      case 11005:
-      case 11007:
+      case VBTokenId.OpenCurlyBrace:
+      case VBTokenId.XmlEmbeddedExpressionStartDelimiter:
       case 11019:
       case 11020:
       case 11021:
@@ -315,7 +314,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     if (token != null)
     {
       int id = token.Id;
-      if (id == 11017 || id == 11018 || VBHelper.IsWhitespace(token.Id))
+      if (id == VBTokenId.SingleLineComment || id == VBTokenId.Remark || VBHelper.IsWhitespace(token.Id))
         return false;
     }
     return true;
@@ -348,10 +347,10 @@ public class VBContextFactory : DotNetContextFactoryBase
 
       expression.IsBaseReference = true;
       expression.EndOffset = new int?(text.Length);
-      return (Expression) expression;
+      return expression;
     }
     IDotNetParseData expressionData = VBParser.ParseExpression(text);
-    return expressionData != null && ((ILLParseData) expressionData).Ast is Expression ast && ast.EndOffset == text.Length ? ast : (Expression) null;
+    return expressionData != null && expressionData.Ast is Expression ast && ast.EndOffset == text.Length ? ast : null;
   }
 
   /// <summary>
@@ -363,40 +362,40 @@ public class VBContextFactory : DotNetContextFactoryBase
   private static bool ScanBackwardOverArgumentList(ITextSnapshotReader reader, bool advancePastOpen)
   {
     IToken token = reader.Token;
-    int num1 = 0;
-    int num2 = 0;
-    reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+    int curlyDepth = 0;
+    int parenthesisDepth = 0;
+    reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
     token = reader.Token;
     for (int index = 0; token != null; token = reader.Token)
     {
       switch (token.Id)
       {
-        case 11003:
+        case VBTokenId.OpenParenthesis:
           // The counter starts at zero because the starting closing parenthesis is not counted.
           // The opener that takes the count below zero is the matching one.
-          if (--num2 < 0)
+          if (--parenthesisDepth < 0)
           {
             if (advancePastOpen)
-              reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+              reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
             return true;
           }
           break;
-        case 11004:
-          ++num2;
+        case VBTokenId.CloseParenthesis:
+          ++parenthesisDepth;
           break;
-        case 11005:
-          if (--num1 < 0)
+        case VBTokenId.OpenCurlyBrace:
+          if (--curlyDepth < 0)
             return false;
           break;
-        case 11006:
-          ++num1;
+        case VBTokenId.CloseCurlyBrace:
+          ++curlyDepth;
           break;
       }
       if (reader.IsAtSnapshotStart)
         break;
       if (++index > MaxArgumentListTokensToScan)
         return false;
-      reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+      reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
     }
     return false;
   }
@@ -410,37 +409,37 @@ public class VBContextFactory : DotNetContextFactoryBase
   private static bool ScanForwardOverArgumentList(ITextSnapshotReader reader)
   {
     IToken token = reader.Token;
-    int num1 = 0;
-    int num2 = 0;
+    int curlyDepth = 0;
+    int parenthesisDepth = 0;
     int offset = token.EndOffset;
-    reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+    reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
     token = reader.Token;
     for (int index = 0; token != null && !reader.IsAtSnapshotEnd; token = reader.Token)
     {
       switch (token.Id)
       {
-        case 11003:
-          ++num2;
+        case VBTokenId.OpenParenthesis:
+          ++parenthesisDepth;
           break;
-        case 11004:
-          if (--num2 < 0)
+        case VBTokenId.CloseParenthesis:
+          if (--parenthesisDepth < 0)
           {
-            reader.GoToNextToken((Predicate<IToken>) (t => !VBContextFactory.IsWhitespaceToken(t)));
+            reader.GoToNextToken(t => !VBContextFactory.IsWhitespaceToken(t));
             return true;
           }
           break;
-        case 11005:
-          ++num1;
+        case VBTokenId.OpenCurlyBrace:
+          ++curlyDepth;
           break;
-        case 11006:
-          if (--num1 < 0)
+        case VBTokenId.CloseCurlyBrace:
+          if (--curlyDepth < 0)
           {
             reader.Offset = offset;
             return false;
           }
           break;
-        case 11009:
-          if (num2 == 0)
+        case VBTokenId.Comma:
+          if (parenthesisDepth == 0)
           {
             offset = token.EndOffset;
             break;
@@ -448,14 +447,14 @@ public class VBContextFactory : DotNetContextFactoryBase
           break;
         // At top level this token stops the scan as a failure, like a disallowed token.
         case 11109:
-          if (num2 == 0)
+          if (parenthesisDepth == 0)
           {
             reader.Offset = offset;
             return false;
           }
           break;
         default:
-          if (num2 == 0 && !VBContextFactory.IsTokenAllowedInInvocation(token.Id))
+          if (parenthesisDepth == 0 && !VBContextFactory.IsTokenAllowedInInvocation(token.Id))
           {
             reader.Offset = offset;
             return false;
@@ -463,7 +462,7 @@ public class VBContextFactory : DotNetContextFactoryBase
           break;
       }
       if (++index <= MaxArgumentListTokensToScan)
-        reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+        reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
       else
         break;
     }
@@ -479,37 +478,37 @@ public class VBContextFactory : DotNetContextFactoryBase
   private static bool ScanForwardOverTypeArgumentList(ITextSnapshotReader reader)
   {
     IToken token = reader.Token;
-    int num1 = 0;
-    reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+    int parenthesisDepth = 0;
+    reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
     token = reader.Token;
-    int num2 = 0;
+    int tokenCount = 0;
     while (token != null && !reader.IsAtSnapshotEnd)
     {
       switch (token.Id)
       {
-        case 11003:
-          ++num1;
+        case VBTokenId.OpenParenthesis:
+          ++parenthesisDepth;
           break;
-        case 11004:
-          if (--num1 < 0)
+        case VBTokenId.CloseParenthesis:
+          if (--parenthesisDepth < 0)
           {
-            reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+            reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
             return true;
           }
           break;
-        case 11009:
-        case 11010:
-        case 11014:
-        case 11033:
+        case VBTokenId.Comma:
+        case VBTokenId.Dot:
+        case VBTokenId.QuestionMark:
+        case VBTokenId.Identifier:
           break;
         default:
           if (!VBHelper.IsNativeType(token.Id))
             return false;
           break;
       }
-      if (++num2 > MaxArgumentListTokensToScan)
+      if (++tokenCount > MaxArgumentListTokensToScan)
         return false;
-      reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+      reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
       token = reader.Token;
     }
     return false;
@@ -526,12 +525,12 @@ public class VBContextFactory : DotNetContextFactoryBase
     ITextSnapshotReader reader,
     IToken token)
   {
-    bool flag = false;
-    if (token.Id == 11033)
-      flag = true;
+    bool replaceWholeToken = false;
+    if (token.Id == VBTokenId.Identifier)
+      replaceWholeToken = true;
     else if (VBTokenId.IsKeywordClassificationType(token.Id) || VBTokenId.IsNumberClassificationType(token.Id))
-      flag = true;
-    context.InitializationSnapshotRange = new TextSnapshotRange?(new TextSnapshotRange(reader.Snapshot, flag ? token.TextRange : new TextRange(reader.Offset)));
+      replaceWholeToken = true;
+    context.InitializationSnapshotRange = new TextSnapshotRange?(new TextSnapshotRange(reader.Snapshot, replaceWholeToken ? token.TextRange : new TextRange(reader.Offset)));
     context.TargetSnapshotOffset = new TextSnapshotOffset?(new TextSnapshotOffset(reader.Snapshot, context.InitializationSnapshotRange.Value.StartOffset));
     if (!(reader.Snapshot.Document is ICodeDocument document) || !(document.ParseData is IDotNetParseData parseData))
       return;
@@ -576,7 +575,7 @@ public class VBContextFactory : DotNetContextFactoryBase
       case 11253:
         // One operator-like token directly inside an attribute node means an attribute argument,
         // not a general expression.
-        if (token.Id == 11237 && context.Location == null && context.ContainingAstNode != null && context.ContainingAstNode.Id == 10012)
+        if (token.Id == 11237 && context.Location == null && context.ContainingAstNode != null && context.ContainingAstNode.Id == DotNetAstNodeId.AttributeSection)
         {
           context.Location = VBContextLocations.Attribute;
           break;
@@ -606,7 +605,7 @@ public class VBContextFactory : DotNetContextFactoryBase
       case 11153:
         if (context.SnapshotOffset.Offset > token.EndOffset)
         {
-          bool flag2 = false;
+          bool nothingFollows = false;
           // Looks for the next non-whitespace token after the keyword. If that token is a line
           // continuation, no expression follows on this line, so the location is left as it is.
           while (token != null && token.EndOffset < context.SnapshotOffset.Offset)
@@ -615,13 +614,13 @@ public class VBContextFactory : DotNetContextFactoryBase
             token = reader.ReadToken();
             if (token == null)
               break;
-            if (token.Id != 11000)
+            if (token.Id != VBTokenId.Whitespace)
             {
-              flag2 = token.Id == 11001;
+              nothingFollows = token.Id == 11001;
               break;
             }
           }
-          if (!flag2)
+          if (!nothingFollows)
             context.Location = VBContextLocations.ExpressionStart;
         }
         break;
@@ -634,11 +633,11 @@ public class VBContextFactory : DotNetContextFactoryBase
         {
           // This keyword takes a select-style list, and the others take an expression. Either is
           // ignored when preceded by the same keyword whose top-level use ends argument scans.
-          bool flag3 = token.Id == 11183;
-          reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+          bool isSelect = token.Id == 11183;
+          reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
           token = reader.Token;
           if (token == null || token.Id != 11109)
-            context.Location = flag3 ? VBContextLocations.Select : VBContextLocations.ExpressionStart;
+            context.Location = isSelect ? VBContextLocations.Select : VBContextLocations.ExpressionStart;
         }
         break;
       case 11068:
@@ -647,7 +646,7 @@ public class VBContextFactory : DotNetContextFactoryBase
       case 11074:
         if (context.SnapshotOffset.Offset > token.EndOffset)
         {
-          reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+          reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
           token = reader.Token;
           if (token != null && token.Id == 11183)
             context.Location = VBContextLocations.ExpressionStart;
@@ -660,7 +659,7 @@ public class VBContextFactory : DotNetContextFactoryBase
           context.Location = VBContextLocations.ObjectCreationExpressionType;
         break;
       case 11001:
-        reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+        reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
         token = reader.Token;
         if (token != null)
         {
@@ -700,8 +699,8 @@ public class VBContextFactory : DotNetContextFactoryBase
           }
         }
         break;
-      case 11003:
-        reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+      case VBTokenId.OpenParenthesis:
+        reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
         token = reader.Token;
         if (token != null)
         {
@@ -731,10 +730,10 @@ public class VBContextFactory : DotNetContextFactoryBase
         }
         break;
       case 11238:
-        reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+        reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
         token = reader.Token;
-        if (token != null && token.Id == 11033)
-          reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+        if (token != null && token.Id == VBTokenId.Identifier)
+          reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
         context.Location = VBContextLocations.ExpressionStart;
         break;
       default:
@@ -743,17 +742,17 @@ public class VBContextFactory : DotNetContextFactoryBase
           int id = context.ContainingAstNode.Id;
           switch (id)
           {
-            case 10012:
+            case DotNetAstNodeId.AttributeSection:
               context.Location = VBContextLocations.Attribute;
               break;
-            case 10061:
+            case DotNetAstNodeId.InitializerExpression:
               // Inside an object initializer of a non-array creation, the containing node moves up
               // to the creation expression. A member-name location applies only right after the
               // opening brace or a comma.
               if (!(context.ContainingAstNode.Parent is ObjectCreationExpression parent) || token == null || parent.Type == null || parent.Type.ArrayRankSpecifiers?.Count != 0)
                 break;
               context.ContainingAstNode = parent;
-              if (token.Id != 11005 && token.Id != 11009)
+              if (token.Id != VBTokenId.OpenCurlyBrace && token.Id != VBTokenId.Comma)
                 break;
               context.Location = VBContextLocations.ObjectCreationExpressionMemberName;
               break;
@@ -776,7 +775,7 @@ public class VBContextFactory : DotNetContextFactoryBase
     IToken token = reader.Token;
     if (token == null)
       return;
-    bool flag = false;
+    bool usesPreviousToken = false;
     if (reader.IsAtTokenStart && !VBContextFactory.IsTokenContextuallySignificant(token.Id))
     {
       IToken idToken = reader.PeekTokenReverse();
@@ -786,7 +785,7 @@ public class VBContextFactory : DotNetContextFactoryBase
         // Moving back one character makes later reads treat the reader as inside the previous
         // token, so that offsets stay consistent with the swapped token.
         reader.ReadCharacterReverse();
-        flag = true;
+        usesPreviousToken = true;
       }
     }
     switch (token.LexicalStateId)
@@ -796,20 +795,20 @@ public class VBContextFactory : DotNetContextFactoryBase
         {
           case -1:
           case 11001:
-            if (!flag)
+            if (!usesPreviousToken)
             {
               IToken idToken = reader.PeekTokenReverse();
               // At a line end the caret may be just past a comment that ends the line. That still
               // counts as inside the comment.
-              if (idToken != null && (idToken.Id == 11017 || idToken.Id == 11018))
+              if (idToken != null && (idToken.Id == VBTokenId.SingleLineComment || idToken.Id == VBTokenId.Remark))
               {
                 context.Location = VBContextLocations.Comment;
                 return;
               }
             }
             break;
-          case 11017:
-          case 11018:
+          case VBTokenId.SingleLineComment:
+          case VBTokenId.Remark:
             // At the first character of a comment, string or character literal, the caret is still
             // before it, so these locations apply only strictly inside.
             if (!reader.IsAtTokenStart)
@@ -826,8 +825,8 @@ public class VBContextFactory : DotNetContextFactoryBase
               return;
             }
             break;
-          case 11028:
-          case 11029:
+          case VBTokenId.StringDoubleQuoted:
+          case VBTokenId.InterpolatedStringDoubleQuoted:
             if (!reader.IsAtTokenStart)
             {
               context.Location = VBContextLocations.LiteralString;
@@ -847,9 +846,9 @@ public class VBContextFactory : DotNetContextFactoryBase
     // For sibling lookups, a caret placed immediately after an identifier, keyword, native type or
     // literal takes that token as the target, even when the token under the caret is a dot, space
     // or other non-subject.
-    if ((context.Kind == DotNetContextKind.SelfAndSiblings || context.Kind == DotNetContextKind.NullConditionalSelfAndSiblings) && reader.IsAtTokenStart && !flag)
+    if ((context.Kind == DotNetContextKind.SelfAndSiblings || context.Kind == DotNetContextKind.NullConditionalSelfAndSiblings) && reader.IsAtTokenStart && !usesPreviousToken)
     {
-      bool lookBehind = token.Id == 11001 || token.Id == 11017 || token.Id == 11018 || token.Id == 11019 || token.Id == 11032 || !VBContextFactory.IsTokenContextuallySignificant(token.Id) || VBHelper.IsLiteral(token.Id);
+      bool lookBehind = token.Id == 11001 || token.Id == VBTokenId.SingleLineComment || token.Id == VBTokenId.Remark || token.Id == 11019 || token.Id == 11032 || !VBContextFactory.IsTokenContextuallySignificant(token.Id) || VBHelper.IsLiteral(token.Id);
       if (lookBehind)
       {
         IToken idToken = reader.PeekTokenReverse();
@@ -857,7 +856,7 @@ public class VBContextFactory : DotNetContextFactoryBase
         {
           switch (idToken.Id)
           {
-            case 11033:
+            case VBTokenId.Identifier:
             case 11142:
               token = idToken;
               reader.ReadCharacterReverse();
@@ -884,25 +883,25 @@ public class VBContextFactory : DotNetContextFactoryBase
     {
       switch (token.Id)
       {
-        case 11010:
+        case VBTokenId.Dot:
           // A leading dot with no owner is a With-block access. An empty With target at the dot
           // stands for the implicit object.
           if (context.Kind != DotNetContextKind.SelfAndSiblings)
             break;
-          this.SetTargetExpression(context, (Expression) new WithTargetExpression()
+          this.SetTargetExpression(context, new WithTargetExpression()
           {
             StartOffset = new int?(offset),
             EndOffset = new int?(offset)
           }, new TextSnapshotOffset(reader.Snapshot, token.StartOffset));
           break;
         case 11213:
-          this.SetTargetExpression(context, (Expression) new WithTargetExpression()
+          this.SetTargetExpression(context, new WithTargetExpression()
           {
             StartOffset = new int?(offset),
             EndOffset = new int?(offset)
           }, new TextSnapshotOffset(reader.Snapshot, token.EndOffset));
           break;
-        case 11033:
+        case VBTokenId.Identifier:
           this.UpdateTargetExpressionForIdentifier(context, reader, offset, scanForFullContext);
           break;
         case 11054:
@@ -938,7 +937,7 @@ public class VBContextFactory : DotNetContextFactoryBase
           context.ContainingAstNode = declaratorExpression;
           context.Location = VBContextLocations.ImplicitLocalVariableType;
           break;
-        case 11003:
+        case VBTokenId.OpenParenthesis:
           if (context.Kind != DotNetContextKind.SelfAndSiblings && context.Kind != DotNetContextKind.NullConditionalSelfAndSiblings)
             break;
           this.SetTargetExpression(context, VBContextFactory.ParseExpression(reader.Snapshot.GetSubstring(new TextRange(token.StartOffset, offset))), new TextSnapshotOffset(reader.Snapshot, token.StartOffset));
@@ -975,75 +974,75 @@ public class VBContextFactory : DotNetContextFactoryBase
     if (idToken == null)
       return;
     TextRange textRange = idToken.TextRange;
-    int startOffset1 = idToken.StartOffset;
-    reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
+    int expressionStartOffset = idToken.StartOffset;
+    reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
     IToken token = reader.Token;
-    bool flag = false;
-    int? nullable1 = new int?();
+    bool includesCall = false;
+    int? argumentListOffset = new int?();
     string scanForwardEditText = string.Empty;
     // Only with scanForFullContext is a following call included. The parenthesis offset is kept so
     // that a failed parse can be retried with "()".
-    if (token != null && scanForFullContext && token.Id == 11003)
+    if (token != null && scanForFullContext && token.Id == VBTokenId.OpenParenthesis)
     {
-      int startOffset2 = token.StartOffset;
-      reader.GoToNextToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
-      reader.Offset = startOffset2;
-      nullable1 = new int?(startOffset2);
+      int parenthesisOffset = token.StartOffset;
+      reader.GoToNextToken(t => VBContextFactory.IsSignificantToken(t));
+      reader.Offset = parenthesisOffset;
+      argumentListOffset = new int?(parenthesisOffset);
       if (!VBContextFactory.ScanForwardOverArgumentList(reader))
         scanForwardEditText = "()";
       expressionEndOffset = Math.Max(expressionEndOffset, reader.Offset);
-      flag = true;
+      includesCall = true;
     }
     reader.Offset = textRange.StartOffset;
     while (!reader.IsAtSnapshotStart)
     {
-      reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
-      IToken token1 = reader.Token;
-      if (token1 == null)
+      reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
+      IToken chainToken = reader.Token;
+      if (chainToken == null)
         break;
-      switch (token1.Id)
+      switch (chainToken.Id)
       {
         case 11001:
-          reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
-          token1 = reader.Token;
+          reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
+          chainToken = reader.Token;
           break;
         case 11152:
           // When a call was included, a preceding New keyword belongs to the expression, so that
           // the creation parses as a whole.
-          if (flag)
-            startOffset1 = token1.StartOffset;
+          if (includesCall)
+            expressionStartOffset = chainToken.StartOffset;
           break;
       }
-      // The chain ends at the first token that is not a dot. Everything from startOffset1 on forms
-      // the expression.
-      if (token1 == null || token1.Id != 11010)
+      // The chain ends at the first token that is not a dot. Everything from expressionStartOffset
+      // on forms the expression.
+      if (chainToken == null || chainToken.Id != VBTokenId.Dot)
         break;
-      startOffset1 = token1.StartOffset;
-      reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
-      token1 = reader.Token;
-      if (token1 != null && token1.Id == 11014)
+      expressionStartOffset = chainToken.StartOffset;
+      reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
+      chainToken = reader.Token;
+      if (chainToken != null && chainToken.Id == VBTokenId.QuestionMark)
       {
-        reader.GoToPreviousToken((Predicate<IToken>) (t => VBContextFactory.IsSignificantToken(t)));
-        token1 = reader.Token;
+        reader.GoToPreviousToken(t => VBContextFactory.IsSignificantToken(t));
+        chainToken = reader.Token;
       }
-      if (token1 == null)
+      if (chainToken == null)
         break;
-      if (token1.Id != 11033)
+      if (chainToken.Id != VBTokenId.Identifier)
       {
-        while (token1.Id == 11004)
+        while (chainToken.Id == VBTokenId.CloseParenthesis)
         {
           if (!VBContextFactory.ScanBackwardOverArgumentList(reader, true))
             break;
-          token1 = reader.Token;
-          if (token1 == null)
+          chainToken = reader.Token;
+          if (chainToken == null)
             break;
-          switch (token1.Id)
+          switch (chainToken.Id)
           {
             case 11001:
-            case 11003:
-            case 11005:
-            case 11007:
-            case 11009:
+            case VBTokenId.OpenParenthesis:
+            case VBTokenId.OpenCurlyBrace:
+            case VBTokenId.XmlEmbeddedExpressionStartDelimiter:
+            case VBTokenId.Comma:
             case 11012:
             case 11230:
             case 11231:
@@ -1071,10 +1070,10 @@ public class VBContextFactory : DotNetContextFactoryBase
             case 11253:
               // These tokens before a parenthesised list mean the list is itself a parenthesised
               // expression at the start of the chain, so the chain starts just after that token.
-              startOffset1 = token1.EndOffset;
+              expressionStartOffset = chainToken.EndOffset;
               break;
-            case 11028:
-            case 11029:
+            case VBTokenId.StringDoubleQuoted:
+            case VBTokenId.InterpolatedStringDoubleQuoted:
             case 11054:
             case 11076:
             case 11077:
@@ -1094,29 +1093,29 @@ public class VBContextFactory : DotNetContextFactoryBase
             case 11226:
             case 11228:
             case 11229:
-              startOffset1 = token1.StartOffset;
+              expressionStartOffset = chainToken.StartOffset;
               break;
-            case 11033:
-              startOffset1 = token1.StartOffset;
-              flag = true;
+            case VBTokenId.Identifier:
+              expressionStartOffset = chainToken.StartOffset;
+              includesCall = true;
               break;
           }
         }
-        if (token1 == null)
+        if (chainToken == null)
           break;
-        if (token1.Id == 11033)
+        if (chainToken.Id == VBTokenId.Identifier)
         {
-          startOffset1 = token1.StartOffset;
+          expressionStartOffset = chainToken.StartOffset;
           continue;
         }
-        if (token1.Id == 11142 || VBHelper.IsNativeType(token1.Id) || VBHelper.IsLiteral(token1.Id))
-          startOffset1 = token1.StartOffset;
+        if (chainToken.Id == 11142 || VBHelper.IsNativeType(chainToken.Id) || VBHelper.IsLiteral(chainToken.Id))
+          expressionStartOffset = chainToken.StartOffset;
         break;
       }
-      startOffset1 = token1.StartOffset;
+      expressionStartOffset = chainToken.StartOffset;
     }
-    string s = reader.Snapshot.GetSubstring(new TextRange(startOffset1, expressionEndOffset)).Trim();
-    string editText = s;
+    string expressionText = reader.Snapshot.GetSubstring(new TextRange(expressionStartOffset, expressionEndOffset)).Trim();
+    string editText = expressionText;
     if (scanForwardEditText == "()")
     {
       if (editText.EndsWith(",", StringComparison.Ordinal))
@@ -1124,18 +1123,18 @@ public class VBContextFactory : DotNetContextFactoryBase
       else if (!editText.EndsWith(")", StringComparison.Ordinal))
         editText += ")";
     }
-    Expression expression1 = VBContextFactory.ParseExpression(editText);
+    Expression expression = VBContextFactory.ParseExpression(editText);
     // Fallback: cut the text back to the call's opening parenthesis and add "()". For example, a
     // failed "obj.M(x" is retried as "obj.M()".
-    if (expression1 == null && nullable1.HasValue && !string.IsNullOrEmpty(scanForwardEditText))
+    if (expression == null && argumentListOffset.HasValue && !string.IsNullOrEmpty(scanForwardEditText))
     {
-      s = s.Substring(0, Math.Max(0, nullable1.Value - startOffset1)) + scanForwardEditText;
-      expression1 = VBContextFactory.ParseExpression(s);
+      expressionText = expressionText.Substring(0, Math.Max(0, argumentListOffset.Value - expressionStartOffset)) + scanForwardEditText;
+      expression = VBContextFactory.ParseExpression(expressionText);
     }
-    this.SetTargetExpression(context, expression1, new TextSnapshotOffset(reader.Snapshot, startOffset1));
+    this.SetTargetExpression(context, expression, new TextSnapshotOffset(reader.Snapshot, expressionStartOffset));
     // An identifier chain that parses as an attribute application puts the caret in attribute
     // context.
-    if (!DotNetContextFactoryBase.IsAttributeInvocation(expression1))
+    if (!DotNetContextFactoryBase.IsAttributeInvocation(expression))
       return;
     context.Location = VBContextLocations.Attribute;
   }
@@ -1158,23 +1157,23 @@ public class VBContextFactory : DotNetContextFactoryBase
     bool scanForFullContext)
   {
     if (!(snapshotOffset.Snapshot.Document is ICodeDocument document) || !(snapshotOffset.Snapshot.GetReader(snapshotOffset.Offset) is ITextSnapshotReader reader))
-      return (IDotNetContext) null;
+      return null;
     DotNetContext context = new DotNetContext(snapshotOffset, kind);
     if (document.Language != null)
       context.ProjectAssembly = ((IServiceLocator) document.Language).GetService<IProjectAssembly>();
     // Argument positions are found first. Otherwise UpdateTargetExpression would move the reader
     // off the caret before the backward walk starts.
     if (kind == DotNetContextKind.ContainingInvocation && !VBContextFactory.FindContainingInvocation(context, reader))
-      return (IDotNetContext) context;
+      return context;
     this.UpdateTargetExpression(context, reader, scanForFullContext);
     // Without any target or containing node, an empty target is still recorded at the caret, so
     // that the context has a position to resolve against.
     if (context.TargetExpression == null && context.ContainingAstNode == null)
-      this.SetTargetExpression(context, (Expression) null, new TextSnapshotOffset(reader.Snapshot, (int) snapshotOffset));
+      this.SetTargetExpression(context, null, new TextSnapshotOffset(reader.Snapshot, (int) snapshotOffset));
     if (context.Kind == DotNetContextKind.SelfAndSiblings || context.Kind == DotNetContextKind.NullConditionalSelfAndSiblings)
       this.UpdateLocation(context, reader);
     if (kind == DotNetContextKind.ContainingInvocation && context.TargetExpression != null)
       DotNetContextFactoryBase.ValidateContainingInvocationByAst(context);
-    return (IDotNetContext) context;
+    return context;
   }
 }
