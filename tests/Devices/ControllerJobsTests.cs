@@ -101,17 +101,7 @@ namespace Ralvenia.Tests.Devices
         {
             using (var session = new ControllerSession(fixture))
             {
-                JogControlManager jog = session.Add(new JogControlManager(session.LanguageService, session.LogService,
-                    new JogControllerDriver(session.LanguageService, session.Controller), session.Controller));
-                ControllerSession.Wait(() => jog.AvailableRobots.Length == 1 && jog.JointPositions.Length == 1);
-
-                jog.EnablePower();
-                ControllerSession.Wait(() => jog.PowerStatus == PowerAutoExecStates.GPLReady);
-                jog.HomeRobot();
-                ControllerSession.Wait(() => jog.IsHomed);
-                jog.SetJointMode();
-                ControllerSession.Wait(() => jog.ActiveJogMode == JogMode.Joint);
-                jog.SelectedAxisIndex = 0;
+                JogControlManager jog = PoweredHomedJointJog(session);
                 double joint = jog.JointPosition[0];
                 double z = jog.CartesianPosition.Z;
 
@@ -130,16 +120,7 @@ namespace Ralvenia.Tests.Devices
         {
             using (var session = new ControllerSession(fixture))
             {
-                JogControlManager jog = session.Add(new JogControlManager(session.LanguageService, session.LogService,
-                    new JogControllerDriver(session.LanguageService, session.Controller), session.Controller));
-                ControllerSession.Wait(() => jog.AvailableRobots.Length == 1 && jog.JointPositions.Length == 1);
-                jog.EnablePower();
-                ControllerSession.Wait(() => jog.PowerStatus == PowerAutoExecStates.GPLReady);
-                jog.HomeRobot();
-                ControllerSession.Wait(() => jog.IsHomed);
-                jog.SetJointMode();
-                ControllerSession.Wait(() => jog.ActiveJogMode == JogMode.Joint);
-                jog.SelectedAxisIndex = 0;
+                JogControlManager jog = PoweredHomedJointJog(session);
                 double joint = jog.JointPosition[0];
 
                 jog.JogStart_PositiveDirection();
@@ -150,6 +131,25 @@ namespace Ralvenia.Tests.Devices
                 Assert.True(session.Controller.DataLoggingInfo.GetJointPosition(1, out GplJointPosition later));
                 Assert.Equal(stopped[0], later[0]);
             }
+        }
+
+        /// <summary>
+        /// A jog manager on the session's controller, with power on, the robot homed and the
+        /// first axis selected in joint mode.
+        /// </summary>
+        private static JogControlManager PoweredHomedJointJog(ControllerSession session)
+        {
+            JogControlManager jog = session.Add(new JogControlManager(session.LanguageService, session.LogService,
+                new JogControllerDriver(session.LanguageService, session.Controller), session.Controller));
+            ControllerSession.Wait(() => jog.AvailableRobots.Length == 1 && jog.JointPositions.Length == 1);
+            jog.EnablePower();
+            ControllerSession.Wait(() => jog.PowerStatus == PowerAutoExecStates.GPLReady);
+            jog.HomeRobot();
+            ControllerSession.Wait(() => jog.IsHomed);
+            jog.SetJointMode();
+            ControllerSession.Wait(() => jog.ActiveJogMode == JogMode.Joint);
+            jog.SelectedAxisIndex = 0;
+            return jog;
         }
 
         [Fact]
