@@ -451,15 +451,15 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
     private static IQualifiedName DeserializeQualifiedName(BinaryReader reader, SerializationData serializationData) {
       // Empty strings stand for null, because the writer replaces null with an empty string. The
       // alias and the element name come back as null when empty.
-      var alias = serializationData.GetString(reader.ReadString());
-      if (string.IsNullOrEmpty(alias))
-        alias = null;
-
-      var isGlobal = reader.ReadBoolean();
-
       var name = serializationData.GetString(reader.ReadString());
       if (string.IsNullOrEmpty(name))
         name = null;
+
+      var isGlobal = reader.ReadBoolean();
+
+      var alias = serializationData.GetString(reader.ReadString());
+      if (string.IsNullOrEmpty(alias))
+        alias = null;
 
       var pointerLevel = reader.ReadInt32();
 
@@ -1127,9 +1127,8 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.Language.Base.Text.Languages.DotNet.Refle
     /// <param name="writer">The writer to serialize to.</param>
     /// <param name="qualifiedName">The qualified name.</param>
     private static void SerializeQualifiedName(BinaryWriter writer, IQualifiedName qualifiedName) {
-      // Writes the element name, global flag, alias, pointer level, array ranks, then identifiers.
-      // DeserializeQualifiedName reads alias, global flag, name, pointer level, ranks, then
-      // identifiers.
+      // Writes the element name, global flag, alias, pointer level, array ranks, then identifiers,
+      // in the order DeserializeQualifiedName reads them.
       writer.Write(qualifiedName.ElementName ?? string.Empty);
       writer.Write(qualifiedName.IsGlobal);
       writer.Write(qualifiedName.Alias ?? string.Empty);
