@@ -258,14 +258,6 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                 text = text.ToLower();
             }
 
-            if (currentMatchWholeWord)
-            {
-                // Whole-word mode pads the text with spaces, so a word at the start or end of a
-                // line, or next to punctuation or a tab, does not match. Reported offsets and
-                // lengths include the spaces.
-                currentSearchText = $" {currentSearchText} ";
-            }
-
             var pattern = string.Empty;
             switch (findReplaceSettings.SearchType)
             {
@@ -280,6 +272,12 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                     // run, so "a*" matches only lines starting with "a".
                     pattern = "^" + System.Text.RegularExpressions.Regex.Escape(currentSearchText).Replace("\\?", ".").Replace("\\*", ".*") + "$";
                     break;
+            }
+
+            if (currentMatchWholeWord)
+            {
+                // Whole word requires no word character directly before or after the match.
+                pattern = @"(?<!\w)(?:" + pattern + @")(?!\w)";
             }
 
             // An invalid user regular expression makes Regex.Match throw ArgumentException.
