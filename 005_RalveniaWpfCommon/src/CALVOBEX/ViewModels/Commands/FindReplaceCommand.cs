@@ -250,11 +250,14 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             var currentMatchCase = findReplaceSettings.MatchCase;
             var currentMatchWholeWord = findReplaceSettings.MatchWholeWord;
 
-            // Case-insensitive search lowers both sides, so a RegularExpression pattern is lowered
-            // as well, which changes escapes such as \D and \W.
+            // Case-insensitive search lowers the text and matches ignoring case; a RegularExpression
+            // pattern is kept as written, so escapes such as \D and \W keep their meaning.
             if (!currentMatchCase)
             {
-                currentSearchText = currentSearchText.ToLower();
+                if (findReplaceSettings.SearchType != FindReplaceSearchType.RegularExpression)
+                {
+                    currentSearchText = currentSearchText.ToLower();
+                }
                 text = text.ToLower();
             }
 
@@ -281,7 +284,7 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             }
 
             // An invalid user regular expression makes Regex.Match throw ArgumentException.
-            return System.Text.RegularExpressions.Regex.Match(text, pattern);
+            return System.Text.RegularExpressions.Regex.Match(text, pattern, currentMatchCase ? System.Text.RegularExpressions.RegexOptions.None : System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
     }
 }
