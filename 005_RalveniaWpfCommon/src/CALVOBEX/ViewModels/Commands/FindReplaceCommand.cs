@@ -250,20 +250,15 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
             var currentMatchCase = findReplaceSettings.MatchCase;
             var currentMatchWholeWord = findReplaceSettings.MatchWholeWord;
 
-            // Case-insensitive search lowers both sides, so a RegularExpression pattern is lowered
-            // as well, which changes escapes such as \D and \W.
+            // Case-insensitive search lowers the text and matches ignoring case; a RegularExpression
+            // pattern is kept as written, so escapes such as \D and \W keep their meaning.
             if (!currentMatchCase)
             {
-                currentSearchText = currentSearchText.ToLower();
+                if (findReplaceSettings.SearchType != FindReplaceSearchType.RegularExpression)
+                {
+                    currentSearchText = currentSearchText.ToLower();
+                }
                 text = text.ToLower();
-            }
-
-            if (currentMatchWholeWord)
-            {
-                // Whole-word mode pads the text with spaces, so a word at the start or end of a
-                // line, or next to punctuation or a tab, does not match. Reported offsets and
-                // lengths include the spaces.
-                currentSearchText = $" {currentSearchText} ";
             }
 
             var pattern = string.Empty;
@@ -282,8 +277,14 @@ namespace Ralvenia.Wpf.Common.CALVOBEX.ViewModels.Commands
                     break;
             }
 
+            if (currentMatchWholeWord)
+            {
+                // Whole word requires no word character directly before or after the match.
+                pattern = @"(?<!\w)(?:" + pattern + @")(?!\w)";
+            }
+
             // An invalid user regular expression makes Regex.Match throw ArgumentException.
-            return System.Text.RegularExpressions.Regex.Match(text, pattern);
+            return System.Text.RegularExpressions.Regex.Match(text, pattern, currentMatchCase ? System.Text.RegularExpressions.RegexOptions.None : System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
     }
 }
