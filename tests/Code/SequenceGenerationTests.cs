@@ -10,6 +10,7 @@ using Ralvenia.Common.Code.Generation;
 using Ralvenia.Common.Code.Processes.PickPlace;
 using Ralvenia.Common.Code.Statements.Standard.Conditionals;
 using Ralvenia.Common.Code.Statements.Standard.General;
+using Ralvenia.Common.Code.Statements.Standard.Modbus;
 using Ralvenia.Common.Code.Statements.Standard.Motion;
 using Ralvenia.Common.Code.Statements.Standard.Vision;
 using Ralvenia.Common.Core.Naming;
@@ -108,6 +109,18 @@ namespace Ralvenia.Tests.Code
             var load = IndexOf(lines, "targetLocation = Vision_LoadResult(1, \"Find\", \"Part\", 1, Nothing, Surface)");
             Assert.True(load >= 0, string.Join("\n", lines));
             Assert.Equal("Tray.Loc.XYZ(targetLocation.X, targetLocation.Y, targetLocation.Z, targetLocation.Yaw, targetLocation.Pitch, targetLocation.Roll)", lines[load + 1]);
+        }
+
+        [Fact]
+        public void ModbusClientStatusOnChannel2_QueriesTheRunStateOfChannel2()
+        {
+            var context = new CodeTestContext();
+            var status = context.Add(ModbusClientStatusStatement.Statement_Identifier);
+            status.SetInputArgument(ModbusClientStatusStatement.Argument_Channel, 2);
+
+            var lines = Generate(context, out _).Select(l => l.Trim()).ToArray();
+
+            Assert.Contains("runState = ModbusClient.IsRunning(2)", lines);
         }
 
         [Fact]

@@ -38,9 +38,8 @@ namespace Ralvenia.Common.Code.Statements.Standard.Modbus.Generators
 			segment.AddVariable(runStateVariable, "runState", $"^{{{runStateValue.Identifier}}}^");
 
 			segment.Lines.Add($"Dim {runStateVariable} As Integer");
-			// IsRunning takes no channel, unlike GetScanTime below, so the run state is not per
-			// channel.
-			segment.Lines.Add($"{runStateVariable} = ModbusClient.IsRunning()");
+			// The run state is per channel, like the scan time below.
+			segment.Lines.Add($"{runStateVariable} = ModbusClient.IsRunning({channel})");
 			
 			var scanTimeVariable = "@SCAN_TIME@";
 			var scanTimeValue = statementInstance.FindOutputArgument("AverageScanTime");
