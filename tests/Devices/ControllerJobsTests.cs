@@ -168,6 +168,17 @@ namespace Ralvenia.Tests.Devices
         }
 
         [Fact]
+        public void OutputsOfABlockTheControllerRefusesAreLeftAsTheyWere()
+        {
+            using (var session = new ControllerSession(fixture))
+            {
+                var outputs = new[] { new DigitalSignal(2001, 1) };
+                session.Controller.DigitalIOInfo.UpdateDigitalOutputs(DigitalIOInformation.EIP_SIGNALS, outputs);
+                Assert.Equal(1, outputs[0].CurrentValue);
+            }
+        }
+
+        [Fact]
         public void ControllerFilesListedUploadedDownloadedAndBackedUp()
         {
             using (var session = new ControllerSession(fixture))

@@ -90,6 +90,10 @@ namespace Ralvenia.Common.Communication.Controllers
         {
             DigitalSignal[] signals;
             DataIDObj data = Handle.ReadDataID(ParameterDatabase.DigitalIO_SoftDIOSignals, 0, 0, 0);
+            if (!data.objIsValid)
+            {
+                return;
+            }
             DecodeUtils.DecodeSignals(data.objDataValue, 20001, out signals);
             UpdateSignals(signalsToUpdate, signals);
         }
@@ -127,8 +131,13 @@ namespace Ralvenia.Common.Communication.Controllers
         public void UpdateDigitalOutputs(int block, IList<DigitalSignal> signalsToUpdate)
         {
             DataIDObj data = Handle.ReadDataID(ParameterDatabase.DigitalIO_GenDIOOutputs, block, 0, 0);
-            // Unlike ReadDigitalOutputs, objIsValid is not checked here, so the values of a failed
-            // read still go to the decoder.
+
+            // An invalid reply leaves the signals unchanged.
+            if (!data.objIsValid)
+            {
+                return;
+            }
+
             int startSignal = GetSignalStart(block, true);
 
             DigitalSignal[] signals;
@@ -167,6 +176,12 @@ namespace Ralvenia.Common.Communication.Controllers
         public void UpdateDigitalInputs(int block, IList<DigitalSignal> signalsToUpdate)
         {
             DataIDObj data = Handle.ReadDataID(ParameterDatabase.DigitalIO_GenDIOInputs, block, 0, 0);
+
+            if (!data.objIsValid)
+            {
+                return;
+            }
+
             int startSignal = GetSignalStart(block, false);
 
             DigitalSignal[] signals;
