@@ -271,6 +271,21 @@ namespace Ralvenia.Tests.Devices
         }
 
         [Fact]
+        public void DataLogConfigurationNameWithAccentsIsLoadedAsSaved()
+        {
+            using (var session = new ControllerSession(fixture, connect: false))
+            {
+                string configurations = Directory.CreateDirectory(Path.Combine(session.Folder, "DataLogs")).FullName;
+                var settings = new SettingsService(new SettingsFilePersister(Path.Combine(session.Folder, "settings.xml")));
+                new DataLogManager(session.LanguageService, session.LogService, settings, session.Controller, configurations, session.Folder)
+                    .AddNewConfiguration(new DataLogConfiguration { Name = "Café" });
+
+                var reloaded = new DataLogManager(session.LanguageService, session.LogService, settings, session.Controller, configurations, session.Folder);
+                Assert.Equal("Café", Assert.Single(reloaded.AvailableConfigurations).Name);
+            }
+        }
+
+        [Fact]
         public void TerminalCommandShowsReply()
         {
             using (var session = new ControllerSession(fixture))

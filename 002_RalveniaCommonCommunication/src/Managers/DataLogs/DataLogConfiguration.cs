@@ -162,8 +162,9 @@ namespace Ralvenia.Common.Communication.Managers.DataLogs
         public static void SaveToFile(DataLogConfiguration configuration, string folder)
         {
             string text = Serialize(configuration);
-            // Written as ASCII, so any character outside ASCII in the name is replaced on save.
-            File.WriteAllText(GetFileName(configuration, folder), text, Encoding.ASCII);
+            // Written as UTF-8, so every character of the name is kept; files written earlier as
+            // ASCII read the same.
+            File.WriteAllText(GetFileName(configuration, folder), text, Encoding.UTF8);
         }
 
         /// <summary>
@@ -171,8 +172,8 @@ namespace Ralvenia.Common.Communication.Managers.DataLogs
         /// </summary>
         public static DataLogConfiguration LoadFromFile(string fileName)
         {
-            // Read as ASCII to match SaveToFile.
-            string text = File.ReadAllText(fileName, Encoding.ASCII);
+            // Read as UTF-8 to match SaveToFile.
+            string text = File.ReadAllText(fileName, Encoding.UTF8);
             return Deserialize(text);
         }
 
