@@ -286,6 +286,33 @@ namespace Ralvenia.Tests.Devices
         }
 
         [Fact]
+        public void DisconnectWhileLoggingWithAutoLoadPullsNoLog()
+        {
+            using (var session = new ControllerSession(fixture))
+            {
+                string configurations = Directory.CreateDirectory(Path.Combine(session.Folder, "DataLogs")).FullName;
+                var settings = new SettingsService(new SettingsFilePersister(Path.Combine(session.Folder, "settings.xml")));
+                DataLogManager logs = session.Add(new DataLogManager(session.LanguageService, session.LogService, settings, session.Controller, configurations, session.Folder));
+                ControllerSession.Wait(() => logs.ActiveConfiguration.CollectionElements.Length == 15);
+                DataLoggerCollectionElement element = logs.ActiveConfiguration.CollectionElements[0];
+                element.DatabaseCollectionID = ParameterDatabase.HomingAndJogging_ActualJointAnglesInDegOrMm;
+                element.Unit = 1;
+                logs.ActiveConfiguration.TriggerConfiguration.MaxSaveTime = 5;
+                logs.AutoLoadWhenComplete = true;
+                logs.ApplyParameters();
+                ControllerSession.Wait(() => !logs.IsBackgroundExecuting);
+                logs.PrimeTrigger();
+                ControllerSession.Wait(() => logs.Status.IsActive && !logs.IsBackgroundExecuting);
+
+                Exception error = null;
+                logs.ErrorDetected += ex => error = ex;
+                session.Controller.Disconnect();
+                ControllerSession.Wait(() => !logs.IsBackgroundExecuting);
+                Assert.Null(error);
+            }
+        }
+
+        [Fact]
         public void TerminalCommandShowsReply()
         {
             using (var session = new ControllerSession(fixture))

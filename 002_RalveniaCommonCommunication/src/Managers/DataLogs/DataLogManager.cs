@@ -418,13 +418,13 @@ namespace Ralvenia.Common.Communication.Managers.DataLogs
             else
             {
                 this.backgroundMonitor.Stop();
-                // Resets the status to idle. This raises IsActive changes, but auto-load is
-                // skipped because configurationInitialized is still true only until the next
-                // line... the pull runs only if IsActive changes while initialized.
+                // Cleared first, so the IsActive change below pulls no log from the
+                // disconnected controller.
+                this.configurationInitialized = false;
+                // Resets the status to idle.
                 this.status.IsActive = false;
                 this.status.PercentOfBufferFilled = 0.0d;
                 this.status.TriggerState = DataLoggerTriggerState.NotTriggered;
-                this.configurationInitialized = false;
             }
         }
 
