@@ -168,6 +168,17 @@ namespace Ralvenia.Tests.Devices
         }
 
         [Fact]
+        public void OutputsOfABlockTheControllerRefusesAreLeftAsTheyWere()
+        {
+            using (var session = new ControllerSession(fixture))
+            {
+                var outputs = new[] { new DigitalSignal(2001, 1) };
+                session.Controller.DigitalIOInfo.UpdateDigitalOutputs(DigitalIOInformation.EIP_SIGNALS, outputs);
+                Assert.Equal(1, outputs[0].CurrentValue);
+            }
+        }
+
+        [Fact]
         public void ControllerFilesListedUploadedDownloadedAndBackedUp()
         {
             using (var session = new ControllerSession(fixture))
@@ -256,6 +267,48 @@ namespace Ralvenia.Tests.Devices
                 DataType data = Assert.Single(log.DataTypes);
                 Assert.Contains(nameof(ParameterDatabase.HomingAndJogging_ActualJointAnglesInDegOrMm), data.Description);
                 Assert.All(data.Data, value => Assert.Equal(joints[1], value.Value, 3));
+            }
+        }
+
+        [Fact]
+        public void DataLogConfigurationNameWithAccentsIsLoadedAsSaved()
+        {
+            using (var session = new ControllerSession(fixture, connect: false))
+            {
+                string configurations = Directory.CreateDirectory(Path.Combine(session.Folder, "DataLogs")).FullName;
+                var settings = new SettingsService(new SettingsFilePersister(Path.Combine(session.Folder, "settings.xml")));
+                new DataLogManager(session.LanguageService, session.LogService, settings, session.Controller, configurations, session.Folder)
+                    .AddNewConfiguration(new DataLogConfiguration { Name = "Café" });
+
+                var reloaded = new DataLogManager(session.LanguageService, session.LogService, settings, session.Controller, configurations, session.Folder);
+                Assert.Equal("Café", Assert.Single(reloaded.AvailableConfigurations).Name);
+            }
+        }
+
+        [Fact]
+        public void DisconnectWhileLoggingWithAutoLoadPullsNoLog()
+        {
+            using (var session = new ControllerSession(fixture))
+            {
+                string configurations = Directory.CreateDirectory(Path.Combine(session.Folder, "DataLogs")).FullName;
+                var settings = new SettingsService(new SettingsFilePersister(Path.Combine(session.Folder, "settings.xml")));
+                DataLogManager logs = session.Add(new DataLogManager(session.LanguageService, session.LogService, settings, session.Controller, configurations, session.Folder));
+                ControllerSession.Wait(() => logs.ActiveConfiguration.CollectionElements.Length == 15);
+                DataLoggerCollectionElement element = logs.ActiveConfiguration.CollectionElements[0];
+                element.DatabaseCollectionID = ParameterDatabase.HomingAndJogging_ActualJointAnglesInDegOrMm;
+                element.Unit = 1;
+                logs.ActiveConfiguration.TriggerConfiguration.MaxSaveTime = 5;
+                logs.AutoLoadWhenComplete = true;
+                logs.ApplyParameters();
+                ControllerSession.Wait(() => !logs.IsBackgroundExecuting);
+                logs.PrimeTrigger();
+                ControllerSession.Wait(() => logs.Status.IsActive && !logs.IsBackgroundExecuting);
+
+                Exception error = null;
+                logs.ErrorDetected += ex => error = ex;
+                session.Controller.Disconnect();
+                ControllerSession.Wait(() => !logs.IsBackgroundExecuting);
+                Assert.Null(error);
             }
         }
 
