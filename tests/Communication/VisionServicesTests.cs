@@ -1,6 +1,8 @@
 using System;
 using System.Threading;
 using Ralvenia.Common.Communication.Controllers;
+using Ralvenia.Common.Communication.Managers.Files;
+using Ralvenia.Common.Communication.Processes.Vision.Classification;
 using Ralvenia.Common.Communication.Protocols.GplComm;
 using Ralvenia.Common.Communication.Protocols.PVComm.VisionServer;
 using Ralvenia.Common.Communication.Vision.RobotComm;
@@ -74,6 +76,30 @@ namespace Ralvenia.Tests.Communication
 
             // Disconnecting a service that never connected leaves the controller alone.
             service.Disconnect();
+        }
+
+        [Fact]
+        public void UnbalancedSolveKeepsFolderMonitorOn()
+        {
+            var helper = new ControllerHelper(new Communications());
+            var robot = new RobotVisionCalibrationService(this.languageService, this.logService, helper, new PVProjectInitializer(helper));
+            var vision = new VisionEngineClientService(this.languageService, this.logService, new ResultConverterFactory(this.languageService, this.logService, () => new VisionToolInstance[0]));
+            var monitor = new DirectoryMonitor(this.languageService, this.logService);
+            var settings = new ClassifierTrainSettings(this.languageService, this.logService) { TotalPositiveImages = 1, TotalNegativeImages = 5 };
+            monitor.Enable();
+
+            Assert.Throws<InvalidOperationException>(() => new SolveRun(this.logService, this.languageService, vision, robot, monitor, settings).Run());
+            Assert.True(monitor.IsEnabled);
+            monitor.Disable();
+        }
+
+        /// <summary>Runs the solve work on the test thread; the command itself runs only with both services connected.</summary>
+        private sealed class SolveRun : ClassifierSolveCommand
+        {
+            public SolveRun(ILogService log, ILanguageService language, IVisionEngineClientService vision, IRobotVisionCalibrationService robot, DirectoryMonitor monitor, ClassifierTrainSettings settings)
+                : base(log, language, vision, robot, monitor, settings) { }
+
+            public void Run() => this.OnExecute();
         }
 
         private VisionToolInstance Tool(string name, string type)

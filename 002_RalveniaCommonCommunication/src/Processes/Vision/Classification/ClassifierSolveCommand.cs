@@ -79,14 +79,14 @@ namespace Ralvenia.Common.Communication.Processes.Vision.Classification
 		#region Overrides
 
 		/// <summary>
-		/// The ratio check comes before any setting is sent, so an unbalanced set aborts with
-		/// nothing changed on the robot.
+		/// The ratio check comes before the directory monitor is disabled and any setting is sent,
+		/// so an unbalanced set aborts with nothing changed on the robot or the monitor.
 		/// </summary>
 		protected override void OnExecute()
 		{
+			ValidateImageRatio();
 			directoryMonitor.Disable();
 
-			ValidateImageRatio();
 			InitializeSettings();
 			
 			// Setup a handler to update the solution generated setting that is called once the solution is generated
