@@ -43,6 +43,15 @@ namespace Ralvenia.Tests.Core
         }
 
         [Fact]
+        public void StringArraySettingKeepsItemsWithCommas()
+        {
+            string file = Path.Combine(folder, "Settings.txt");
+            new SettingsService(new SettingsFilePersister(file)).UpdateSettingArray("Recent", new[] { "Cell 1, left", "Cell 2" });
+
+            Assert.Equal(new[] { "Cell 1, left", "Cell 2" }, new SettingsService(new SettingsFilePersister(file)).GetSettingArray("Recent", new string[0]));
+        }
+
+        [Fact]
         public void LanguageFileTranslatesKeysAndAnswersMissingKeyWithItself()
         {
             string file = Path.Combine(folder, "DefaultLanguageKeys.xml");

@@ -121,8 +121,9 @@ namespace Ralvenia.Common.Core.Settings
 
         /// <summary>
         /// An array is stored as one string, with a comma after each item. For example, {1, 2}
-        /// becomes "1,2,". Splitting drops empty entries, so the trailing comma adds no item. An
-        /// empty array stores "", and that reads back as the default.
+        /// becomes "1,2,". A percent sign or comma inside an item is stored as "%25" or "%2C".
+        /// Splitting drops empty entries, so the trailing comma adds no item. An empty array
+        /// stores "", and that reads back as the default.
         /// </summary>
         private T[] GetSettingArrayInternal<T>(string name, T[] defaultValue)
         {
@@ -148,7 +149,7 @@ namespace Ralvenia.Common.Core.Settings
                 var items = new List<T>();
                 foreach (var istr in itemStrings)
                 {
-                    var item = (T)converter.ConvertFromInvariantString(istr);
+                    var item = (T)converter.ConvertFromInvariantString(istr.Replace("%2C", ",").Replace("%25", "%"));
                     items.Add(item);
                 }
 
@@ -217,7 +218,7 @@ namespace Ralvenia.Common.Core.Settings
             var arrayBuilder = new System.Text.StringBuilder();
             foreach (var item in value)
             {
-                arrayBuilder.Append(converter.ConvertToInvariantString(item));
+                arrayBuilder.Append(converter.ConvertToInvariantString(item).Replace("%", "%25").Replace(",", "%2C"));
                 arrayBuilder.Append(SettingArrayDelimiter);
             }
             UpdateSettingInternal<string>(name, arrayBuilder.ToString());
