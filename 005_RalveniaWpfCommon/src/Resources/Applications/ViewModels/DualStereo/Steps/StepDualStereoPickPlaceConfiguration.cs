@@ -6,7 +6,7 @@ using Ralvenia.Wpf.Common.Resources.Process;
 
 namespace Ralvenia.Wpf.Common.Resources.Applications.ViewModels.DualStereo.Steps {
    /// <summary>
-   /// Two-option question step; option 0 maps to the static modes and option 1 to the dynamic ones.
+   /// Two-option question step; option 0 maps to the modes without a pallet and option 1 to the pallet ones.
    /// </summary>
    internal class StepDualStereoPickPlaceConfiguration : StepAskQuestion {
       #region Public Functions
