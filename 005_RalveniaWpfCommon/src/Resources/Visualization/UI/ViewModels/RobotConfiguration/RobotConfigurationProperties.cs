@@ -1007,13 +1007,14 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
         #region Public Functions
 
         /// <summary>
-        /// Reloads every model's selections from the stored descriptor, then the stored tool, then
-        /// the model. Each Initialize*Selections checks Is*Selected against the model that is
-        /// current before SetInitialRobotSelection runs. If the stored model has changed, the
-        /// setter at the end also replaces the just-loaded tool with the kinematic default.
+        /// Selects the model from the stored descriptor, then reloads every model's selections, then
+        /// the stored tool. With the model set first, each Initialize*Selections reads the stored
+        /// details for that model. Loading the tool last makes it win over any default computed
+        /// when the model or a head changes.
         /// </summary>
         public void Update()
         {
+            SetInitialRobotSelection();
             InitializePF400Selections();
             InitializePF3400Selections();
             InitializeC3Selections();
@@ -1021,8 +1022,6 @@ namespace Ralvenia.Wpf.Common.Resources.Visualization.UI.ViewModels.RobotConfigu
             InitializeC10Selections();
             InitializeC8Selections();
             InitializeTool();
-
-            SetInitialRobotSelection();
         }
 
         /// <summary>
