@@ -89,10 +89,10 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
             StringBuilder builder = new StringBuilder();
             for (int i = 0; i < (items?.Count ?? 0); i++)
             {
-                // FormatString is applied per element using the current culture. With the defaults
-                // "F3", "," and 3 spaces, and '.' as the decimal point, {1.5, -2} becomes "1.500,
-                // -2.000".
-                builder.AppendFormat("{0:" + FormatString + "}", items[i]);
+                // FormatString is applied per element using the invariant culture, so the decimal
+                // point is always '.'. With the defaults "F3", "," and 3 spaces, {1.5, -2} becomes
+                // "1.500,   -2.000".
+                builder.AppendFormat(CultureInfo.InvariantCulture, "{0:" + FormatString + "}", items[i]);
                 if (i < items.Count - 1)
                 {
                     builder.Append(Separator);
@@ -118,7 +118,7 @@ namespace Ralvenia.Wpf.Common.Resources.Helpers
             foreach (string element in elements)
             {
                 double result;
-                if (double.TryParse(element, NumberStyles.Any, CultureInfo.CurrentCulture, out result))
+                if (double.TryParse(element, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
                 {
                     list.Add(result);
                 }
