@@ -273,6 +273,7 @@ namespace Ralvenia.Common.Communication.Processes.Robot.PalletTeach
 			RecordOriginCommand.RaiseCanExecuteChanged();
 			RecordPositiveXCommand.RaiseCanExecuteChanged();
 			RecordPositiveYCommand.RaiseCanExecuteChanged();
+			RecordPositiveZCommand.RaiseCanExecuteChanged();
 		}
 
 		/// <summary>
